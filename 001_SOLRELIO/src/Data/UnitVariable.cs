@@ -1,0 +1,16 @@
+using SOLRELIO.Device;
+using C5;
+using Microsoft.Practices.Unity;
+using log4net;
+
+namespace SOLRELIO.Data
+{
+    /// <summary>
+    /// Its allowed values come from the device enumeration that Definition.Enum names, through
+    /// EnumVariable's Initialize.
+    /// </summary>
+    public class UnitVariable : EnumVariable
+    {
+        public UnitVariable(string name, IClientDevice device) : base(name, device) { }
+    }
+}

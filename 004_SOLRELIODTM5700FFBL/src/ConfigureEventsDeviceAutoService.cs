@@ -1,0 +1,101 @@
+namespace SOLRELIO.DTM5700FFBL
+{
+    using SOLRELIO.Common;
+    using SOLRELIO.Controls;
+    using SOLRELIO.Core;
+    using SOLRELIO.Data;
+    using SOLRELIO.Delegates;
+    using SOLRELIO.UI;
+    using SOLRELIO.Util;
+
+    /// <summary>
+    /// ConfigureEventsDeviceAutoService Class
+    /// </summary>
+    public class ConfigureEventsDeviceAutoService : MethodPage
+    {
+        /// <summary>
+        /// Defines ConfigureEventsDeviceAutoService call back variable
+        /// </summary>
+        private LoadNextCallback _CallBack;
+
+        /// <summary>
+        /// Defines ConfigureEventsDeviceAutoService logger
+        /// </summary>
+        private ILogger _Logger;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ConfigureEventsDeviceAutoService"/> class.
+        /// ConfigureEventsDeviceAutoService constructor
+        /// </summary>
+        /// <param name="logger">Logger object</param>
+        public ConfigureEventsDeviceAutoService(ILogger logger)
+            : base(logger)
+        {
+            this._Logger = logger;
+        }
+
+        /// <summary>
+        /// Method called when Page is Entered
+        /// </summary>
+        public override void Enter()
+        {
+            if (this.Controller == null || this.Wizard == null)
+            {
+                _Log.Error("ConfigureEventsDeviceAutoService::Controller or Wizard is Null", LogType.Error);
+                return;
+            }
+
+            // OK is disabled until the mode change reports success.
+            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+
+            // The return-to-auto abort step is removed before the mode change, so it cannot run as
+            // well as this page.
+            this.Wizard.RemoveAbortMethod("ConfigureEventsReturnToAutoModePage");
+            ChangeBlockModeStatus _ChangeBlockModeStatus = new ChangeBlockModeStatus(this.Controller, this._Logger);
+            // The transducer block's target and actual parameter names are passed as enum
+            // descriptions.
+            _ChangeBlockModeStatus.ChangeToAutoServiceMode(
+                (ChangeBlockModeStatus.ResultCallback)((bool resultCallback) =>
+                    {
+                        if (this.Controller == null || this.Wizard == null)
+                        {
+                            return;
+                        }
+
+                        // On failure, only a log entry is made: the page keeps the in-service text
+                        // and OK stays disabled.
+                        if (!resultCallback)
+                        {
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Error);
+                            return;
+                        }
+
+                        this.HideOrShowControl("ConfigureEventsDeviceAutoService_inServiceMode", false);
+                        this.HideOrShowControl("ConfigureEventsDeviceAutoServiceFinished", true);
+                        this.Wizard.SetActionButtonState(MethodPageButtonState.DoneEnabled);
+                    }),
+                EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(),
+                EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
+        }
+
+        /// <summary>
+        /// Controls the Visiblity of Controls
+        /// </summary>
+        /// <param name="name">Name of the control which is needed to hide or show</param>
+        /// <param name="status">define that control is displayed or not</param>
+        private void HideOrShowControl(string name, bool status)
+        {
+            IControl currentControl = this.Controller.GetControl(name);
+            if (null != currentControl)
+            {
+                // Only StaticTextBlock controls are toggled here; other control types are left
+                // unchanged.
+                var textblock = currentControl as StaticTextBlock;
+                if (null != textblock)
+                {
+                    textblock.Visible = status;
+                }
+            }
+        }
+    }
+}

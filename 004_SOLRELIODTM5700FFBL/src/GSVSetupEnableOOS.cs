@@ -1,0 +1,68 @@
+using DPI.UI;
+using SOLRELIO.Controls;
+using SOLRELIO.Client;
+using SOLRELIO.Data;
+using DPI.Common;
+using DPI.Util;
+using DPI.Delegates;
+
+namespace SOLRELIO.DTM5700FFBL
+{    
+    /// <summary>
+    /// Methodpage for placing the device to out of service mode.
+    /// </summary>
+    public class GSVSetupEnableOOS : MethodPage
+    {
+        /// <summary>
+        /// Logger used for the block mode change.
+        /// </summary>
+        private ILogger _Logger = null;
+
+        /// <summary>
+        /// Methodpage for placing the device to out of service mode.
+        /// </summary>
+        /// <param name="logger"></param>
+        public GSVSetupEnableOOS(ILogger logger):base(logger)
+        {
+            // This logger is handed to the block mode change.
+            _Logger = logger;
+        }
+        /// <summary>
+        /// Change the device block mode to OOS mode.
+        /// </summary>
+        /// <param name="callback"></param>
+        public override void OnNext(LoadNextCallback callback)
+        {
+            if (Controller == null || Controller.Device == null)
+            {
+                return;
+            }
+            //To disable the Next button in Method page
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancellable);
+            ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
+            if (changeBlockMode != null)
+            {
+                changeBlockMode.ChangeToOOSMode(delegate(bool resultCallback)
+                {
+                    // This callback uses the wizard without checking it for null, unlike the other
+                    // pages.
+                    if (!resultCallback)
+                    {
+                        _Log.Error("GSVSetupEnableOOS :: OnNext : Failed to write Measurement TB target value", LogType.FileOnly);
+                        // When the block cannot be taken out of service no variables are written.
+                        this.Wizard.AddMethodPage("NotAbleToSetOOSPage");
+                        callback.Invoke();
+                    }
+                    else
+                    {
+                            // The return-to-auto abort method is registered once the block is out
+                            // of service; PlaceInAutoMode removes it by the same name.
+                            this.Wizard.AddAbortMethod("ReturnToAutoMode", true);
+                            this.Wizard.AddMethodPage("GSVVariablesPage");
+                            callback.Invoke();
+                    }
+                }, DeviceBlockConfigParam.MeasurementTBTargetParam.GetEnumDescription().ToString(), DeviceBlockConfigParam.MeasurementTBActualParam.GetEnumDescription().ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Linq;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.Device;
+using SOLRELIO.Feature;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.DTM5700FFBL
+{
+    /// <summary>
+    /// Class PetroleumMeasurementBlockStatusFeature
+    /// </summary>
+    internal class PetroleumMeasurementBlockStatusFeature : FeatureBase
+    {
+        /// <summary>
+        /// Holds the last parsed actual-mode value of the petroleum measurement block as a bit
+        /// mask. It stays 0 until a read succeeds, so every mode query returns false before that.
+        /// </summary>
+        private int _PMBlockStatusFeature;
+
+        /// <summary>
+        /// Constructor for the PetroleumMeasurementBlockStatusFeature
+        /// </summary>
+        /// <param name="name"></param>
+        /// <param name="value"></param>
+        /// <param name="device"></param>
+        /// <param name="logger"></param>
+        public PetroleumMeasurementBlockStatusFeature(string name, string value, IDeviceBase device, ILogger logger)
+        : base(name, device, logger)
+        {            
+        }
+
+        /// <summary>
+        /// Function to Refresh the Petroleum Measurement Block Status
+        /// </summary>
+        public override void Read()
+        {
+            if (_Device == null)
+            {
+                return;
+            }
+            var itemCollection = new ItemCollection { new Item("PM_transducer_blk_actual")};
+
+            // The read is asynchronous, so Read returns before the value is known. Callers must
+            // wait for the feature-initialized notification before querying modes.
+            _Device.ReadAsync(new OperationContext { Priority = SOLRELIO.Core.Priorities.Low }, itemCollection, readResponse =>
+            {
+                // A missing response or value still marks the feature initialized, so callers are
+                // never left waiting. In that case no change subscriptions are set up, and the
+                // mask keeps its previous value.
+                if (readResponse == null || readResponse.ResultCollection == null ||
+                    (!readResponse.ResultCollection.Contains("PM_transducer_blk_actual") || readResponse.ResultCollection["PM_transducer_blk_actual"].Value == null))
+                {
+                    _IsInitialized = true;
+                    OnFeatureInitialized(_Name);
+                    return;
+                }
+
+                // When parsing fails, TryParse sets the field to 0, which clears every mode bit
+                // rather than keeping the old mode.
+                var parsed = int.TryParse(readResponse.ResultCollection["PM_transducer_blk_actual"].Value.ToString(),out _PMBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("PetroleumMeasurementBlockStatusFeature:: InitializeFeature:Failed to parse the response value", default(LogType));
+                }
+
+                // Initialization is signalled before the subscriptions are made, so a mode change
+                // in between is picked up only by a later event.
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
+
+                // Change tracking needs GetOrCreateVariable, which only client devices provide.
+                // Other devices report the value from this single read only.
+                if (_Device is IClientDevice)
+                {
+                    InitializeFeatureVariables();
+                }
+            }
+            );
+
+        }
+
+        /// <summary>
+        /// Function to initialize the feature variables
+        /// </summary>
+        private void InitializeFeatureVariables()
+        {
+            if (_Device == null)
+            {
+                return;
+            }
+            IVariable pmBlockStatusContainer = (_Device as IClientDevice).GetOrCreateVariable("PM_transducer_blk_actual");
+            if (pmBlockStatusContainer != null)
+            {
+                if (pmBlockStatusContainer.Value != null)
+                {
+                    var parsed = int.TryParse(pmBlockStatusContainer.Value.ToString(), out _PMBlockStatusFeature);
+                    if (!parsed)
+                    {
+                        _Log.Error("PetroleumMeasurementBlockStatusFeature::InitializeFeature:Failed to parse the response value",
+                            default(LogType));
+                    }
+                }
+                // Each call adds another handler. Calling this method again without removing the
+                // earlier handlers would parse every change more than once.
+                pmBlockStatusContainer.ValueChanged += PMTBContainer_ValueChanged;
+            }
+
+            IVariable pmTargetContainer1 = (_Device as IClientDevice).GetOrCreateVariable("PM_transducer_blk_target");
+            if (pmTargetContainer1 != null)
+            {
+                // A change to the target mode, either this block's or the resource block's,
+                // triggers a fresh read of the actual mode. The actual mode can change as a result
+                // even when the actual variable itself raises no event.
+                pmTargetContainer1.ValueChanged += PMTargetContainer_ValueChanged;
+            }
+
+            IVariable pmTargetContainer2 = (_Device as IClientDevice).GetOrCreateVariable("rb_mode_blk_target");
+            if (pmTargetContainer2 != null)
+            {
+                pmTargetContainer2.ValueChanged += PMTargetContainer_ValueChanged;
+            }
+        }
+
+        /// <summary>
+        /// Event Handler when the Value of the Target i.e PM_transducer_blk_target gets changed
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        private void PMTargetContainer_ValueChanged(object sender, ValueChangedEventArgs args)
+        {
+            var itemCollection = new ItemCollection { new Item("PM_transducer_blk_actual") };
+
+            _Device.ReadAsync(new OperationContext { Priority = SOLRELIO.Core.Priorities.Low }, itemCollection, readResponse =>
+            {
+                if (readResponse == null || readResponse.ResultCollection == null ||
+                    (!readResponse.ResultCollection.Contains("PM_transducer_blk_actual") || readResponse.ResultCollection["PM_transducer_blk_actual"].Value == null))
+                {
+                    // A failed re-read keeps the last known mode and logs nothing.
+                    return;
+                }
+
+                var parsed = int.TryParse(readResponse.ResultCollection["PM_transducer_blk_actual"].Value.ToString(), out _PMBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("PetroleumMeasurementBlockStatusFeature::InitializeFeature:Failed to parse the response value", default(LogType));
+                }
+            });
+        }
+
+        /// <summary>
+        /// Funtion to acquire the periodic polling value of the PM transducer block container
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        private void PMTBContainer_ValueChanged(object sender, ValueChangedEventArgs args)
+        {
+            // A null value is ignored and keeps the current mask. An unparseable value resets the
+            // mask to 0.
+            if (args != null && args.Value != null)
+            {
+                var parsed = int.TryParse(args.Value.ToString(), out _PMBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("PetroleumMeasurementBlockStatusFeature::InitializeFeature:Failed to parse the response value",
+                        default(LogType));
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Function to check the Feature
+        /// </summary>
+        /// <param name="name">Feature Name</param>
+        /// <returns>boolean</returns>
+        public override bool IsFeatureEnabled(string name)
+        {
+            // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
+            // of service. For example, a value of 136 (128 + 8) answers true to both IsPMTBAUTO
+            // and IsPMTBOOS.
+            if ((name == "IsPMTBAUTO") && ((_PMBlockStatusFeature & 8) == 8))
+            {
+                return true;
+            }
+            if ((name == "IsPMTBCASCADE") && ((_PMBlockStatusFeature & 4) == 4))
+            {
+                return true;
+            }
+            if ((name == "IsPMTBMANUAL") && ((_PMBlockStatusFeature & 16) == 16))
+            {
+                return true;
+            }
+            if ((name == "IsPMTBOOS") && ((_PMBlockStatusFeature & 128) == 128))
+            {
+                return true;
+            }
+            // Reached for an unknown name as well as for a mode bit that is not set, so a plain
+            // false answer is also logged as an error.
+            _Log.Error(string.Format("PetroleumMeasurementBlockStatusFeature::Read: Failed to set Block Mode Status. Value is: {0}",_PMBlockStatusFeature), default(LogType));
+            return false;
+        }
+    }
+}

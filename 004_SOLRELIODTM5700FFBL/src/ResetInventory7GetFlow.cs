@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using DPI.Common;
+using SOLRELIO.Controls;
+using DPI.Device;
+using DPI.UI;
+using DPI.Util;
+namespace SOLRELIO.DTM5700FFBL
+{
+    /// <summary>
+    /// Entry page for resetting inventory 7. It only chooses which page comes next and writes
+    /// nothing to the device.
+    /// </summary>
+    internal class ResetInventory7GetFlow : MethodPage
+    {
+        public ResetInventory7GetFlow(ILogger logger) : base(logger) { }
+
+        public override void GetFlow(GenericCallback callback)
+        {
+            List<string> featureList = new List<string>();
+            featureList.Add("IsWriteLockEnabled");
+            ReadFeatures readFeatures = new ReadFeatures(Controller, _Log);
+            // The write-lock flag is read before it is tested, so the test below runs only after
+            // the read has finished.
+            readFeatures.VerifyFeatureRead(resultCallback =>
+            {
+                if (resultCallback)
+                {
+                    if (Controller == null || Controller.Device == null)
+                        return;
+
+                    // A locked device is sent to the lock page before the command page, so no
+                    // write is attempted.
+                    if (Controller.Device.IsFeatureEnabled("IsWriteLockEnabled"))
+                    {
+                        callback.Invoke("WriteLockEnabledFlowPage");
+                        return;
+                    }
+
+                    callback.Invoke("ResetInventory_7_FlowPage");
+                }
+                else
+                {
+                    // If the read fails, the user gets the feature error page.
+                    _Log.Error("ResetInventory7GetFlow:OnNext: Features not enabled.");
+                    callback.Invoke("BadStatusFeaturePage");
+                    return;
+                }
+            }, featureList);
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Linq;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.Device;
+using SOLRELIO.Feature;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.DTM5700FFBL
+{
+    /// <summary>
+    /// Class ResourceBlockStatusFeature
+    /// </summary>
+    internal class ResourceBlockStatusFeature : FeatureBase
+    {
+        /// <summary>
+        /// Holds the last parsed actual-mode value of the resource block as a bit mask. It stays 0
+        /// until a read succeeds, so every mode query returns false before that.
+        /// </summary>
+        private int _ResourceBlockStatusFeature;
+
+        /// <summary>
+        /// COnstructor for the ResourceBlockStatusFeature class
+        /// </summary>
+        /// <param name="name"></param>
+        /// <param name="value"></param>
+        /// <param name="device"></param>
+        /// <param name="logger"></param>
+        public ResourceBlockStatusFeature(string name, string value, IDeviceBase device, ILogger logger)
+            : base(name, device, logger)
+        {
+        }
+
+        /// <summary>
+        /// Function to Refresh the Resource Block Status
+        /// </summary>
+        public override void Read()
+        {
+            if (_Device == null)
+            {
+                return;
+            }
+            var itemCollection = new ItemCollection { new Item("rb_mode_blk_actual") };
+
+            // The read is asynchronous, so Read returns before the value is known. Callers must
+            // wait for the feature-initialized notification before querying modes.
+            _Device.ReadAsync(new OperationContext { Priority = SOLRELIO.Core.Priorities.Low }, itemCollection, readResponse =>
+            {
+                // A missing response or value still marks the feature initialized, so callers are
+                // never left waiting. In that case no change subscriptions are set up.
+                if (readResponse == null || readResponse.ResultCollection == null ||
+                    (!readResponse.ResultCollection.Contains("rb_mode_blk_actual") || readResponse.ResultCollection["rb_mode_blk_actual"].Value == null))
+                {
+                    _IsInitialized = true;
+                    OnFeatureInitialized(_Name);
+                    return;
+                }
+                // When parsing fails, TryParse sets the field to 0, which clears every mode bit
+                // rather than keeping the old mode.
+                var parsed = int.TryParse(readResponse.ResultCollection["rb_mode_blk_actual"].Value.ToString(), out _ResourceBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("ResourceBlockStatusFeature:: InitializeFeature:Failed to parse the response value", default(LogType));
+                }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
+
+                // Change tracking needs GetOrCreateVariable, which only client devices provide.
+                // Other devices report the value from this single read only.
+                if (_Device is IClientDevice)
+                {
+                    InitializeFeatureVariables();
+                }
+            }
+            );
+
+        }
+
+        /// <summary>
+        /// Function to initialize the feature variables
+        /// </summary>
+        private void InitializeFeatureVariables()
+        {
+            if (_Device == null)
+            {
+                return;
+            }
+            IVariable containerMode = (_Device as IClientDevice).GetOrCreateVariable("rb_mode_blk_actual");
+            if (containerMode != null)
+            {
+                if (containerMode.Value != null)
+                {
+                    var parsed = int.TryParse(containerMode.Value.ToString(), out _ResourceBlockStatusFeature);
+                    if (!parsed)
+                    {
+                        _Log.Error("ResourceBlockStatusFeature::InitializeFeature:Failed to parse the response value",
+                            default(LogType));
+                    }
+                }
+                containerMode.ValueChanged += MeasurementTBContainer_ValueChanged;
+            }
+            IVariable pmTargetContainer1 = (_Device as IClientDevice).GetOrCreateVariable("rb_mode_blk_target");
+            if (pmTargetContainer1 != null)
+            {
+                // Only the resource block's own target triggers a re-read here. The transducer
+                // block features also subscribe to this same target.
+                pmTargetContainer1.ValueChanged += MeasurementTargetContainer_ValueChanged;
+            }
+        }
+
+        /// <summary>
+        /// Event Handler when the Value of the Target i.e rb_mode_blk_target gets changed
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+
+        private void MeasurementTargetContainer_ValueChanged(object sender, ValueChangedEventArgs args)
+        {
+            var itemCollection = new ItemCollection { new Item("rb_mode_blk_actual") };
+
+            _Device.ReadAsync(new OperationContext { Priority = SOLRELIO.Core.Priorities.Low }, itemCollection, readResponse =>
+            {
+                if (readResponse == null || readResponse.ResultCollection == null ||
+                    (!readResponse.ResultCollection.Contains("rb_mode_blk_actual") || readResponse.ResultCollection["rb_mode_blk_actual"].Value == null))
+                {
+                    // A failed re-read keeps the last known mode and logs nothing.
+                    return;
+                }
+
+                var parsed = int.TryParse(readResponse.ResultCollection["rb_mode_blk_actual"].Value.ToString(), out _ResourceBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("ResourceBlockStatusFeature::InitializeFeature:Failed to parse the response value", default(LogType));
+                }
+            });
+        }
+
+        /// <summary>
+        /// Funtion to acquire the periodic polling value of the ResourceBlockContainer
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        private void MeasurementTBContainer_ValueChanged(object sender, ValueChangedEventArgs args)
+        {
+            // A null value is ignored and keeps the current mask. An unparseable value resets the
+            // mask to 0.
+            if (args != null && args.Value != null)
+            {
+                var parsed = int.TryParse(args.Value.ToString(), out _ResourceBlockStatusFeature);
+                if (!parsed)
+                {
+                    _Log.Error("ResourceBlockStatusFeature::InitializeFeature:Failed to parse the response value",
+                        default(LogType));
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Function to check the Feature
+        /// </summary>
+        /// <param name="name">Feature Name</param>
+        /// <returns>boolean</returns>
+
+        public override bool IsFeatureEnabled(string name)
+        {
+
+            // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
+            // of service. For example, a value of 128 answers true only to IsResourceBlockOOS.
+            if ((name == "IsResourceBlockAUTO") && ((_ResourceBlockStatusFeature & 8) == 8))
+            {
+                return true;
+            }
+            if ((name == "IsResourceBlockCASCADE") && ((_ResourceBlockStatusFeature & 4) == 4))
+            {
+                return true;
+            }
+            if ((name == "IsResourceBlockMANUAL") && ((_ResourceBlockStatusFeature & 16) == 16))
+            {
+                return true;
+            }
+            if ((name == "IsResourceBlockOOS") && ((_ResourceBlockStatusFeature & 128) == 128))
+            {
+                return true;
+            }
+            // Reached for an unknown name as well as for a mode bit that is not set, so a plain
+            // false answer is also logged as an error.
+            _Log.Error(string.Format("ResourceBlockStatusFeature::Read: Failed to set Block Mode Status. Value is: {0}", _ResourceBlockStatusFeature), default(LogType));
+            return false;
+        }
+    }
+}
