@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using DPI.Common;
-using DPI.Device;
-using DPI.Delegates;
+using SOLRELIO.Common;
+using SOLRELIO.Device;
+using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 
 namespace SOLRELIO.Client
@@ -26,7 +26,7 @@ namespace SOLRELIO.Client
         #endregion
         #region Overridden methods
         /// <summary>
-        /// <see cref="DPI.Client.DeviceDataSubscription.Execute()"/>
+        /// <see cref="SOLRELIO.Client.DeviceDataSubscription.Execute()"/>
         /// </summary>
         public override void Execute()
         {  

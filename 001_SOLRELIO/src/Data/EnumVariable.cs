@@ -1,6 +1,3 @@
-using C5;
-using Microsoft.Practices.Unity;
-using SOLRELIO.Property.Operation;
 using SOLRELIO.Device;
 
 namespace SOLRELIO.Data

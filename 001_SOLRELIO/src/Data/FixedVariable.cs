@@ -1,4 +1,3 @@
-using C5;
 using SOLRELIO.Device;
 
 namespace SOLRELIO.Data

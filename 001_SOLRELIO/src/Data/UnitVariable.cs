@@ -1,7 +1,4 @@
 using SOLRELIO.Device;
-using C5;
-using Microsoft.Practices.Unity;
-using log4net;
 
 namespace SOLRELIO.Data
 {

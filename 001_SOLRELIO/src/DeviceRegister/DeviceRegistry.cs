@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Windows;
-using C5;
 using SOLRELIO.Core;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
-using SOLRELIO.Common.Helper;
 
 namespace SOLRELIO.DeviceRegister
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using DPI.Util;
-using DPI.Device;
-using DPI.Common;
+using SOLRELIO.Util;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
 
 namespace SOLRELIO.Formatters
 {

@@ -1,8 +1,8 @@
 using System;
-using DPI.Device;
-using DPI.Common;
-using DPI.Delegates;
-using DPI.Util;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
+using SOLRELIO.Delegates;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.Formatters
 {

@@ -1,10 +1,10 @@
 namespace SOLRELIO.Formatters
 {
     #region NameSpaces 
-    using DPI.Device;
-    using DPI.Common;
-    using DPI.Delegates;
-    using DPI.Util;
+    using SOLRELIO.Device;
+    using SOLRELIO.Common;
+    using SOLRELIO.Delegates;
+    using SOLRELIO.Util;
     #endregion
 
     /// <summary>

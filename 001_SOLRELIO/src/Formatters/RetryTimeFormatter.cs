@@ -2,9 +2,9 @@ namespace SOLRELIO.Formatters
 {
     #region NameSpaces 
     using System;
-    using DPI.Device;
-    using DPI.Common;
-    using DPI.Delegates;
+    using SOLRELIO.Device;
+    using SOLRELIO.Common;
+    using SOLRELIO.Delegates;
     using Util;
     #endregion
 

@@ -2,10 +2,10 @@ namespace SOLRELIO.Formatters
 {
     #region NameSpaces 
     using System;
-    using DPI.Device;
-    using DPI.Common;
-    using DPI.Delegates;
-    using DPI.Util;
+    using SOLRELIO.Device;
+    using SOLRELIO.Common;
+    using SOLRELIO.Delegates;
+    using SOLRELIO.Util;
     #endregion
 
     /// <summary>

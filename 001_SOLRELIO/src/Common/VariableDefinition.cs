@@ -1,0 +1,57 @@
+using System;
+using SOLRELIO.Configuration;
+
+namespace SOLRELIO.Common
+{
+    /// <summary>
+    /// A device variable as the device configuration describes it.
+    /// </summary>
+    [Serializable]
+    public class VariableDefinition : ConfigurationElement
+    {
+        /// <summary>Name of the Variable class that represents it, e.g. EnumVariable.</summary>
+        [ConfigXMLField("type")]
+        public string Type { get; set; }
+
+        [ConfigXMLField("dataType")]
+        public string DataType { get; set; }
+
+        /// <summary>Name of the enumeration that lists its allowed values.</summary>
+        [ConfigXMLField("enum")]
+        public string Enum { get; set; }
+
+        /// <summary>Name of the variable that holds its unit.</summary>
+        [ConfigXMLField("unit")]
+        public string Unit { get; set; }
+
+        /// <summary>Name of the formatter definition that formats its value.</summary>
+        [ConfigXMLField("formatter")]
+        public string Formatter { get; set; }
+
+        [ConfigXMLField("formatString")]
+        public string FormatString { get; set; }
+    }
+
+    [Serializable]
+    public class EnumVariableDefinition : VariableDefinition
+    {
+    }
+
+    /// <summary>
+    /// A named list of allowed values; its children are EnumItemDefinitions.
+    /// </summary>
+    [Serializable]
+    public class EnumerationDefinition : ConfigurationElement
+    {
+    }
+
+    /// <summary>
+    /// One allowed value: Value is the device code, Text the resource key of its label.
+    /// </summary>
+    [Serializable]
+    public class EnumItemDefinition : ConfigurationElement
+    {
+        [ConfigXMLField("text")]
+        public string Text { get; set; }
+    }
+}

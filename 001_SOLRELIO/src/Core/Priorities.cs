@@ -1,0 +1,11 @@
+namespace SOLRELIO.Core
+{
+    /// <summary>
+    /// Order in which queued device requests are served, most urgent last.
+    /// </summary>
+    public enum Priorities
+    {
+        Normal,
+        High
+    }
+}

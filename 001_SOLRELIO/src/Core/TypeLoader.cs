@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.Core
+{
+    public class TypeLoader : ITypeLoader
+    {
+        private readonly ILogger _Log;
+        private readonly Dictionary<string, Type> _Cache = new Dictionary<string, Type>();
+
+        public TypeLoader(IDPIPackage package, ILogger logger)
+        {
+            Package = package;
+            _Log = logger;
+        }
+
+        public IDPIPackage Package { get; private set; }
+
+        public Type LoadType(string typeName)
+        {
+            if (string.IsNullOrEmpty(typeName))
+            {
+                return null;
+            }
+            lock (_Cache)
+            {
+                Type type;
+                if (_Cache.TryGetValue(typeName, out type))
+                {
+                    return type;
+                }
+                type = Type.GetType(typeName, false);
+                if (type == null)
+                {
+                    IEnumerable<Type> types = AppDomain.CurrentDomain.GetAssemblies()
+                        .Where(a => !a.IsDynamic)
+                        .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } });
+                    type = types.FirstOrDefault(t => t.FullName == typeName) ?? types.FirstOrDefault(t => t.Name == typeName);
+                }
+                if (type == null)
+                {
+                    _Log.Debug(string.Format("TypeLoader::LoadType: Unable to find the type {0}", typeName), LogType.FileOnly);
+                }
+                _Cache[typeName] = type;
+                return type;
+            }
+        }
+    }
+}
