@@ -155,20 +155,26 @@ namespace SOLRELIO.FoundationFieldbus
         }
 
         /// <summary>
-        /// Write the data to the device.
+        /// Write the data to the device. A command that cannot write throws NotSupportedException.
         /// </summary>
         /// <param name="context">Operation Context</param>
         /// <param name="itemsToWrite">item to write.</param>
         /// <returns></returns>
-        public abstract StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo);
+        public virtual StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            throw new NotSupportedException(GetType().Name + " does not write.");
+        }
 
         /// <summary>
-        /// Read the data from the device
+        /// Read the data from the device. A command that cannot read throws NotSupportedException.
         /// </summary>
         /// <param name="context">Operation Context</param>
         /// <param name="itemsToRead">item to Read.</param>
         /// <returns></returns>
-        public abstract StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+        public virtual StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            throw new NotSupportedException(GetType().Name + " does not read.");
+        }
 
         /// <summary>
         /// Writes the specified item to write.
@@ -178,7 +184,10 @@ namespace SOLRELIO.FoundationFieldbus
         /// <param name="result">The result.</param>
         /// <param name="diagnosticInfo">The diagnostic info.</param>
         /// <returns></returns>
-        public abstract StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo);
+        public virtual StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
+        {
+            throw new NotSupportedException(GetType().Name + " does not write.");
+        }
 
         /// <summary>
         /// Parse the data received from the device.

@@ -37,7 +37,7 @@ namespace SOLRELIO.FoundationFieldbus
 			IConfigurationElement commands = base.GetElement("commandSection");
 			if (commands == null)
 			{
-				_Log.Error("FFConfiguration::Initialize:Command Section is not defined in FF Configuration xml", LogType.FILE);
+				_Log.Error("FFConfiguration::Initialize:Command Section is not defined in FF Configuration xml", LogType.FileOnly);
 				return;
 			}
 			foreach (var cmd in commands.Children)
@@ -58,12 +58,12 @@ namespace SOLRELIO.FoundationFieldbus
 		{
 			if(commandDefinition == null)
 			{
-				_Log.Error("FFConfiguration::AddCommandTag:HART Command Definition is null",LogType.FILE);
+				_Log.Error("FFConfiguration::AddCommandTag:HART Command Definition is null",LogType.FileOnly);
 				return;
 			}
 			if (!(commandDefinition is FFCommandDefinition))
 			{
-				_Log.Error(string.Format("FFConfiguration::AddCommandTag:Definition {0} is not FFCommandDefinition type", commandDefinition.Name), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddCommandTag:Definition {0} is not FFCommandDefinition type", commandDefinition.Name), LogType.FileOnly);
 				return;
 			}
 			FFCommandDefinition commandDefn = commandDefinition as FFCommandDefinition;
@@ -93,19 +93,19 @@ namespace SOLRELIO.FoundationFieldbus
 			IConfigurationElement transaction = commandDefinition.GetElement("Transaction");
 			if (transaction == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command Element doesn't have Transaction Tag, failed to add command to dictionary for the command {0}.", commandDefinition.Name), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command Element doesn't have Transaction Tag, failed to add command to dictionary for the command {0}.", commandDefinition.Name), LogType.FileOnly);
 				return;
 			}
 			var configElmTransaction = transaction as ConfigurationElement;
 			if (configElmTransaction == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Configuration element is not a valid transaction element of commmand {0}.",commandDefinition.Name),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Configuration element is not a valid transaction element of commmand {0}.",commandDefinition.Name),LogType.FileOnly);
 				return;
 			}
 			IConfigurationElement resphost = configElmTransaction.GetElement("Reply");
 			if (resphost == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command {0} transaction doesn't have the child parameter defintions.",commandDefinition.Name),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command {0} transaction doesn't have the child parameter defintions.",commandDefinition.Name),LogType.FileOnly);
 				return;
 			}
 			var configElmResphost = resphost as ConfigurationElement;
@@ -150,19 +150,19 @@ namespace SOLRELIO.FoundationFieldbus
 			IConfigurationElement transaction = commandDefinition.GetElement("Transaction");
 			if (transaction == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command Element doesn't have Transaction Tag, failed to add command to dictionary for the command {0}.",commandDefinition.Name),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command Element doesn't have Transaction Tag, failed to add command to dictionary for the command {0}.",commandDefinition.Name),LogType.FileOnly);
 				return;
 			}
 			var configElmTransaction = transaction as ConfigurationElement;
 			if (configElmTransaction == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Configuration element is not a valid transaction element of commmand {0}.",commandDefinition.Name),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Configuration element is not a valid transaction element of commmand {0}.",commandDefinition.Name),LogType.FileOnly);
 				return;
 			}
 			IConfigurationElement resphost = configElmTransaction.GetElement("Request");
 			if (resphost == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command {0} transaction doesn't have the child parameter defintions.",commandDefinition.Name),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::AddToReadCommandDictionary:Command {0} transaction doesn't have the child parameter defintions.",commandDefinition.Name),LogType.FileOnly);
 				return;
 			}
 			var configElmResphost = resphost as ConfigurationElement;
@@ -203,14 +203,14 @@ namespace SOLRELIO.FoundationFieldbus
 			List<IParameter> responseCollection = null;
 			if (string.IsNullOrEmpty(commandName))
 			{
-				_Log.Error("FFConfiguration::GetResponseCollection:Failed to get the response collection, commandName argument is empty",LogType.FILE);
+				_Log.Error("FFConfiguration::GetResponseCollection:Failed to get the response collection, commandName argument is empty",LogType.FileOnly);
 				return responseCollection;
 			}
 
 			var isValuePresent = _ReadCommandDictionary.TryGetValue(commandName, out responseCollection);
 			if (!isValuePresent)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetResponseCollection:Unable to get the Response ParameterCollection for the command {0}", commandName),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetResponseCollection:Unable to get the Response ParameterCollection for the command {0}", commandName),LogType.FileOnly);
 				return responseCollection;
 			}
 			return responseCollection;
@@ -221,14 +221,14 @@ namespace SOLRELIO.FoundationFieldbus
 			List<IParameter> requestCollection = null;
 			if (string.IsNullOrEmpty(commandName))
 			{
-				_Log.Error("FFConfiguration::GetRequestCollection:Failed to get the Request collection, commandName argument is empty", LogType.FILE);
+				_Log.Error("FFConfiguration::GetRequestCollection:Failed to get the Request collection, commandName argument is empty", LogType.FileOnly);
 				return requestCollection;
 			}
 
 			var isValuePresent = _WriteCommandDictionary.TryGetValue(commandName, out requestCollection);
 			if (!isValuePresent)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetRequestCollection:Unable to get the Request ParameterCollection for the command {0}", commandName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetRequestCollection:Unable to get the Request ParameterCollection for the command {0}", commandName), LogType.FileOnly);
 				return requestCollection;
 			}
 			return requestCollection;
@@ -244,14 +244,14 @@ namespace SOLRELIO.FoundationFieldbus
 			string commandName = string.Empty;
 			if (string.IsNullOrEmpty(itemName))
 			{
-				_Log.Error("FFConfiguration::GetReadCommandName:Failed to get the Read Command, commandName argument is empty", LogType.FILE);
+				_Log.Error("FFConfiguration::GetReadCommandName:Failed to get the Read Command, commandName argument is empty", LogType.FileOnly);
 				return commandName;
 			}
 			var param = _ReadParamCmdMap.Keys.Where(x => x.Name == itemName).FirstOrDefault();
 			
 			if (param == null)
 			   {
-				_Log.Error(string.Format("FFConfiguration::GetReadCommandName:Failed to get the Read Command, Parameter {0} is not available in ReadParameterCommandMap", itemName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetReadCommandName:Failed to get the Read Command, Parameter {0} is not available in ReadParameterCommandMap", itemName), LogType.FileOnly);
 				return commandName;
 			   }
 			commandName = _ReadParamCmdMap[param];
@@ -264,13 +264,13 @@ namespace SOLRELIO.FoundationFieldbus
 			string commandName = string.Empty;
 			if (string.IsNullOrEmpty(itemName))
 			{
-				_Log.Error("FFConfiguration::GetWriteCommandName:Failed to get the Write Command, commandName argument is empty", LogType.FILE);
+				_Log.Error("FFConfiguration::GetWriteCommandName:Failed to get the Write Command, commandName argument is empty", LogType.FileOnly);
 				return commandName;
 			}
 			var param = _WriteParamCmdMap.Keys.Where(x => x.Name == itemName).FirstOrDefault();
 			if (param == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetWriteCommandName:Failed to get the Write Command, Parameter {0} is not available in WriteParameterCommandMap", itemName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetWriteCommandName:Failed to get the Write Command, Parameter {0} is not available in WriteParameterCommandMap", itemName), LogType.FileOnly);
 				return commandName;
 			}
 			commandName = _WriteParamCmdMap[param];
@@ -294,18 +294,18 @@ namespace SOLRELIO.FoundationFieldbus
 			var isValuePresent = _CommandTagCollection.TryGetValue(commandName, out commandDefn);
 			if (!isValuePresent)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Unable to get the value from the CommandCollection", commandName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Unable to get the value from the CommandCollection", commandName), LogType.FileOnly);
 				return command;
 			}
 			if (commandDefn == null || _DataSource == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Command tag or DataSource is Null", commandName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Command tag or DataSource is Null", commandName), LogType.FileOnly);
 				return command;
 			}
 			Type type = GetCommandType(commandDefn.Value);
 			if (type == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Command Definitions value is empty", commandName), LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetCommandByName: Failed to get command by name for commandName {0}. Command Definitions value is empty", commandName), LogType.FileOnly);
 				return command;
 			}
 			try
@@ -314,7 +314,7 @@ namespace SOLRELIO.FoundationFieldbus
 			}
 			catch (Exception ex)
 			{
-				_Log.Exception("FFConfiguration::GetCommandByName:Failed to create Command Definition", ex, LogType.FILE);
+				_Log.Exception("FFConfiguration::GetCommandByName:Failed to create Command Definition", ex, LogType.FileOnly);
 			}
 
 			return command;
@@ -329,13 +329,13 @@ namespace SOLRELIO.FoundationFieldbus
 			var typeSection = base.GetSection("typeSection");
 			if (typeSection == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetCommandType:Unable to get CommandType for the CommandName {0}, TypeSection is null", commandName),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetCommandType:Unable to get CommandType for the CommandName {0}, TypeSection is null", commandName),LogType.FileOnly);
 				return type;
 			}
 			var commandTag = typeSection.GetElement(commandName) as TypeDefinition;
 			if (commandTag == null)
 			{
-				_Log.Error(string.Format("FFConfiguration::GetCommandType:Unable to get CommandType for the CommandName {0}, Command is not re",commandName),LogType.FILE);
+				_Log.Error(string.Format("FFConfiguration::GetCommandType:Unable to get CommandType for the CommandName {0}, Command is not re",commandName),LogType.FileOnly);
 				return type;
 			}
 			type = base.TypeLoader.LoadType(commandTag.Type);

@@ -5,7 +5,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
-using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.FoundationFieldbus
@@ -32,7 +31,7 @@ namespace SOLRELIO.FoundationFieldbus
 			base.Initialize(definition);
 			if (_DataSourceDefinition == null || _DataSourceDefinition.ConfigurationPath == null)
 			{
-				_Log.Error("FFDataSource::Initialize: Failed to initialize HART DataSource. DataSourceDefinition or Configuration Path not found",LogType.FILE);
+				_Log.Error("FFDataSource::Initialize: Failed to initialize HART DataSource. DataSourceDefinition or Configuration Path not found",LogType.FileOnly);
 				return;
 			}
 			_Configuration = new FFConfiguration(this, _TypeLoader,_Log);
@@ -41,7 +40,7 @@ namespace SOLRELIO.FoundationFieldbus
 			bool retVal = _Configuration.Load(_DataSourceDefinition.ConfigurationPath);
 			if (!retVal)
 			{
-				_Log.Error(string.Format("FFDataSource::Initialize:Failed to load the HartConfiguration from the path {0}", _DataSourceDefinition.ConfigurationPath),LogType.FILE);
+				_Log.Error(string.Format("FFDataSource::Initialize:Failed to load the HartConfiguration from the path {0}", _DataSourceDefinition.ConfigurationPath),LogType.FileOnly);
 				return;
 			}
 			_Configuration.Initialize();
@@ -89,7 +88,7 @@ namespace SOLRELIO.FoundationFieldbus
 			ItemCollection itemsNotInCache2 = GetNonCachedParameters(itemsToRead);
 			if(_Configuration == null)
 			{
-				_Log.Error("FFDataSource::Read:Configuration is null, returning bad status code.",LogType.FILE);
+				_Log.Error("FFDataSource::Read:Configuration is null, returning bad status code.",LogType.FileOnly);
 				return StatusCode.Bad;
 			}
             foreach (Item item in itemsNotInCache2)
@@ -99,7 +98,7 @@ namespace SOLRELIO.FoundationFieldbus
 					var commandName = _Configuration.GetReadCommandName(item.Name);
 					if (string.IsNullOrEmpty(commandName))
 					{
-						_Log.Error(string.Format("FFDataSource::Read: ReadCommand is not available for the item {0}", item.Name), LogType.FILE);
+						_Log.Error(string.Format("FFDataSource::Read: ReadCommand is not available for the item {0}", item.Name), LogType.FileOnly);
 					}
 					else
 					{
@@ -133,7 +132,7 @@ namespace SOLRELIO.FoundationFieldbus
 					{
 						if (command == null)
 						{
-							_Log.Error(string.Format("FFDataSource::Read:Unable to get FFIndex for the commandName {0}", commandName),LogType.FILE);
+							_Log.Error(string.Format("FFDataSource::Read:Unable to get FFIndex for the commandName {0}", commandName),LogType.FileOnly);
 							continue;
 						}
 						ItemCollection processItems = new ItemCollection();
@@ -158,7 +157,7 @@ namespace SOLRELIO.FoundationFieldbus
 								if (!StatusCode.IsGood(itemValueResult.StatusCode))
 								{
 									retVal = itemValueResult.StatusCode;
-									_Log.Error(string.Format("FFDataSource::Read: Error while reading the item {0} and Status {1}", itemValueResult.Name,itemValueResult.StatusCode),LogType.FILE);
+									_Log.Error(string.Format("FFDataSource::Read: Error while reading the item {0} and Status {1}", itemValueResult.Name,itemValueResult.StatusCode),LogType.FileOnly);
 								}
 								if (values.Contains(itemValueResult.Name))
 								{
@@ -201,7 +200,7 @@ namespace SOLRELIO.FoundationFieldbus
 				var commandName = _Configuration.GetWriteCommandName(item.Name);
 				if(string.IsNullOrEmpty(commandName))
 				{
-					_Log.Error(string.Format("FFDataSource::Write: Item {0} not available",item.Name),LogType.FILE);
+					_Log.Error(string.Format("FFDataSource::Write: Item {0} not available",item.Name),LogType.FileOnly);
 				}
 				else
 				{
@@ -296,7 +295,7 @@ namespace SOLRELIO.FoundationFieldbus
 				var commandName = _Configuration.GetWriteCommandName(item.Name);
 				if(string.IsNullOrEmpty(commandName))
 				{
-					_Log.Error(string.Format("FFDataSource::Write: Item {0} not available",item.Name),LogType.FILE);
+					_Log.Error(string.Format("FFDataSource::Write: Item {0} not available",item.Name),LogType.FileOnly);
 				}
 				else
 				{
@@ -388,7 +387,7 @@ namespace SOLRELIO.FoundationFieldbus
 				var commandName = cmdType.Equals(CommandType.Read)?_Configuration.GetReadCommandName(item.Name):_Configuration.GetWriteCommandName(item.Name);
 				if(string.IsNullOrEmpty(commandName))
 				{
-					_Log.Error(string.Format("FFDataSource::GroupItemsByCommand: Command is not available for the item {0}",item.Name),LogType.FILE);
+					_Log.Error(string.Format("FFDataSource::GroupItemsByCommand: Command is not available for the item {0}",item.Name),LogType.FileOnly);
 				}
 				else
 				{

@@ -120,7 +120,7 @@ namespace SOLRELIO.FoundationFieldbus
 
             if (_Value == null)
             {
-                _Log.Error(string.Format("FFParameter:: Pack :Failed to pack the data. Value is null for the parameter {0}", _Name), LogType.FILE);
+                _Log.Error(string.Format("FFParameter:: Pack :Failed to pack the data. Value is null for the parameter {0}", _Name), LogType.FileOnly);
                 return packArray;
             }
 
@@ -141,7 +141,7 @@ namespace SOLRELIO.FoundationFieldbus
                         bool isParsed = int.TryParse(_ProcessItemValue.ToString(), out processItemVal);
                         if (!isParsed)
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to parse processItemValue for the Parameter {0}", _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to parse processItemValue for the Parameter {0}", _Name), LogType.FileOnly);
                             break;
                         }
                         int bitMask = (1 << _BitPosition);
@@ -160,7 +160,7 @@ namespace SOLRELIO.FoundationFieldbus
                         bool boolVal = false;
                         if (!bool.TryParse(_Value.ToString(), out boolVal))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to bool type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to bool type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         if (boolVal)
@@ -178,7 +178,7 @@ namespace SOLRELIO.FoundationFieldbus
                         byte byteValue = 0;
                         if (!byte.TryParse(_Value.ToString(), out byteValue))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return  packArray;
                         }
                         // With a process item the byte is merged into ProcessItemValue and
@@ -189,7 +189,7 @@ namespace SOLRELIO.FoundationFieldbus
                             bool isValParsed = int.TryParse(_ProcessItemValue.ToString(), out byteValPI);
                             if (!isValParsed)
                             {
-                                _Log.Error(string.Format("FFParameter:: Pack :Failed to parse processItemValue for the Parameter {0}", _Name), LogType.FILE);
+                                _Log.Error(string.Format("FFParameter:: Pack :Failed to parse processItemValue for the Parameter {0}", _Name), LogType.FileOnly);
                                 break;
                             }
 
@@ -220,7 +220,7 @@ namespace SOLRELIO.FoundationFieldbus
                         sbyte sbyteValue = 0;
                         if (!sbyte.TryParse(_Value.ToString(), out sbyteValue))
                         {
-                            _Log.Error(string.Format("FFParameter::Pack:Failed to convert value from {0} to Int8 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter::Pack:Failed to convert value from {0} to Int8 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         // Widening to short and reversing puts the low byte at index 1, so
@@ -238,7 +238,7 @@ namespace SOLRELIO.FoundationFieldbus
                         float floatVal = -1;
                         if (!float.TryParse(_Value.ToString(), out floatVal))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Single type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Single type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] floatBuffer = BitConverter.GetBytes(floatVal);
@@ -256,7 +256,7 @@ namespace SOLRELIO.FoundationFieldbus
                         int intV = -1;
                         if (!int.TryParse(_Value.ToString(), out intV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] i24Buffer = BitConverter.GetBytes(intV);
@@ -273,7 +273,7 @@ namespace SOLRELIO.FoundationFieldbus
                         uint uintVal = 0;
                         if (!uint.TryParse(_Value.ToString(), out uintVal))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] ui24Buffer = BitConverter.GetBytes(uintVal);
@@ -289,7 +289,7 @@ namespace SOLRELIO.FoundationFieldbus
                         int intValV = -1;
                         if (!int.TryParse(_Value.ToString(), out intValV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] intBuffer = BitConverter.GetBytes(intValV);
@@ -306,7 +306,7 @@ namespace SOLRELIO.FoundationFieldbus
                         uint uintValV = 0;
                         if (!uint.TryParse(_Value.ToString(), out uintValV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] uintBuffer = BitConverter.GetBytes(uintValV);
@@ -322,7 +322,7 @@ namespace SOLRELIO.FoundationFieldbus
                         short intVi16 = -1;
                         if (!short.TryParse(_Value.ToString(), out intVi16))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int16 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int16 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] int16Buffer = BitConverter.GetBytes(intVi16);
@@ -401,13 +401,13 @@ namespace SOLRELIO.FoundationFieldbus
                     case "Date":
                         if (Value == null)
                         {
-                            _Log.Error("FFParameter:: Pack :Failed to pack the data value", LogType.FILE);
+                            _Log.Error("FFParameter:: Pack :Failed to pack the data value", LogType.FileOnly);
                             return packArray;
                         }
                         DateTime dateValue;
                         if (!DateTime.TryParse(_Value.ToString(), out dateValue))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
 
@@ -415,7 +415,7 @@ namespace SOLRELIO.FoundationFieldbus
                         byte byteDay;
                         if (!byte.TryParse(date.Day.ToString(), out byteDay))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
 
@@ -426,14 +426,14 @@ namespace SOLRELIO.FoundationFieldbus
                         byte byteMonth;
                         if (!byte.TryParse(date.Month.ToString(), out byteMonth))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[5] = byteMonth;
                         int byteYear = 0;
                         if (!int.TryParse(date.Year.ToString(), out byteYear))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         int year = byteYear;
@@ -443,28 +443,28 @@ namespace SOLRELIO.FoundationFieldbus
                         byte byteYearVal;
                         if (!byte.TryParse(yearVal.ToString(), out  byteYearVal))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", yearVal, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", yearVal, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[6] = byteYearVal;
                         byte byteHour;
                         if (!byte.TryParse(date.Hour.ToString(), out byteHour))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[3] = byteHour;
                         byte byteMinute;
                         if (!byte.TryParse(date.Minute.ToString(), out byteMinute))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[2] = byteMinute;
                         byte byteSecond = 0;
                         if (!byte.TryParse(date.Second.ToString(), out byteSecond))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         // Milliseconds within the minute go big-endian in bytes 0 and 1, e.g. 45 s
@@ -485,7 +485,7 @@ namespace SOLRELIO.FoundationFieldbus
                         UInt16 uin16Value = 0;
                         if (!UInt16.TryParse(_Value.ToString(), out uin16Value))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt16 type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt16 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         byte[] ui16Buffer = BitConverter.GetBytes(uin16Value);
@@ -517,34 +517,34 @@ namespace SOLRELIO.FoundationFieldbus
                     case "Time":
                         if (Value == null)
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to pack the data value of the parameter {0}", Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to pack the data value of the parameter {0}", Name), LogType.FileOnly);
                             return packArray;
                         }
                         DateTime dtValue;
                         if (!DateTime.TryParse(_Value.ToString(), out dtValue))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         DateTime time = dtValue;
                         byte byteHourV;
                         if (!byte.TryParse(time.Hour.ToString(), out byteHourV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", time.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", time.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[3] = byteHourV;
                         byte byteMinuteV;
                         if (!byte.TryParse(time.Minute.ToString(), out byteMinuteV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", time.Day, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", time.Day, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[2] = byteMinuteV;
                         byte byteSecondV = 0;
                         if (!byte.TryParse(time.Second.ToString(), out byteSecondV))
                         {
-                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", time.Year, _Name), LogType.FILE);
+                            _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", time.Year, _Name), LogType.FileOnly);
                             return packArray;
                         }
                         packArray[1] = (byte)((byteSecondV * 1000) & 0xFF);
@@ -562,7 +562,7 @@ namespace SOLRELIO.FoundationFieldbus
             }
             catch (Exception e)
             {
-                _Log.Exception("FFParameter :: Pack : Exception has occured", e, LogType.FILE);
+                _Log.Exception("FFParameter :: Pack : Exception has occured", e, LogType.FileOnly);
             }
             return packArray;
         }

@@ -41,6 +41,11 @@ namespace SOLRELIO.Configuration
             return _Children.FirstOrDefault(c => c.Name == name);
         }
 
+        public List<IConfigurationElement> GetChildren()
+        {
+            return _Children;
+        }
+
         /// <summary>
         /// Sets the mapped properties from the element's attributes. An element with no name
         /// attribute is named after its tag.

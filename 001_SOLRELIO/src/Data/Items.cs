@@ -32,6 +32,10 @@ namespace SOLRELIO.Data
         public Item(string name) : base(name)
         {
         }
+
+        public Item(ItemIdentifier identifier) : base(identifier.Name)
+        {
+        }
     }
 
     /// <summary>An item with a value, to write or as read.</summary>
@@ -62,6 +66,10 @@ namespace SOLRELIO.Data
         {
         }
 
+        public ItemValueResult(string name) : base(name, null)
+        {
+        }
+
         public StatusCode StatusCode { get; set; }
     }
 
@@ -69,6 +77,14 @@ namespace SOLRELIO.Data
     [Serializable]
     public class ItemResult : ItemIdentifier
     {
+        public ItemResult()
+        {
+        }
+
+        public ItemResult(ItemIdentifier identifier) : base(identifier.Name)
+        {
+        }
+
         public StatusCode StatusCode { get; set; }
     }
 }
