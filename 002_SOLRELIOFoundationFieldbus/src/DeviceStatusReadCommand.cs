@@ -43,8 +43,8 @@ namespace SOLRELIO.FoundationFieldbus
             // items are ignored.
             string deviceState = itemsToRead.FirstOrDefault().Name;
 
-            // The result defaults to "Good" with a Bad status. It keeps that status when no state
-            // is active or the configuration is incomplete.
+            // The result defaults to "Good" with a Bad status. It keeps that status when the
+            // configuration is incomplete; once the alert items are read it takes their status.
             ItemValueResult result = new ItemValueResult(deviceState) { Value = "Good", StatusCode = StatusCode.Bad };
             if (result != null)
             {
@@ -118,6 +118,7 @@ namespace SOLRELIO.FoundationFieldbus
                         return statusCode;
                     }
                 }
+                result.StatusCode = statusCode;
             }
 
             return statusCode;

@@ -61,10 +61,11 @@ namespace SOLRELIO.FoundationFieldbus
 			values = new ItemValueResultCollection();
 			Dictionary<string,List<string>> tempWorkingCommands = new Dictionary<string,List<string>>();
 			// A result is added for every requested item first, so each entry exists even when no
-			// command handles it.
+			// command handles it. As in Write, it holds status 5100 until its command runs.
 			foreach (Item item in itemsToRead)
 			{
 				ItemValueResult itemValueResult = new ItemValueResult(new ItemIdentifier(item.Name));				
+				itemValueResult.StatusCode = (StatusCode)5100;
 				values.Add(itemValueResult);
 			}
 			// The result of GetCachedParameters is handled here as the set to fill from the cache,

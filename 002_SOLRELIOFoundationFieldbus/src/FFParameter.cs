@@ -720,8 +720,8 @@ namespace SOLRELIO.FoundationFieldbus
 
                 #region Int24
 
-                // Assembled unsigned with no sign extension, so 0xFFFFFF gives 16777215 rather
-                // than -1.
+                // Assembled into the top three bytes and shifted back down, which extends the
+                // sign, so 0xFFFFFF gives -1, the int that Pack packs to it.
                 case "Int24":
                     uint ivalue = 0;
                     for (int i = 0; i < 3; i++)
@@ -729,7 +729,7 @@ namespace SOLRELIO.FoundationFieldbus
                         ivalue <<= 8;
                         ivalue |= (uint)dataBuffer[i];
                     }
-                    _Value = ivalue;
+                    _Value = unchecked((int)(ivalue << 8)) >> 8;
                     break;
 
                 #endregion
@@ -750,8 +750,7 @@ namespace SOLRELIO.FoundationFieldbus
 
                 #region Int32
 
-                // Returned as uint, not int, so negative device values come back as large unsigned
-                // numbers.
+                // Returned as int, the type Pack takes, so negative device values stay negative.
                 case "Int32":
                     uint lvalue = 0;
                     for (int i = 0; i < 4; i++)
@@ -759,7 +758,7 @@ namespace SOLRELIO.FoundationFieldbus
                         lvalue <<= 8;
                         lvalue |= (uint)dataBuffer[i];
                     }
-                    _Value = lvalue;
+                    _Value = unchecked((int)lvalue);
                     break;
 
                 #endregion
