@@ -1,7 +1,8 @@
-using DPI.DTM;
-using DPI.FFDTM;
-using DPI.Core;
-using DPI.Util;
+using System.Threading;
+using SOLRELIO.DTM;
+using SOLRELIO.FFDTM;
+using SOLRELIO.Core;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FF
 {

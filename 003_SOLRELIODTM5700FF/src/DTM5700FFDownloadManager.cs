@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 using SOLRELIO.Data;
-using DPI.DTM;
-using DPI.Util;
+using SOLRELIO.DTM;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FF
 {  
@@ -25,7 +26,7 @@ namespace SOLRELIO.DTM5700FF
             //and show error if its in Auto
             string errorMessage = string.Empty;
             ItemValueResultCollection offlineValues = null;
-            DPI.Common.DiagnosticInfoCollection diagInfo = null;
+            SOLRELIO.Common.DiagnosticInfoCollection diagInfo = null;
             // Both block mode parameters are read from the offline data in one call, before any
             // initialization.
             ItemCollection offlineItems = new ItemCollection();
@@ -33,8 +34,8 @@ namespace SOLRELIO.DTM5700FF
             offlineItems.Add(new Item("device_tb_block_actual"));
             // If this read does not succeed, the mode check is skipped and the download goes
             // ahead.
-            var result = _Dtm.Read(new DPI.Common.OperationContext(), offlineItems, ref offlineValues, ref diagInfo);
-            if (DPI.Common.StatusCode.IsGood(result.Code))
+            var result = _Dtm.Read(new SOLRELIO.Common.OperationContext(), offlineItems, ref offlineValues, ref diagInfo);
+            if (SOLRELIO.Common.StatusCode.IsGood(result.Code))
             {
                 foreach (ItemValueResult itemValue in offlineValues)
                 {
@@ -69,7 +70,7 @@ namespace SOLRELIO.DTM5700FF
             bool isInitializeSuccess = Initialize(cancelToken);
             if (!isInitializeSuccess)
             {
-                _Log.Error("DTMWPGDownloadManager::Start: Failed to Initialize download operation. Download Failed",DPI.Util.LogType.EV_LOGTYPE_GEN);
+                _Log.Error("DTMWPGDownloadManager::Start: Failed to Initialize download operation. Download Failed",SOLRELIO.Util.LogType.Application);
                 Dispose();
                 return;
             }
@@ -77,7 +78,7 @@ namespace SOLRELIO.DTM5700FF
             bool canDownload = CanDownload();
             if (canDownload == false)
             {
-                _Log.Error("DTMWPGDownloadManager::Start: canDownload is false, Download finished.", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                _Log.Error("DTMWPGDownloadManager::Start: canDownload is false, Download finished.", SOLRELIO.Util.LogType.Application);
                 _Dtm.OnDownloadFinished(_InvokeId, false);
                 Dispose();
                 return;
@@ -88,7 +89,7 @@ namespace SOLRELIO.DTM5700FF
 
             if (_Dtm == null || _Dtm.OnlineDevice == null)
             {
-                _Log.Error("DTMWPGDownloadManager::Start:Failed to upload the data, Dtm or Device pointer is null", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                _Log.Error("DTMWPGDownloadManager::Start:Failed to upload the data, Dtm or Device pointer is null", SOLRELIO.Util.LogType.Application);
                 CloseStatusBar();
                 _Dtm.OnUploadFinished(_InvokeId, false);
                 return;
@@ -123,25 +124,25 @@ namespace SOLRELIO.DTM5700FF
             int index = 0;
             short percentage = 1;
             var isDownloadFailed = false;
-            _Log.Debug(string.Format("DTMWPGDownloadManager::Start: Number of items to download = {0}", _NoOfItems), DPI.Util.LogType.EV_LOGTYPE_GEN);
+            _Log.Debug(string.Format("DTMWPGDownloadManager::Start: Number of items to download = {0}", _NoOfItems), SOLRELIO.Util.LogType.Application);
 
             foreach (List<string> listItem in downloadItems)
             {
                 if (listItem == null)
                 {
-                    _Log.Error("DTMWPGDownloadManager::Start: downloadItems Pointer is null, doesn't Contain any items to Download.", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                    _Log.Error("DTMWPGDownloadManager::Start: downloadItems Pointer is null, doesn't Contain any items to Download.", SOLRELIO.Util.LogType.Application);
                     continue;
                 }
                 if (cancelToken.IsCancellationRequested)
                 {
                     isCancelPressed = true;
-                    _Log.Debug("DTMWPGDownloadManager::Start: Download operation cancelled by the user.", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                    _Log.Debug("DTMWPGDownloadManager::Start: Download operation cancelled by the user.", SOLRELIO.Util.LogType.Application);
                     break;
                 }
                 if (Dtm.ConnectionStatus != CommunicationStatus.Online)
                 {
                     isDownloadFailed = true;
-                    _Log.Debug("DTMWPGDownloadManager::Start: Device disconnected. Download operation failed", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                    _Log.Debug("DTMWPGDownloadManager::Start: Device disconnected. Download operation failed", SOLRELIO.Util.LogType.Application);
                     break;
                 }
                 if (listItem != null)
@@ -155,13 +156,13 @@ namespace SOLRELIO.DTM5700FF
                     {
                         if (string.IsNullOrEmpty(uploadItemName))
                         {
-                            _Log.Error("DTMWPGDownloadManager::Start: uploadItemName doesn't contain item to Upload, uploadItemName Pointer is NULL", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                            _Log.Error("DTMWPGDownloadManager::Start: uploadItemName doesn't contain item to Upload, uploadItemName Pointer is NULL", SOLRELIO.Util.LogType.Application);
                             continue;
                         }
                         var downloadItemDef = _Dtm.GetVariableDefinition(uploadItemName);
                         if (downloadItemDef == null)
                         {
-                            _Log.Error("DTMWPGDownloadManager::Start: Failed to get VariableDefinition, downloadItemDef Pointer is NULL", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                            _Log.Error("DTMWPGDownloadManager::Start: Failed to get VariableDefinition, downloadItemDef Pointer is NULL", SOLRELIO.Util.LogType.Application);
                             continue;
                         }
                         // The first item whose condition does not match skips the rest of its
@@ -199,8 +200,8 @@ namespace SOLRELIO.DTM5700FF
                         offlineValues.Clear();
                         // Values are read back from the offline store and copied into a write
                         // collection. Only names that return a non-null entry are written.
-                        var readOfflineResult = _Dtm.Read(new DPI.Common.OperationContext(), offlineItems, ref offlineValues, ref diagInfo);
-                        if (DPI.Common.StatusCode.IsGood(readOfflineResult))
+                        var readOfflineResult = _Dtm.Read(new SOLRELIO.Common.OperationContext(), offlineItems, ref offlineValues, ref diagInfo);
+                        if (SOLRELIO.Common.StatusCode.IsGood(readOfflineResult))
                         {
                             ItemValueCollection writeDataCollection = new ItemValueCollection();
                             ItemResultCollection writeDataResCollection = null;
@@ -212,15 +213,15 @@ namespace SOLRELIO.DTM5700FF
                                     writeDataCollection.Add(itemIden);
                                 }
                             }
-                            DPI.Common.OperationContext opContext = new DPI.Common.OperationContext { Priority = DPI.Core.Priorities.High, OperationMode = DPI.Common.OperationMode.Offline };
+                            SOLRELIO.Common.OperationContext opContext = new SOLRELIO.Common.OperationContext { Priority = SOLRELIO.Core.Priorities.High, OperationMode = SOLRELIO.Common.OperationMode.Offline };
                             readOfflineResult = _Dtm.Write(opContext, writeDataCollection, ref writeDataResCollection, ref diagInfo);
-                            if (DPI.Common.StatusCode.IsError(readOfflineResult))
+                            if (SOLRELIO.Common.StatusCode.IsError(readOfflineResult))
                             {
                                 isDownloadFailed = true;
                                 if (_Dtm.IsPrepareToReleaseCalled)
                                 {
                                     CloseStatusBar();
-                                    _Log.Debug(string.Format("DTMWPGDownloadManager::Start: Download operation completed. Number of items downloaded = {0}", index),DPI.Util.LogType.EV_LOGTYPE_GEN);
+                                    _Log.Debug(string.Format("DTMWPGDownloadManager::Start: Download operation completed. Number of items downloaded = {0}", index),SOLRELIO.Util.LogType.Application);
                                     _Dtm.OnDownloadFinished(_InvokeId, true);
                                     Dispose();
                                     return;
@@ -248,7 +249,7 @@ namespace SOLRELIO.DTM5700FF
                                 var itemdef = _Dtm.GetVariableDefinition(itemValue.Name);
                                 offlineNameList.AppendLine(GetLocalizedString(itemdef.Label));
                             }
-                            _Log.Error($"DownloadHandler::Start: {offlineNameList.ToString()}", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                            _Log.Error($"DownloadHandler::Start: {offlineNameList.ToString()}", SOLRELIO.Util.LogType.Application);
 
                         }
                         // Increment the count
@@ -269,12 +270,12 @@ namespace SOLRELIO.DTM5700FF
             if (index <= 0)
             {
                 _Dtm.ReportErrorToFrame("No items to download, data exchange impossible!!!");
-                _Log.Error("DownloadHandler::Start: No items to download, data exchange impossible!!!", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                _Log.Error("DownloadHandler::Start: No items to download, data exchange impossible!!!", SOLRELIO.Util.LogType.Application);
                 isSuccess = false;
             }
             else if (isDownloadFailed)
             {
-                _Log.Error("DownloadHandler::Start: download operation failed", DPI.Util.LogType.EV_LOGTYPE_GEN);
+                _Log.Error("DownloadHandler::Start: download operation failed", SOLRELIO.Util.LogType.Application);
                 isSuccess = false;
             }
             //invoke OnDownloadFinished.

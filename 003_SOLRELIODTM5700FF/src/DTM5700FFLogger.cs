@@ -1,5 +1,5 @@
 using System;
-using DPI.Util;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FF
 {

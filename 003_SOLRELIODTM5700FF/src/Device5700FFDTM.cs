@@ -28,6 +28,11 @@ namespace SOLRELIO.DTM5700FF
             {
                 _DTMPath = _DTMPath.Replace("file:\\", "");
             }
+            // Under Mono the code base gives the Unix form file:/path.
+            if (_DTMPath.StartsWith("file:/"))
+            {
+                _DTMPath = _DTMPath.Substring("file:".Length);
+            }
         }
 
         /// <summary>
@@ -206,6 +211,10 @@ namespace SOLRELIO.DTM5700FF
             if (executablePath.Contains("file:\\"))
             {
                 executablePath = executablePath.Replace("file:\\", "");
+            }
+            if (executablePath.StartsWith("file:/"))
+            {
+                executablePath = executablePath.Substring("file:".Length);
             }
             string specialPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
             string logDataPath = System.IO.Path.Combine(specialPath, "5700FF DTM");

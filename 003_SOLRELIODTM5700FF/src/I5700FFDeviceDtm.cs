@@ -1,4 +1,4 @@
-using DPI.DTM;
+using SOLRELIO.DTM;
 using Jigfdt.Fdt100;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using DPI.DTM;
+using SOLRELIO.DTM;
 using Jigfdt.Fdt100;
 
 namespace SOLRELIO.DTM5700FF

@@ -16,6 +16,9 @@ namespace Transmitter
     public class FFTransmitter : IFdtCommunication
     {
         private readonly Dictionary<int, byte[]> _Records = new Dictionary<int, byte[]>();
+        private readonly Dictionary<string, FFParamDefinition> _Parameters = new Dictionary<string, FFParamDefinition>();
+        private readonly Dictionary<string, int> _ParameterKeys = new Dictionary<string, int>();
+        private readonly HashSet<int> _ModeBlocks = new HashSet<int>();
         private readonly ILogger _Log;
 
         /// <summary>
@@ -45,6 +48,12 @@ namespace Transmitter
                     if (record.Length < parameter.Position + parameter.Length)
                     {
                         Array.Resize(ref record, parameter.Position + parameter.Length);
+                    }
+                    _Parameters[parameter.Name] = parameter;
+                    _ParameterKeys[parameter.Name] = key;
+                    if (parameter.Group == "MODE_BLK")
+                    {
+                        _ModeBlocks.Add(command.Index);
                     }
                     if (parameter.Value != null)
                     {
@@ -79,6 +88,11 @@ namespace Transmitter
                 {
                     _Records[key] = frame.Data;
                     reply = new byte[0];
+                    // A block's actual mode (subIndex 2 of its MODE_BLK) follows the target mode written to it.
+                    if (frame.SubIndex == 1 && _ModeBlocks.Contains(frame.Index))
+                    {
+                        _Records[Key(frame.Index, 2)] = frame.Data;
+                    }
                 }
             }
             if (reply == null)
@@ -99,7 +113,18 @@ namespace Transmitter
             }
         }
 
-        private static int Key(int index, int subIndex)
+        /// <summary>Sets a parameter, named as in the FF configuration, as the device's firmware would.</summary>
+        public void SetValue(string parameterName, string value)
+        {
+            FFParamDefinition parameter = _Parameters[parameterName];
+            byte[] data = new FFParameter(parameter.Name, parameter.DataType, parameter.Length, _Log) { Value = value }.Pack();
+            lock (_Records)
+            {
+                Array.Copy(data, 0, _Records[_ParameterKeys[parameterName]], parameter.Position, parameter.Length);
+            }
+        }
+
+                private static int Key(int index, int subIndex)
         {
             return (index << 8) | subIndex;
         }

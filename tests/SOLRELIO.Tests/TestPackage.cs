@@ -8,7 +8,7 @@ namespace SOLRELIO.Tests
     /// <summary>The DTM's package folder as copied beside the tests, and a logger writing to a temp folder.</summary>
     static class TestPackage
     {
-        public static readonly string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "package");
+        public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
         public static ILogger Log = new Logger(Path.Combine(Path.GetTempPath(), "solrelio-tests"), Path.Combine(Folder, "logConfig.xml"), LogType.FileOnly, LogType.EventLogOnly);
 

@@ -1,11 +1,12 @@
 namespace SOLRELIO.Common
 {
     /// <summary>
-    /// Whether an operation goes to the connected device or to the offline data set.
+    /// The mode a device operation is asked in.
     /// </summary>
     public enum OperationMode
     {
         Online,
-        Offline
+        Offline,
+        Observer
     }
 }

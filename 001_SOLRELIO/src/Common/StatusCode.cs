@@ -12,14 +12,15 @@ namespace SOLRELIO.Common
         public static readonly StatusCode Bad = new StatusCode(0x80000000);
         public static readonly StatusCode BadInternalServerFault = new StatusCode(0x80020000);
 
-        private readonly uint _Code;
+        private uint _Code;
 
         public StatusCode(uint code)
         {
             _Code = code;
         }
 
-        public uint Code { get { return _Code; } }
+        /// <summary>Settable so that the code survives XML serialization.</summary>
+        public uint Code { get { return _Code; } set { _Code = value; } }
 
         public static bool IsGood(uint code) { return code == Good.Code; }
         public static bool IsGood(StatusCode status) { return IsGood(status.Code); }

@@ -30,6 +30,14 @@ namespace SOLRELIO.Common
 
         [ConfigXMLField("formatString")]
         public string FormatString { get; set; }
+
+        /// <summary>Resource key of its display name.</summary>
+        [ConfigXMLField("label")]
+        public string Label { get; set; }
+
+        /// <summary>Feature that must be enabled for the variable to be used, empty for always.</summary>
+        [ConfigXMLField("includeIf")]
+        public string IncludeIf { get; set; }
     }
 
     [Serializable]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using SOLRELIO.Core;
 using SOLRELIO.Util;
@@ -11,8 +12,8 @@ namespace SOLRELIO.Configuration
     /// <summary>
     /// Loads a configuration XML file of the package. Each child of the root is a section; each
     /// XML element becomes an instance of the configuration element class named by its tag (a
-    /// ConfigurationElement subclass, found through the type loader), or a plain
-    /// ConfigurationElement when no such class exists.
+    /// ConfigurationElement subclass of a loaded assembly), or a plain ConfigurationElement when
+    /// no such class exists.
     /// </summary>
     public class Configuration : IDisposable
     {
@@ -74,15 +75,52 @@ namespace SOLRELIO.Configuration
         {
             foreach (XElement childXml in parentXml.Elements())
             {
-                Type type = _TypeLoader.LoadType(childXml.Name.LocalName);
-                ConfigurationElement child = type != null && typeof(ConfigurationElement).IsAssignableFrom(type) && !type.IsAbstract
-                    ? (ConfigurationElement)Activator.CreateInstance(type)
-                    : new ConfigurationElement();
+                Type type = GetElementType(childXml.Name.LocalName);
+                ConfigurationElement child = type == null ? new ConfigurationElement() : (ConfigurationElement)Activator.CreateInstance(type);
                 child.Load(childXml);
                 LoadChildren(child, childXml);
                 parent.Children.Add(child);
             }
         }
+
+        /// <summary>
+        /// The configuration element class of this simple name in the loaded assemblies, or null.
+        /// Only ConfigurationElement classes count, so a tag never picks up another type of the
+        /// same name.
+        /// </summary>
+        private static Type GetElementType(string tag)
+        {
+            lock (_ElementTypes)
+            {
+                Type type;
+                if (_ElementTypes.TryGetValue(tag, out type))
+                {
+                    return type;
+                }
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && !_ScannedAssemblies.Contains(a)))
+                {
+                    _ScannedAssemblies.Add(assembly);
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types.Where(t => t != null).ToArray();
+                    }
+                    foreach (Type candidate in types.Where(t => typeof(ConfigurationElement).IsAssignableFrom(t) && !t.IsAbstract && !_ElementTypes.ContainsKey(t.Name)))
+                    {
+                        _ElementTypes[candidate.Name] = candidate;
+                    }
+                }
+                _ElementTypes.TryGetValue(tag, out type);
+                return type;
+            }
+        }
+
+        private static readonly Dictionary<string, Type> _ElementTypes = new Dictionary<string, Type>();
+        private static readonly HashSet<Assembly> _ScannedAssemblies = new HashSet<Assembly>();
 
         public void Dispose()
         {

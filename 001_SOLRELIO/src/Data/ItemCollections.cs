@@ -39,6 +39,14 @@ namespace SOLRELIO.Data
         public ItemCollection(IEnumerable<Item> items) : base(items)
         {
         }
+
+        public void AddItems(IEnumerable<string> names)
+        {
+            foreach (string name in names)
+            {
+                Add(new Item(name));
+            }
+        }
     }
 
     [Serializable]

@@ -25,6 +25,10 @@ namespace SOLRELIO.DeviceRegister
 
         [ConfigXMLField("maxVersion")]
         public int MaxVersion { get; set; }
+
+        /// <summary>The package file of its device configuration.</summary>
+        [ConfigXMLField("deviceConfiguration")]
+        public string DeviceConfigurationPath { get; set; }
     }
 
     /// <summary>

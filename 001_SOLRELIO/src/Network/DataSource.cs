@@ -46,6 +46,16 @@ namespace SOLRELIO.Network
 
         public abstract Dictionary<string, List<string>> GroupVariablesByCommand(ItemCollection itemCollection, CommandType cmdType);
 
+        /// <summary>
+        /// The download groups, in the order they are written: each child of the data source
+        /// definition is a group, and its children name the items.
+        /// </summary>
+        public List<List<string>> GetDownloadItemsInChronologicalOrder()
+        {
+            return _DataSourceDefinition == null ? new List<List<string>>()
+                : _DataSourceDefinition.Children.Select(group => group.Children.Select(item => item.Name).ToList()).ToList();
+        }
+
         #region Item cache
 
         /// <summary>The items that have a cached value.</summary>
@@ -83,6 +93,23 @@ namespace SOLRELIO.Network
             {
                 _Cache[name] = value;
             }
+        }
+
+        /// <summary>Drops the cached values of the named items, or every cached value for null.</summary>
+        public bool ExpireCache(List<string> names)
+        {
+            lock (_Cache)
+            {
+                if (names == null)
+                {
+                    _Cache.Clear();
+                }
+                else
+                {
+                    names.ForEach(name => _Cache.Remove(name));
+                }
+            }
+            return true;
         }
 
         #endregion

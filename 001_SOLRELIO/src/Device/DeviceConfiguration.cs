@@ -1,0 +1,47 @@
+using System.Linq;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.Device
+{
+    /// <summary>
+    /// The device configuration of the package: its variables (variableSection), enumerations
+    /// (enumSection) and data source (dataSourceSection).
+    /// </summary>
+    public class DeviceConfiguration : Configuration.Configuration
+    {
+        public DeviceConfiguration(ITypeLoader typeLoader, ILogger logger)
+            : base(typeLoader, logger)
+        {
+        }
+
+        public VariableDefinition GetVariableDefinition(string name)
+        {
+            return Find<VariableDefinition>("variableSection", name);
+        }
+
+        public DataSourceDefinition GetDataSourceDefinition()
+        {
+            Section section = GetSection("dataSourceSection");
+            return section == null ? null : section.Children.OfType<DataSourceDefinition>().FirstOrDefault();
+        }
+
+        public EnumerationDefinition GetEnumeration(string name)
+        {
+            return Find<EnumerationDefinition>("enumSection", name);
+        }
+
+        protected T Find<T>(string sectionName, string name) where T : class, IConfigurationElement
+        {
+            Section section = GetSection(sectionName);
+            T element = section == null ? null : section.Children.OfType<T>().FirstOrDefault(e => e.Name == name);
+            if (element == null)
+            {
+                _Log.Error(string.Format("DeviceConfiguration::Find: {0} is not in the section {1}", name, sectionName), LogType.FileOnly);
+            }
+            return element;
+        }
+    }
+}
