@@ -152,30 +152,33 @@ namespace SOLRELIO.DTM
 
         protected abstract void StartDownload(string invokeId, CancellationToken cancelToken);
 
+        /// <summary>The frame's events, when its container takes them.</summary>
+        private IDtmEvents FrameEvents
+        {
+            get { return _Owner.GetFrameContainer() as IDtmEvents; }
+        }
+
         public void ReportErrorToFrame(string message)
         {
-            IDtmEvents events = _Owner.GetFrameContainer() as IDtmEvents;
-            if (events != null)
+            if (FrameEvents != null)
             {
-                events.OnErrorMessage(_SystemTag, message);
+                FrameEvents.OnErrorMessage(_SystemTag, message);
             }
         }
 
         public void OnDownloadFinished(string invokeId, bool success)
         {
-            IDtmEvents events = _Owner.GetFrameContainer() as IDtmEvents;
-            if (events != null)
+            if (FrameEvents != null)
             {
-                events.OnDownloadFinished(invokeId, success);
+                FrameEvents.OnDownloadFinished(invokeId, success);
             }
         }
 
         public void OnUploadFinished(string invokeId, bool success)
         {
-            IDtmEvents events = _Owner.GetFrameContainer() as IDtmEvents;
-            if (events != null)
+            if (FrameEvents != null)
             {
-                events.OnUploadFinished(invokeId, success);
+                FrameEvents.OnUploadFinished(invokeId, success);
             }
         }
 
