@@ -30,6 +30,14 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void DeviceFormattersScaleRevisionsAndFactors()
+        {
+            Assert.Equal("2.05", new SOLRELIO.DTM5700FFBL.TwoDecimalSoftwareRevisionFormatter(null, Def, TestPackage.Log).Format(205, null));
+            Assert.Equal("50", new SOLRELIO.DTM5700FFBL.ScalingFactorFormatter(null, Def, TestPackage.Log).Format("0.5", null));
+            Assert.Equal("n/a", new SOLRELIO.DTM5700FFBL.ScalingFactorFormatter(null, Def, TestPackage.Log).Format("n/a", null));
+        }
+
+        [Fact]
         public void TextFormattersPassValuesThrough()
         {
             Assert.Equal("7", new StringFormatter(null, Def, TestPackage.Log).Format(7, "0.00"));
