@@ -143,6 +143,16 @@ namespace SOLRELIO.Tests
             Assert.Equal(new[] { "error Transducer Measurement Block or Device Block is in Auto mode.", "download False" }, _Frame.Events);
         }
 
+        [Fact]
+        public void BlockModeStatusFollowsTheBlocksActualMode()
+        {
+            Start();
+            Assert.Equal("16", Read("MeasurementBlkModeStatus"));
+            Assert.Equal(0, Write("measurementTB_mode_blk_target", 8));
+            _Dtm.ExpireCache();
+            Assert.Equal("8", Read("MeasurementBlkModeStatus"));
+        }
+
         class Control : IDTM5700FFActiveXControl
         {
             public string Received;

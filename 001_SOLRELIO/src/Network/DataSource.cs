@@ -40,6 +40,16 @@ namespace SOLRELIO.Network
 
         public abstract StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
 
+        public StatusCode Read(OperationContext context, Item itemToRead, out ItemValueResult value, out DiagnosticInfo diagnosticInfo)
+        {
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnostics;
+            StatusCode status = Read(context, new ItemCollection { itemToRead }, out values, out diagnostics);
+            value = values == null ? null : values[itemToRead.Name];
+            diagnosticInfo = diagnostics == null ? null : diagnostics.FirstOrDefault();
+            return status;
+        }
+
         public abstract StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo);
 
         public abstract StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, ref ItemResult[] results, ref DiagnosticInfo[] diagnosticInfos);

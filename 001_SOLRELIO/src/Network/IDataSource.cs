@@ -10,6 +10,9 @@ namespace SOLRELIO.Network
     {
         StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
 
+        /// <summary>Reads one item.</summary>
+        StatusCode Read(OperationContext context, Item itemToRead, out ItemValueResult value, out DiagnosticInfo diagnosticInfo);
+
         /// <summary>Sends the query; the result completes when its reply arrives.</summary>
         AsyncQueryResult ExecuteCommand(ChannelQuery query);
     }
