@@ -14,7 +14,8 @@ namespace SOLRELIO.Feature
     }
 
     /// <summary>
-    /// The device's features by name.
+    /// The device's features by name. None is configured yet, so every feature reads as not
+    /// enabled.
     /// </summary>
     public class FeatureManager
     {
@@ -22,11 +23,6 @@ namespace SOLRELIO.Feature
 
         /// <summary>Raised when ReadAll has read every feature.</summary>
         public event EventHandler AllFeaturesReadComplete;
-
-        public void AddFeature(IFeature feature)
-        {
-            _Features[feature.Name] = feature;
-        }
 
         public IFeature GetFeature(string name)
         {
