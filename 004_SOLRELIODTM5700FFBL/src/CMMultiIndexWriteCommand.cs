@@ -3,7 +3,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.FoundationFieldbus;
-using SOLRELIO.FoundationFieldbus._5700FFInterfaces;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 

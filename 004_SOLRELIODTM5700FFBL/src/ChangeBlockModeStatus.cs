@@ -3,7 +3,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceUI.Functions;
 using SOLRELIO.Util;
 using SOLRELIO.Delegates;
 using SOLRELIO.UI;

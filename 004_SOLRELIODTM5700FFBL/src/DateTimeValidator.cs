@@ -1,8 +1,8 @@
 using System;
-using DPI.Device;
-using DPI.Common;
-using DPI.Validators;
-using DPI.Util;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
+using SOLRELIO.Validators;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using SOLRELIO.FoundationFieldbus;
-using DPI.Util;
-using DPI.Network;
+using SOLRELIO.Util;
+using SOLRELIO.Network;
 using SOLRELIO.Data;
-using DPI.Common;
+using SOLRELIO.Common;
 
 
 namespace SOLRELIO.DTM5700FFBL
@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     var returnValue = new ItemValueResult(itemName);
                     returnValue.Value = (object)"Good";
-                    returnValue.StatusCode = StatusCodes.Uncertain;
+                    returnValue.StatusCode = StatusCode.Uncertain;
                     values.Add(returnValue);
 
                     return generalStatusCode;
@@ -86,7 +86,7 @@ namespace SOLRELIO.DTM5700FFBL
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = (object)"Failed";
-                            returnValue.StatusCode = StatusCodes.Good;
+                            returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
                         }
@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM5700FFBL
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = (object)"FunctionCheck";
-                            returnValue.StatusCode = StatusCodes.Good;
+                            returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
                         }
@@ -126,7 +126,7 @@ namespace SOLRELIO.DTM5700FFBL
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = (object)"OutOfSpecification";
-                            returnValue.StatusCode = StatusCodes.Good;
+                            returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
                         }
@@ -146,7 +146,7 @@ namespace SOLRELIO.DTM5700FFBL
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = (object)"Maintanance";
-                            returnValue.StatusCode = StatusCodes.Good;
+                            returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
                         }
@@ -159,7 +159,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // reports "Good" at once and skips any later results.
                         var returnValue = new ItemValueResult(itemName);
                         returnValue.Value = (object)"Good";
-                        returnValue.StatusCode = StatusCodes.Good;
+                        returnValue.StatusCode = StatusCode.Good;
                         values.Add(returnValue);
                         return generalStatusCode;
                     }
@@ -171,7 +171,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     var returnValue = new ItemValueResult(itemName);
                     returnValue.Value = (object)"Good";
-                    returnValue.StatusCode = StatusCodes.Good;
+                    returnValue.StatusCode = StatusCode.Good;
                     values.Add(returnValue);
                     return generalStatusCode;
                 }

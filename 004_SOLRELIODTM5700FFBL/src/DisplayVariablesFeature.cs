@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SOLRELIO.Device;
-using SOLRELIO.Diagnostics;
 using SOLRELIO.Util;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;

@@ -7,7 +7,6 @@ using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Formatters;
 using SOLRELIO.FoundationFieldbus;
-using SOLRELIO.Granite10.BL;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;

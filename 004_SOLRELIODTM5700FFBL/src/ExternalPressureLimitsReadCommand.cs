@@ -1,9 +1,9 @@
 using System.Linq;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.FoundationFieldbus;
-using DPI.Network;
-using DPI.Util;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
 
 
 namespace SOLRELIO.DTM5700FFBL

@@ -1,7 +1,7 @@
 using SOLRELIO.FoundationFieldbus;
-using DPI.Util;
-using DPI.Network;
-using DPI.Common;
+using SOLRELIO.Util;
+using SOLRELIO.Network;
+using SOLRELIO.Common;
 using SOLRELIO.Data;
 
 

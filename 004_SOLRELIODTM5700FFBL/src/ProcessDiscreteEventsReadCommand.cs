@@ -1,8 +1,8 @@
 using SOLRELIO.FoundationFieldbus;
-using DPI.Util;
-using DPI.Network;
+using SOLRELIO.Util;
+using SOLRELIO.Network;
 using SOLRELIO.Data;
-using DPI.Common;
+using SOLRELIO.Common;
 
 
 namespace SOLRELIO.DTM5700FFBL

@@ -11,6 +11,7 @@ namespace SOLRELIO.Common
         public static readonly StatusCode Good = new StatusCode(0);
         public static readonly StatusCode Bad = new StatusCode(0x80000000);
         public static readonly StatusCode BadInternalServerFault = new StatusCode(0x80020000);
+        public static readonly StatusCode Uncertain = new StatusCode(0x40000000);
 
         private uint _Code;
 
