@@ -5,6 +5,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.FoundationFieldbus

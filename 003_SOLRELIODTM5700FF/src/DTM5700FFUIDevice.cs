@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FF
 
             // The change counter exists only in ONLINE mode, so offline instances never restore or
             // save "ChangeCounterMap".
-            if (OperationMode == OperationMode.ONLINE)
+            if (OperationMode == OperationMode.Online)
             {
                 _ConfigChangeManager = new DTM5700FFChangeCounterConfig(this, 10, _Log);
 

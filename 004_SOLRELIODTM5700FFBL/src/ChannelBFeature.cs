@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("ChannelBFeature :: InitializeFeature : Failed to parse the Channel B response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is signalled before subscribing, so a change arriving in
                     // between is not seen. The later read of the variable's current value covers
@@ -102,7 +102,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("ChannelBFeature :: InitializeFeature : Failed to parse the Channel B response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // Each call adds one more handler. Calling Read again subscribes again, and the
@@ -119,7 +119,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("ChannelBFeature :: InitializeFeature : Failed to parse the Channel B response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

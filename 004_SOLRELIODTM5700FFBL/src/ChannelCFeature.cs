@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("ChannelCFeature :: InitializeFeature : Failed to parse the CH_SEL_C response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is raised before the subscription is made. The current-value
                     // read in InitializeFeatureVariables picks up changes made in that window.
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("ChannelCFeature :: InitializeFeature : Failed to parse the CH_SEL_C response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // This is not guarded against repeat calls. Calling Read twice adds a second
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("ChannelCEnabled::InitializeFeature:Failed to parse the APM response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

@@ -10,14 +10,14 @@ namespace SOLRELIO.DTM5700FFBL
     {
         private RangeValidatorDefinition _DateTimeValidator;
 
-        public override DPI.Common.ValidatorDefinition Definition
+        public override SOLRELIO.Common.ValidatorDefinition Definition
         {
             // The as cast stores null when the assigned definition is not a
             // RangeValidatorDefinition.
             set { _DateTimeValidator = value as RangeValidatorDefinition; }
         }
 
-        public DateTimeValidator(DPI.Device.IClientDevice device, DPI.Util.ILogger logger)
+        public DateTimeValidator(SOLRELIO.Device.IClientDevice device, SOLRELIO.Util.ILogger logger)
             : base(device, logger)
         {
 

@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsCMMatrixLocked :: InitializeFeature : Failed to parse the CM_CURVE_LOCK response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Subscribing happens after initialization is raised. The immediate read of
                     // the variable's value below closes that gap.
@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsCMMatrixLocked :: InitializeFeature : Failed to parse the CM_CURVE_LOCK response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // Calling Read again adds another handler, so an event would then be handled more
@@ -109,7 +109,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("IsCMMatrixLocked :: InitializeFeature : Failed to parse the CM_CURVE_LOCK response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

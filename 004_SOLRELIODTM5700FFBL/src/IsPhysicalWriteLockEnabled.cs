@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsPhysicalWriteLockEnabled::InitializeFeature:Failed to parse the  Write Lock Enabled response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is raised before subscribing. The re-read of the current
                     // value below picks up changes in that window.
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsPhysicalWriteLockEnabled::InitializeFeature:Failed to parse the Write Lock Enabled response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // Each call adds a handler, so calling Read repeatedly duplicates event handling.
@@ -110,7 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("IsPhysicalWriteLockEnabled::InitializeFeature:Failed to parse the Write Lock Enabled response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsProcessVarsSimulateEnabled :: InitializeFeature : Failed to parse the PROC_VAR_SIMULATION response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is signalled before the change subscription.
                     // InitializeFeatureVariables re-reads the current value to catch up.
@@ -95,7 +95,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsProcessVarsSimulateEnabled :: InitializeFeature : Failed to parse the PROC_VAR_SIMULATION response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // There is no guard against double subscription if Read runs more than once.
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("IsProcessVarsSimulateEnabled :: InitializeFeature : Failed to parse the PROC_VAR_SIMULATION response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

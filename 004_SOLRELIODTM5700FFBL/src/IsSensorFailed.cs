@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsSensorFailed::InitializeFeature:Failed to parse the  Write Lock Enabled response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is signalled first. Reading the variable afterwards catches
                     // any change made before the subscription exists.
@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsSensorFailed::InitializeFeature:Failed to parse the Write Lock Enabled response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // Each Read adds one subscription, and repeated Reads stack handlers.
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("IsSensorFailed::InitializeFeature:Failed to parse the Write Lock Enabled response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

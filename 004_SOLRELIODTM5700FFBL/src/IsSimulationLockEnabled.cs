@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsSimulationLockEnabled::InitializeFeature:Failed to parse the Simulation response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                     // Initialization is raised before subscribing. The immediate read of the
                     // current value below covers changes made in between.
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_parse)
                     {
                         _Log.Error("IsSimulationLockEnabled::InitializeFeature:Failed to parse the Simulation response value",
-                            LogType.CONSOLE_AND_FILE);
+                            LogType.ConsoleFile);
                     }
                 }
                 // A repeated Read attaches a second handler to the same variable.
@@ -110,7 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_parse)
                 {
                     _Log.Error("IsSimulationLockEnabled::InitializeFeature:Failed to parse the Simulation response value",
-                        LogType.CONSOLE_AND_FILE);
+                        LogType.ConsoleFile);
                 }
             }
         }

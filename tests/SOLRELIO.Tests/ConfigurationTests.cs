@@ -1,3 +1,4 @@
+using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Core;
 using SOLRELIO.DeviceRegister;

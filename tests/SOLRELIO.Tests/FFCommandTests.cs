@@ -20,15 +20,9 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class FFCommandTests
     {
-        class Container : IDPIContainer, IFdtContainer, IDtmEvents
+        class Frame : IFdtContainer
         {
-            public ITypeLoader TypeLoader { get; set; }
-            public IFdtCommunication Communication { get; set; }
             public bool SaveRequest(string systemTag) { return true; }
-            public bool OnApplicationClosed(string invokeId) { return true; }
-            public bool OnDownloadFinished(string invokeId, bool success) { return true; }
-            public bool OnUploadFinished(string invokeId, bool success) { return true; }
-            public bool OnErrorMessage(string systemTag, string message) { return true; }
         }
 
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
@@ -36,7 +30,7 @@ namespace SOLRELIO.Tests
         /// <summary>Reads one item through a newly joined data source, so the read reaches the transmitter.</summary>
         object Read(string name)
         {
-            var dataSource = new FFDataSource(new Container { TypeLoader = new TypeLoader(TestPackage.Package, TestPackage.Log), Communication = _Transmitter }, TestPackage.Log);
+            var dataSource = new FFDataSource(new SOLRELIOContainer(new TypeLoader(TestPackage.Package, TestPackage.Log)) { Communication = _Transmitter }, TestPackage.Log);
             dataSource.Initialize(new DataSourceDefinition { ConfigurationPath = "FFConfiguration.xml" });
             ItemValueResultCollection values;
             DiagnosticInfoCollection diagnostics;
@@ -52,7 +46,7 @@ namespace SOLRELIO.Tests
             string result, diagnostics;
             using (var dtm = new Device5700FFDTM())
             {
-                Assert.True(dtm.SetEnvironment("FT-101", new Container()));
+                Assert.True(dtm.SetEnvironment("FT-101", new Frame()));
                 dtm.SetCommunication(_Transmitter);
                 var items = new ItemCollection();
                 items.AddItems(names);

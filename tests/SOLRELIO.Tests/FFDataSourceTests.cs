@@ -7,6 +7,7 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Network;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Transmitter;
 using Xunit;
@@ -19,12 +20,6 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class FFDataSourceTests
     {
-        class Container : IDPIContainer
-        {
-            public ITypeLoader TypeLoader { get; set; }
-            public IFdtCommunication Communication { get; set; }
-        }
-
         static readonly ITypeLoader Types = new TypeLoader(TestPackage.Package, TestPackage.Log);
 
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
@@ -32,7 +27,7 @@ namespace SOLRELIO.Tests
         /// <summary>A newly joined data source: its item cache is empty, so its reads reach the transmitter.</summary>
         FFDataSource Connect()
         {
-            var container = new Container { TypeLoader = Types, Communication = _Transmitter };
+            var container = new SOLRELIOContainer(Types) { Communication = _Transmitter };
             var dataSource = new FFDataSource(container, TestPackage.Log);
             dataSource.Initialize(new DataSourceDefinition { ConfigurationPath = "FFConfiguration.xml" });
             return dataSource;

@@ -21,6 +21,18 @@ namespace SOLRELIO.Client
     /// <summary>
     /// Raised by a subscription after it has read its items.
     /// </summary>
+    public class WriteResponse
+    {
+        public WriteResponse(StatusCode status, ItemResultCollection resultCollection)
+        {
+            Status = status;
+            ResultCollection = resultCollection;
+        }
+
+        public StatusCode Status { get; private set; }
+        public ItemResultCollection ResultCollection { get; private set; }
+    }
+
     public class SubscriptionEvent : System.EventArgs
     {
         public SubscriptionEvent(ReadResponse response)

@@ -7,6 +7,7 @@ namespace SOLRELIO.Common
     {
         Online,
         Offline,
-        Observer
+        Observer,
+        Cache
     }
 }

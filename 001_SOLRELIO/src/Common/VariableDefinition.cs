@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SOLRELIO.Configuration;
 
 namespace SOLRELIO.Common
@@ -38,6 +39,14 @@ namespace SOLRELIO.Common
         /// <summary>Feature that must be enabled for the variable to be used, empty for always.</summary>
         [ConfigXMLField("includeIf")]
         public string IncludeIf { get; set; }
+
+        /// <summary>The variable whose value is the number of decimals this one is shown with.</summary>
+        [ConfigXMLField("dynamicPrecision")]
+        public string DynamicPrecision { get; set; }
+
+        /// <summary>For a unit variable: the variable that holds the text of its special unit.</summary>
+        [ConfigXMLField("specialUnit")]
+        public string SpecialUnit { get; set; }
     }
 
     [Serializable]
@@ -51,6 +60,11 @@ namespace SOLRELIO.Common
     [Serializable]
     public class EnumerationDefinition : ConfigurationElement
     {
+        /// <summary>The item whose value is this text, or null.</summary>
+        public EnumItemDefinition GetItemMatchingValue(string value)
+        {
+            return Children.OfType<EnumItemDefinition>().FirstOrDefault(item => item.Value == value);
+        }
     }
 
     /// <summary>
@@ -61,5 +75,19 @@ namespace SOLRELIO.Common
     {
         [ConfigXMLField("text")]
         public string Text { get; set; }
+    }
+
+    /// <summary>A validator as the device configuration names it: the validator class.</summary>
+    [Serializable]
+    public class ValidatorDefinition : ConfigurationElement
+    {
+        [ConfigXMLField("type")]
+        public string Type { get; set; }
+    }
+
+    /// <summary>A validator definition with the lowest and highest value allowed.</summary>
+    [Serializable]
+    public class RangeValidatorDefinition : ValidatorDefinition
+    {
     }
 }

@@ -97,9 +97,12 @@ namespace SOLRELIO.Configuration
                 {
                     return type;
                 }
-                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && !_ScannedAssemblies.Contains(a)))
+                // Only this assembly and those built on it can hold configuration elements; scanning
+                // others (the framework's own) can abort Mono.
+                Assembly own = typeof(ConfigurationElement).Assembly;
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && _ScannedAssemblies.Add(a)
+                    && (a == own || a.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name))).ToList())
                 {
-                    _ScannedAssemblies.Add(assembly);
                     Type[] types;
                     try
                     {

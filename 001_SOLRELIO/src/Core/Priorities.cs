@@ -5,7 +5,10 @@ namespace SOLRELIO.Core
     /// </summary>
     public enum Priorities
     {
+        Low,
+        Local,
         Normal,
+        Event,
         High
     }
 }

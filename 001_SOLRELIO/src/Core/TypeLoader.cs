@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.Core
@@ -34,8 +35,11 @@ namespace SOLRELIO.Core
                 type = Type.GetType(typeName, false);
                 if (type == null)
                 {
+                    // The project's types lie in this assembly and those built on it; scanning the
+                    // framework's own assemblies is slow and can abort Mono.
+                    Assembly own = typeof(TypeLoader).Assembly;
                     IEnumerable<Type> types = AppDomain.CurrentDomain.GetAssemblies()
-                        .Where(a => !a.IsDynamic)
+                        .Where(a => !a.IsDynamic && (a == own || a.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name)))
                         .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } });
                     type = types.FirstOrDefault(t => t.FullName == typeName) ?? types.FirstOrDefault(t => t.Name == typeName);
                 }

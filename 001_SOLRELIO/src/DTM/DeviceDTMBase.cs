@@ -9,6 +9,7 @@ using SOLRELIO.Device;
 using SOLRELIO.DeviceRegister;
 using SOLRELIO.Feature;
 using SOLRELIO.Network;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM
@@ -77,7 +78,7 @@ namespace SOLRELIO.DTM
             _Container = new SOLRELIOContainer(typeLoader);
             DataSource dataSource = CreateDataSource(_Container);
             dataSource.Initialize(configuration.GetDataSourceDefinition());
-            OnlineDevice = new ServerDevice(configuration, dataSource, new FeatureManager());
+            OnlineDevice = new ServerDevice(configuration, dataSource, typeLoader, _Log, new UI.ResourceProvider(_Package, DeviceDefinition.ResourcesPath, _Log));
             return true;
         }
 
@@ -115,6 +116,12 @@ namespace SOLRELIO.DTM
         public void SetCommunication(IFdtCommunication communication)
         {
             _Container.Communication = communication;
+        }
+
+        /// <summary>Reads through the online device on a worker thread and calls back.</summary>
+        public System.IAsyncResult ReadAsync(OperationContext context, ItemCollection items, Delegates.DeviceReadCallback callback)
+        {
+            return OnlineDevice.ReadAsync(context, items, callback);
         }
 
         public StatusCode Read(OperationContext context, ItemCollection itemsToRead, ref ItemValueResultCollection values, ref DiagnosticInfoCollection diagnosticInfo)

@@ -1,4 +1,6 @@
 using SOLRELIO.Common;
+using System;
+using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 
 namespace SOLRELIO.Data
@@ -9,6 +11,21 @@ namespace SOLRELIO.Data
         object Value { get; set; }
         VariableDefinition Definition { get; }
         void Initialize();
+
+        /// <summary>Raised when a new value differs from the last one.</summary>
+        event ValueChangedDelegate ValueChanged;
+    }
+
+    public class ValueChangedEventArgs : EventArgs
+    {
+        public ValueChangedEventArgs(string name, object value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; private set; }
+        public object Value { get; private set; }
     }
 
     /// <summary>
@@ -30,7 +47,27 @@ namespace SOLRELIO.Data
         /// <summary>The allowed values, for variables with an enumeration.</summary>
         public EnumerationDefinition Enumeration { get; protected set; }
 
-        public object Value { get; set; }
+        private object _Value;
+
+        public object Value
+        {
+            get { return _Value; }
+            set
+            {
+                if (Equals(_Value, value))
+                {
+                    return;
+                }
+                _Value = value;
+                ValueChangedDelegate handler = ValueChanged;
+                if (handler != null)
+                {
+                    handler(this, new ValueChangedEventArgs(Name, value));
+                }
+            }
+        }
+
+        public event ValueChangedDelegate ValueChanged;
 
         /// <summary>Looks up the definition of this variable in the device configuration.</summary>
         public virtual void Initialize()

@@ -33,6 +33,19 @@ namespace SOLRELIO.Device
             return Find<EnumerationDefinition>("enumSection", name);
         }
 
+        /// <summary>
+        /// The text key of a unit code of this variable: the item of that value in the enumeration
+        /// of its unit variable, or null.
+        /// </summary>
+        public string GetUnitText(string variableName, int unitCode)
+        {
+            VariableDefinition variable = GetVariableDefinition(variableName);
+            VariableDefinition unit = variable == null || string.IsNullOrEmpty(variable.Unit) ? null : GetVariableDefinition(variable.Unit);
+            EnumerationDefinition enumeration = unit == null || string.IsNullOrEmpty(unit.Enum) ? null : GetEnumeration(unit.Enum);
+            EnumItemDefinition item = enumeration == null ? null : enumeration.GetItemMatchingValue(unitCode.ToString());
+            return item == null ? null : item.Text;
+        }
+
         protected T Find<T>(string sectionName, string name) where T : class, IConfigurationElement
         {
             Section section = GetSection(sectionName);

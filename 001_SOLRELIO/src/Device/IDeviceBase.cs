@@ -1,7 +1,12 @@
 using System;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
+using SOLRELIO.Feature;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.Device
 {
@@ -12,11 +17,17 @@ namespace SOLRELIO.Device
     {
         OperationMode OperationMode { get; }
 
+        /// <summary>The device configuration of the package.</summary>
+        DeviceConfiguration FDADeviceConfiguration { get; }
+
         /// <summary>
         /// Reads the items and calls back with the response; the returned result's wait handle is
         /// set once the callback has run.
         /// </summary>
         IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
+
+        /// <summary>Asks the feature that answers this name; false when none does.</summary>
+        bool IsFeatureEnabled(string name);
     }
 
     /// <summary>
@@ -24,6 +35,12 @@ namespace SOLRELIO.Device
     /// </summary>
     public interface IClientDevice : IDeviceBase
     {
+        ILogger Logger { get; }
+        IDPIPackage Package { get; }
+        IResourceProvider ResourceProvider { get; }
+        Client.UIConfiguration UIConfiguration { get; }
+        FeatureManager FeatureManager { get; }
+
         /// <summary>The enumeration of this name in the device configuration, or null.</summary>
         EnumerationDefinition GetEnumeration(string name);
 
@@ -32,5 +49,17 @@ namespace SOLRELIO.Device
 
         /// <summary>The device's variable of this name, created on first use.</summary>
         IVariable GetOrCreateVariable(string name);
+
+        IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
+
+        bool IsFeatureSetMatch(string includeIf);
+
+        void AddSubscription(IDeviceDataSubscription subscription);
+        void RemoveSubscription(IDeviceDataSubscription subscription);
+        IDeviceDataSubscription GetSubscription(string name);
+
+        MessageBoxResult ShowUserDialog(string msgContent, string title, MessageButtons msgBoxBtn, MessageType msgType, MessageDefault defaultBtn, bool localizedString = false);
+        void LaunchPopup(string popupName);
+        void LaunchMethod(string methodName);
     }
 }

@@ -5,6 +5,7 @@ using Jigfdt.Fdt100;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.Network

@@ -17,7 +17,7 @@ namespace SOLRELIO.Util
         private readonly string _FilePath;
         private readonly LogType _EventType;
         private readonly Level _MinLevel = Level.Debug;
-        private readonly object _Lock = new object();
+        private static readonly object _Lock = new object();
 
         public Logger(string logDataPath, string configPath, LogType fileType, LogType eventType)
         {

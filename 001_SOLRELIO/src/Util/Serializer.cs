@@ -21,6 +21,8 @@ namespace SOLRELIO.Util
             }
             try
             {
+                // One at a time: Mono's serializer is not safe for concurrent use of one instance.
+                lock (_Serializer)
                 using (StringWriter writer = new StringWriter())
                 {
                     _Serializer.Serialize(writer, value);
@@ -42,6 +44,7 @@ namespace SOLRELIO.Util
             }
             try
             {
+                lock (_Serializer)
                 using (StringReader reader = new StringReader(text))
                 {
                     return _Serializer.Deserialize(reader);

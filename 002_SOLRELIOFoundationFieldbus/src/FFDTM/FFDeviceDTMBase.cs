@@ -2,6 +2,7 @@ using SOLRELIO.Core;
 using SOLRELIO.DTM;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Network;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.FFDTM
