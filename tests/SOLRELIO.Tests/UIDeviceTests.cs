@@ -132,6 +132,7 @@ namespace SOLRELIO.Tests
             Assert.Equal(StatusCode.Good, Write("measurementTB_mode_blk_target", 128));
             ReadFeatures("IsMeasurementTBOOS", "IsAPIFeatureLicensed", "IsAPIEnabled");
 
+            Assert.Equal("128", Read("MeasurementBlkModeStatus").Value.ToString());
             Assert.True(_Device.IsFeatureEnabled("IsMeasurementTBOOS"));
             Assert.False(_Device.IsFeatureEnabled("IsMeasurementTBAUTO"));
             Assert.False(_Device.IsFeatureEnabled("IsAPIFeatureLicensed"));

@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM
             _Container = new SOLRELIOContainer(typeLoader);
             DataSource dataSource = CreateDataSource(_Container);
             dataSource.Initialize(configuration.GetDataSourceDefinition());
-            OnlineDevice = new ServerDevice(configuration, dataSource, typeLoader, _Log, new UI.ResourceProvider(_Package, DeviceDefinition.ResourcesPath, _Log));
+            OnlineDevice = new ServerDevice(configuration, dataSource, typeLoader, _Log, new Localization.ResourceProvider(_Package, DeviceDefinition.ResourcesPath, _Log));
             return true;
         }
 

@@ -6,6 +6,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Feature;
 using SOLRELIO.UI;
+using SOLRELIO.Localization;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.Device

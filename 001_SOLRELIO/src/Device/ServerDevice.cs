@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using SOLRELIO.Delegates;
 using SOLRELIO.UI;
+using SOLRELIO.Localization;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
 using SOLRELIO.Data;

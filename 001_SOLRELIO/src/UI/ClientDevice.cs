@@ -11,6 +11,7 @@ using SOLRELIO.Device;
 using SOLRELIO.DeviceRegister;
 using SOLRELIO.DTM.Parsers;
 using SOLRELIO.Feature;
+using SOLRELIO.Localization;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.UI

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.Xml.Linq;
-using SOLRELIO.Core;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.UI
@@ -42,46 +40,6 @@ namespace SOLRELIO.UI
     }
 
     public delegate void ResultCallback(bool result);
-
-    public interface IResourceProvider
-    {
-        string GetString(string key);
-    }
-
-    /// <summary>
-    /// The package's resource strings: an XML file of &lt;string name="key"&gt;text&lt;/string&gt;
-    /// entries. A key it does not hold reads as itself.
-    /// </summary>
-    public class ResourceProvider : IResourceProvider
-    {
-        private readonly Dictionary<string, string> _Strings = new Dictionary<string, string>();
-
-        public ResourceProvider(IDPIPackage package, string fileName, ILogger logger)
-        {
-            if (package == null || string.IsNullOrEmpty(fileName))
-            {
-                return;
-            }
-            using (var stream = package.GetFileStream(fileName))
-            {
-                if (stream == null)
-                {
-                    logger.Error("ResourceProvider: no resource file " + fileName, LogType.FileOnly);
-                    return;
-                }
-                foreach (XElement element in XDocument.Load(stream).Root.Elements("string"))
-                {
-                    _Strings[(string)element.Attribute("name")] = element.Value;
-                }
-            }
-        }
-
-        public string GetString(string key)
-        {
-            string text;
-            return key != null && _Strings.TryGetValue(key, out text) ? text : key;
-        }
-    }
 
     public static class SOLRELIOUtility
     {
