@@ -84,7 +84,7 @@ namespace SOLRELIO.Controls
                     }
                     // The read is asynchronous. GetFormatedText returns with Text unchanged, and
                     // _Text is set later without a property change notification raised here.
-                    _Device.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = Core.Priorities.ASAP }, enumItems, (SOLRELIO.Client.ReadResponse response) =>
+                    _Device.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = Core.Priorities.High }, enumItems, (SOLRELIO.Client.ReadResponse response) =>
                         {
                             if (response != null && response.ResultCollection != null && response.ResultCollection.Contains(varDef.SpecialUnit) && response.ResultCollection[varDef.SpecialUnit].Value != null)
                             {

@@ -24,7 +24,7 @@ namespace SOLRELIO.Controls
 
             if (Definition == null)
             {
-                _Log.Error("LabelControl:: Initialize : Failed to initialize. Definition is Null", LogType.FILE);
+                _Log.Error("LabelControl:: Initialize : Failed to initialize. Definition is Null", LogType.FileOnly);
                 return;
             }
 

@@ -108,7 +108,7 @@ namespace SOLRELIO.Controls
             // Logger is dereferenced on every failure path, so it must be set before Initialize.
             if (Definition == null)
             {
-                Logger.Error("TabItemControl::Initialize: Failed to Initialize TabItemControl. Definition is null", LogType.FILE);
+                Logger.Error("TabItemControl::Initialize: Failed to Initialize TabItemControl. Definition is null", LogType.FileOnly);
                 return;
             }
 
@@ -116,7 +116,7 @@ namespace SOLRELIO.Controls
 
             if (layoutDef == null)
             {
-                Logger.Error("TabItemControl::Initialize: Failed to Initialize TabItemControl. Unable to typecast Definition to TabItemDefinition", LogType.FILE);
+                Logger.Error("TabItemControl::Initialize: Failed to Initialize TabItemControl. Unable to typecast Definition to TabItemDefinition", LogType.FileOnly);
                 return;
             }
             // A MaxWidth of 0 or less keeps the existing MaxWidth.
@@ -142,42 +142,42 @@ namespace SOLRELIO.Controls
         {
             if (String.IsNullOrEmpty(ctrlDefinition.Margin))
             {
-                Logger.Debug("TabItemControl::SetMargin: Failed to set Margin. No Margin definitions found", LogType.FILE);
+                Logger.Debug("TabItemControl::SetMargin: Failed to set Margin. No Margin definitions found", LogType.FileOnly);
                 return;
             }
 
             string[] margin = ctrlDefinition.Margin.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             if (margin.Count() < 4)
             {
-                Logger.Debug("TabItemControl::SetMargin: Failed to set Margin. Margin definition is invalid", LogType.FILE);
+                Logger.Debug("TabItemControl::SetMargin: Failed to set Margin. Margin definition is invalid", LogType.FileOnly);
                 return;
             }
 
             double leftMargin;
             if (!double.TryParse(margin[0].ToString(), out leftMargin))
             {
-                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Left margin data {0} is invalid", margin[0]), LogType.FILE);
+                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Left margin data {0} is invalid", margin[0]), LogType.FileOnly);
                 return;
             }
 
             double topMargin;
             if (!double.TryParse(margin[1].ToString(), out topMargin))
             {
-                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Top margin data {0} is invalid", margin[1]), LogType.FILE);
+                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Top margin data {0} is invalid", margin[1]), LogType.FileOnly);
                 return;
             }
 
             double rightMargin;
             if (!double.TryParse(margin[2].ToString(), out rightMargin))
             {
-                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Right margin data {0} is invalid", margin[2]), LogType.FILE);
+                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Right margin data {0} is invalid", margin[2]), LogType.FileOnly);
                 return;
             }
 
             double bottomMargin = 0;
             if (!double.TryParse(margin[3].ToString(), out bottomMargin))
             {
-                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", margin[3]), LogType.FILE);
+                Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", margin[3]), LogType.FileOnly);
                 return;
             }
 
@@ -189,21 +189,21 @@ namespace SOLRELIO.Controls
         {
             if (layout == null)
             {
-                Logger.Error("TabItemControl::BuildLayout: Failed to build TabItemControl. Layout Definition is null", LogType.FILE);
+                Logger.Error("TabItemControl::BuildLayout: Failed to build TabItemControl. Layout Definition is null", LogType.FileOnly);
                 return;
             }
 
             // Nothing is built unless Device, its ControlFactory and Controller are all set.
             if (this.Device == null || this.Device.ControlFactory == null || Controller == null)
             {
-                Logger.Error("TabItemControl::BuildLayout: Failed to build TabItemControl. Device or ControlFactory or Controller object is null", LogType.FILE);
+                Logger.Error("TabItemControl::BuildLayout: Failed to build TabItemControl. Device or ControlFactory or Controller object is null", LogType.FileOnly);
                 return;
             }
 
             var headerDef = layout.GetElement("Header") as TabHeaderDefinition;
             if (headerDef == null)
             {
-                Logger.Error("TabItemControl::BuildLayout: Failed to Get Element Header. Unable to typeCast Header to TabHeaderDefinition", LogType.FILE);
+                Logger.Error("TabItemControl::BuildLayout: Failed to Get Element Header. Unable to typeCast Header to TabHeaderDefinition", LogType.FileOnly);
                 return;
             }
 
@@ -220,7 +220,7 @@ namespace SOLRELIO.Controls
             var bodyDef = layout.GetElement("Body") as TabBodyDefinition;
             if (bodyDef == null)
             {
-                Logger.Error("TabItemControl::BuildLayout: Failed to Get Element Body. Unable to typeCast Body to TabBodyDefinition", LogType.FILE);
+                Logger.Error("TabItemControl::BuildLayout: Failed to Get Element Body. Unable to typeCast Body to TabBodyDefinition", LogType.FileOnly);
                 return;
             }
 
@@ -239,7 +239,7 @@ namespace SOLRELIO.Controls
         {
             if (this.Device == null)
             {
-                Logger.Error("TabItemControl::Close: Failed to Remove Control. Device object is null", LogType.FILE);
+                Logger.Error("TabItemControl::Close: Failed to Remove Control. Device object is null", LogType.FileOnly);
                 return;
             }
         }

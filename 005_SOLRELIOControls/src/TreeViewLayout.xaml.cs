@@ -115,7 +115,7 @@ namespace SOLRELIO.Controls
             {
                 // Logger is dereferenced on every failure path, so it must be set before
                 // Initialize.
-                Logger.Error("TreeViewLayout::Initialize: Failed to Initialize TreeView Layout. Definition is null", LogType.FILE);
+                Logger.Error("TreeViewLayout::Initialize: Failed to Initialize TreeView Layout. Definition is null", LogType.FileOnly);
                 return;
             }
 
@@ -123,7 +123,7 @@ namespace SOLRELIO.Controls
 
             if (layoutDef == null)
             {
-                Logger.Error("TreeViewLayout::Initialize: Failed to Initialize TreeView Layout. Unable to typecast Definition to LayoutDefinition", LogType.FILE);
+                Logger.Error("TreeViewLayout::Initialize: Failed to Initialize TreeView Layout. Unable to typecast Definition to LayoutDefinition", LogType.FileOnly);
                 return;
             }
             // A Width of -1 keeps the current width.
@@ -137,42 +137,42 @@ namespace SOLRELIO.Controls
         {
             if (String.IsNullOrEmpty(ctrlDefinition.Margin))
             {
-                Logger.Debug("TreeViewLayout::SetMargin: Failed to set Margin. No Margin definitions found", LogType.FILE);
+                Logger.Debug("TreeViewLayout::SetMargin: Failed to set Margin. No Margin definitions found", LogType.FileOnly);
                 return;
             }
 
             string[] margin = ctrlDefinition.Margin.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             if (margin.Count() < 4)
             {
-                Logger.Debug("TreeViewLayout::SetMargin: Failed to set Margin. Margin definition is invalid", LogType.FILE);
+                Logger.Debug("TreeViewLayout::SetMargin: Failed to set Margin. Margin definition is invalid", LogType.FileOnly);
                 return;
             }
 
             double leftMargin;
             if (!double.TryParse(margin[0].ToString(), out leftMargin))
             {
-                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Left margin data {0} is invalid", margin[0]), LogType.FILE);
+                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Left margin data {0} is invalid", margin[0]), LogType.FileOnly);
                 return;
             }
 
             double topMargin;
             if (!double.TryParse(margin[1].ToString(), out topMargin))
             {
-                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Top margin data {0} is invalid", margin[1]), LogType.FILE);
+                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Top margin data {0} is invalid", margin[1]), LogType.FileOnly);
                 return;
             }
 
             double rightMargin;
             if (!double.TryParse(margin[2].ToString(), out rightMargin))
             {
-                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Right margin data {0} is invalid", margin[2]), LogType.FILE);
+                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Right margin data {0} is invalid", margin[2]), LogType.FileOnly);
                 return;
             }
 
             double bottomMargin = 0;
             if (!double.TryParse(margin[3].ToString(), out bottomMargin))
             {
-                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", margin[3]), LogType.FILE);
+                Logger.Debug(string.Format("TreeViewLayout::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", margin[3]), LogType.FileOnly);
                 return;
             }
 
@@ -183,13 +183,13 @@ namespace SOLRELIO.Controls
         {
             if (layout == null)
             {
-                Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Layout Definition is null", LogType.FILE);
+                Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Layout Definition is null", LogType.FileOnly);
                 return;
             }
             //populate controls
             if (layout.Children == null)
             {
-                Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Children control definition is null ", LogType.FILE);
+                Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Children control definition is null ", LogType.FileOnly);
                 return;
             }
 
@@ -217,7 +217,7 @@ namespace SOLRELIO.Controls
                         ControlDefinition controlDefinition = child as ControlDefinition;
                         if (controlDefinition == null)
                         {
-                            Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Children control definition is null", LogType.FILE);
+                            Logger.Error("TreeViewLayout::BuildLayout: Failed to build TreeView Layout. Children control definition is null", LogType.FileOnly);
                             return;
                         }
                         AddControl(controlDefinition);
@@ -236,14 +236,14 @@ namespace SOLRELIO.Controls
             // Checked per control, so an incomplete setup logs once for every definition.
             if (this.Device == null || this.Device.ControlFactory == null || Controller == null)
             {
-                Logger.Error(string.Format("TreeViewLayout::AddControlHandler: Failed to create control for the definition {0}. Device or ControlFactory or Controller object is null", controlDefinition.Name), LogType.FILE);
+                Logger.Error(string.Format("TreeViewLayout::AddControlHandler: Failed to create control for the definition {0}. Device or ControlFactory or Controller object is null", controlDefinition.Name), LogType.FileOnly);
                 return;
             }
 
             var ctrl = this.Device.ControlFactory.CreateControl(Controller, controlDefinition);
             if (ctrl == null)
             {
-                Logger.Error(string.Format("TreeViewLayout::AddControlHandler: Failed to create control for the definition {0} ", controlDefinition.Name), LogType.FILE);
+                Logger.Error(string.Format("TreeViewLayout::AddControlHandler: Failed to create control for the definition {0} ", controlDefinition.Name), LogType.FileOnly);
                 return;
             }
 
@@ -284,7 +284,7 @@ namespace SOLRELIO.Controls
         {
             if (this.Device == null)
             {
-                Logger.Error("TreeViewLayout::Close: Failed to Remove Control. Device object is null", LogType.FILE);
+                Logger.Error("TreeViewLayout::Close: Failed to Remove Control. Device object is null", LogType.FileOnly);
                 return;
             }
         }

@@ -234,5 +234,20 @@ namespace SOLRELIO.Tests
             Assert.True(events >= 3);
             Assert.Equal(4.5f, _Device.GetOrCreateVariable("PM_REF_TEMP").Value);
         }
+
+        [Fact]
+        public void SpecialUnitItemShowsTheSpecialUnitTextElseTheUnitsName()
+        {
+            var widget = new WidgetController(_Device, TestPackage.Log);
+            Controls.DataItem unit = widget.GetOrCreateBindableDataItem("MFLOW_UNIT");
+            Assert.IsType<Controls.BindableSpecialUnitDataItem>(unit);
+
+            unit.SetDeviceValue(1322);
+            Assert.Equal("kg/s", unit.Text);
+
+            _Device.GetOrCreateVariable("MFLOW_SPECIAL_UNIT_STR").Value = "lb/day";
+            unit.SetDeviceValue(253);
+            Assert.Equal("lb/day", unit.Text);
+        }
     }
 }

@@ -44,6 +44,16 @@ namespace SOLRELIO.Common
         [ConfigXMLField("dynamicPrecision")]
         public string DynamicPrecision { get; set; }
 
+        /// <summary>The data item class a widget shows this variable with.</summary>
+        [ConfigXMLField("dataItem")]
+        public string DataItem { get; set; }
+
+        /// <summary>The simple name of the variable class.</summary>
+        public string TypeOf
+        {
+            get { return string.IsNullOrEmpty(Type) ? null : Type.Split(',')[0].Split('.').Last(); }
+        }
+
         /// <summary>For a unit variable: the variable that holds the text of its special unit.</summary>
         [ConfigXMLField("specialUnit")]
         public string SpecialUnit { get; set; }

@@ -112,13 +112,26 @@ namespace SOLRELIO.Configuration
                     {
                         types = e.Types.Where(t => t != null).ToArray();
                     }
-                    foreach (Type candidate in types.Where(t => typeof(ConfigurationElement).IsAssignableFrom(t) && !t.IsAbstract && !_ElementTypes.ContainsKey(t.Name)))
+                    foreach (Type candidate in types.Where(t => IsElementType(t) && !_ElementTypes.ContainsKey(t.Name)))
                     {
                         _ElementTypes[candidate.Name] = candidate;
                     }
                 }
                 _ElementTypes.TryGetValue(tag, out type);
                 return type;
+            }
+        }
+
+        /// <summary>A configuration element class; false for a type whose base classes do not load here (WPF under Mono).</summary>
+        private static bool IsElementType(Type type)
+        {
+            try
+            {
+                return typeof(ConfigurationElement).IsAssignableFrom(type) && !type.IsAbstract;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 

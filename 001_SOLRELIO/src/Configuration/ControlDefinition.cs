@@ -8,6 +8,56 @@ namespace SOLRELIO.Configuration
     [Serializable]
     public class ControlDefinition : ConfigurationElement
     {
+        public ControlDefinition()
+        {
+            Width = -1;
+            Height = -1;
+            Enabled = true;
+            Visible = true;
+        }
+
+        /// <summary>The control class the control factory creates for this definition.</summary>
+        [ConfigXMLField("type")]
+        public string Type { get; set; }
+
+        /// <summary>The device variable the control shows.</summary>
+        [ConfigXMLField("dataItem")]
+        public string DataItem { get; set; }
+
+        [ConfigXMLField("label")]
+        public string Label { get; set; }
+
+        [ConfigXMLField("width")]
+        public double Width { get; set; }
+
+        [ConfigXMLField("height")]
+        public double Height { get; set; }
+
+        [ConfigXMLField("maxWidth")]
+        public double MaxWidth { get; set; }
+
+        /// <summary>left,top,right,bottom</summary>
+        [ConfigXMLField("margin")]
+        public string Margin { get; set; }
+
+        [ConfigXMLField("enabled")]
+        public bool Enabled { get; set; }
+
+        [ConfigXMLField("visible")]
+        public bool Visible { get; set; }
+
+        [ConfigXMLField("showUnit")]
+        public bool ShowUnit { get; set; }
+
+        [ConfigXMLField("horizontalAlignment")]
+        public string HorizontalAlignment { get; set; }
+
+        [ConfigXMLField("verticalAlignment")]
+        public string VerticalAlignment { get; set; }
+
+        /// <summary>The feature the control is shown for.</summary>
+        [ConfigXMLField("includeIf")]
+        public string IncludeIf { get; set; }
     }
 
     /// <summary>

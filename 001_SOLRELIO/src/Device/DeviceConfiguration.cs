@@ -1,6 +1,7 @@
 using System.Linq;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
+using SOLRELIO.Formatters;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 
@@ -26,6 +27,11 @@ namespace SOLRELIO.Device
         {
             Section section = GetSection("dataSourceSection");
             return section == null ? null : section.Children.OfType<DataSourceDefinition>().FirstOrDefault();
+        }
+
+        public FormatterDefinition GetFormatterDefinition(string name)
+        {
+            return Find<FormatterDefinition>("formatterSection", name);
         }
 
         public EnumerationDefinition GetEnumeration(string name)

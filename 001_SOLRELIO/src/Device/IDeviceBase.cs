@@ -51,6 +51,9 @@ namespace SOLRELIO.Device
         /// <summary>The device's variable of this name, created on first use.</summary>
         IVariable GetOrCreateVariable(string name);
 
+        /// <summary>A new data item for the variable of this name, of the class its definition names.</summary>
+        Controls.DataItem CreateBindableDataItem(string name);
+
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
 
         bool IsFeatureSetMatch(string includeIf);

@@ -163,6 +163,23 @@ namespace SOLRELIO.UI
             }
         }
 
+        /// <summary>
+        /// A new data item for the variable: of the class its definition's dataItem names, else an
+        /// EnumDataItem for a variable with an enumeration, else a DataItem. Null for a name the
+        /// device configuration does not hold.
+        /// </summary>
+        public Controls.DataItem CreateBindableDataItem(string name)
+        {
+            VariableDefinition definition = FDADeviceConfiguration.GetVariableDefinition(name);
+            if (definition == null)
+            {
+                return null;
+            }
+            Type type = !string.IsNullOrEmpty(definition.DataItem) ? _Container.TypeLoader.LoadType(definition.DataItem)
+                : string.IsNullOrEmpty(definition.Enum) ? typeof(Controls.DataItem) : typeof(Controls.EnumDataItem);
+            return (Controls.DataItem)Activator.CreateInstance(type, definition, this, _ResourceProvider, _Log);
+        }
+
         private bool TryGetVariable(string name, out IVariable variable)
         {
             lock (_Variables)

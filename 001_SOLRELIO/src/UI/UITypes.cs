@@ -41,6 +41,15 @@ namespace SOLRELIO.UI
 
     public delegate void ResultCallback(bool result);
 
+    /// <summary>A view asks its host to close it.</summary>
+    public delegate void CloseEventDelegate(object sender);
+
+    /// <summary>A page of a method wizard.</summary>
+    public interface IMethodPage
+    {
+        Configuration.ControlDefinition PageDefinition { get; }
+    }
+
     public static class SOLRELIOUtility
     {
         /// <summary>The value as a float in the format string, or empty when it is not a number.</summary>
