@@ -46,9 +46,16 @@ namespace SOLRELIO.UI
         void AddControl(IControl control);
         IControl GetControl(string name);
 
+        /// <summary>A value the pages of one method launch share by key, or null.</summary>
+        object GetObject(string key);
+        void SetObject(string key, object value);
+
         IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
 
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
+
+        /// <summary>Writes the values the user entered; those the device took are no longer hot.</summary>
+        IAsyncResult WriteHotItemsAsync(Core.Priorities priority, DeviceWriteCallback callback);
     }
 
     /// <summary>
@@ -62,6 +69,7 @@ namespace SOLRELIO.UI
         private readonly DataItemCollection _Items = new DataItemCollection();
         private readonly Dictionary<string, IControl> _Controls = new Dictionary<string, IControl>();
         private DeviceDataIntervalSubscription _Subscription;
+        private readonly Dictionary<string, object> _Objects = new Dictionary<string, object>();
 
         public WidgetController(IClientDevice device, ILogger logger)
         {
@@ -176,9 +184,45 @@ namespace SOLRELIO.UI
             }
         }
 
+        public object GetObject(string key)
+        {
+            lock (_Objects)
+            {
+                object value;
+                return _Objects.TryGetValue(key, out value) ? value : null;
+            }
+        }
+
+        public void SetObject(string key, object value)
+        {
+            lock (_Objects)
+            {
+                _Objects[key] = value;
+            }
+        }
+
         public IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback)
         {
             return Device.ReadAsync(context, items, callback);
+        }
+
+        public IAsyncResult WriteHotItemsAsync(Core.Priorities priority, DeviceWriteCallback callback)
+        {
+            List<DataItem> hot;
+            lock (_Items)
+            {
+                hot = _Items.Where(item => item != null && item.IsHot).ToList();
+            }
+            var values = new ItemValueCollection();
+            values.AddRange(hot.Select(item => new ItemValue(item.Name, item.UserValue)));
+            return Device.WriteAsync(new OperationContext { Priority = priority, SessionID = SessionID }, values, response =>
+            {
+                foreach (DataItem item in hot.Where(i => response.ResultCollection != null && response.ResultCollection.Contains(i.Name) && StatusCode.IsGood(response.ResultCollection[i.Name].StatusCode)))
+                {
+                    item.SetDeviceValue(item.UserValue);
+                }
+                callback(response);
+            });
         }
 
         public IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback)
