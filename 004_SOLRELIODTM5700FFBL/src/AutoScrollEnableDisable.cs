@@ -1,7 +1,6 @@
 using System;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using SOLRELIO.DeviceUI.Functions;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;

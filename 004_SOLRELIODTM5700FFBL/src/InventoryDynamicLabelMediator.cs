@@ -7,16 +7,12 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI;
-using SOLRELIO.DeviceUI.Common;
 using SOLRELIO.DeviceUI.Mediators;
 
 using SOLRELIO.UI;
-using SOLRELIO.UI.Common;
 using SOLRELIO.Util;
-using SOLRELIO.CustomControls;
 
 //Widget Class Name Space
-using SOLRELIO.DTM5700FFControls;
 
 
 namespace SOLRELIO.DTM5700FFBL

@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             SOLRELIO.Data.ItemCollection itemsToRead = new SOLRELIO.Data.ItemCollection();
             itemsToRead.Add(new SOLRELIO.Data.Item("FRF_LAST_RUN_INDEX"));
 
-            _WidgetController.ReadAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.UNLIMITED }, itemsToRead, (readResult) =>
+            _WidgetController.ReadAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.Online }, itemsToRead, (readResult) =>
                 {
                     // The callback can run after the widget is gone, so the controller is checked
                     // again in each one.
@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // The run index read above is written back unchanged as FRF_DS_INDEX.
                     currentItem.Add(new SOLRELIO.Data.ItemValue("FRF_DS_INDEX", frfLastRunIndexResult.Value));
 
-                    _WidgetController.WriteAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.UNLIMITED }, currentItem, (writeResponse) =>
+                    _WidgetController.WriteAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.Online }, currentItem, (writeResponse) =>
                     {
                         if (_WidgetController == null || _WidgetController.Device == null)
                         {
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemsToRead.Add(new SOLRELIO.Data.Item("FRF_MV_FAILED"));
 
 
-            _WidgetController.ReadAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.UNLIMITED }, itemsToRead, (readResponse) =>
+            _WidgetController.ReadAsync(new OperationContext() { SessionID = _WidgetController.SessionID, OperationMode = OperationMode.Online }, itemsToRead, (readResponse) =>
             {
                 if (_WidgetController == null || _WidgetController.Device == null)
                 {

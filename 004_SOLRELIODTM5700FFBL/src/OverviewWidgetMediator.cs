@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
             items.Add(new Item("FD_SIMULATE"));
 
             // The callback returns quietly on a null response. It does not check the read status.
-            _Device.ReadAsync(new OperationContext { Priority = Priorities.UserWait }, items, delegate (ReadResponse readResponse)
+            _Device.ReadAsync(new OperationContext { Priority = Priorities.High }, items, delegate (ReadResponse readResponse)
             {
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {

@@ -37,13 +37,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (_WidgetController == null || _WidgetController.Device == null)
             {
-                _Log.Error("RefreshOfflineEnumVariablesMediator :: AfterReadItems : _WidgetController or _WidgetController.Device is Null", LogType.ApplicationLog);
+                _Log.Error("RefreshOfflineEnumVariablesMediator :: AfterReadItems : _WidgetController or _WidgetController.Device is Null", LogType.Application);
                 return;
             }
 
             if (eventArgs == null || eventArgs.Response == null || eventArgs.Response.ResultCollection == null)
             {
-                _Log.Error("RefreshOfflineEnumVariablesMediator :: AfterReadItems : eventArgs or eventArgs.Response or eventArgs.Response.ResultCollection is Null.", LogType.ApplicationLog);
+                _Log.Error("RefreshOfflineEnumVariablesMediator :: AfterReadItems : eventArgs or eventArgs.Response or eventArgs.Response.ResultCollection is Null.", LogType.Application);
                 return;
             }
 
@@ -56,14 +56,14 @@ namespace SOLRELIO.DTM5700FFBL
             if (eventArgs.Response.ResultCollection.Contains("MAO_SRC_VAR") && eventArgs.Response.ResultCollection["MAO_SRC_VAR"].Value != null &&
                 !ushort.TryParse(eventArgs.Response.ResultCollection["MAO_SRC_VAR"].Value.ToString(), out currentSelectedMao))
             {
-                _Log.Error("RefreshOfflineEnumVariablesMediator :: Enter : Failed to TryParse the object ", LogType.ApplicationLog);
+                _Log.Error("RefreshOfflineEnumVariablesMediator :: Enter : Failed to TryParse the object ", LogType.Application);
                 return;
             }
 
             if (eventArgs.Response.ResultCollection.Contains("DO_VAR") && eventArgs.Response.ResultCollection["DO_VAR"].Value != null &&
               !ushort.TryParse(eventArgs.Response.ResultCollection["DO_VAR"].Value.ToString(), out currentSelectedDo))
             {
-                _Log.Error("RefreshOfflineEnumVariablesMediator :: Enter : Failed to TryParse the object ", LogType.ApplicationLog);
+                _Log.Error("RefreshOfflineEnumVariablesMediator :: Enter : Failed to TryParse the object ", LogType.Application);
                 return;
             }
 
@@ -205,7 +205,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // A missing or null value leaves the item with its previous enumeration
                         // and value.
-                        _Log.Error(String.Format("RefreshOfflineEnumVariablesMediator :: AfterReadItems : itemValuResult or itemValuResult.Value is Null , Name = {0}.", rc.Name), LogType.ApplicationLog);
+                        _Log.Error(String.Format("RefreshOfflineEnumVariablesMediator :: AfterReadItems : itemValuResult or itemValuResult.Value is Null , Name = {0}.", rc.Name), LogType.Application);
                     }
                 }
 

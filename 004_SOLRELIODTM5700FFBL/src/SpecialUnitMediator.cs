@@ -39,20 +39,20 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (_WidgetController == null || _WidgetController.Device == null)
             {
-                _Log.Error("AlertSimulationMediator :: AfterSubscribe : _WidgetController is Null", LogType.ApplicationLog);
+                _Log.Error("AlertSimulationMediator :: AfterSubscribe : _WidgetController is Null", LogType.Application);
                 return;
             }
 
             if (eventArgs == null || eventArgs.Response == null || eventArgs.Response.ResultCollection == null)
             {
-                _Log.Error("AlertSimulationMediator :: AfterSubscribe : eventArgs or eventArgs.Response is Null", LogType.ApplicationLog);
+                _Log.Error("AlertSimulationMediator :: AfterSubscribe : eventArgs or eventArgs.Response is Null", LogType.Application);
                 return;
             }
 
             // An error status stops processing before any unit label is changed.
             if (StatusCode.IsError(eventArgs.Response.Status))
             {
-                _Log.Error(String.Format("AlertSimulationMediator :: AfterSubscribe : Read is Failed, Read statuscode value {0} ", eventArgs.Response.Status.Code), LogType.ApplicationLog);
+                _Log.Error(String.Format("AlertSimulationMediator :: AfterSubscribe : Read is Failed, Read statuscode value {0} ", eventArgs.Response.Status.Code), LogType.Application);
                 return;
             };
 
@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (_WidgetController == null || _WidgetController.Device == null)
             {
-                _Log.Error("SpecialUnitMediator :: SetUnitText : Verification value  is NULL", LogType.ApplicationLog);
+                _Log.Error("SpecialUnitMediator :: SetUnitText : Verification value  is NULL", LogType.Application);
                 return;
             }
             foreach (string controlText in controls)
@@ -93,7 +93,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                         else
                         {
-                            _Log.Error(String.Format("SpecialUnitMediator :: SetUnitText : {0} value is Empty", controlText), LogType.ApplicationLog);
+                            _Log.Error(String.Format("SpecialUnitMediator :: SetUnitText : {0} value is Empty", controlText), LogType.Application);
                             pvText.SetUnitDataItem("");
                         }
                     }

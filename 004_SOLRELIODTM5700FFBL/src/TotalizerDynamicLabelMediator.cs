@@ -1,16 +1,12 @@
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
-using SOLRELIO.Controls.Communication;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.FoundationFieldbus.Device;
-using SOLRELIO.FoundationFieldbus.Method;
 using SOLRELIO.Util;
 using System;
 using System.Linq;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceRegistry;
 
 namespace SOLRELIO.DTM5700FFBL
 {

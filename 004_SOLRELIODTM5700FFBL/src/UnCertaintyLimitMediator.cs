@@ -3,7 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DTM5700FFControls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;

@@ -58,6 +58,9 @@ namespace SOLRELIO.Device
 
         bool IsFeatureSetMatch(string includeIf);
 
+        /// <summary>The status code of the last read from the device (0: good).</summary>
+        int DeviceCommunicationStatus { get; }
+
         void AddSubscription(IDeviceDataSubscription subscription);
         void RemoveSubscription(IDeviceDataSubscription subscription);
         IDeviceDataSubscription GetSubscription(string name);

@@ -52,6 +52,7 @@ namespace SOLRELIO.UI
         public DeviceConfiguration FDADeviceConfiguration { get; private set; }
         public UIConfiguration UIConfiguration { get; private set; }
         public FeatureManager FeatureManager { get; private set; }
+        public int DeviceCommunicationStatus { get; private set; }
 
         public event Action<string> ShowOverlay { add { _ShowOverlay += value; } remove { _ShowOverlay -= value; } }
         public event Action<string> ShowMethodOverlay { add { _ShowMethodOverlay += value; } remove { _ShowMethodOverlay -= value; } }
@@ -85,6 +86,7 @@ namespace SOLRELIO.UI
                 ItemValueResultCollection values;
                 DiagnosticInfoCollection diagnostics;
                 StatusCode status = Read(context, items, out values, out diagnostics);
+                DeviceCommunicationStatus = (int)status.Code;
                 if (values != null)
                 {
                     foreach (ItemValueResult value in values.Where(v => v != null && StatusCode.IsGood(v.StatusCode)))

@@ -8,6 +8,7 @@ using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
+using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Localization;
 using SOLRELIO.Util;
 
@@ -41,6 +42,15 @@ namespace SOLRELIO.UI
         void Initialize();
         void Subscribe();
         void Deactivate();
+
+        /// <summary>The user's value for the item; its mediators are told.</summary>
+        void SetValue(string name, object value);
+
+        /// <summary>Reads every item of the widget again.</summary>
+        void RefreshAsync();
+
+        /// <summary>Each control takes the enabled state of the item it shows.</summary>
+        void RefreshControls();
         DataItem GetOrCreateBindableDataItem(string name);
         DataItem GetItem(string name);
         void AddControl(IControl control);
@@ -70,6 +80,7 @@ namespace SOLRELIO.UI
         private readonly Dictionary<string, IControl> _Controls = new Dictionary<string, IControl>();
         private DeviceDataIntervalSubscription _Subscription;
         private readonly Dictionary<string, object> _Objects = new Dictionary<string, object>();
+        private readonly List<WidgetMediatorBase> _Mediators = new List<WidgetMediatorBase>();
 
         public WidgetController(IClientDevice device, ILogger logger)
         {
@@ -83,6 +94,9 @@ namespace SOLRELIO.UI
         public string Name { get; set; }
         public string SessionID { get; private set; }
         public IControl Widget { get; set; }
+
+        /// <summary>The widget's definition; its MediatorDefinitions name the mediators attached.</summary>
+        public WidgetDefinition Definition { get; set; }
         public DataItemCollection BindableItemCollection { get { return _Items; } }
 
         public bool IsDirty
@@ -90,13 +104,27 @@ namespace SOLRELIO.UI
             get { lock (_Items) { return _Items.Any(item => item != null && item.IsHot); } }
         }
 
+        /// <summary>Attaches the mediators the widget's definition names and initializes them.</summary>
         public virtual void Initialize()
         {
+            foreach (MediatorDefinition mediator in Definition == null ? Enumerable.Empty<MediatorDefinition>() : Definition.Children.OfType<MediatorDefinition>())
+            {
+                Type type = Device.FDADeviceConfiguration.TypeLoader.LoadType(mediator.Type);
+                if (type == null)
+                {
+                    _Log.Error(string.Format("WidgetController::Initialize: no mediator class {0}", mediator.Type), LogType.FileOnly);
+                    continue;
+                }
+                _Mediators.Add((WidgetMediatorBase)Activator.CreateInstance(type, mediator.Name, this, _Log));
+            }
+            _Mediators.ForEach(m => m.Initialize());
         }
 
         /// <summary>Starts polling the widget's data items; each value read reaches its item.</summary>
         public virtual void Subscribe()
         {
+            _Mediators.ForEach(m => m.OnWidgetActivate());
+            _Mediators.ForEach(m => m.InitializeSubscription());
             if (_Subscription == null)
             {
                 _Subscription = new DeviceDataIntervalSubscription(Name ?? SessionID, Device, SessionID);
@@ -129,9 +157,58 @@ namespace SOLRELIO.UI
             foreach (ItemValueResult result in eventData.Response.ResultCollection.Where(r => r != null && StatusCode.IsGood(r.StatusCode)))
             {
                 DataItem item = GetItem(result.Name);
-                if (item != null && !item.IsHot)
+                if (item != null && !item.IsHot && !Equals(item.DeviceValue, result.Value))
                 {
                     item.SetDeviceValue(result.Value);
+                    _Mediators.ForEach(m => m.DeviceValueChanged(this, new DataItemEventArgs(item)));
+                }
+            }
+            _Mediators.ForEach(m => m.AfterSubscribe(this, eventData));
+        }
+
+        public void SetValue(string name, object value)
+        {
+            DataItem item = GetOrCreateBindableDataItem(name);
+            if (item == null)
+            {
+                return;
+            }
+            item.Value = value;
+            _Mediators.ForEach(m => m.UserValueChanged(this, new DataItemEventArgs(item)));
+        }
+
+        public void RefreshAsync()
+        {
+            var items = new ItemCollection();
+            lock (_Items)
+            {
+                items.AddItems(_Items.Select(i => i.Name).ToArray());
+            }
+            ReadAsync(new OperationContext { SessionID = SessionID, OperationMode = Device.OperationMode }, items, response =>
+            {
+                foreach (ItemValueResult result in response.ResultCollection == null ? Enumerable.Empty<ItemValueResult>() : response.ResultCollection.Where(r => StatusCode.IsGood(r.StatusCode)))
+                {
+                    DataItem item = GetItem(result.Name);
+                    if (item != null && !item.IsHot)
+                    {
+                        item.SetDeviceValue(result.Value);
+                    }
+                }
+                _Mediators.ForEach(m => m.AfterReadItems(this, new ResultValueItemsEventArgs(response)));
+            });
+        }
+
+        public void RefreshControls()
+        {
+            lock (_Controls)
+            {
+                foreach (IControl control in _Controls.Values.Where(c => !string.IsNullOrEmpty(c.Definition.DataItem)))
+                {
+                    DataItem item = GetItem(control.Definition.DataItem);
+                    if (item != null)
+                    {
+                        control.Enabled = item.Enabled;
+                    }
                 }
             }
         }
@@ -215,6 +292,7 @@ namespace SOLRELIO.UI
             }
             var values = new ItemValueCollection();
             values.AddRange(hot.Select(item => new ItemValue(item.Name, item.UserValue)));
+            _Mediators.ForEach(m => m.BeforeWriteItems(this, new WriteItemsEventArgs(values)));
             return Device.WriteAsync(new OperationContext { Priority = priority, SessionID = SessionID }, values, response =>
             {
                 foreach (DataItem item in hot.Where(i => response.ResultCollection != null && response.ResultCollection.Contains(i.Name) && StatusCode.IsGood(response.ResultCollection[i.Name].StatusCode)))

@@ -13,6 +13,8 @@ namespace SOLRELIO.Util
         FileOnly = 1,
         EventLogOnly = 2,
         ConsoleFile = 4 | FileOnly,
-        ExceptionLog = 8
+        ExceptionLog = 8,
+        /// <summary>The log file and the user interface.</summary>
+        FileAndUI = 16 | FileOnly
     }
 }
