@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FF
                 _Log.Debug("DTM5700FFActiveXControl::Init: StartAuditSequence is failed", LogType.FileOnly);
             }
 
-            _CtrlHost = new SOLRELIOElementHost();
+            _CtrlHost = new DPIElementHost();
             _CtrlHost.Child = _View as System.Windows.FrameworkElement;
             _CtrlHost.Dock = DockStyle.Fill;
             panelContainer.Controls.Add(_CtrlHost);
@@ -275,7 +275,7 @@ namespace SOLRELIO.DTM5700FF
             }
 
             // The level is set on the device after its Initialize has already run.
-            _Device.UserLevel = (int)_UserLevel;
+            _Device.UserLevel = (UserLevel)_UserLevel;
 
             _View = new ParameterizeView(_Device, _Log);
             result = _View.Initialize(_ActiveXInformation.Menu);

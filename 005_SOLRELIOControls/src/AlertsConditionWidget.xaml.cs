@@ -4,7 +4,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
-using SOLRELIO.Internal;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;

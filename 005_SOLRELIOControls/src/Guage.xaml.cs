@@ -1,5 +1,4 @@
 using SOLRELIO.Common;
-using SOLRELIO.DataAdapter;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
 using System;

@@ -4,7 +4,6 @@ namespace SOLRELIO.Controls
 
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Controls.Helpers;
     using System;
     using System.Windows;
     using System.Windows.Controls;
@@ -69,7 +68,7 @@ namespace SOLRELIO.Controls
 
             if (Definition == null)
             {
-                _Log.Error("ImageState:: Initialize : Failed to initialize. Definition is null", LogType.ApplicationLog);
+                _Log.Error("ImageState:: Initialize : Failed to initialize. Definition is null", LogType.Application);
                 return;
             }
 
@@ -77,7 +76,7 @@ namespace SOLRELIO.Controls
 
             if (DataItem == null)
             {
-                _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize for Definition. DataItem is null", Definition), LogType.ApplicationLog);
+                _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize for Definition. DataItem is null", Definition), LogType.Application);
                 return;
             }
 
@@ -88,7 +87,7 @@ namespace SOLRELIO.Controls
 
             if (imageStateDefinition == null || imageStateDefinition.Type == null)
             {
-                _Log.Error("ImageState:: Initialize : Failed to typecast Control Definition as Image State Definition. Image State Definition is null", LogType.ApplicationLog);
+                _Log.Error("ImageState:: Initialize : Failed to typecast Control Definition as Image State Definition. Image State Definition is null", LogType.Application);
                 return;
             }
 
@@ -127,7 +126,7 @@ namespace SOLRELIO.Controls
 
                 if (enumDefinition == null)
                 {
-                    _Log.Error(string.Format("ImageState:: Initialize : Unable to initialize default image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                    _Log.Error(string.Format("ImageState:: Initialize : Unable to initialize default image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.Application);
                     return;
                 }
                 // The name match is ordinal and case-sensitive, and the first matching item is
@@ -137,7 +136,7 @@ namespace SOLRELIO.Controls
                                 select EI).FirstOrDefault();
                 if (EnumItem == null)
                 {
-                    _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize default image state, Unable to get the defaultState from the Enumeration of DataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                    _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize default image state, Unable to get the defaultState from the Enumeration of DataItem {0}", DataItem.Definition.Name), LogType.Application);
                     return;
                 }
 
@@ -145,7 +144,7 @@ namespace SOLRELIO.Controls
 
                 if (EnumItemDef == null || string.IsNullOrEmpty(EnumItemDef.ImageSource))
                 {
-                    _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize default image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                    _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize default image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.Application);
                     return;
                 }
 
@@ -161,7 +160,7 @@ namespace SOLRELIO.Controls
         {
             if (Device == null || Device.Package == null)
             {
-                _Log.Error(string.Format("ImageState::GetImageSource:Failed to load Image Source {0}. Device is Null", fileName), LogType.ApplicationLog);
+                _Log.Error(string.Format("ImageState::GetImageSource:Failed to load Image Source {0}. Device is Null", fileName), LogType.Application);
                 return;
             }
 
@@ -174,7 +173,7 @@ namespace SOLRELIO.Controls
                 {
                     if (imageStream == null)
                     {
-                        _Log.Error(string.Format("ImageState::GetImageSource:Failed to load Image Source. Unable to get stream object for the resource {0}", fileName), LogType.ApplicationLog);
+                        _Log.Error(string.Format("ImageState::GetImageSource:Failed to load Image Source. Unable to get stream object for the resource {0}", fileName), LogType.Application);
                         return;
                     }
                     _Icon.Source = BitmapFrame.Create(imageStream);
@@ -207,7 +206,7 @@ namespace SOLRELIO.Controls
         {
             if (DataItem == null || DataItem.DeviceValue == null || DataItem.Definition == null || DataItem.Definition.Enum == null)
             {
-                _Log.Error("ImageState:: Initialize : Failed to initialize image state, DataItem or DataItem.Definition is null", LogType.ApplicationLog);
+                _Log.Error("ImageState:: Initialize : Failed to initialize image state, DataItem or DataItem.Definition is null", LogType.Application);
                 return;
             }
 
@@ -215,7 +214,7 @@ namespace SOLRELIO.Controls
 
             if (enumDefinition == null)
             {
-                _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.Application);
                 return;
             }
             // The Children are copied to a list before iterating.
@@ -227,7 +226,7 @@ namespace SOLRELIO.Controls
 
                     if (enumItemDefinition == null || string.IsNullOrEmpty(enumItemDefinition.ImageSource))
                     {
-                        _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                        _Log.Error(string.Format("ImageState:: Initialize : Failed to initialize image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.Application);
                         // This return only leaves the lambda for the current item. The remaining
                         // items are still checked.
                         return;
@@ -254,7 +253,7 @@ namespace SOLRELIO.Controls
 
             if (Device == null || Controller == null || Controller.Device == null || Definition == null )
             {
-                Logger.Error("ImageState::OnClick:Image Button Click event failed. Device or Controller is null", SOLRELIO.Util.LogType.ApplicationLog);
+                Logger.Error("ImageState::OnClick:Image Button Click event failed. Device or Controller is null", SOLRELIO.Util.LogType.Application);
                 return;
             }
 
@@ -262,7 +261,7 @@ namespace SOLRELIO.Controls
 
             if (enumDefinition == null)
             {
-                _Log.Error(string.Format("ImageState::OnClick:Unable to initialize default image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("ImageState::OnClick:Unable to initialize default image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name), LogType.Application);
                 return;
             }
             foreach (var EI in enumDefinition.Children)
@@ -272,7 +271,7 @@ namespace SOLRELIO.Controls
                     var enumItemDefinition = EI as EnumItemDefinition;
                     if (enumItemDefinition == null || String.IsNullOrEmpty(enumItemDefinition.NavigationWidget) || string.IsNullOrEmpty(enumItemDefinition.Value))
                     {
-                        _Log.Debug(string.Format("ImageState::OnClick:Failed to initialize default image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.ApplicationLog);
+                        _Log.Debug(string.Format("ImageState::OnClick:Failed to initialize default image state, Typecasting failed from IConfigurationElement to EnumItemDefinition for the dataItem {0}", DataItem.Definition.Name), LogType.Application);
                         continue; 
                     }
                     if (DataItem != null && DataItem.DeviceValue != null)
@@ -306,7 +305,7 @@ namespace SOLRELIO.Controls
         {
             if (Controller == null || Device == null)
             {
-                _Log.Debug(string.Format("ImageState::LaunchPopup:Unable to launch popup {0}, Controller or Device is null", navigationWidget), LogType.ApplicationLog);
+                _Log.Debug(string.Format("ImageState::LaunchPopup:Unable to launch popup {0}, Controller or Device is null", navigationWidget), LogType.Application);
                 return;
             }
             Controller.Deactivate();
@@ -317,7 +316,7 @@ namespace SOLRELIO.Controls
         {
             if (Controller == null || Device == null)
             {
-                _Log.Debug(string.Format("ImageState::LaunchMethod:Unable to launch method widget {0}, Controller or Device is null", navigationWidget), LogType.ApplicationLog);
+                _Log.Debug(string.Format("ImageState::LaunchMethod:Unable to launch method widget {0}, Controller or Device is null", navigationWidget), LogType.Application);
                 return;
             }
             Controller.Deactivate();

@@ -4,10 +4,7 @@ namespace SOLRELIO.Controls
 
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Controls.Helpers;
     using SOLRELIO.Data;
-    using SOLRELIO.Field.Common;
-    using SOLRELIO.Resources;
     using SOLRELIO.Util;
     using System;
     using System.Windows;
@@ -58,13 +55,13 @@ namespace SOLRELIO.Controls
             // Nothing updates unless DataItem is an EnumDataItem with a current selection.
             if (enumDataItem == null || enumDataItem.CurrentEnumDataValue == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to typecast dataItem {0} as EnumDataItem. Enum DataItem is Null", DataItem.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to typecast dataItem {0} as EnumDataItem. Enum DataItem is Null", DataItem.Name), LogType.Application);
                 return;
             }
 
             if (Device == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : DataItem changed failed for {0}. Device is Null", enumDataItem.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : DataItem changed failed for {0}. Device is Null", enumDataItem.Name), LogType.Application);
                 return;
             }
 
@@ -72,7 +69,7 @@ namespace SOLRELIO.Controls
 
             if (pvDefinition == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get varaible definition for dataItem {0}. DataItem Definition is Null", enumDataItem.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get varaible definition for dataItem {0}. DataItem Definition is Null", enumDataItem.Name), LogType.Application);
                 return;
             }
 
@@ -80,13 +77,13 @@ namespace SOLRELIO.Controls
 
             if (pvDefinitionControl == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to typecast Control definition {0} as PVWaveText Definition. PVWaveText Definition is Null", Definition), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to typecast Control definition {0} as PVWaveText Definition. PVWaveText Definition is Null", Definition), LogType.Application);
                 return;
             }
 
             if (Controller == null || Controller.ResourceProvider == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get string for DataItem {0}. Controller is Null", pvDefinition.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get string for DataItem {0}. Controller is Null", pvDefinition.Name), LogType.Application);
                 return;
             }
 
@@ -119,7 +116,7 @@ namespace SOLRELIO.Controls
 
             if (_LabelDataItem == null || _LabelDataItem.Definition == null)
             {
-                _Log.Error(string.Format("PVText :: DataItemHasChanged : DataItem changed failed for {0}. Label DataItem is Null", enumDataItem.Name), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: DataItemHasChanged : DataItem changed failed for {0}. Label DataItem is Null", enumDataItem.Name), LogType.Application);
                 return;
             }
             //Read dataItems From backend
@@ -185,7 +182,7 @@ namespace SOLRELIO.Controls
                                   int unitValueInt = -1;
                                   if (!int.TryParse(unitValue.ToString(), out unitValueInt))
                                   {
-                                      _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get Unit text from FDADeviceConfiguration. Unit value {0} is not able to convert to integer type", unitValue), LogType.ApplicationLog);
+                                      _Log.Error(string.Format("PVText :: DataItemHasChanged : Failed to get Unit text from FDADeviceConfiguration. Unit value {0} is not able to convert to integer type", unitValue), LogType.Application);
                                       return;
                                   }
 
@@ -224,7 +221,7 @@ namespace SOLRELIO.Controls
 
             if (pvDefinition == null)
             {
-                _Log.Error(string.Format("PVText :: Initialize : Failed to typecast Control definition {0} as PVWaveText Definition. PVWaveText Definition is Null", Definition), LogType.ApplicationLog);
+                _Log.Error(string.Format("PVText :: Initialize : Failed to typecast Control definition {0} as PVWaveText Definition. PVWaveText Definition is Null", Definition), LogType.Application);
                 return;
             }
 

@@ -27,7 +27,7 @@ namespace SOLRELIO.Controls
 
             if (Definition == null)
             {
-                _Log.Error(string.Format("SpaceControl:: Initialize : Failed to initialize for Definition {0}. Definition is Null", Definition), LogType.ApplicationLog);
+                _Log.Error(string.Format("SpaceControl:: Initialize : Failed to initialize for Definition {0}. Definition is Null", Definition), LogType.Application);
                 return;
             }
 
@@ -35,7 +35,7 @@ namespace SOLRELIO.Controls
 
             if (spaceDefinition == null)
             {
-                _Log.Error(string.Format("SpaceControl:: Initialize : Failed to typecast Control definition {0} to Space Control definition. Space Control Definition is Null", Definition), LogType.ApplicationLog);
+                _Log.Error(string.Format("SpaceControl:: Initialize : Failed to typecast Control definition {0} to Space Control definition. Space Control Definition is Null", Definition), LogType.Application);
                 return;
             }
 

@@ -57,3 +57,12 @@ namespace Jigfdt.Fdt100
         bool AuditTrailEvent(string systemTag, string logEntry);
     }
 }
+
+namespace Jigfdt.Fdt100
+{
+    /// <summary>The user level the frame opens a DTM user interface with.</summary>
+    public enum FDTUserLevel
+    {
+        Observer
+    }
+}

@@ -57,6 +57,18 @@ namespace SOLRELIO.Common
         /// <summary>For a unit variable: the variable that holds the text of its special unit.</summary>
         [ConfigXMLField("specialUnit")]
         public string SpecialUnit { get; set; }
+
+        /// <summary>Resource key of the text that tells what the variable is.</summary>
+        [ConfigXMLField("description")]
+        public string Description { get; set; }
+
+        /// <summary>The variable that holds its lowest value.</summary>
+        [ConfigXMLField("lowerLimit")]
+        public string LowerLimit { get; set; }
+
+        /// <summary>The variable that holds its highest value.</summary>
+        [ConfigXMLField("upperLimit")]
+        public string UpperLimit { get; set; }
     }
 
     [Serializable]
@@ -85,6 +97,14 @@ namespace SOLRELIO.Common
     {
         [ConfigXMLField("text")]
         public string Text { get; set; }
+
+        /// <summary>The package image shown while the variable holds this value.</summary>
+        [ConfigXMLField("imageSource")]
+        public string ImageSource { get; set; }
+
+        /// <summary>The popup or method widget opened from this value.</summary>
+        [ConfigXMLField("navigationWidget")]
+        public string NavigationWidget { get; set; }
     }
 
     /// <summary>A validator as the device configuration names it: the validator class.</summary>

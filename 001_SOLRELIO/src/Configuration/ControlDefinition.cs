@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace SOLRELIO.Configuration
 {
@@ -14,6 +15,7 @@ namespace SOLRELIO.Configuration
             Height = -1;
             Enabled = true;
             Visible = true;
+            ElementIndex = -1;
         }
 
         /// <summary>The control class the control factory creates for this definition.</summary>
@@ -58,6 +60,20 @@ namespace SOLRELIO.Configuration
         /// <summary>The feature the control is shown for.</summary>
         [ConfigXMLField("includeIf")]
         public string IncludeIf { get; set; }
+
+        /// <summary>A control its layout does not create when it is built.</summary>
+        [ConfigXMLField("lazyLoad")]
+        public bool LazyLoad { get; set; }
+
+        /// <summary>The place among its layout's controls; -1 for after the others.</summary>
+        [ConfigXMLField("elementIndex")]
+        public int ElementIndex { get; set; }
+
+        /// <summary>The simple name of the control class.</summary>
+        public string TypeOf
+        {
+            get { return string.IsNullOrEmpty(Type) ? null : Type.Split(',')[0].Split('.').Last(); }
+        }
     }
 
     /// <summary>

@@ -7,6 +7,9 @@ namespace SOLRELIO.Configuration
     [Serializable]
     public class LayoutDefinition : ControlDefinition
     {
+        /// <summary>Vertical or Horizontal, for a layout that stacks its controls.</summary>
+        [ConfigXMLField("orientation")]
+        public string Orientation { get; set; }
     }
 
     [Serializable]
@@ -17,6 +20,12 @@ namespace SOLRELIO.Configuration
     /// <summary>A widget: a control with its own controller, data items and subscription.</summary>
     [Serializable]
     public class WidgetDefinition : LayoutDefinition
+    {
+    }
+
+    /// <summary>A method wizard's widget: its children map the method's page names onto page classes.</summary>
+    [Serializable]
+    public class MethodWidgetDefinition : WidgetDefinition
     {
     }
 

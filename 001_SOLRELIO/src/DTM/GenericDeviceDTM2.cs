@@ -123,7 +123,8 @@ namespace SOLRELIO.DTM
 
         #region COM Related API
         /// <summary>
-        /// The DTM's named data: SystemTag and DtmState are its live state, other names what
+        /// The DTM's named data: SystemTag and DtmState are its live state, ActiveXViewDefinition
+        /// the view that the frame's function call (extendedData) opens, other names what
         /// SetDTMData stored, or extendedData when nothing is stored.
         /// </summary>
         public string GetDTMData(string parameterName, string extendedData = "")
@@ -135,6 +136,8 @@ namespace SOLRELIO.DTM
                 case "DtmState":
                     bool online = _DtmBase != null && _DtmBase.ConnectionStatus == CommunicationStatus.Online;
                     return ((int)(online ? DTMState.ONLINE : DTMState.UNKNOWN)).ToString();
+                case "ActiveXViewDefinition":
+                    return Serializer<ActiveXViewDefinition>.Serialize(ActiveXViewDefinition.FromFunctionCall(extendedData));
             }
             string value;
             return _DTMData.TryGetValue(parameterName, out value) ? value : extendedData;

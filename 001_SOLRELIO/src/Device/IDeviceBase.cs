@@ -29,6 +29,9 @@ namespace SOLRELIO.Device
 
         /// <summary>Asks the feature that answers this name; false when none does.</summary>
         bool IsFeatureEnabled(string name);
+
+        /// <summary>The variable definition of this name in the device configuration, or null.</summary>
+        VariableDefinition GetVariableDefinition(string name);
     }
 
     /// <summary>
@@ -42,11 +45,11 @@ namespace SOLRELIO.Device
         Client.UIConfiguration UIConfiguration { get; }
         FeatureManager FeatureManager { get; }
 
+        /// <summary>Creates the controls and widgets of the UI configuration.</summary>
+        ControlFactory ControlFactory { get; }
+
         /// <summary>The enumeration of this name in the device configuration, or null.</summary>
         EnumerationDefinition GetEnumeration(string name);
-
-        /// <summary>The variable definition of this name in the device configuration, or null.</summary>
-        VariableDefinition GetVariableDefinition(string name);
 
         /// <summary>The device's variable of this name, created on first use.</summary>
         IVariable GetOrCreateVariable(string name);

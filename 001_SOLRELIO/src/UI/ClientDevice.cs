@@ -52,6 +52,7 @@ namespace SOLRELIO.UI
         public DeviceConfiguration FDADeviceConfiguration { get; private set; }
         public UIConfiguration UIConfiguration { get; private set; }
         public FeatureManager FeatureManager { get; private set; }
+        public ControlFactory ControlFactory { get; private set; }
 
         public event Action<string> ShowOverlay { add { _ShowOverlay += value; } remove { _ShowOverlay -= value; } }
         public event Action<string> ShowMethodOverlay { add { _ShowMethodOverlay += value; } remove { _ShowMethodOverlay -= value; } }
@@ -70,6 +71,7 @@ namespace SOLRELIO.UI
             UIConfiguration.Initialize();
             _ResourceProvider = new ResourceProvider(_Package, _Definition.ResourcesPath, _Log);
             FeatureManager = new FeatureManager(this, FDADeviceConfiguration, _Container.TypeLoader, _Log);
+            ControlFactory = new ControlFactory(this, _Container.TypeLoader, _Log);
             return true;
         }
 

@@ -14,7 +14,7 @@ using SOLRELIO.Util;
 namespace SOLRELIO.UI
 {
     /// <summary>A control of a widget, as the widget's logic reaches it.</summary>
-    public interface IControl
+    public interface IControl : IDisposable
     {
         ControlDefinition Definition { get; set; }
         IWidgetController Controller { get; set; }
