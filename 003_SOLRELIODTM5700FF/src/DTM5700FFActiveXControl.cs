@@ -124,10 +124,7 @@ namespace SOLRELIO.DTM5700FF
                 _Log.Debug("DTM5700FFActiveXControl::Init: StartAuditSequence is failed", LogType.FileOnly);
             }
 
-            _CtrlHost = new DPIElementHost();
-            _CtrlHost.Child = _View as System.Windows.FrameworkElement;
-            _CtrlHost.Dock = DockStyle.Fill;
-            panelContainer.Controls.Add(_CtrlHost);
+            HostView();
 
             // Registration comes last, so the business object only gets controls whose view is
             // already hosted.

@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
@@ -28,6 +30,8 @@ Commands (as arguments, or one per line on standard input):
   expire                       drop the DTM's cached values, so reads go to the device
   download                     write the DTM's data set (its cached values) to the device
   replace                      connect a new transmitter with its default values
+  open about | parameterize    open the DTM's user interface control in a window on that view,
+                               then release and close it
   quit";
 
         static readonly FrameContainer Container = new FrameContainer();
@@ -36,6 +40,7 @@ Commands (as arguments, or one per line on standard input):
         static Transmitter.FFTransmitter _Transmitter;
         static readonly Dictionary<string, string> _Identity = new Dictionary<string, string>();
 
+        [STAThread]
         static int Main(string[] args)
         {
             var commands = new List<string>();
@@ -109,6 +114,7 @@ Commands (as arguments, or one per line on standard input):
                     return true;
                 case "download": return Download();
                 case "replace": return Replace();
+                case "open": return Open(argument);
                 default:
                     Console.WriteLine("unknown command; --help lists them");
                     return false;
@@ -209,6 +215,51 @@ Commands (as arguments, or one per line on standard input):
             _Dtm.SetCommunication(_Transmitter);
             Console.WriteLine("new transmitter connected");
             return true;
+        }
+
+        /// <summary>
+        /// As a frame opens a DTM's user interface: creates the control in a window, calls Init with
+        /// the function call of the application, runs the window until the control has shown its
+        /// view (Init defers that through the message loop), then releases and closes it. An
+        /// exception of the deferred view creation is printed as the view's outcome.
+        /// </summary>
+        static bool Open(string view)
+        {
+            string application = view == "about" ? "fdtAbout" : view == "parameterize" ? "fdtOnlineParameterize" : null;
+            if (application == null)
+            {
+                Console.WriteLine("open about | open parameterize");
+                return false;
+            }
+            string invokeId = Guid.NewGuid().ToString();
+            string functionCall = string.Format("<FDT><FunctionCall applicationId=\"{0}\" /></FDT>", application);
+            bool initialized = false, released = false;
+            using (var window = new Form { Text = "DTM5700FF", Width = 760, Height = 620 })
+            {
+                ThreadExceptionEventHandler viewFailed = (s, e) => Console.WriteLine("view: {0}: {1}", e.Exception.GetType().FullName, e.Exception.Message);
+                Application.ThreadException += viewFailed;
+                var control = new DTM5700FFActiveXControl { Dock = DockStyle.Fill };
+                window.Controls.Add(control);
+                window.Shown += (s, e) =>
+                {
+                    initialized = control.Init(invokeId, functionCall, _Dtm);
+                    Console.WriteLine("init: {0}", initialized);
+                    // The control shows its view from the message loop; the frame gives it a moment.
+                    var wait = new System.Windows.Forms.Timer { Interval = 1000 };
+                    wait.Tick += (t, a) =>
+                    {
+                        wait.Stop();
+                        Console.WriteLine("view shown: {0}", control.Controls[0].Controls.Count > 0);
+                        released = control.PrepareToRelease();
+                        Console.WriteLine("release: {0}", released);
+                        window.Close();
+                    };
+                    wait.Start();
+                };
+                Application.Run(window);
+                Application.ThreadException -= viewFailed;
+            }
+            return initialized && released;
         }
     }
 }

@@ -29,13 +29,13 @@ namespace SOLRELIO.UI
         protected string _DtmName;
         protected OperationMode _OperationMode;
         protected ClientDevice _Device;
-        protected Panel panelContainer;
+        protected ViewPanel panelContainer;
         private IActiveXView _ActiveView;
         private Control _Host;
 
         protected ActivexBase()
         {
-            panelContainer = new Panel { Dock = DockStyle.Fill };
+            panelContainer = new ViewPanel { Dock = DockStyle.Fill };
             Controls.Add(panelContainer);
         }
 
@@ -62,6 +62,18 @@ namespace SOLRELIO.UI
         {
             get { return (DPIElementHost)_Host; }
             set { _Host = value; }
+        }
+
+        /// <summary>
+        /// Hosts the view in panelContainer. A method of its own, so that the code around it runs
+        /// where the WPF host does not load (Mono compiles a method whole).
+        /// </summary>
+        protected void HostView()
+        {
+            _CtrlHost = new DPIElementHost();
+            _CtrlHost.Child = _View as System.Windows.FrameworkElement;
+            _CtrlHost.Dock = DockStyle.Fill;
+            panelContainer.Controls.Add(_CtrlHost);
         }
 
         protected abstract bool InitializeAboutView();
@@ -194,6 +206,29 @@ namespace SOLRELIO.UI
                 ReleaseView();
             }
             base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// The panel that hosts the view. A call it runs later (BeginInvoke) that throws is reported
+    /// through Application.ThreadException, as .NET does; Mono would keep the exception in the
+    /// call's result, which nobody reads.
+    /// </summary>
+    public class ViewPanel : Panel
+    {
+        public new IAsyncResult BeginInvoke(Delegate method)
+        {
+            return base.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    method.DynamicInvoke();
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    Application.OnThreadException(e.InnerException);
+                }
+            }));
         }
     }
 }

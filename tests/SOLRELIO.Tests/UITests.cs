@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Jigfdt.Fdt100;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Controls;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceRegister;
+using SOLRELIO.DTM;
+using SOLRELIO.DTM5700FF;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using Transmitter;
+using Xunit;
+
+namespace SOLRELIO.Tests
+{
+    /// <summary>The user interface's logic: its configuration, the alert widget's controller, the views a function call opens and the control's release.</summary>
+    public class UITests : IDisposable
+    {
+        /// <summary>A frame container that cannot be told of closed applications.</summary>
+        class PlainFrame : IFdtContainer
+        {
+            public bool SaveRequest(string systemTag) { return true; }
+        }
+
+        readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
+        readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
+
+        public UITests()
+        {
+            Assert.True(_Dtm.SetEnvironment("FT-101", new PlainFrame()));
+            _Dtm.SetCommunication(_Transmitter);
+            Assert.True(_Dtm.Connect());
+        }
+
+        public void Dispose()
+        {
+            _Dtm.Dispose();
+        }
+
+        DTM5700FFUIDevice Build()
+        {
+            var container = new SOLRELIOContainer(TestPackage.Log);
+            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
+            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
+            DeviceDefinition definition;
+            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
+            {
+                Assert.True(registry.Load());
+                definition = registry.GetDeviceDefinitions().First();
+            }
+            var device = new DTM5700FFUIDevice(definition, container) { DtmBO = _Dtm, OperationMode = OperationMode.Online };
+            Assert.True(device.Initialize());
+            return device;
+        }
+
+        [Fact]
+        public void MainMenuEntriesNameTheWidgetsOfTheViews()
+        {
+            var ui = new UIConfiguration(new TypeLoader(TestPackage.Package, TestPackage.Log), TestPackage.Log);
+            Assert.True(ui.Load("UIConfiguration.xml"));
+
+            var entries = ui.GetMenuGroupDefinition().Children.OfType<ControlDefinition>().ToList();
+            Assert.Equal(new[] { "OverviewWidget", "ConfigurationWidget", "AlertsWidget", "AboutView" }, entries.Select(e => e.Name));
+            Assert.All(entries, e => Assert.IsAssignableFrom<WidgetDefinition>(ui.GetWidgetDefinition(e.Name)));
+            var alerts = (AlertWidgetDefinition)ui.GetWidgetDefinition("AlertsWidget");
+            Assert.Equal(new[] { "ALERT_FAILED", "ALERT_CHECK", "ALERT_OFFSPEC", "ALERT_MAINTENANCE" },
+                alerts.View.Children.OfType<AlertGroupDefinition>().SelectMany(g => g.Children.OfType<AlertDefinition>()).Select(a => a.Name));
+            Assert.Equal("Static", ((GaugeControlDefinition)((LayoutDefinition)ui.GetWidgetDefinition("OverviewWidget").GetElement("OverviewLayout")).GetElement("MassFlowGauge")).GuageType);
+        }
+
+        [Fact]
+        public void AlertControllerReadsTheAlertBitsOfTheTransmitter()
+        {
+            using (DTM5700FFUIDevice device = Build())
+            {
+                device.WriteAsync(new OperationContext(), new ItemValueCollection { new ItemValue("ALERT_FAILED", true), new ItemValue("ALERT_OFFSPEC", true) }, r => { }).AsyncWaitHandle.WaitOne();
+                device.ExpireCache();
+                var controller = new AlertWidgetController(device, TestPackage.Log) { Name = "AlertsWidget" };
+                string[] names = { "ALERT_FAILED", "ALERT_CHECK", "ALERT_OFFSPEC", "ALERT_MAINTENANCE" };
+                foreach (string name in names)
+                {
+                    Assert.NotNull(controller.GetOrCreateBindableDataItem(name));
+                }
+                controller.Subscribe();
+                for (int i = 0; i < 500 && names.Any(n => controller.GetItem(n).DeviceValue == null); i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal(new[] { "True", "False", "True", "False" }, names.Select(n => controller.GetItem(n).DeviceValue.ToString()));
+            }
+        }
+
+        [Fact]
+        public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
+        {
+            var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));
+            var parameterize = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtOnlineParameterize\" /></FDT>"));
+
+            Assert.Equal("About", about.ApplicationID);
+            Assert.Equal("Parameterize", parameterize.ApplicationID);
+            Assert.Equal(OperationMode.Online, parameterize.Mode);
+            Assert.Equal("MainMenuGroup", parameterize.Menu);
+            Assert.Null(_Dtm.GetDTMData("ActiveXViewDefinition", "no call"));
+        }
+
+        [Fact]
+        public void ReleaseIsRefusedWhenTheFrameTakesNoEvents()
+        {
+            using (var control = new DTM5700FFActiveXControl())
+            {
+                control.CreateControl();
+                Assert.True(control.Init("ui-1", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>", _Dtm));
+
+                Assert.False(control.PrepareToRelease());
+            }
+        }
+    }
+}
