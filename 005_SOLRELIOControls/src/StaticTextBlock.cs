@@ -38,6 +38,20 @@ namespace SOLRELIO.Controls
         public string Text
         {
             get { return _Text; }
+            set { SetLabelText(value); }
+        }
+
+        /// <summary>The text part of the block: the block itself.</summary>
+        public StaticTextBlock txtStaticText
+        {
+            get { return this; }
+        }
+
+        /// <summary>Visible, as the WPF views name it.</summary>
+        public System.Windows.Visibility Visibility
+        {
+            get { return Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed; }
+            set { Visible = value == System.Windows.Visibility.Visible; }
         }
 
         /// <summary>Shows the definition's label text, visible and enabled as the definition says.</summary>
@@ -52,6 +66,11 @@ namespace SOLRELIO.Controls
         {
             _Text = text;
             OnPropertyChanged("Text");
+        }
+
+        public void Dispose()
+        {
+            Controller = null;
         }
 
         private void OnPropertyChanged(string name)

@@ -7,6 +7,9 @@ namespace SOLRELIO.Configuration
     [Serializable]
     public class LayoutDefinition : ControlDefinition
     {
+        /// <summary>Vertical or Horizontal, for a layout that stacks its controls.</summary>
+        [ConfigXMLField("orientation")]
+        public string Orientation { get; set; }
     }
 
     [Serializable]

@@ -53,7 +53,12 @@ namespace SOLRELIO.Util
             string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} [{2}] {3}", DateTime.Now, level, logType, message);
             lock (_Lock)
             {
-                File.AppendAllText(_FilePath, line + Environment.NewLine);
+                // Shared, so that another process with the DTM loaded can append too.
+                using (var stream = new FileStream(_FilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (var writer = new StreamWriter(stream))
+                {
+                    writer.WriteLine(line);
+                }
             }
             if (logType == _EventType)
             {
