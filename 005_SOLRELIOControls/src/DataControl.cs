@@ -157,6 +157,12 @@ namespace SOLRELIO.Controls
             UpdateText();
         }
 
+        /// <summary>Shows this unit text; callable from any thread.</summary>
+        public void SetUnitLabel(string unitText)
+        {
+            Dispatcher.Invoke(new Action(() => UnitText = unitText));
+        }
+
         /// <summary>The unit is the text of the item of this name; an empty name shows no unit.</summary>
         public void SetUnitDataItem(string name)
         {

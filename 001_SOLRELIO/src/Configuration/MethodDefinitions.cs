@@ -10,6 +10,12 @@ namespace SOLRELIO.Configuration
     [Serializable]
     public class MethodWidgetDefinition : WidgetDefinition
     {
+        /// <summary>Every method is shown by the method widget.</summary>
+        public MethodWidgetDefinition()
+        {
+            Type = "SOLRELIO.Controls.MethodWidget";
+        }
+
         [ConfigXMLField("flowPage")]
         public string FlowPage { get; set; }
 

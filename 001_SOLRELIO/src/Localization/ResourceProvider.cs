@@ -5,9 +5,15 @@ using SOLRELIO.Util;
 
 namespace SOLRELIO.Localization
 {
+    /// <summary>The user interface's language changed to this culture.</summary>
+    public delegate void LanguageChangedDelegate(string culture);
+
     public interface IResourceProvider
     {
         string GetString(string key);
+
+        /// <summary>Raised when the language of the strings changes.</summary>
+        event LanguageChangedDelegate LanguageChanged;
     }
 
     /// <summary>
@@ -37,6 +43,9 @@ namespace SOLRELIO.Localization
                 }
             }
         }
+
+        /// <summary>The package holds one language, so this is never raised.</summary>
+        public event LanguageChangedDelegate LanguageChanged { add { } remove { } }
 
         public string GetString(string key)
         {

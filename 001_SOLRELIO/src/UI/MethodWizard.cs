@@ -227,7 +227,15 @@ namespace SOLRELIO.UI
         public void SetActionButtonState(MethodPageButtonState state)
         {
             ButtonState = state;
+            Action<MethodPageButtonState> handler = ButtonStateChanged;
+            if (handler != null)
+            {
+                _Invoke(() => handler(state));
+            }
         }
+
+        /// <summary>Raised on the invoker's thread when a page sets the buttons.</summary>
+        public event Action<MethodPageButtonState> ButtonStateChanged;
 
         public void AddAbortMethod(string pageName, bool isSkipPostMethodHandling)
         {

@@ -65,6 +65,11 @@ namespace SOLRELIO.UI
             }
             Controller = CreateDeviceWidget();
             Controller.Name = Definition.Name;
+            var controller = Controller as WidgetController;
+            if (controller != null)
+            {
+                controller.Definition = Definition as WidgetDefinition;
+            }
             Controller.Widget = this;
             IsEnabled = Definition.Enabled;
             Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;

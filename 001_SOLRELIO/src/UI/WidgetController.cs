@@ -81,6 +81,7 @@ namespace SOLRELIO.UI
         private DeviceDataIntervalSubscription _Subscription;
         private readonly Dictionary<string, object> _Objects = new Dictionary<string, object>();
         private readonly List<WidgetMediatorBase> _Mediators = new List<WidgetMediatorBase>();
+        private bool _MediatorsAttached;
 
         public WidgetController(IClientDevice device, ILogger logger)
         {
@@ -107,6 +108,11 @@ namespace SOLRELIO.UI
         /// <summary>Attaches the mediators the widget's definition names and initializes them.</summary>
         public virtual void Initialize()
         {
+            if (_MediatorsAttached)
+            {
+                return;
+            }
+            _MediatorsAttached = true;
             foreach (MediatorDefinition mediator in Definition == null ? Enumerable.Empty<MediatorDefinition>() : Definition.Children.OfType<MediatorDefinition>())
             {
                 Type type = Device.FDADeviceConfiguration.TypeLoader.LoadType(mediator.Type);
@@ -123,6 +129,7 @@ namespace SOLRELIO.UI
         /// <summary>Starts polling the widget's data items; each value read reaches its item.</summary>
         public virtual void Subscribe()
         {
+            Initialize();
             _Mediators.ForEach(m => m.OnWidgetActivate());
             _Mediators.ForEach(m => m.InitializeSubscription());
             if (_Subscription == null)
