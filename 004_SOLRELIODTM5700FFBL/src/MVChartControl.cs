@@ -4,6 +4,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
+using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
 using System;
@@ -13,6 +14,7 @@ using System.Windows;
 using System.Windows.Forms;
 using ItemValue = SOLRELIO.Data.ItemValue;
 using UserControl = System.Windows.Controls.UserControl;
+using RadioButton = System.Windows.Forms.RadioButton;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -293,7 +295,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (_ChartYAxisLimitSubscription != null)
             {
                 _ChartYAxisLimitSubscription.AddItem(new Item("FRF_STIFFNESS_LIMIT"));
-                _ChartYAxisLimitSubscription.Priority = Priorities.Medium;
+                _ChartYAxisLimitSubscription.Priority = Priorities.Normal;
                 Controller.Device.AddSubscription(_ChartYAxisLimitSubscription);
 
                 uiDispatcher = new UIDispatcher(_ChartYAxisLimitSubscription);
