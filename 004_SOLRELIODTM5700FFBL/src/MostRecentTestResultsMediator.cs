@@ -176,7 +176,7 @@ namespace SOLRELIO.DTM5700FFBL
                         DataItem dataItem = _WidgetController.GetItem(itemValue.Name) as DataItem;
                         if (dataItem != null)
                         {
-                            dataItem.SetDeviceValue(itemValue);
+                            dataItem.SetDeviceValue(itemValue.Value);
                         }
                     }
                 }
