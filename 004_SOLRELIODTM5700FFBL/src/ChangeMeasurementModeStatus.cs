@@ -1,14 +1,11 @@
 using SOLRELIO.Common;
-using SOLRELIO.ConfigurationSet.ReferenceSet;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.ConfigurationSet;
 using SOLRELIO.Core;
 using SOLRELIO.UI;
-using SOLRELIO.Resource;
 using System.Resources;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -71,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowCOntrol("AUTOWarningMessage", true);
                 HideOrShowCOntrol("OOSModeControl", false);
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         private void HideOrShowCOntrol(string name, bool status)
@@ -107,7 +104,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             // The status text control is required: every later message is written there. Without
             // it, only Abort is offered.
             _TextControl = Controller.GetControl("OOSModeControl") as StaticTextBlock;
@@ -115,7 +112,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (_TextControl == null)
             {
                 _Log.Error("ChangeModeStatusOptionFlow :: ReadMeasurementTransducerBlockTagOutService : Control is NULL");
-                Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                 return;
             }
             HideOrShowCOntrol("AUTOWarningMessage", false);

@@ -1,18 +1,11 @@
 using System.Windows;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
-using SOLRELIO.Communication;
 using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
-using SOLRELIO.Device.Data;
-using SOLRELIO.DTM5700FF;
-using SOLRELIO.DTM5700FF.Methods;
-using SOLRELIO.DTM5700FF.Methods.Resources;
-using SOLRELIO.Events;
-using SOLRELIO.FF;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 
@@ -73,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowCOntrol("OOSModeControl", false);
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.NextCancelEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -117,8 +110,8 @@ namespace SOLRELIO.DTM5700FFBL
             // re-enabled and the user can try again.
             if (_TextControl == null)
             {
-                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", LogType.MethodExecution);
-                Wizard.SetActionButtonState(MethodPageButtonState.NextCancelEnabled);
+                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", LogType.Application);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 return;
             }
 
@@ -191,7 +184,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                             // Flows, density and the volume flow unit are read again at immediate
                             // priority so later pages see the values after the change.
-                            Controller.ReadAsync(new OperationContext { Priority = Priorities.Immediate }, items, new DeviceReadCallback((ReadResponse readresponse) =>
+                            Controller.ReadAsync(new OperationContext { Priority = Priorities.High }, items, new DeviceReadCallback((ReadResponse readresponse) =>
                             {
                                 // The read result is not checked; the complete page follows even
                                 // when the read fails.
@@ -249,7 +242,7 @@ namespace SOLRELIO.DTM5700FFBL
                             items.Add(new Item("DENSITY"));
                             items.Add(new Item("StdOrSpclVolumeFlowRateUnitCode"));
 
-                            Controller.ReadAsync(new OperationContext { Priority = Priorities.Immediate }, items, new DeviceReadCallback((ReadResponse readresponse) =>
+                            Controller.ReadAsync(new OperationContext { Priority = Priorities.High }, items, new DeviceReadCallback((ReadResponse readresponse) =>
                             {
                                 if (Wizard == null)
                                     return;

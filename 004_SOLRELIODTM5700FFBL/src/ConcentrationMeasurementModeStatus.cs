@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowCOntrol("AUTOWarningMessage", true);
                 HideOrShowCOntrol("OOSModeControl", false);
             }
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Enable);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
         }
         /// <summary>
         /// Missing controls or controls of another type are ignored without error.
@@ -82,14 +82,14 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             _CallBack = callback;
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disable);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
             _TextControl = Controller.GetControl("OOSModeControl") as StaticTextBlock;
             // Without the label no request is sent and the button is enabled again, so the user
             // can retry.
             if (_TextControl == null)
             {
-                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", Util.LogType.Error);
-                Wizard.SetActionButtonState(UI.MethodPageButtonState.Enable);
+                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", Util.LogType.Application);
+                Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                 return;
             }
             HideOrShowCOntrol("AUTOWarningMessage", false);

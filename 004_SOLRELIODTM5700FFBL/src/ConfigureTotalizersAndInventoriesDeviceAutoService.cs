@@ -7,7 +7,6 @@ using SOLRELIO.Delegates;
 using SOLRELIO.Util;
 using SOLRELIO.Device;
 using SOLRELIO.Common;
-using SOLRELIO.Actions;
 
 namespace SOLRELIO.DTM5700FFBL
 {

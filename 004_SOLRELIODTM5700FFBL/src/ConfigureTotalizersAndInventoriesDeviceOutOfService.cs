@@ -7,7 +7,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
-using SOLRELIO.DTM5700FFControls;
 using SOLRELIO.Core;
 
 namespace SOLRELIO.DTM5700FFBL

@@ -8,11 +8,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
-using SOLRELIO.DTM5700FFControls.Configure;
 using SOLRELIO.Core;
-using SOLRELIO.DTM5700FFControls.DynamicVariables;
-using SOLRELIO.DTM5700FFControls.Process_Configuration;
-using SOLRELIO.DTM5700FFControls.Diagnostic;
 
 namespace SOLRELIO.DTM5700FFBL
 {

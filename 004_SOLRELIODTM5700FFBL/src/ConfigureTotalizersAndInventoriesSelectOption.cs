@@ -1,4 +1,3 @@
-using SOLRELIO.DTM5700FFControls;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using System;
@@ -9,7 +8,6 @@ using SOLRELIO.Delegates;
 using SOLRELIO.Util;
 using SOLRELIO.Device;
 using SOLRELIO.Common;
-using SOLRELIO.Actions;
 
 namespace SOLRELIO.DTM5700FFBL
 {

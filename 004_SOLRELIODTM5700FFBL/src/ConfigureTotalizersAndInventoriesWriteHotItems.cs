@@ -1,5 +1,4 @@
 using SOLRELIO.Controls;
-using SOLRELIO.DTM5700FFControls;
 using SOLRELIO.UI;
 using System;
 

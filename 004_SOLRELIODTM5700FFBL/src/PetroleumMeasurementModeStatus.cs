@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Enabled on every path that reaches here, including the unknown mode, so Next can
             // always lead to a result page.
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Enable);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
         }
         /// <summary>
         /// Does nothing when the control is missing or is not a StaticTextBlock, so an absent name
@@ -90,14 +90,14 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             _CallBack = callback;
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disable);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
             _TextControl = Controller.GetControl("OOSModeControl") as StaticTextBlock;
             // Without the status label the change is not attempted; the button is enabled again so
             // the user can retry.
             if (_TextControl == null)
             {
-                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", Util.LogType.Error);
-                Wizard.SetActionButtonState(UI.MethodPageButtonState.Enable);
+                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", Util.LogType.Application);
+                Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                 return;
             }
             // The warnings are replaced by the progress label before the request, so the user sees

@@ -1,15 +1,14 @@
 using System;
 using SOLRELIO.Data;
 using SOLRELIO.Client;
-using DPI.Util;
-using DPI.Common;
-using DPI.Device;
-using SOLRELIO.DTM5700FFBL.Properties;
-using DPI.UI;
-using DPI.Delegates;
+using SOLRELIO.Util;
+using SOLRELIO.Common;
+using SOLRELIO.Device;
+using SOLRELIO.UI;
+using SOLRELIO.Delegates;
 using SOLRELIO.Controls;
-using DPI.Core;
-using Logger = DPI.Util.ILogger;
+using SOLRELIO.Core;
+using Logger = SOLRELIO.Util.ILogger;
 
 
 namespace SOLRELIO.DTM5700FFBL
@@ -70,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemsToRead.AddItems(item);
             // The read runs at maximum priority, and the page shows its message only after the
             // device answers.
-            this.Controller.Device.ReadAsync(new OperationContext() { Priority = Priorities.Maximum }, itemsToRead,
+            this.Controller.Device.ReadAsync(new OperationContext() { Priority = Priorities.High }, itemsToRead,
             (DeviceReadCallback)((ReadResponse readResponse) =>
             {
                 // This callback can fire after the page has been left, so the controller and
@@ -110,7 +109,7 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControls("PleaseWait", false);
                     HideOrShowControls("WarningPagetxt", true);
                     HideOrShowControls("AlreadyInService", false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
                 else
                 {
@@ -118,7 +117,7 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControls("PleaseWait", false);
                     HideOrShowControls("WarningPagetxt", false);
                     HideOrShowControls("AlreadyInService", true); 
-                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
             }));
         }
@@ -127,7 +126,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// Next either skips the work, when every block is already in the target mode, or starts
         /// the chain of block changes.
         /// </summary>
-        public override void OnNext(DPI.UI.LoadNextCallback callback)
+        public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
         {
             // Any missing object stops the step before the callback is stored, so the wizard does
             // not advance.
@@ -245,7 +244,7 @@ namespace SOLRELIO.DTM5700FFBL
                            // stored OnNext callback moves the wizard to that page. No later block
                            // is attempted.
                            Wizard.AddMethodPage("AbortMessagePage");
-                           Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                           Wizard.SetActionButtonState(MethodPageButtonState.Next);
                            _CallBack();
                            return;
                        }
@@ -306,7 +305,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -354,7 +353,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -410,7 +409,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -473,7 +472,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -541,7 +540,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -614,7 +613,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }
@@ -693,7 +692,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         _CallBack();
                         return;
                     }

@@ -1,10 +1,9 @@
-using DPI.Comm.Utilities;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
@@ -41,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // chosen.
                     if (Controller == null || Controller.Device == null)
                     {
-                        _Log.Error("ReturnAllToServiceMode:OnEnter(): Controller Not Found, Controller is null", LogType.New());
+                        _Log.Error("ReturnAllToServiceMode:OnEnter(): Controller Not Found, Controller is null", new LogType());
                         return;
                     }
 
@@ -60,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     else
                     {
-                        _Log.Error("ReturnAllToServiceMode::GetFLow(): Features not read.", LogType.New());
+                        _Log.Error("ReturnAllToServiceMode::GetFLow(): Features not read.", new LogType());
                         // A failed feature read cancels the method instead of reporting a bad
                         // status.
                         callback("MethodCancelledPage");

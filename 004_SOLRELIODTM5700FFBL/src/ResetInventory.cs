@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
                 else
                 {
                     /// Features not enabled
-                    _Log.Error("ResetInvent_GetGlow:OnNext: Features not enabled.", Util.LogType.ByDefault);
+                    _Log.Error("ResetInvent_GetGlow:OnNext: Features not enabled.", Util.LogType.Application);
                     // A failed feature read goes to the feature status page, unlike the clock
                     // flow, which cancels the method.
                     callback(NavigationPage.BadStatusFeaturePage);
@@ -118,7 +118,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (SOLRELIO.Common.StatusCode.IsError(writeResponse.ResultCollection[DeviceHotItems.TOT_INV_CON.ToString()].StatusCode))
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Process Inventories target value", Util.LogType.ByDefault);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Process Inventories target value", Util.LogType.Application);
                         Wizard.AddMethodPage(NavigationPage.BadStatusAbortPage);
                         callback();
                     }

@@ -5,7 +5,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Client;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Common;
-using SOLRELIO.Automation;
+using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Device;
 using SOLRELIO.Delegates;
@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (this.Wizard == null)
             {
-                _Log.Error("ResetInventory1Individually::Enter:Controller is null", LogType.ErrorLog);
+                _Log.Error("ResetInventory1Individually::Enter:Controller is null", LogType.Application);
                 return;
             }
             this.Wizard.IsWidgetEnabled = true;
@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
             // pages through the wizard.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("ResetInventory1Individually::OnNext:Controller is null", LogType.ErrorLog);
+                _Log.Error("ResetInventory1Individually::OnNext:Controller is null", LogType.Application);
                 return;
             }
             ItemValueCollection itemValues = new ItemValueCollection();
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                    // the result is only logged.
                    if (Wizard == null || Controller == null)
                    {
-                       _Log.Error("ResetInventory1Individually::OnNext:Controller is null", LogType.ErrorLog);
+                       _Log.Error("ResetInventory1Individually::OnNext:Controller is null", LogType.Application);
                        return;
                    }
                    // No response is treated as a failed reset and goes to the abort page.
@@ -74,7 +74,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                        {
-                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Inventory 1 target value", LogType.ErrorLog);
+                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Inventory 1 target value", LogType.Application);
                            Wizard.AddMethodPage("BadStatusAbortPage");
                            callback.Invoke();
                            return;

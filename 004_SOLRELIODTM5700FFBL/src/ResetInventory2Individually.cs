@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using SOLRELIO.CoreDTM;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Device;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Util;
-using ControlLibrary;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
@@ -45,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
 
             // enable next
-            Wizard.SetActionButtonState(MethodPageButtonState.Next_Only);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -86,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // is logged and the write is aborted.
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Inventory 3 target value", LogType.FileAndCommTrace);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Inventory 3 target value", LogType.FileOnly);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -96,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // The confirmation page is added before callback, so it is in place
                             // when the wizard moves on.
                             Wizard.AddMethodPage("ResetInventory_2_ResettedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.Next_Only);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                         }
                     }

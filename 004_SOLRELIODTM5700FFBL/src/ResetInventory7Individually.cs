@@ -1,12 +1,12 @@
 using System;
 using SOLRELIO.Client;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.Device;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.Device;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 namespace SOLRELIO.DTM5700FFBL
 {
     /// <summary>
@@ -24,7 +24,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next is enabled on entry because the page needs no other input before the write.
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NextEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -64,7 +64,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
 
                     Wizard.AddMethodPage("ResetInventory_7_ResettedFlowPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.NextEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     callback();
                     return;
                 }

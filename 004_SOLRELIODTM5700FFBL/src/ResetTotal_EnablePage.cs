@@ -80,7 +80,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Process Totals target value", LogType.Error);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Process Totals target value", LogType.Application);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
                         return;

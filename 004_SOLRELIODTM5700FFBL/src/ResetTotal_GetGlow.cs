@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
                 else
                 {
                     /// Features not enabled.
-                    _Log.Error("ResetTotal_GetGlow:OnNext: Features not enabled.", Util.LogType.ByDefault);
+                    _Log.Error("ResetTotal_GetGlow:OnNext: Features not enabled.", Util.LogType.Application);
                     // A failed feature read leads to the feature status page, and no reset is
                     // written.
                     callback(NavigationPage.BadStatusFeaturePage);

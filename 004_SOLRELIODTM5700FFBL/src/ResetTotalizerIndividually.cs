@@ -9,7 +9,6 @@ using SOLRELIO.Device;
 using SOLRELIO.UI;
 using SOLRELIO.Delegates;
 using SOLRELIO.Common;
-using SOLRELIO.Device.FoundationFieldbus;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -63,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // A failed feature read leaves the lock state unknown, so the user is routed
                     // to BadStatusFeaturePage instead of the stop page.
-                    _Log.Error("StopIndividualTotalizer4GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StopIndividualTotalizer4GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -95,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Enables the page widget and ties the action buttons to the connected state before
             // the user can press Next.
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -145,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // ends on the abort page.
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 4 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 4 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -155,7 +154,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // Only the success branch re-applies the connected-only button state;
                             // the error branches leave the buttons as they are.
                             Wizard.AddMethodPage("StopTotalizer_4_StoppedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -217,7 +216,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("ResetTotalizer4GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("ResetTotalizer4GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -247,7 +246,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -286,7 +285,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 4 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 4 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -294,7 +293,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("ResetTotalizer_4_ResettedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -355,7 +354,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StartIndividualTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StartIndividualTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -386,7 +385,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -429,7 +428,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 5 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 5 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -437,7 +436,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("StartTotalizer_5_StartedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -493,7 +492,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StopIndividualTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StopIndividualTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -522,7 +521,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -558,7 +557,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 5 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 5 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -568,7 +567,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // The stopped page is queued before callback() so that it is the page
                             // loaded next.
                             Wizard.AddMethodPage("StopTotalizer_5_StoppedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -626,7 +625,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("ResetTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("ResetTotalizer5GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -655,7 +654,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -694,7 +693,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // response arrived.
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 5 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 5 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -702,7 +701,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("ResetTotalizer_5_ResettedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -764,7 +763,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StartIndividualTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StartIndividualTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -793,7 +792,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -830,7 +829,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 6 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 6 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -838,7 +837,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("StartTotalizer_6_StartedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -893,7 +892,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StopIndividualTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StopIndividualTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -922,7 +921,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -958,7 +957,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 6 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 6 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -966,7 +965,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("StopTotalizer_6_StoppedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -1023,7 +1022,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("ResetTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("ResetTotalizer6GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -1052,7 +1051,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -1089,7 +1088,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 6 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Reset Totalizer 6 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -1097,7 +1096,7 @@ namespace SOLRELIO.DTM5700FFBL
                         else
                         {
                             Wizard.AddMethodPage("ResetTotalizer_6_ResettedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }
@@ -1160,7 +1159,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StartIndividualTotalizer7GetFlow:OnNext: Features not enabled.", LogType.ConsoleAndDiagnostic);
+                    _Log.Error("StartIndividualTotalizer7GetFlow:OnNext: Features not enabled.", LogType.ConsoleFile);
                     callback("BadStatusFeaturePage");
                 }
             }, featureList);
@@ -1189,7 +1188,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
 
@@ -1226,7 +1225,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 7 target value", LogType.ConsoleAndDiagnostic);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Totalizer 7 target value", LogType.ConsoleFile);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -1236,7 +1235,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // On success the started page is queued and the buttons are returned
                             // to the connected-only state before callback() loads the next page.
                             Wizard.AddMethodPage("StartTotalizer_7_StartedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.EnabledWhenConnected);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                             return;
                         }

@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowCOntrol("OOSModeControl", false);
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.eDone);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -88,14 +88,14 @@ namespace SOLRELIO.DTM5700FFBL
             // The callback is kept because the mode change finishes asynchronously. Each branch
             // must call it exactly once to move the wizard on.
             _CallBack = callback;
-            Wizard.SetActionButtonState(MethodPageButtonState.eCancel);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             // The completion message goes into this control. Without it the page cannot report
             // anything, so it stops here and only allows Done.
             _TextControl = Controller.GetControl("OOSModeControl") as StaticTextBlock;
             if (_TextControl == null)
             {
-                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", LogType.Info);
-                Wizard.SetActionButtonState(MethodPageButtonState.eDone);
+                _Log.Error("ChangeDeviceModeStatus :: ReadMeasurementTransducerBlockTagOutService : Control is NULL", LogType.Application);
+                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 return;
             }
             HideOrShowCOntrol("AUTOWarningMessage", false);

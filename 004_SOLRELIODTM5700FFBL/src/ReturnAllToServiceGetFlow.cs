@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (Controller == null || Controller.Device == null)
                 {
-                    _Log.Error("ReturnAllToServiceMode:OnEnter(): Controller Not Found, Controller is null", LogType.Error);
+                    _Log.Error("ReturnAllToServiceMode:OnEnter(): Controller Not Found, Controller is null", LogType.Application);
                     return;
                 }
                 if (resultCallback)
@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // If the write lock state cannot be read, the method is cancelled rather than
                     // proceeding to the warning page.
-                    _Log.Error("ReturnAllToServiceMode::GetFLow(): Features not read.", LogType.Error);
+                    _Log.Error("ReturnAllToServiceMode::GetFLow(): Features not read.", LogType.Application);
                     callback("MethodCancelledPage");
                     return;
                 }

@@ -87,7 +87,7 @@ namespace SOLRELIO.DTM5700FFBL
             SOLRELIO.Device.IClientDevice device = Controller.Device;
             device.ReadAsync(new OperationContext()
             {
-                Priority = Core.Priorities.CyclePriority
+                Priority = Core.Priorities.Normal
             }, items, delegate(Client.ReadResponse readResponse)
             {
                 /*******verify if the controller & wizard is not null*******************/
@@ -139,7 +139,7 @@ namespace SOLRELIO.DTM5700FFBL
                     this.HideOrShowControls("WarningPagetxt", true);
                     this.HideOrShowControls("AlreadyInService", false);
                     // Previous is enabled in both branches once the mode result is known.
-                    Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
                     ////if all the object are in Auto mode status
                 else
@@ -151,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
                     this.HideOrShowControls("PleaseWait", false);
                     this.HideOrShowControls("WarningPagetxt", false);
                     this.HideOrShowControls("AlreadyInService", true);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
             });
             return;
@@ -298,7 +298,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // On failure the abort page is queued and the chain stops. No later block
                         // is attempted, so blocks after this one keep their current mode.
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -379,7 +379,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -446,7 +446,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -526,7 +526,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -605,7 +605,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                        this._CallBack();
                         return;
                     }
@@ -687,7 +687,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -774,7 +774,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -865,7 +865,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         this.Wizard.AddMethodPage("AbortMessagePage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.Previous);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Back);
                         this._CallBack();
                         return;
                     }
@@ -894,7 +894,7 @@ namespace SOLRELIO.DTM5700FFBL
                         this.Wizard.AddMethodPage("MethodCompletePage");
                         // Ok replaces Cancel as the action, since the sequence has finished and no
                         // switch is still running.
-                        Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         this._CallBack();
                     }
                 }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());

@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    this._Log.Error("StartIndividualInventory1GetFlow:OnNext: Features not enabled.", LogType.ErrorLog);
+                    this._Log.Error("StartIndividualInventory1GetFlow:OnNext: Features not enabled.", LogType.Application);
                     callback.Invoke("BadStatusFeaturePage");
                 }
             }, featurenames);

@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    this._Log.Error("StartIndividualInventory2GetFlow:OnNext: Features not enabled.", LogType.ErrorLog);
+                    this._Log.Error("StartIndividualInventory2GetFlow:OnNext: Features not enabled.", LogType.Application);
                     callback.Invoke("BadStatusFeaturePage");
                 }
             }, featurenames);

@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // A failed read goes to a bad-status page, so the command is not offered
                         // while the lock state is unknown.
-                        _Log.Error("StartIndividualTotalizer4GetFlow:OnNext: Features not enabled.", LogType.FILE);
+                        _Log.Error("StartIndividualTotalizer4GetFlow:OnNext: Features not enabled.", LogType.FileOnly);
                         callback("BadStatusFeaturePage");
                     }
                 },

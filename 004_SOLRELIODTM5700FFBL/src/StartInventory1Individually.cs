@@ -5,7 +5,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Client;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Common;
-using SOLRELIO.Automation;
+using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Device;
 using SOLRELIO.Delegates;
@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
                    // disposed by then, the result is only logged.
                    if (Wizard == null || Controller == null)
                    {
-                       _Log.Error("StartInventory1Individually::OnNext:Controller is null", LogType.ErrorLog);
+                       _Log.Error("StartInventory1Individually::OnNext:Controller is null", LogType.Application);
                        return;
                    }
                    // A missing response is handled as a failed write and routes to the abort page.
@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                        {
-                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 1 target value", LogType.ErrorLog);
+                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 1 target value", LogType.Application);
                            Wizard.AddMethodPage("BadStatusAbortPage");
                            callback.Invoke();
                            return;

@@ -5,7 +5,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Client;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Common;
-using SOLRELIO.Automation;
+using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Device;
 using SOLRELIO.Delegates;
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                        {
-                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 2 target value", LogType.ErrorLog);
+                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 2 target value", LogType.Application);
                            Wizard.AddMethodPage("BadStatusAbortPage");
                            callback.Invoke();
                            return;

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using SOLRELIO.CoreDTM;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Device;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
-using ControlLibrary;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
@@ -43,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
 
             // enable next
-            Wizard.SetActionButtonState(MethodPageButtonState.Next_Only);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -80,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                         
                         if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 3 target value", LogType.FileAndCommTrace);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Start Inventory 3 target value", LogType.FileOnly);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -90,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // The confirmation page is added before callback, so it is in place
                             // when the wizard moves on.
                             Wizard.AddMethodPage("StartInventory_3_StartedFlowPage");
-                            Wizard.SetActionButtonState(MethodPageButtonState.Next_Only);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             callback();
                         }
                     }

@@ -29,7 +29,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Both Next and Cancel are offered on entry because this page writes only when Next is
             // pressed.
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NextCancel);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                         return;
                     }
                     Wizard.AddMethodPage("StartTotal_AllTotalizersStartedFlowPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.NextCancel);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     callback();
                 }
                 else

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.Util.DiagnosticScratchPad;
 using SOLRELIO.Client;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -45,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    this._Log.Error("StopIndividualInventory1GetFlow:OnNext: Features not enabled.", LogType.ErrorLog);
+                    this._Log.Error("StopIndividualInventory1GetFlow:OnNext: Features not enabled.", LogType.Application);
                     callback.Invoke("BadStatusFeaturePage");
                 }
             }, featurenames);

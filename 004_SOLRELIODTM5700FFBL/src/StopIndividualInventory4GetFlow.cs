@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using SOLRELIO.CoreDTM;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Device;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
-using ControlLibrary;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
@@ -57,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("StopIndividualInventory4GetFlow:OnNext: Features not enabled.", LogType.FileAndCommTrace);
+                    _Log.Error("StopIndividualInventory4GetFlow:OnNext: Features not enabled.", LogType.FileOnly);
                     // When the feature read fails, the lock state is unknown, so the feature error
                     // page is used.
                     callback("BadStatusFeaturePage");

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
-using DPI.Device;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Device;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 namespace SOLRELIO.DTM5700FFBL
 {
     /// <summary>

@@ -5,7 +5,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Client;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.Common;
-using SOLRELIO.Automation;
+using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Device;
 using SOLRELIO.Delegates;
@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
             // the wizard.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("StopInventory1Individually::OnNext:Controller is null", LogType.ErrorLog);
+                _Log.Error("StopInventory1Individually::OnNext:Controller is null", LogType.Application);
                 return;
             }
             ItemValueCollection itemValues = new ItemValueCollection();
@@ -71,7 +71,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                        {
-                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Inventoty 1 target value", LogType.ErrorLog);
+                           _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Inventoty 1 target value", LogType.Application);
                            Wizard.AddMethodPage("BadStatusAbortPage");
                            callback.Invoke();
                            return;

@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // Next and Cancel are offered because the stop is written only when Next is pressed.
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NextCancel);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                         return;
                     }
                     Wizard.AddMethodPage("StopTotal_AllTotalizersStoppedFlowPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.NextCancel);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     callback();
                 }
                 else

@@ -34,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NEXT);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (StatusCode.IsError(writeResponse.ResultCollection["TOT_INV_CON"].StatusCode))
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 2 target value", LogType.FILE);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Stop Totalizer 2 target value", LogType.FileOnly);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
                     }
@@ -83,7 +83,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // Each branch adds its page before calling callback(). Only the success
                         // branch sets NEXT again.
                         Wizard.AddMethodPage("StopTotalizer_2_StoppedFlowPage");
-                        Wizard.SetActionButtonState(MethodPageButtonState.NEXT);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         callback();
                     }
                 }

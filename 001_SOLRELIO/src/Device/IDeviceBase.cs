@@ -21,6 +21,9 @@ namespace SOLRELIO.Device
         /// <summary>The device configuration of the package.</summary>
         DeviceConfiguration FDADeviceConfiguration { get; }
 
+        /// <summary>The resource strings of the package.</summary>
+        IResourceProvider ResourceProvider { get; }
+
         /// <summary>
         /// Reads the items and calls back with the response; the returned result's wait handle is
         /// set once the callback has run.
@@ -38,7 +41,6 @@ namespace SOLRELIO.Device
     {
         ILogger Logger { get; }
         IDPIPackage Package { get; }
-        IResourceProvider ResourceProvider { get; }
         Client.UIConfiguration UIConfiguration { get; }
         FeatureManager FeatureManager { get; }
 

@@ -1,0 +1,78 @@
+namespace SOLRELIO.DTM5700FFBL
+{
+    /// <summary>
+    /// Page names of the methods, passed as they are to the wizard (the method widget maps each
+    /// onto its page class).
+    /// </summary>
+    public static class NavigationPage
+    {
+        public const string BadStatusAbortPage = "BadStatusAbortPage";
+        public const string BadStatusFeaturePage = "BadStatusFeaturePage";
+        public const string ResetInvent_AllTotalizersFlowPage = "ResetInvent_AllTotalizersFlowPage";
+        public const string ResetInvent_EnableFlowPage = "ResetInvent_EnableFlowPage";
+        public const string ResetInvent_WriteLockFlowPage = "ResetInvent_WriteLockFlowPage";
+        public const string ResetTotal_EnableFlowPage = "ResetTotal_EnableFlowPage";
+        public const string ResetTotal_WriteLockFlowPage = "ResetTotal_WriteLockFlowPage";
+    }
+
+    /// <summary>Page names of the methods, by their member names (ToString()).</summary>
+    public enum DTM5700FFBLPages
+    {
+        BadStatusAbortPage,
+        BadStatusFeaturePage,
+        ConfigureTotalizerAndInventoryDeviceOutOfServicePage,
+        ConfigureTotalizerAndInventoryPageOutOfService,
+        ConfigureTotalizerAndInventorySelectionPage,
+        ConfigureTotalizersAndInventoriesReturnToAutoModePage,
+        MethodCancelledPage,
+        MethodCompletePage,
+        WriteLockEnabledFlowPage
+    }
+
+    /// <summary>Page names of the start all totalizers method.</summary>
+    public enum StartTotalizerPageName
+    {
+        StartTotal_WriteLockFlowPage,
+        StartTotal_EnableFlowPage,
+        BadStatusFeaturePage
+    }
+
+    /// <summary>Page names of the stop all totalizers method.</summary>
+    public enum StopTotalizerPageName
+    {
+        StopTotal_WriteLockFlowPage,
+        StopTotal_EnableFlowPage,
+        MethodCancelPage
+    }
+
+    /// <summary>Feature names the methods ask the device (ToString()).</summary>
+    public enum FeaturesEnum
+    {
+        IsWriteLockEnabled
+    }
+
+    /// <summary>Feature names the methods ask the device (ToString()).</summary>
+    public enum DeviceFeatures
+    {
+        IsWriteLockEnabled,
+        IsTotalizerInventoryTBAUTO
+    }
+
+    /// <summary>FF items the methods write (ToString()).</summary>
+    public enum DeviceHotItems
+    {
+        TOT_INV_CON
+    }
+
+    /// <summary>
+    /// What a method that changes settings of a block records under "DeviceMode" about the block's
+    /// mode when it started, stored as int.
+    /// </summary>
+    public enum DeviceMode
+    {
+        /// <summary>The block was in Auto: the method takes it out of service and returns it to Auto (the Auto mode value, 0x08).</summary>
+        Service = 0x08,
+        /// <summary>The block was not in Auto: the method leaves its mode as it is (the OOS mode value, 0x80).</summary>
+        Auto = 0x80
+    }
+}
