@@ -259,6 +259,21 @@ namespace SOLRELIO.FoundationFieldbus
 			
 		}
 
+		/// <summary>
+		/// The items read from the record (FF index) that this write command writes to. A write can
+		/// change the record's other members as well (a block's actual mode follows its target mode).
+		/// </summary>
+		public List<string> GetRecordItems(string writeCommandName)
+		{
+			FFCommandDefinition written;
+			if (string.IsNullOrEmpty(writeCommandName) || !_CommandTagCollection.TryGetValue(writeCommandName, out written) || written == null || written.Index == 0)
+			{
+				return new List<string>();
+			}
+			return _ReadParamCmdMap.Where(pair => { FFCommandDefinition read; return _CommandTagCollection.TryGetValue(pair.Value, out read) && read != null && read.Index == written.Index; })
+				.Select(pair => pair.Key.Name).Distinct().ToList();
+		}
+
 		public string GetWriteCommandName(string itemName)
 		{
 			string commandName = string.Empty;

@@ -242,6 +242,8 @@ namespace SOLRELIO.FoundationFieldbus
 							// This flag is set after every write command that was created,
 							// whatever status the command returned.
 							base.IsSameHost = true;
+							// The record's other members may have changed with it: they are read again.
+							ExpireCache(_Configuration.GetRecordItems(commandName));
 							foreach (var processItem in processItems)
 							{
 								ItemResult itemResult = results[processItem.Name];
@@ -333,6 +335,8 @@ namespace SOLRELIO.FoundationFieldbus
 						
 							StatusCode commandRetVal = command.Write(context, processItems, out localResults, out localdiagnosticInfo);
 							base.IsSameHost = true;
+							// The record's other members may have changed with it: they are read again.
+							ExpireCache(_Configuration.GetRecordItems(commandName));
 							foreach (var processItem in processItems)
 							{
 									var processedItemFromList = itemsToWrite[processItem.Name];

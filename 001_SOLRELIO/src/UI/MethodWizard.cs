@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using SOLRELIO.Util;
@@ -83,7 +84,9 @@ namespace SOLRELIO.UI
         private readonly List<string> _Queue = new List<string>();
         private readonly Stack<MethodPage> _History = new Stack<MethodPage>();
         private readonly List<string> _AbortPages = new List<string>();
+        private readonly Dictionary<MethodPage, List<IControl>> _PageControls = new Dictionary<MethodPage, List<IControl>>();
         private readonly object _Lock = new object();
+        private int _FirstPageShown;
 
         public MethodWizard(MethodWidgetDefinition definition, WidgetController controller, ILogger logger, Action<Action> invoke = null)
         {
@@ -115,11 +118,24 @@ namespace SOLRELIO.UI
         /// <summary>Raised when the method has ended (Finish, Cancel, or no page left).</summary>
         public event Action Finished;
 
-        /// <summary>Creates the flow page and shows the page its GetFlow names.</summary>
+        /// <summary>
+        /// Creates the flow page and shows the page its GetFlow names. Only the first answer counts:
+        /// a flow that waits on several reads may call back more than once.
+        /// </summary>
         public void Start()
         {
             MethodPage flow = CreatePage(_Definition.FlowPage, _Definition.FlowPage);
-            flow.GetFlow(name => _Invoke(() => Show(name)));
+            flow.GetFlow(name =>
+            {
+                if (Interlocked.Exchange(ref _FirstPageShown, 1) == 0)
+                {
+                    _Invoke(() => Show(name));
+                }
+                else
+                {
+                    _Log.Error(string.Format("MethodWizard::Start: {0} answered GetFlow again ({1}); ignored", _Definition.FlowPage, name), LogType.FileOnly);
+                }
+            });
         }
 
         /// <summary>The Next button: the page's OnNext, then the pages it queued, else the end.</summary>
@@ -313,7 +329,18 @@ namespace SOLRELIO.UI
         {
             CurrentPage = page;
             ButtonState = MethodPageButtonState.Next;
-            foreach (IControl control in page.PageDefinition == null ? Enumerable.Empty<IControl>() : CreateControls(page.PageDefinition))
+            // A page's controls are made on its first display and keep what the page set on them;
+            // each display registers them again, as pages may share control names.
+            List<IControl> controls;
+            lock (_Lock)
+            {
+                if (!_PageControls.TryGetValue(page, out controls))
+                {
+                    controls = page.PageDefinition == null ? new List<IControl>() : CreateControls(page.PageDefinition).ToList();
+                    _PageControls[page] = controls;
+                }
+            }
+            foreach (IControl control in controls)
             {
                 _Controller.AddControl(control);
             }
