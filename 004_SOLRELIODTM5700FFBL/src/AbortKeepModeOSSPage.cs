@@ -55,8 +55,8 @@ namespace SOLRELIO.DTM5700FFBL
             // Cancel and Abort only.
             Controller.WriteAsync(new OperationContext
             {
-                Priority = Priorities.HighestSending,
-                OperationMode = OperationMode.Runtime
+                Priority = Priorities.High,
+                OperationMode = OperationMode.Online
             }, itemValueCollection, delegate(WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)

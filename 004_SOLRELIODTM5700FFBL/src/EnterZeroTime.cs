@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnterZeroTime :: OnNext : Wizard is null.", LogType.Info);
+                    _Log.Error("EnterZeroTime :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -49,14 +49,14 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem dataItem = Controller.GetItem("ZERO_TIME") as DataItem;
             if (dataItem == null || dataItem.UserValue == null)
             {
-                _Log.Error("EnterZeroTime :: OnNext : DataItem or DataItem.UserValue is Null.", LogType.Info);
+                _Log.Error("EnterZeroTime :: OnNext : DataItem or DataItem.UserValue is Null.", LogType.Application);
                 return;
             }
 
             UInt32 userSelectedTime = 0;
             if (!UInt32.TryParse(dataItem.UserValue.ToString(), out userSelectedTime))
             {
-                _Log.Error(String.Format("EnterZeroTime :: OnNext : Failed to convert the Value {0}", dataItem.UserValue), LogType.Info);
+                _Log.Error(String.Format("EnterZeroTime :: OnNext : Failed to convert the Value {0}", dataItem.UserValue), LogType.Application);
                 return;
             }
 
@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             ItemValueCollection itemcol = new ItemValueCollection();
             itemcol.Add(new ItemValue("ZERO_TIME", userSelectedTime));
-            Controller.WriteAsync(new OperationContext() { Priority = Priorities.High, OperationMode = OperationMode.eAll },
+            Controller.WriteAsync(new OperationContext() { Priority = Priorities.High, OperationMode = OperationMode.Online },
                     itemcol, new SOLRELIO.Delegates.DeviceWriteCallback(delegate(WriteResponse writeResponse)
                     {
                         if (Controller == null || Wizard == null)
@@ -89,13 +89,13 @@ namespace SOLRELIO.DTM5700FFBL
                         // moved on.
                         if (writeResponse == null || writeResponse.ResultCollection == null)
                         {
-                            _Log.Error("EnterZeroTime :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Info);
+                            _Log.Error("EnterZeroTime :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Application);
                             return;
                         }
 
                         if (StatusCode.IsError(writeResponse.Status))
                         {
-                            _Log.Error(String.Format("EnterZeroTime :: OnNext : Write is Failed ,Response code : {0}", writeResponse.Status.Code), LogType.Info);
+                            _Log.Error(String.Format("EnterZeroTime :: OnNext : Write is Failed ,Response code : {0}", writeResponse.Status.Code), LogType.Application);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback.Invoke();
                             return;

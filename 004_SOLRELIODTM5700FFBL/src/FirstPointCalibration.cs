@@ -3,6 +3,8 @@ using System.Windows;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.Common;
+using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows.Threading;
 using SOLRELIO.Device;
@@ -32,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("FirstPointCalibration :: OnNext : Wizard is null.", LogType.Debug);
+                    _Log.Error("FirstPointCalibration :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -44,10 +46,10 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (item == null || item.UserValue == null)
             {
-                _Log.Error("FirstPointCalibration :: OnNext : item or item.UserValue is Null.", LogType.Debug);
+                _Log.Error("FirstPointCalibration :: OnNext : item or item.UserValue is Null.", LogType.Application);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.Abort);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             // Inputs are locked and only Abort is offered, so D1 cannot change while the
             // calibration runs.
             Wizard.IsWidgetEnabled = false;
@@ -61,29 +63,29 @@ namespace SOLRELIO.DTM5700FFBL
             
             Controller.WriteAsync(new OperationContext
             {
-                OperationMode = OperationMode.FrontToBack,
+                OperationMode = OperationMode.Online,
                 Priority = Core.Priorities.Normal
             }, value, new DeviceWriteCallback((writeresponse) =>
             {
                 if (Controller == null || Controller.Device == null || Wizard == null)
                 {
-                    _Log.Error("FirstPointCalibration :: OnNext : Controller or  Controller.Device is Null.", LogType.Debug);
+                    _Log.Error("FirstPointCalibration :: OnNext : Controller or  Controller.Device is Null.", LogType.Application);
                     return;
                 }
 
                 if (writeresponse == null || writeresponse.ResultCollection == null)
                 {
-                    _Log.Error("FirstPointCalibration :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Debug);
+                    _Log.Error("FirstPointCalibration :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
                
                 if (StatusCode.IsError(writeresponse.Status))
                 {
-                    _Log.Error("FirstPointCalibration :: OnNext : Write is Failed , Response code : " + writeresponse.Status.Code, LogType.Debug);
+                    _Log.Error("FirstPointCalibration :: OnNext : Write is Failed , Response code : " + writeresponse.Status.Code, LogType.Application);
                     Wizard.RemoveAllPages();
                     if (Wizard == null)
                     {
-                        _Log.Error("FirstPointCalibration :: OnNext : Wizard is null.", LogType.Debug);
+                        _Log.Error("FirstPointCalibration :: OnNext : Wizard is null.", LogType.Application);
                         return;
                     }
                     Wizard.AddMethodPage("BadStatusAbortPage");
@@ -129,7 +131,7 @@ namespace SOLRELIO.DTM5700FFBL
             object[] args = State as object[];
             if (Controller == null || args == null || args.Length <= 0)
             {
-                _Log.Error("FirstPointCalibration :: FirstCalib10SecondsDelay : Controller or array or array.Length is Null", LogType.Debug);
+                _Log.Error("FirstPointCalibration :: FirstCalib10SecondsDelay : Controller or array or array.Length is Null", LogType.Application);
                 return;
             }
 

@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                 }
                                                                                 if (resultCallback == false)
                                                                                 {
-                                                                                    _Log.Error("FirstPointCalibrationEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Debug);
+                                                                                    _Log.Error("FirstPointCalibrationEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Application);
                                                                                     Wizard.AddMethodPage("NotAbleToSetOOSPage");
                                                                                     callback();
                                                                                     return;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Device;
@@ -57,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                 
                 else
                 {
-                    _Log.Error("FirstPointCalibrationFlow :: GetFlow : Features are not enabled.", LogType.Debug);
+                    _Log.Error("FirstPointCalibrationFlow :: GetFlow : Features are not enabled.", LogType.Application);
                     // A failed feature read aborts instead of guessing the device state.
                     callback("BadStatusAbortPage");
                 }

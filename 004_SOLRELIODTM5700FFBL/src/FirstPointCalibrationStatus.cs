@@ -5,7 +5,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Device;
 using SOLRELIO.FoundationFieldbus;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 using SOLRELIO.Util;
 using System.Linq;
 
@@ -44,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The read completes later in the callback; if it fails or returns nothing, the method
             // only logs and returns, so the action buttons stay disabled.
-            Controller.ReadAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.Serial }, items, readresponse =>
+            Controller.ReadAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, items, readresponse =>
             {
 
                 // The page may have been torn down while the read was in flight, so both
@@ -60,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (readresponse.Status.IsError())
+                if (StatusCode.IsError(readresponse.Status))
                 {
                     _Log.Error(string.Format("FirstPointCalibrationStatus :: Enter : Read is Failed, Response code : {0}", readresponse.Status.Code));
                     return;
@@ -113,7 +112,7 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControl("ProgressLayout", false);
                     HideOrShowControl("CalibrationSuccess", true);
                 }
-                Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
 

@@ -3,7 +3,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 using System;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -60,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
             items.Add(new ItemValue("FLOWING_DENSITY_CAL", 1));
             items.Add(new ItemValue("FD_VALUE", itemFluid.UserValue));
 
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Serial, Priority = Priorities.Medium }, items, writeresponse =>
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, items, writeresponse =>
             {
                 if (Controller == null || Controller.Device == null || Wizard == null)
                 {
@@ -74,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (writeresponse.Status.IsError())
+                if (StatusCode.IsError(writeresponse.Status))
                 {
                     _Log.Error(string.Format("FlowingDensityCalibration :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code));
                     Wizard.RemoveAllPages();

@@ -25,7 +25,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next is disabled while abort stays available, so the user cannot step forward during
             // the mode change.
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.DisabledAbort);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus ChngMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (ChngMode != null)

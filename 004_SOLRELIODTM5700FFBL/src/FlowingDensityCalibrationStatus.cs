@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             items.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
             items.Add(new Item("FD_VALUE"));
 
-            Controller.ReadAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.Serial }, items, readresponse =>
+            Controller.ReadAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, items, readresponse =>
             {
 
                 if (Controller == null || Wizard == null)
@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (readresponse.Status.IsError())
+                if (StatusCode.IsError(readresponse.Status))
                 {
                     _Log.Error(string.Format("FlowingDensityCalibrationStatus :: Enter : Read is Failed, Response code : {0}", readresponse.Status.Code));
                     return;
@@ -104,7 +104,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 // Action buttons are enabled again only on the success or failure paths; an early
                 // return above leaves them disabled.
-                Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Next);
             });
         }
 

@@ -11,7 +11,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Core;
     using SOLRELIO.Device;
     using SOLRELIO.DTM;
-	using SOLRELIO.FoundationFieldbus.DD.Resource;
     using SOLRELIO.Delegates;
     using System.Windows;
     /// <summary>
@@ -74,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // From here the wizard stays locked until the write callback moves on; an early return
             // after this point leaves the buttons disabled.
-            Wizard.SetActionButtonState(MethodPageButtonState.Execute); // disable next and finish buttons
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
             Wizard.IsWidgetEnabled = false; // Disable Help and Abort controls
             ItemValueCollection itemValues = new ItemValueCollection();
             // The calibration flag goes in the same write as the entered reference density, so the

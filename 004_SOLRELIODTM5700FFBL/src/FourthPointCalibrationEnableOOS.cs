@@ -25,7 +25,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next is disabled and abort is kept available while the asynchronous mode write is
             // pending.
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.DisabledAbort);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus ChngMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (ChngMode != null)

@@ -12,7 +12,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.UI;
     using SOLRELIO.Data;
     using SOLRELIO.DTM;
-	using SOLRELIO.FoundationFieldbus.DD.Resource;
     using SOLRELIO.Delegates;
     using System.Windows;
 
@@ -38,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-			Wizard.SetActionButtonState(MethodPageButtonState.Execute); // disable next and finish buttons
+			Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
 
 			ItemCollection items = new ItemCollection();
 			// Status and K4 are read together so that one response gives both the pass or fail

@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             // The write is asynchronous. The buttons are set to wait or cancel until the callback
             // arrives.
-            Wizard.SetActionButtonState(MethodPageButtonState.eWaitCancel);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             ChangeBlockModeStatus changeToOSS = new ChangeBlockModeStatus(Controller, this._Logger);
             if (changeToOSS != null)
             {
@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (resultCallback == false)
                     {
-                        _Log.Error("PerformAutoZeroEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Info);
+                        _Log.Error("PerformAutoZeroEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback.Invoke();
                         return;

@@ -70,7 +70,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("PerformAutoZeroFlow :: GetFlow : Features are not enabled.", LogType.Info);
+                    _Log.Error("PerformAutoZeroFlow :: GetFlow : Features are not enabled.", LogType.Application);
                     callback.Invoke("CancelPage");
                     return;
                 }

@@ -6,6 +6,7 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Data;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
+    using SOLRELIO.Core;
 
     /// <summary>
     /// Writes ZERO_RESTORE_PREVIOUS = 1 to make the device restore its previous zero.
@@ -56,8 +57,8 @@ namespace SOLRELIO.DTM5700FFBL
 
             Controller.WriteAsync(new OperationContext
             {
-                OperationMode = OperationMode.Runtime,
-                Priority = Priorities.HighestSending
+                OperationMode = OperationMode.Online,
+                Priority = Priorities.High
             }, itemValueCollection, delegate(WriteResponse writeresponse)
             {
                 // If controller is null, do nothing

@@ -1,8 +1,8 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System.Collections.Generic;
 using System.Windows;
 
@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // A failed feature read is treated as a bad device status rather than
                         // retried.
-                        _Log.Error("PerformZeroVerificationFlow :: GetFlow : Features are not enabled.", LogType.New());
+                        _Log.Error("PerformZeroVerificationFlow :: GetFlow : Features are not enabled.", new LogType());
                         callback("BadStatusAbortPage");
                         return;
                     }

@@ -3,6 +3,7 @@ namespace SOLRELIO.DTM5700FFBL
     using System.Collections.Generic;
     using SOLRELIO.Util;
     using SOLRELIO.UI;
+    using SOLRELIO.Controls;
 
     /// <summary>
     /// Decides the first page of the previous-zero flow from the device features it reads.

@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                 else
                 {
                     // In this flow, a failed feature read leads to the cancel page.
-                    _Log.Error("RestoreFactoryConfigVerifyPage :: GetFlow : Features are not enabled.", LogType.Error);
+                    _Log.Error("RestoreFactoryConfigVerifyPage :: GetFlow : Features are not enabled.", LogType.Application);
                     callback("CancelPage");
                     return;
                 }
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             ///Changes the device mode to OOS
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var changeblockmode = new ChangeBlockModeStatus(Controller, _Logger);
 
             if (changeblockmode != null)
@@ -107,7 +107,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     if (!resultCallback)
                     {
-                        _Log.Error("RestoreFactoryConfigEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Error);
+                        _Log.Error("RestoreFactoryConfigEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback();
                         return;
@@ -161,14 +161,14 @@ namespace SOLRELIO.DTM5700FFBL
             var outputItem = Controller.GetItem("btn_Yes") as DataItem;
             if (outputItem == null || outputItem.UserValue == null)
             {
-                _Log.Error("RestoreFactoryConfig :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.Error);
+                _Log.Error("RestoreFactoryConfig :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.Application);
                 return;
             }
           
             bool isYes = false;
             if(!bool.TryParse(outputItem.UserValue.ToString(), out isYes))
             {
-                _Log.Error(string.Format("RestoreFactoryConfig :: OnNext : Failed to TryParse the object {0}.", outputItem.UserValue), LogType.Error);
+                _Log.Error(string.Format("RestoreFactoryConfig :: OnNext : Failed to TryParse the object {0}.", outputItem.UserValue), LogType.Application);
                 return;
             }        
 
@@ -188,8 +188,8 @@ namespace SOLRELIO.DTM5700FFBL
             };
             Controller.WriteAsync(new OperationContext
             {
-                Priority = Priorities.Exclusive,
-                OperationMode = OperationMode.Synchronous,
+                Priority = Priorities.High,
+                OperationMode = OperationMode.Online,
             }, PushValue, delegate (WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)
@@ -200,13 +200,13 @@ namespace SOLRELIO.DTM5700FFBL
                 // does not advance.
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("RestoreFactoryConfig :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Error);
+                    _Log.Error("RestoreFactoryConfig :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
                 if (StatusCode.IsError(writeResponse.Status))
                 {
-                    _Log.Error(string.Format("RestoreFactoryConfig :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.Error);
+                    _Log.Error(string.Format("RestoreFactoryConfig :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.Application);
                     Wizard.AddMethodPage("BadStatusAbortPage");
                     callback();
                     return;

@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // Unlike the configuration flow, a failed feature read here goes to the
                     // bad-status abort page rather than the cancel page.
-                    _Log.Error("FactoryZeroFlow :: GetFlow : Features are not enabled.", LogType.Error);
+                    _Log.Error("FactoryZeroFlow :: GetFlow : Features are not enabled.", LogType.Application);
                     callback("BadStatusAbortPage");
                     return;
                 }
@@ -93,7 +93,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             ///Changes the device mode to OOS
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var changeblockmode = new ChangeBlockModeStatus(Controller, _Logger);
 
             if (changeblockmode != null)
@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     if (!resultCallback)
                     {
-                        _Log.Error("RestoreFactoryEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("RestoreFactoryEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback();
                         return;
@@ -159,7 +159,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next waits until the exclusive, synchronous write of ZERO_RESTORE_FACTORY reports
             // back.
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var PushValue = new ItemValueCollection
             {
                 new ItemValue("ZERO_RESTORE_FACTORY", 1),
@@ -168,8 +168,8 @@ namespace SOLRELIO.DTM5700FFBL
             //Performs a Write Asyc invoke to trigger the Factory Zero request
             Controller.WriteAsync(new OperationContext
             {
-                Priority = Priorities.Exclusive,
-                OperationMode = OperationMode.Synchronous,
+                Priority = Priorities.High,
+                OperationMode = OperationMode.Online,
             }, PushValue, delegate (WriteResponse writeresponse)
             {
                 if (Controller == null || Controller.Device == null || Wizard == null)
@@ -181,13 +181,13 @@ namespace SOLRELIO.DTM5700FFBL
                 // stays waiting on this page.
                 if (writeresponse == null || writeresponse.ResultCollection == null)
                 {
-                    _Log.Error("RestoreFactoryZero :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Error);
+                    _Log.Error("RestoreFactoryZero :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
                 if (StatusCode.IsError(writeresponse.Status))
                 {
-                    _Log.Error(string.Format("RestoreFactoryZero :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.Error);
+                    _Log.Error(string.Format("RestoreFactoryZero :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.Application);
                     Wizard.AddMethodPage("BadStatusAbortPage");
                     callback();
                     return;

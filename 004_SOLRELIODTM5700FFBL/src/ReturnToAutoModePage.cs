@@ -56,8 +56,8 @@ namespace SOLRELIO.DTM5700FFBL
 
             Controller.WriteAsync(new OperationContext
             {
-                Priority = Priorities.HighestSending,
-                OperationMode = OperationMode.Runtime
+                Priority = Priorities.High,
+                OperationMode = OperationMode.Online
             }, itemValueCollection, delegate(WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)

@@ -169,7 +169,7 @@ namespace SOLRELIO.DTM5700FFBL
 				_Log.Error("SecondPointCalibration :: OnNext : item or  item.UserValue is Null.", LogType.FileOnly);
 				return;
 			}
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
 			//Currently Drop Down showing for the Launch methods so need to remove the silent read.//
 			this.Wizard.IsWidgetEnabled = false;
@@ -179,7 +179,7 @@ namespace SOLRELIO.DTM5700FFBL
 			LocalValues.Add(new ItemValue("HIGH_DENSITY_CAL", (byte)1));
 			LocalValues.Add(new ItemValue("D2", item.UserValue));
 
-			this.Controller.WriteAsync( new OperationContext() { OperationMode = OperationMode.Blocking, Priority = Priorities.Normal}, LocalValues,
+			this.Controller.WriteAsync( new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal}, LocalValues,
 				delegate(WriteResponse writeresponse)
 				{
 					if (this.Controller == null || this.Controller.Device == null)
@@ -284,11 +284,11 @@ namespace SOLRELIO.DTM5700FFBL
 			{
 				return;
 			}
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 			ItemCollection ItemsToRead = new ItemCollection();
 			ItemsToRead.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
 			ItemsToRead.Add(new Item("K2"));
-			this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Blocking }, ItemsToRead,
+			this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, ItemsToRead,
 				delegate(ReadResponse readresponse)
 				{
 					if (this.Controller == null || this.Wizard == null)
@@ -356,7 +356,7 @@ namespace SOLRELIO.DTM5700FFBL
 					}
 
 					//set the OK button. 
-					this.Wizard.SetActionButtonState(MethodPageButtonState.Accept);
+					this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
 				});
 		}
 

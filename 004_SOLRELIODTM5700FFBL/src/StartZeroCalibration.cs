@@ -30,13 +30,13 @@ namespace SOLRELIO.DTM5700FFBL
             if (Controller == null)
                 return;
 
-            Wizard.SetActionButtonState(MethodPageButtonState.eCancel);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             HideOrShowControl("ZeroCalibText", false);
             HideOrShowControl("ZeroCalibStarted", true);
 
             ItemValueCollection itemcol = new ItemValueCollection();
             itemcol.Add(new ItemValue("ZERO_CAL", 1));
-            Controller.WriteAsync(new OperationContext() { Priority = Priorities.High, OperationMode = OperationMode.eAll },
+            Controller.WriteAsync(new OperationContext() { Priority = Priorities.High, OperationMode = OperationMode.Online },
                 itemcol, new SOLRELIO.Delegates.DeviceWriteCallback(delegate(WriteResponse writeResponse)
                 {
                     if (Controller == null || Wizard == null)
@@ -45,13 +45,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // called.
                     if (writeResponse == null || writeResponse.ResultCollection == null)
                     {
-                        _Log.Error("StartZeroCalibration :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Info);
+                        _Log.Error("StartZeroCalibration :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error(String.Format("StartZeroCalibration :: OnNext : Write is Failed , Response code : {0}", writeResponse.Status.Code), LogType.Info);
+                        _Log.Error(String.Format("StartZeroCalibration :: OnNext : Write is Failed , Response code : {0}", writeResponse.Status.Code), LogType.Application);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

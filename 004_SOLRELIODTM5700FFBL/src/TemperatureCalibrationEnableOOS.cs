@@ -26,7 +26,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // Busy state blocks further input while the mode change runs.
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ChangeBlockModeStatus changeOOSStatus = new ChangeBlockModeStatus(Controller, _Logger);
 

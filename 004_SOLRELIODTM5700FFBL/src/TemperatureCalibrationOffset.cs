@@ -3,6 +3,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.Core;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -48,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
             // page.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.User, (writeResponse) =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, (writeResponse) =>
                 {
                     if (Controller == null || Controller.Device == null || Wizard == null)
                     {

@@ -1,6 +1,6 @@
 using SOLRELIO.Util;
+using SOLRELIO.Core;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows;
@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
             // A bad-status page may still be queued from an earlier failed attempt on this page,
             // so it is removed before the normal path goes on.
             Wizard.RemovePage("SlopeBadStatusPage");
-            Wizard.SetActionButtonState(MethodPageButtonState.CloseEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
 
             // "blockmodeVal" is set by the flow page only when the block was in auto at the start;
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
             // directly in the else branch.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.UserMethods, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+                Controller.WriteHotItemsAsync(Priorities.Normal, delegate(SOLRELIO.Client.WriteResponse writeResponse)
                 {
 
                     // The page may have been closed while the write ran, so the callback stops

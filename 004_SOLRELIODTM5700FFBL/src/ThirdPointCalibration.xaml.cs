@@ -1,7 +1,7 @@
 using System;
 using SOLRELIO.Util;
+using SOLRELIO.Core;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows;
@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                 _Log.Error("ThirdPointCalibration :: OnNext : item or  item.UserValue is Null.", LogType.FileOnly);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.CloseEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             Wizard.IsWidgetEnabled = false;
 
 
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
             dataList.Add(new ItemValue("D3_DENSITY_CAL", 1));
             dataList.Add(new ItemValue("D3", item.UserValue));
 
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.UserMethods }, dataList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, dataList,
           delegate(SOLRELIO.Client.WriteResponse writeresponse)
           {
               if (Controller == null || Controller.Device == null || Wizard == null)

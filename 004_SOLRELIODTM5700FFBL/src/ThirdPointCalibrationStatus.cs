@@ -1,6 +1,6 @@
 using SOLRELIO.Util;
+using SOLRELIO.Core;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows;
@@ -34,12 +34,12 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.CloseEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             ItemCollection readItems = new ItemCollection();
             readItems.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
             readItems.Add(new Item("K3"));
 
-            Controller.ReadAsync(new OperationContext() { Priority = Priorities.UserMethods, OperationMode = OperationMode.Offline }, readItems,
+            Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, readItems,
                delegate(SOLRELIO.Client.ReadResponse readresponse)
                {
                    if (Controller == null || Wizard == null)
@@ -116,7 +116,7 @@ namespace SOLRELIO.DTM5700FFBL
                    }
                    // Next is enabled only after a read that returned values; any early return
                    // leaves it disabled.
-                   Wizard.SetActionButtonState(MethodPageButtonState.NextEnabled);
+                   Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
                });
 

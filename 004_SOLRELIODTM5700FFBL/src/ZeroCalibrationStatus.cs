@@ -210,7 +210,7 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.ReadAsync(new OperationContext()
             {
                 SessionID = Controller.SessionID,
-                OperationMode = OperationMode.Runtime
+                OperationMode = OperationMode.Online
             }, itemcollection, delegate(ReadResponse readResponse)
             {
                 // If controller is null, do nothing
@@ -291,7 +291,7 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.ReadAsync(new OperationContext()
             {
                 SessionID = Controller.SessionID,
-                OperationMode = OperationMode.Runtime
+                OperationMode = OperationMode.Online
             }, item, delegate(ReadResponse resultResponse)
             {
                 // If controller is null, do nothing

@@ -1,8 +1,9 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using SOLRELIO.Core;
 using System;
 using System.Linq;
 using System.Text;
@@ -52,13 +53,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // on this page.
                     if (writeResponse == null || writeResponse.ResultCollection == null)
                     {
-                        _Log.Error("ZeroVerificationInProgress :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.New());
+                        _Log.Error("ZeroVerificationInProgress :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", new LogType());
                         return;
                     }
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error(string.Format("ZeroVerificationInProgress :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.New());
+                        _Log.Error(string.Format("ZeroVerificationInProgress :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), new LogType());
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
                         return;
@@ -76,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                         if (controlZeroPercentMsg == null)
                         {
-                            _Log.Error("ZeroVerificationInProgress :: OnNext : Failed to get the ZeroVerificationZeroPercentMsg control", LogType.New());
+                            _Log.Error("ZeroVerificationInProgress :: OnNext : Failed to get the ZeroVerificationZeroPercentMsg control", new LogType());
                             return;
                         }
 
@@ -87,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                         { zeroBlock.Visible = true; }
                         else
                         {
-                            _Log.Error("ZeroVerificationInProgress :: OnNext : Failed to typeCast zeroBlock control as StaticTextBlock", LogType.New());
+                            _Log.Error("ZeroVerificationInProgress :: OnNext : Failed to typeCast zeroBlock control as StaticTextBlock", new LogType());
                             return;
                         }
 
@@ -133,14 +134,14 @@ namespace SOLRELIO.DTM5700FFBL
 
                             if (readresponse == null || readresponse.ResultCollection == null)
                             {
-                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : readresponse or  readresponse.ResultCollection is Null.", LogType.New());
+                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : readresponse or  readresponse.ResultCollection is Null.", new LogType());
                                 return;
                             }
 
                             // A failed read stops polling and never advances the wizard.
                             if (StatusCode.IsError(readresponse.Status))
                             {
-                                _Log.Error(string.Format("ZeroVerificationInProgress :: FourSecondsDelay : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.New());
+                                _Log.Error(string.Format("ZeroVerificationInProgress :: FourSecondsDelay : Read is Failed, Response code : {0}", readresponse.Status.Code), new LogType());
                                 return;
                             }
 
@@ -150,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // returns is accepted; an unparsable value stops polling.
                             if (!float.TryParse(((readresponse.ResultCollection["VERIFY_PERCENT"]).Value).ToString(), out zeroPercentValue))
                             {
-                                _Log.Error(string.Format("ZeroVerificationInProgress :: FourSecondsDelay : Failed to Convert the Value {0}", (readresponse.ResultCollection["VERIFY_PERCENT"]).Value), LogType.New());
+                                _Log.Error(string.Format("ZeroVerificationInProgress :: FourSecondsDelay : Failed to Convert the Value {0}", (readresponse.ResultCollection["VERIFY_PERCENT"]).Value), new LogType());
                                 return;
                             }
 
@@ -159,7 +160,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                             if (Controller == null || stateArray == null || stateArray.Length <= 0)
                             {
-                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : array or array.Length is Null", LogType.New());
+                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : array or array.Length is Null", new LogType());
                                 return;
                             }
 
@@ -167,7 +168,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                             if (zeroBlockControl == null)
                             {
-                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : Failed to get StaticTextBlock control from array", LogType.New());
+                                _Log.Error("ZeroVerificationInProgress :: FourSecondsDelay : Failed to get StaticTextBlock control from array", new LogType());
                                 return;
                             }
 

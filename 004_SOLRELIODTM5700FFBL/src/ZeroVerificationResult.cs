@@ -1,9 +1,9 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.DTM5700FFControls;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using SOLRELIO.Core;
 using System.Linq;
 using System.Text;
 
@@ -44,13 +44,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                            if (readresponse == null || readresponse.ResultCollection == null)
                            {
-                               _Log.Error("ZeroVerificationResult :: Enter : readresponse or  readresponse.ResultCollection is Null.", LogType.New());
+                               _Log.Error("ZeroVerificationResult :: Enter : readresponse or  readresponse.ResultCollection is Null.", new LogType());
                                return;
                            }
 
                            if (StatusCode.IsError(readresponse.Status))
                            {
-                               _Log.Error(string.Format("ZeroVerificationResult :: Enter : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.New());
+                               _Log.Error(string.Format("ZeroVerificationResult :: Enter : Read is Failed, Response code : {0}", readresponse.Status.Code), new LogType());
                                return;
                            }
 
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                            if (itemValueResult == null || itemValueResult.Value == null)
                            {
-                               _Log.Error("ZeroVerificationResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.New());
+                               _Log.Error("ZeroVerificationResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", new LogType());
                                return;
                            }
 
@@ -69,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                            string getLableText = Controller.ResourceProvider.GetString(lable);// Get Enum label Text
                            if (string.IsNullOrEmpty(getLableText))
                            {
-                               _Log.Error("ZeroVerificationResult :: Enter : string is Null.", LogType.New());
+                               _Log.Error("ZeroVerificationResult :: Enter : string is Null.", new LogType());
                                return;
                            }
 
@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                            if (controlZeroVerificationStatus == null)
                            {
-                               _Log.Error("ZeroVerificationResult :: Enter : Failed to get the control", LogType.New());
+                               _Log.Error("ZeroVerificationResult :: Enter : Failed to get the control", new LogType());
                                return;
                            }
 

@@ -1,0 +1,14 @@
+namespace SOLRELIO.DTM5700FFBL
+{
+    /// <summary>Page names of the temperature calibration method (issue 8).</summary>
+    public enum TemperatureCalibrationPageName
+    {
+        WriteLockEnabledFlowPage,
+        EnableOOSPage,
+        CancelPage,
+        NotAbleToSetOOSPage,
+        TemperatureOffsetPage,
+        OffsetBadStatusPage,
+        TemperatureSlopePage
+    }
+}
