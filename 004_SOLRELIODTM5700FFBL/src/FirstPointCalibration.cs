@@ -98,11 +98,10 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControl("ProgressLayout", true);
                     // The wait is moved off the calling thread so the progress layout can show
                     // while the device calibrates.
-                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
-                                                                        {
+                    {
 
                                                                             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(FirstCalib10SecondsDelay), new object[] { callback });
-                                                                        }));
+                                                                        }
                 }
                 
             }
@@ -114,7 +113,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout layout = control as StackLayout;
+                IControl layout = control as IControl;
                 if (layout != null)
                 {
                     layout.Visible = status;

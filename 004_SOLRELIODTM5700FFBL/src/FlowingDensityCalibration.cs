@@ -91,10 +91,9 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowControl("ProgressLayout", true);
                 // The wait is moved to the thread pool so the UI is not blocked for the sleep; the
                 // callback is passed in the state array.
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke((System.Action)(() =>
                 {
                     System.Threading.ThreadPool.QueueUserWorkItem(FlowDenCalib10SecondsDelay, new object[] { callback });
-                }));
+                }
             });
         }
 
@@ -103,7 +102,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                StackLayout ctrl1 = ctrl as StackLayout;
+                IControl ctrl1 = ctrl as IControl;
                 if (ctrl1 != null)
                 {
                     ctrl1.Visible = status;

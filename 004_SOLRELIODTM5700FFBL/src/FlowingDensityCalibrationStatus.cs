@@ -194,7 +194,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                StackLayout cntrl1 = ctrl as StackLayout;
+                IControl cntrl1 = ctrl as IControl;
                 if (cntrl1 != null)
                 {
                     cntrl1.Visible = status;

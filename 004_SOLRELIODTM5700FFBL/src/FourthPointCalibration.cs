@@ -114,13 +114,10 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // The wait is handed to a thread pool worker so the 10 second sleep does not block
                 // the thread that delivered the write response.
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(
-                    System.Windows.Threading.DispatcherPriority.Normal,
-                    new Action(() =>
-                    {
+                {
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(FourthCalib10SecondsDelay),
                                                                        new object[] { callback });
-                    }));
+                    }
 			
             });
         }
@@ -135,7 +132,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = this.Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
 
                 if (stackLayout != null)
                 {

@@ -213,7 +213,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = this.Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
 
                 if (stackLayout != null)
                 {

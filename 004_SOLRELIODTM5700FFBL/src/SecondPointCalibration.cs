@@ -216,12 +216,11 @@ namespace SOLRELIO.DTM5700FFBL
 						HideOrShowControl("ProgressLayout", true);
 
 						//Delay of 10 sec in reading.. (as per DD all the 4 values will be available in 10 sec). we can remove the dely if all the data is available.
-						Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
 						{
 							// The ten-second sleep runs on a pool thread so the UI thread stays
 							// responsive while the progress panel is shown.
 							ThreadPool.QueueUserWorkItem(new WaitCallback(SecondCalib10SecondsDelay), new object[] { callback });
-						}));
+						}
 					}
 				});
 		} 
@@ -236,7 +235,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				StackLayout ctrl = control as StackLayout;
+				IControl ctrl = control as IControl;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;
@@ -443,7 +442,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				StackLayout ctrl = control as StackLayout;
+				IControl ctrl = control as IControl;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;

@@ -107,11 +107,10 @@ namespace SOLRELIO.DTM5700FFBL
               HideOrShowControl("D3Layout", false);
               HideOrShowControl("ProgressLayout", true);
               // The pause runs on a pool thread, so the wizard stays responsive during the wait.
-              Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
               {
                   ThreadPool.QueueUserWorkItem(new WaitCallback(ThirdCalib10SecondsDelay), new object[] { callback });
 
-              }));
+              }
 
           });
         }
@@ -121,7 +120,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

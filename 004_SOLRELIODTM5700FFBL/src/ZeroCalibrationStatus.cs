@@ -96,10 +96,9 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // The result read is queued to the thread pool, so the slow device read does
                     // not block the dispatcher thread that runs this callback.
-                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                     {
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.AutoZero5SecondsDelay));
-                    }));
+                    }
                 }
                 else
                 {
@@ -255,7 +254,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout staticBlocktemp = control as StackLayout;
+                IControl staticBlocktemp = control as IControl;
                 if (staticBlocktemp != null)
                 {
                     staticBlocktemp.Visible = status;

@@ -94,7 +94,6 @@ namespace SOLRELIO.DTM5700FFBL
 
                         // The poll runs on a thread-pool thread because it sleeps between reads;
                         // the UI dispatcher must not block.
-                        System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                         {
                             ThreadPool.QueueUserWorkItem(new WaitCallback((state) =>
                             {
@@ -102,7 +101,7 @@ namespace SOLRELIO.DTM5700FFBL
                                 // array: index 0 is the block, index 1 the callback.
                                 FourSecondsDelay(new object[] { zeroBlock, callback });
                             }));
-                        }));
+                        }
                     }
 
                 }));

@@ -33,5 +33,8 @@ namespace SOLRELIO.Configuration
     [Serializable]
     public class MethodPageDefinition : LayoutDefinition
     {
+        /// <summary>The page that follows when this page's OnNext queues none (e.g. a calibration's status page).</summary>
+        [ConfigXMLField("nextPage")]
+        public string NextPage { get; set; }
     }
 }

@@ -284,8 +284,12 @@ namespace SOLRELIO.UI
                 {
                     _Queue.RemoveAt(0);
                 }
+                else if (CurrentPage != null && CurrentPage.PageDefinition is MethodPageDefinition)
+                {
+                    next = ((MethodPageDefinition)CurrentPage.PageDefinition).NextPage;
+                }
             }
-            if (next == null)
+            if (string.IsNullOrEmpty(next))
             {
                 Finish();
                 return;
