@@ -11,7 +11,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Core;
     using SOLRELIO.Device;
     using SOLRELIO.DTM;
-	using SOLRELIO.FoundationFieldbus.DD.Resource;
     using SOLRELIO.Delegates;
     using System.Windows;
     /// <summary>
@@ -74,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // From here the wizard stays locked until the write callback moves on; an early return
             // after this point leaves the buttons disabled.
-            Wizard.SetActionButtonState(MethodPageButtonState.Execute); // disable next and finish buttons
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
             Wizard.IsWidgetEnabled = false; // Disable Help and Abort controls
             ItemValueCollection itemValues = new ItemValueCollection();
             // The calibration flag goes in the same write as the entered reference density, so the
@@ -115,13 +114,10 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // The wait is handed to a thread pool worker so the 10 second sleep does not block
                 // the thread that delivered the write response.
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(
-                    System.Windows.Threading.DispatcherPriority.Normal,
-                    new Action(() =>
-                    {
+                {
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(FourthCalib10SecondsDelay),
                                                                        new object[] { callback });
-                    }));
+                    }
 			
             });
         }
@@ -136,7 +132,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = this.Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
 
                 if (stackLayout != null)
                 {

@@ -169,7 +169,7 @@ namespace SOLRELIO.DTM5700FFBL
 				_Log.Error("SecondPointCalibration :: OnNext : item or  item.UserValue is Null.", LogType.FileOnly);
 				return;
 			}
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
 			//Currently Drop Down showing for the Launch methods so need to remove the silent read.//
 			this.Wizard.IsWidgetEnabled = false;
@@ -179,7 +179,7 @@ namespace SOLRELIO.DTM5700FFBL
 			LocalValues.Add(new ItemValue("HIGH_DENSITY_CAL", (byte)1));
 			LocalValues.Add(new ItemValue("D2", item.UserValue));
 
-			this.Controller.WriteAsync( new OperationContext() { OperationMode = OperationMode.Blocking, Priority = Priorities.Normal}, LocalValues,
+			this.Controller.WriteAsync( new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal}, LocalValues,
 				delegate(WriteResponse writeresponse)
 				{
 					if (this.Controller == null || this.Controller.Device == null)
@@ -216,12 +216,11 @@ namespace SOLRELIO.DTM5700FFBL
 						HideOrShowControl("ProgressLayout", true);
 
 						//Delay of 10 sec in reading.. (as per DD all the 4 values will be available in 10 sec). we can remove the dely if all the data is available.
-						Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
 						{
 							// The ten-second sleep runs on a pool thread so the UI thread stays
 							// responsive while the progress panel is shown.
 							ThreadPool.QueueUserWorkItem(new WaitCallback(SecondCalib10SecondsDelay), new object[] { callback });
-						}));
+						}
 					}
 				});
 		} 
@@ -236,7 +235,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				StackLayout ctrl = control as StackLayout;
+				IControl ctrl = control as IControl;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;
@@ -284,11 +283,11 @@ namespace SOLRELIO.DTM5700FFBL
 			{
 				return;
 			}
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 			ItemCollection ItemsToRead = new ItemCollection();
 			ItemsToRead.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
 			ItemsToRead.Add(new Item("K2"));
-			this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Blocking }, ItemsToRead,
+			this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, ItemsToRead,
 				delegate(ReadResponse readresponse)
 				{
 					if (this.Controller == null || this.Wizard == null)
@@ -356,7 +355,7 @@ namespace SOLRELIO.DTM5700FFBL
 					}
 
 					//set the OK button. 
-					this.Wizard.SetActionButtonState(MethodPageButtonState.Accept);
+					this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
 				});
 		}
 
@@ -443,7 +442,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				StackLayout ctrl = control as StackLayout;
+				IControl ctrl = control as IControl;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;

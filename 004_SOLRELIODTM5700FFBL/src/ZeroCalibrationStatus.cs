@@ -96,10 +96,9 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // The result read is queued to the thread pool, so the slow device read does
                     // not block the dispatcher thread that runs this callback.
-                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                     {
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.AutoZero5SecondsDelay));
-                    }));
+                    }
                 }
                 else
                 {
@@ -210,7 +209,7 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.ReadAsync(new OperationContext()
             {
                 SessionID = Controller.SessionID,
-                OperationMode = OperationMode.Runtime
+                OperationMode = OperationMode.Online
             }, itemcollection, delegate(ReadResponse readResponse)
             {
                 // If controller is null, do nothing
@@ -255,7 +254,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout staticBlocktemp = control as StackLayout;
+                IControl staticBlocktemp = control as IControl;
                 if (staticBlocktemp != null)
                 {
                     staticBlocktemp.Visible = status;
@@ -291,7 +290,7 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.ReadAsync(new OperationContext()
             {
                 SessionID = Controller.SessionID,
-                OperationMode = OperationMode.Runtime
+                OperationMode = OperationMode.Online
             }, item, delegate(ReadResponse resultResponse)
             {
                 // If controller is null, do nothing
