@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
             // into automatic mode before finishing.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("APIBadStatusAbort:OnNext: Controller Not Found, Controller is null", LogType.FILE);
+                _Log.Error("APIBadStatusAbort:OnNext: Controller Not Found, Controller is null", LogType.FileOnly);
                 return;
             }
             object variableValue = Controller.GetObject("DeviceMode");
@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
                         
                         if (!resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                             Wizard.AddMethodPage("NotAbleToSetAUTO");
                             callback();
                             return;

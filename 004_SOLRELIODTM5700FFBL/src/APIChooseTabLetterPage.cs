@@ -5,7 +5,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.UI;
-using SOLRELIO.UI.ControlMediator;
 using SOLRELIO.Util;
 using System;
 namespace SOLRELIO.DTM5700FFBL
@@ -43,12 +42,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Wizard == null)
             {
-                _Log.Error("APIChooseTabLetterPage::Enter(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIChooseTabLetterPage::Enter(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.WIDGET_AND_CANCEL_AND_NEXT);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
         }
 
@@ -66,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (string.IsNullOrEmpty("selectedLetter"))
             {
-                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
@@ -101,7 +100,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null || Controller.BindableItemCollection == null || Wizard == null)
             {
-                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
@@ -111,7 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (string.IsNullOrEmpty("selectedLetter"))
             {
-                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
@@ -241,7 +240,7 @@ namespace SOLRELIO.DTM5700FFBL
                     else if (writeResponse != null && StatusCode.IsError(writeResponse.Status))
                     {
                         _Log.Error(String.Format("APIChooseTabLetterPage :: OnNext : Write is failed, Response Code : {0}",
-                            writeResponse.Status.Code), LogType.FILE_AND_UI);
+                            writeResponse.Status.Code), LogType.FileAndUI);
                     }
 
                     // Any status that is not good ends on BadStatusAbortPage, including one that
@@ -253,7 +252,7 @@ namespace SOLRELIO.DTM5700FFBL
                         return;
                     }
 
-                    _Log.Error("APIChooseTabLetterPage::HandleAPIRefferal(): Wizard is null.", LogType.FILE_AND_UI);
+                    _Log.Error("APIChooseTabLetterPage::HandleAPIRefferal(): Wizard is null.", LogType.FileAndUI);
                 }));
         }
 
@@ -271,7 +270,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (Controller == null)
                 {
-                    _Log.Error("APIChooseTabLetterPage :: GetAPILetterSelection : Controller is null", LogType.FILE_AND_UI);
+                    _Log.Error("APIChooseTabLetterPage :: GetAPILetterSelection : Controller is null", LogType.FileAndUI);
                     return string.Empty;
                 }
 

@@ -7,8 +7,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Core;
 using SOLRELIO.Util;
-using SOLRELIO.Method;
-using SOLRELIO.Offline;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -34,11 +32,11 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Wizard == null)
             {
-                _Log.Error("APIDisableOption:Enter: Wizard Not Found, Wizard is null", LogType.FILE);
+                _Log.Error("APIDisableOption:Enter: Wizard Not Found, Wizard is null", LogType.FileOnly);
                 return;
             }
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.VisibleEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
         #endregion
 
@@ -52,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
             // writes false.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("APIDisableOption:OnNext:Controller is null", LogType.FILE);
+                _Log.Error("APIDisableOption:OnNext:Controller is null", LogType.FileOnly);
                 return;
             }
             // A non-null DeviceMode here means the block was in automatic mode and has to go out
@@ -61,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItemCollection method_options = Controller.BindableItemCollection;
             if (method_options == null)
             {
-                _Log.Error("APIDisableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FILE);
+                _Log.Error("APIDisableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FileOnly);
                 return;
             }
 
@@ -83,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                     ItemValueCollection PMEnableParam = new ItemValueCollection();
                     // Writes PM_EN = false directly.
                     PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, false));
-                    Controller.WriteAsync(new OperationContext() { Priority = Priorities.WRITE}, PMEnableParam,
+                    Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal}, PMEnableParam,
                     delegate(WriteResponse apiWriteResponse)
                     {
                         if (Wizard == null || Controller == null)
@@ -93,7 +91,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // callback.
                         if (apiWriteResponse == null || apiWriteResponse.ResultCollection == null)
                         {
-                            _Log.Error("APIDisableOption :: OnNext : apiWriteResponse or apiWriteResponse.ResultCollection is Null", LogType.FILE);
+                            _Log.Error("APIDisableOption :: OnNext : apiWriteResponse or apiWriteResponse.ResultCollection is Null", LogType.FileOnly);
                             return;
                         }
 
@@ -101,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (StatusCode.IsError(apiWriteResponse.ResultCollection[DeviceVariables.PM_EN].StatusCode))
                             {
-                                _Log.Error("APIDisableOption::OnNext:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("APIDisableOption::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                                 Wizard.AddMethodPage("BadStatusAbortPage");
                                 callback();
                                 return; 
@@ -127,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 // Reaching this point means neither option is selected or the controls are
                 // missing.
-                _Log.Error("APIDisableOption::OnNext:Cannot find controls.", LogType.FILE);
+                _Log.Error("APIDisableOption::OnNext:Cannot find controls.", LogType.FileOnly);
                 Wizard.AddMethodPage("MethodCancelledPage");
                 callback();
                 return;

@@ -34,11 +34,11 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Wizard == null)
             {
-                _Log.Error("APIEnableOption:Enter: Wizard Not Found, Wizard is null", LogType.FILE);
+                _Log.Error("APIEnableOption:Enter: Wizard Not Found, Wizard is null", LogType.FileOnly);
                 return;
             }
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.VisibleEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
         #endregion
 
@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
             // controller or wizard is missing.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("APIEnableOption:OnNext: Controller is null", LogType.FILE);
+                _Log.Error("APIEnableOption:OnNext: Controller is null", LogType.FileOnly);
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItemCollection method_options = Controller.BindableItemCollection;
             if (method_options == null)
             {
-                _Log.Error("APIEnableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FILE);
+                _Log.Error("APIEnableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FileOnly);
                 return;
             }
 
@@ -89,7 +89,7 @@ namespace SOLRELIO.DTM5700FFBL
                     PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, true));
                     // Writes PM_EN = true straight away, since no mode change is needed on this
                     // path.
-                    Controller.WriteAsync(new OperationContext() { Priority = Priorities.WRITE, OperationMode = OperationMode.ASYNCHRONOUS_EXTERNAL_TIMEOUT }, PMEnableParam,
+                    Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, PMEnableParam,
                     delegate(WriteResponse apiWriteResponse)
                     {
                         if (Wizard == null || Controller == null)
@@ -99,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // any callback.
                         if (apiWriteResponse == null || apiWriteResponse.ResultCollection == null)
                         {
-                            _Log.Error("APIEnableOption :: OnNext: apiWriteResponse or apiWriteResponse.ResultCollection is null", LogType.FILE);
+                            _Log.Error("APIEnableOption :: OnNext: apiWriteResponse or apiWriteResponse.ResultCollection is null", LogType.FileOnly);
                             return;
                         }
 
@@ -107,7 +107,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (StatusCode.IsError(apiWriteResponse.ResultCollection[DeviceVariables.PM_EN].StatusCode))
                             {
-                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                                 Wizard.AddMethodPage("BadStatusAbortPage");
                                 callback();
                                 return;
@@ -135,7 +135,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // Reaching this point means neither option is selected or the controls are
                 // missing, so the method is cancelled.
-                _Log.Error("APIEnableOption::OnNext:Cannot Find Controls", LogType.FILE);
+                _Log.Error("APIEnableOption::OnNext:Cannot Find Controls", LogType.FileOnly);
                 Wizard.AddMethodPage("MethodCancelledPage");
                 callback();
                 return;

@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Only the widget is enabled until the read completes, so Next cannot run before the
             // unit code is known.
-            Wizard.SetActionButtonState(MethodPageButtonState.WIDGET);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ItemCollection dataItemCol = new ItemCollection();
 
@@ -63,8 +63,8 @@ namespace SOLRELIO.DTM5700FFBL
 
             Controller.ReadAsync(new OperationContext
             {
-                Priority = Priorities.UserReq,
-                OperationMode = OperationMode.INLINE
+                Priority = Priorities.High,
+                OperationMode = OperationMode.Online
             }, dataItemCol, new DeviceReadCallback((ReadResponse readresponse) =>
             {
                 if (Controller == null || Wizard == null)
@@ -115,7 +115,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 Wizard.IsWidgetEnabled = true;
 
-                Wizard.SetActionButtonState(MethodPageButtonState.WIDGET_AND_CANCEL_AND_NEXT);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             }));
 
         }
@@ -124,13 +124,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null)
             {
-                _Log.Error("APIEnterValue :: OnNext : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIEnterValue :: OnNext : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
             if (Wizard == null)
             {
-                _Log.Error("APIEnterValue::OnNext(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIEnterValue::OnNext(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
@@ -142,7 +142,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (Wizard == null)
                 {
-                    _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FILE_AND_UI);
+                    _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FileAndUI);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (Wizard == null)
                     {
-                        _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FILE_AND_UI);
+                        _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FileAndUI);
                         return;
                     }
 
@@ -208,7 +208,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (StatusCode.IsError(writeResponse.Status.Code))
                 {
-                    _Log.Error("APIEnterValue :: OnNext : Verification value is NULL", LogType.FILE_AND_UI);
+                    _Log.Error("APIEnterValue :: OnNext : Verification value is NULL", LogType.FileAndUI);
 
                     Wizard.AddMethodPage("BadStatusAbortPage");
                     callback();

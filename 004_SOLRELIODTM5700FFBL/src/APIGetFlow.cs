@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // gets no next page.
                     if (Controller == null || Controller.Device == null)
                     {
-                        _Log.Error("APIGetFlow:OnNext: Controller Not Found, Controller is null", LogType.FILE);
+                        _Log.Error("APIGetFlow:OnNext: Controller Not Found, Controller is null", LogType.FileOnly);
                         return;
                     }
 
@@ -81,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("APIGetFlow:OnNext: Features not enabled.", LogType.FILE);
+                    _Log.Error("APIGetFlow:OnNext: Features not enabled.", LogType.FileOnly);
                     // Any feature read failure sends the wizard to the bad-status page, and none
                     // of the checks above are run.
                     callback("BadStatusFeaturePage");

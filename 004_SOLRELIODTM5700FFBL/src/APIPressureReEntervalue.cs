@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // OK is disabled until the device read completes and the unit code parses.
-            Wizard.SetActionButtonState(MethodPageButtonState.OKDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.NextDisabled);
 
             ItemCollection itemCollection = new ItemCollection();
             itemCollection.Add(new Item("PM_REF_PRESSURE"));
@@ -81,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                     }
                     Wizard.IsWidgetEnabled = true;
-                    Wizard.SetActionButtonState(MethodPageButtonState.OKEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
             });
         }
@@ -100,7 +100,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             //Disabling Next button
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             // Invalid hot items abort without writing.
             bool isBad = Controller.IsInValidHotItemsExist();
@@ -216,7 +216,7 @@ namespace SOLRELIO.DTM5700FFBL
                 });
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
             object atxAutoMode1 = Controller.GetObject("blockmodeVal");
@@ -234,7 +234,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // OK stays disabled while the mode change is pending.
-            Wizard.SetActionButtonState(MethodPageButtonState.OKDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.NextDisabled);
             HideOrShowControl("pressureLayout", false);
             HideOrShowControl("AutoLayout", true);
 

@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                     }
                     Wizard.IsWidgetEnabled = true;
-                    Wizard.SetActionButtonState(MethodPageButtonState.OKEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
             });
 
@@ -102,7 +102,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             //Disabling Next button
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             // Invalid hot items go to the abort page without writing anything.
             bool isBad = Controller.IsInValidHotItemsExist();
@@ -221,7 +221,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             // Path with no pending edits: same mode restore as after a successful write.
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
@@ -240,7 +240,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // OK stays disabled while the asynchronous mode change is running.
-            Wizard.SetActionButtonState(MethodPageButtonState.OKDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.NextDisabled);
             HideOrShowControl("pressureLayout", false);
             HideOrShowControl("AutoLayout", true);
 

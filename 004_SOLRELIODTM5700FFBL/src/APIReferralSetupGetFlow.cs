@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("APIReferralSetupGetFlow :: GetFlow : Features are not enabled.", LogType.FILE_AND_UI);
+                    _Log.Error("APIReferralSetupGetFlow :: GetFlow : Features are not enabled.", LogType.FileAndUI);
                     callback("BadStatusFeaturePage");
                 }
             }), ListOfFeatureString);

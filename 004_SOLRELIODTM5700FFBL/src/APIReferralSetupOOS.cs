@@ -24,12 +24,12 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Wizard == null)
             {
-                _Log.Error("APIReferralSetupOOS::OnNext(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIReferralSetupOOS::OnNext(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
             // Next stays disabled while the mode change runs, so the change is started only once.
-            Wizard.SetActionButtonState(MethodPageButtonState.WIDGET_AND_CANCEL);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
 
@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (resultCallback == false)
                     {
-                        _Log.Error("APIReferralSetupOOS :: OnNext :  Failed to write API TB target value", LogType.FILE_AND_UI);
+                        _Log.Error("APIReferralSetupOOS :: OnNext :  Failed to write API TB target value", LogType.FileAndUI);
 
                         // Failure skips table selection and routes to NotAbleToSetOOS.
                         Wizard.AddMethodPage("NotAbleToSetOOS");

@@ -3,9 +3,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
-using SOLRELIO.FoundationFieldbus.Client;
 using SOLRELIO.UI;
-using SOLRELIO.UI.ControlMediator;
 using SOLRELIO.Util;
 using System;
 
@@ -26,12 +24,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Wizard == null)
             {
-                _Log.Error("APIRefferalMethod::Enter(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIRefferalMethod::Enter(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.WIDGET_AND_CANCEL_AND_NEXT);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
         }
 
@@ -39,13 +37,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null)
             {
-                _Log.Error("APIRefferalmethod :: OnNext : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIRefferalmethod :: OnNext : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
             if (Wizard == null)
             {
-                _Log.Error("APIRefferalMethod::OnNext(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIRefferalMethod::OnNext(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
@@ -63,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (dataitemcoll == null)
             {
-                _Log.Error("APIRefferalmethod :: OnNext : Verification value is NULL", LogType.FILE_AND_UI);
+                _Log.Error("APIRefferalmethod :: OnNext : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
@@ -92,14 +90,14 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // INLINE write. The next page is queued only inside the callback, after the device
                 // reports the result.
-                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.INLINE }, itemValueCollection, new DeviceWriteCallback((WriteResponse writeresponse) =>
+                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online }, itemValueCollection, new DeviceWriteCallback((WriteResponse writeresponse) =>
                 {
                     if (Controller == null || Controller.Device == null || writeresponse == null || writeresponse.ResultCollection == null)
                         return;
 
                     if (StatusCode.IsError(writeresponse.Status))
                     {
-                        _Log.Error(string.Format("APIRefferalMethod :: OnNext : Write Failed, Response Code {0}", writeresponse.Status.Code), LogType.FILE_AND_UI);
+                        _Log.Error(string.Format("APIRefferalMethod :: OnNext : Write Failed, Response Code {0}", writeresponse.Status.Code), LogType.FileAndUI);
 
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
@@ -147,14 +145,14 @@ namespace SOLRELIO.DTM5700FFBL
                     itemValueCollection.Add(new ItemValue("PM_TABLE_TYPE", 133));//Write TableType "133"
                 }
 
-                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.INLINE }, itemValueCollection, new DeviceWriteCallback((WriteResponse writeresponse) =>
+                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online }, itemValueCollection, new DeviceWriteCallback((WriteResponse writeresponse) =>
                 {
                     if (Controller == null || Controller.Device == null || writeresponse == null || writeresponse.ResultCollection == null)
                         return;
 
                     if (StatusCode.IsError(writeresponse.Status))
                     {
-                        _Log.Error(string.Format("APIRefferalMethod :: OnNext : Write Failed, Response Code {0}", writeresponse.Status.Code), LogType.FILE_AND_UI);
+                        _Log.Error(string.Format("APIRefferalMethod :: OnNext : Write Failed, Response Code {0}", writeresponse.Status.Code), LogType.FileAndUI);
 
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();

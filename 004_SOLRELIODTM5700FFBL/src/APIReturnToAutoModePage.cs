@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
             // to restore automatic mode and shows the outcome on the same page.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("APIGetFlow:Enter: Controller is null", LogType.FILE);
+                _Log.Error("APIGetFlow:Enter: Controller is null", LogType.FileOnly);
                 return;
             }
             int result;
@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // The buttons stay visible but are disabled until the mode change finishes, so
                     // the user cannot leave in the middle of it.
-                    Wizard.SetActionButtonState(MethodPageButtonState.VisibleDisabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                     ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
                     if (changeBlockModeStatus != null)
                         changeBlockModeStatus.ChangeToAutoServiceMode(delegate(bool resultCallback)
@@ -71,18 +71,18 @@ namespace SOLRELIO.DTM5700FFBL
                             // technician can restore the mode by hand.
                             if (!resultCallback)
                             {
-                                _Log.Error("APIReturnToAutoModePage::Enter:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("APIReturnToAutoModePage::Enter:Failed to write Device TB target value", LogType.FileOnly);
                                 HideOrShowControl("Returntoautomode", false);
                                 HideOrShowControl("MethodCancelled", false);
                                 HideOrShowControl("TB_blk_not_Auto_label_failed", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.HiddenEnabled);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                             }
                             else
                             {
                                 HideOrShowControl("TB_blk_not_Auto_label_failed", false);
                                 HideOrShowControl("Returntoautomode", false);
                                 HideOrShowControl("MethodCancelled", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.HiddenEnabled);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                 return;
                             }
                         }
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Any value other than 8 means the block is not out of service because of this
                     // method, so the method is simply cancelled.
                     Wizard.AddMethodPage("MethodCancelledPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.HiddenEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                 }
             }
         }

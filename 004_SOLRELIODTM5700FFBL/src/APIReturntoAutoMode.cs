@@ -7,7 +7,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Data;
     using SOLRELIO.Delegates;
     using SOLRELIO.Device;
-    using SOLRELIO.TAG;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 
@@ -53,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Setting Enabled and then Disabled in a row leaves the action button disabled while
             // the block mode write is in flight.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ChangeBlockModeStatus blockModeChange = new ChangeBlockModeStatus(this.Controller, this._Log);
 
@@ -72,7 +71,7 @@ namespace SOLRELIO.DTM5700FFBL
                         this.HideOrShowControls("Returntoautomode", false);
                         this.HideOrShowControls("NotAbleToSetAuto", true);
                         this.HideOrShowControls("MethodCancelled", false);
-                        this.Wizard.SetActionButtonState(MethodPageButtonState.Completed);
+                        this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         return;
                     }
 
@@ -81,7 +80,7 @@ namespace SOLRELIO.DTM5700FFBL
                      this.HideOrShowControls("Returntoautomode", false);
                      this.HideOrShowControls("NotAbleToSetAuto", false);
                      this.HideOrShowControls("MethodCancelled", true);
-                     this.Wizard.SetActionButtonState(MethodPageButtonState.Finished);
+                     this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                      return;
                 }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.PMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.PMTBActualParam).ToString());
             }

@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Wizard == null)
             {
-                _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APIEnterValue :: OnNext : Wizard is null.", LogType.FileAndUI);
                 return;
             }
 

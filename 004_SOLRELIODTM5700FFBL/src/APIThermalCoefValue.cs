@@ -59,7 +59,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             //Disabling Next button
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             // Invalid hot items send the wizard to the abort page before any write.
             bool isBad = Controller.IsInValidHotItemsExist();
@@ -167,7 +167,7 @@ namespace SOLRELIO.DTM5700FFBL
                         if ((writeCompleted != null) && StatusCode.IsGood(writeCompleted.Status))
                         {
                             _Log.Info("APIThermalCoefValue :: APIEnterValue : Write Value Successful", LogType.ConsoleFile);
-                            Wizard.SetActionButtonState(MethodPageButtonState.OKEnabled);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                             callback();
                             return;
                         }
@@ -198,7 +198,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // With nothing dirty no write or range check happens and the wizard goes straight to
             // the temperature page.
-            Wizard.SetActionButtonState(MethodPageButtonState.OKEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
             Wizard.AddMethodPage("APITemperaturePage");
             callback();
         }

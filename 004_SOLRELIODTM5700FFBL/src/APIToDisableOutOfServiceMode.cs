@@ -51,13 +51,13 @@ namespace SOLRELIO.DTM5700FFBL
              // after the mode change has succeeded.
              if (Controller == null || Wizard == null)
              {
-                _Log.Error("APIToDisableOutOfServiceMode:OnNext: Controller Not Found, Controller is null", LogType.FILE);
+                _Log.Error("APIToDisableOutOfServiceMode:OnNext: Controller Not Found, Controller is null", LogType.FileOnly);
                 return;
             }
 
             // The buttons are hidden so the user cannot start a second transition while this one
             // is still pending.
-            Wizard.SetActionButtonState(MethodPageButtonState.HiddenDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)
@@ -69,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // If out-of-service mode could not be set, the feature is left untouched.
                 if (!resultCallback)
                 {
-                    _Log.Error("APIToDisableOutOfServiceMode::OnNext:Failed to write Device TB target value", LogType.FILE);
+                    _Log.Error("APIToDisableOutOfServiceMode::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                     Wizard.AddMethodPage("NotAbleToSetOOS");
                     callback();
                     return;
@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.AddAbortMethod("APIReturnToAutoModePage", true);
                 ItemValueCollection PMEnableParam = new ItemValueCollection();
                 PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, false));
-                Controller.WriteAsync(new OperationContext() { Priority = Priorities.WRITE }, PMEnableParam,
+                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, PMEnableParam,
                     delegate(WriteResponse apiWriteResponse)
                     {
                         if (Wizard == null || Controller == null)
@@ -89,7 +89,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // any callback.
                         if (apiWriteResponse == null || apiWriteResponse.ResultCollection == null)
                         {
-                            _Log.Error("APIToDisableOutOfServiceMode :: OnNext : apiWriteResponse or apiWriteResponse.ResultCollection is Null", LogType.FILE);
+                            _Log.Error("APIToDisableOutOfServiceMode :: OnNext : apiWriteResponse or apiWriteResponse.ResultCollection is Null", LogType.FileOnly);
                             return;
                         }
 
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (StatusCode.IsError(apiWriteResponse.ResultCollection[DeviceVariables.PM_EN].StatusCode))
                             {
-                                _Log.Error("APIToDisableOutOfServiceMode::OnNext:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("APIToDisableOutOfServiceMode::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                                 Wizard.AddMethodPage("BadStatusAbortPage");
                                 callback();
                                 return;

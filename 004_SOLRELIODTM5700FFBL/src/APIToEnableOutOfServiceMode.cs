@@ -53,13 +53,13 @@ namespace SOLRELIO.DTM5700FFBL
             // the write is only attempted after out-of-service mode has been confirmed.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("APIToEnableOutOfServiceMode:OnNext: Controller Not Found, Controller is null", LogType.FILE);
+                _Log.Error("APIToEnableOutOfServiceMode:OnNext: Controller Not Found, Controller is null", LogType.FileOnly);
                 return;
             }
 
             // The action buttons are hidden while the asynchronous mode change and write are in
             // progress, so they cannot be pressed again.
-            Wizard.SetActionButtonState(MethodPageButtonState.HiddenDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)
@@ -71,7 +71,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // If out-of-service mode could not be set, nothing is written to the device.
                 if (!resultCallback)
                 {
-                    _Log.Error("APIToEnableOutOfServiceMode :: OnNext : Failed to write Device TB target value", LogType.FILE);
+                    _Log.Error("APIToEnableOutOfServiceMode :: OnNext : Failed to write Device TB target value", LogType.FileOnly);
                     Wizard.AddMethodPage("NotAbleToSetOOS");
                     callback();
                     return;
@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.AddAbortMethod("APIReturnToAutoModePage", true);
                 ItemValueCollection PMEnableParam = new ItemValueCollection();
                 PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, true));
-                Controller.WriteAsync(new OperationContext() { Priority = Priorities.WRITE }, PMEnableParam,
+                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, PMEnableParam,
                     delegate(WriteResponse apiWriteResponse)
                     {
                         if (Wizard == null || Controller == null)
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (StatusCode.IsError(apiWriteResponse.ResultCollection[DeviceVariables.PM_EN].StatusCode))
                             {
-                                _Log.Error("APIToEnableOutOfServiceMode :: OnNext:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("APIToEnableOutOfServiceMode :: OnNext:Failed to write Device TB target value", LogType.FileOnly);
                                 Wizard.AddMethodPage("BadStatusAbortPage");
                                 callback();
                                 return;

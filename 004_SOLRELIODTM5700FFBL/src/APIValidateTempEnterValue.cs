@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // OK stays disabled until the device read succeeds and the unit code parses.
-            Wizard.SetActionButtonState(MethodPageButtonState.OKDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.NextDisabled);
 
             ItemCollection itemCollection = new ItemCollection();
 
@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemCollection.Add(new Item("PM_REF_TEMP"));
             itemCollection.Add(new Item("PM_TEMP_UNITS"));
 
-            Controller.ReadAsync(new OperationContext() { Priority = Priorities.Low, OperationMode = OperationMode.Normal }, itemCollection, delegate (ReadResponse readresponse)
+            Controller.ReadAsync(new OperationContext() { Priority = Priorities.Low, OperationMode = OperationMode.Online }, itemCollection, delegate (ReadResponse readresponse)
             {
                 if ((Controller == null) || (Wizard == null))
                 {
@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                     }
                     Wizard.IsWidgetEnabled = true;
-                    Wizard.SetActionButtonState(MethodPageButtonState.OKEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
 
             });

@@ -25,13 +25,13 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Wizard == null)
             {
-                _Log.Error("APInEnableOOS::OnNext(): Wizard is null.", LogType.FILE_AND_UI);
+                _Log.Error("APInEnableOOS::OnNext(): Wizard is null.", LogType.FileAndUI);
                 return;
             }
 
             // Only the widget and Cancel stay active while the mode change is pending, so Next
             // cannot start a second change.
-            Wizard.SetActionButtonState(MethodPageButtonState.WIDGET_AND_CANCEL);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
 
@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (resultCallback == false)
                     {
-                        _Log.Error("APInEnableOOS :: OnNext :  Failed to write API TB target value", LogType.FILE_AND_UI);
+                        _Log.Error("APInEnableOOS :: OnNext :  Failed to write API TB target value", LogType.FileAndUI);
 
                         // On failure the table pages are never queued, and only the failure page
                         // follows.

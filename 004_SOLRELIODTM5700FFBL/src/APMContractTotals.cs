@@ -33,11 +33,11 @@ namespace SOLRELIO.DTM5700FFBL
         {
             base.Enter();
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             if (null == Controller)
             {
-                _Log.Error("WritRealTimeClockValue :: Enter : Controller is Null", LogType.FILE | LogType.METHOD);
+                _Log.Error("WritRealTimeClockValue :: Enter : Controller is Null", LogType.FileOnly | LogType.Application);
                 return;
             }
             // The label shows the date pattern of the current culture, so the user types the date
@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
                 TextControl txtControl = control as TextControl;
                 if (null == txtControl)
                 {
-                    _Log.Error("WritRealTimeClockValue :: Enter : Verification value is Null", LogType.FILE | LogType.METHOD);
+                    _Log.Error("WritRealTimeClockValue :: Enter : Verification value is Null", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 //// Update the time label with the date format
@@ -73,18 +73,18 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((this.Controller == null) || (this.Controller.Device == null))
             {
-                _Log.Error("APMContractTotals :: OnNext : Verification value is NULL", LogType.FILE | LogType.METHOD);
+                _Log.Error("APMContractTotals :: OnNext : Verification value is NULL", LogType.FileOnly | LogType.Application);
                 return;
             }
 
             if (null == this.Wizard)
             {
-                _Log.Error("APMContractTotals:: OnNext: wizard is null", LogType.FILE | LogType.METHOD);
+                _Log.Error("APMContractTotals:: OnNext: wizard is null", LogType.FileOnly | LogType.Application);
                 return;
             }
             // Repeat and then Disabled are set in this order, so Next cannot be pressed again
             // while the write is running.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Repeat);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             //// Check Write status  and if all the hot items are Invalid.
             bool isInValidHotItemsExist = this.Controller.IsInValidHotItemsExist();
@@ -98,23 +98,23 @@ namespace SOLRELIO.DTM5700FFBL
             // succeeded.
             if ((this.Controller.IsDirty))
             {
-                this.Controller.WriteHotItemsAsync(Priorities.Standard, (DeviceWriteCallback)(writeResponse =>
+                this.Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
                 {
                     if ((this.Controller == null) || (this.Controller.Device == null) || (null == this.Wizard))
                     {
-                        _Log.Error("APMContractTotals :: OnNext : Verification value is NULL", LogType.FILE | LogType.METHOD);
+                        _Log.Error("APMContractTotals :: OnNext : Verification value is NULL", LogType.FileOnly | LogType.Application);
                         return;
                     }
                     if ((null == writeResponse) || (null == writeResponse.ResultCollection))
                     {
-                        _Log.Error("APMContractTotals :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.METHOD | LogType.FILE);
+                        _Log.Error("APMContractTotals :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.Application | LogType.FileOnly);
                         this.Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;
                     }
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error(string.Format("APMContractTotals :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FILE | LogType.METHOD);
+                        _Log.Error(string.Format("APMContractTotals :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FileOnly | LogType.Application);
                         this.Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

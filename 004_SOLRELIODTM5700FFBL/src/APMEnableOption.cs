@@ -6,7 +6,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Device;
 using SOLRELIO.UI;
-using SOLRELIO.FlowConditions;
 using SOLRELIO.Util;
 using System.Linq;
 
@@ -40,11 +39,11 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // Both states are set in turn; the second call leaves the action buttons disabled
             // until the read callback enables them.
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowingPreviousButtonShowingAbortButton);
+            Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ItemCollection items = new ItemCollection { new Item("PAO_FLUID_TYPE") };
-            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Automatic }, items, (readResponse) =>
+            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, items, (readResponse) =>
             {
                 if (Controller == null || Controller.Device == null || Wizard == null)
                 {
@@ -127,7 +126,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Any early return above leaves the buttons disabled, so the page cannot move on
                 // after a failed read.
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
 
         }

@@ -1,7 +1,6 @@
 using SOLRELIO.Client;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
-using SOLRELIO.FlowConditions;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -29,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowingPreviousButtonShowingAbortButton);
+            Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             var stepOne = new ChangeBlockModeStatus(Controller, _Log);
@@ -44,14 +43,14 @@ namespace SOLRELIO.DTM5700FFBL
                         HideOrShowControls("Returntoautomode", false);
                         HideOrShowControls("NotAbleToSetAuto", true);
                         HideOrShowControls("MethodCancelled", false);
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         return;
                     }
                     HideOrShowControls("Returntoautomode", false);
                     HideOrShowControls("NotAbleToSetAuto", false);
                     HideOrShowControls("MethodCancelled", true);
                     // On success the page is locked with no buttons, so this page is final.
-                    Wizard.SetActionButtonState(MethodPageButtonState.NoButtonShowsAndPageCannnotBeChanged);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 }, SOLRELIO.Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), SOLRELIO.Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }
         }

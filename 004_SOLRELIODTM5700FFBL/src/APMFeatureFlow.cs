@@ -4,6 +4,7 @@ namespace SOLRELIO.DTM5700FFBL
     using System.Text;
 
     using SOLRELIO.Client;
+    using SOLRELIO.Core;
     using SOLRELIO.Common;
     using SOLRELIO.Controls;
     using SOLRELIO.Data;
@@ -48,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Enabled followed by Disabled leaves Next disabled until the current fluid type has
             // been read and shown.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemCollection readItems = new ItemCollection();
             readItems.Add(new Item("PAO_FLUID_TYPE"));
@@ -59,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                 new OperationContext()
                 {
                     SessionID = this.Controller.SessionID,
-                    OperationMode = OperationMode.Foreground
+                    OperationMode = OperationMode.Online
                 }, 
                 readItems,
                 readResponse =>
@@ -87,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Results are matched by item name, so an answer that lacks this item is
                     // treated like a null result.
                     var itemValueResult = readResponse.ResultCollection.Where(
-                        RC => RC.ItemId.Name == "PAO_FLUID_TYPE").FirstOrDefault();
+                        RC => RC.Name == "PAO_FLUID_TYPE").FirstOrDefault();
                     if ((itemValueResult == null) || (itemValueResult.Value == null))
                     {
                         this._Log.Error("APMFeatureFlow :: Enter : itemValueResult or  itemValueResult.Value is Null.");
@@ -98,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // a value without a label ends the method here.
                     string currentOption = this.Controller.ResourceProvider.GetString(
                         this.Controller.Device.FDADeviceConfiguration.GetEnumLabel(
-                        itemValueResult.ItemId.Name, itemValueResult.Value.ToString()));
+                        itemValueResult.Name, itemValueResult.Value.ToString()));
                     if (string.IsNullOrEmpty(currentOption))
                     {
                         this._Log.Error("APMFeatureFlow :: Enter : string is Null.");
@@ -124,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     // Completed is reached only when the current application is shown, and it lets
                     // the user move on.
-                    this.Wizard.SetActionButtonState(MethodPageButtonState.Completed);
+                    this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                     return;
                 });
         }
@@ -182,7 +183,7 @@ namespace SOLRELIO.DTM5700FFBL
             this.Controller.WriteAsync(
                 new OperationContext
                 {
-                    OperationMode = OperationMode.Foreground,
+                    OperationMode = OperationMode.Online,
                     Priority = Priorities.High
                 },
                 valueCollection,

@@ -1,7 +1,6 @@
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.FlowConditions;
 using System.Collections.Generic;
 
 namespace SOLRELIO.DTM5700FFBL

@@ -6,7 +6,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Core;
     using SOLRELIO.Data;
     using SOLRELIO.Delegates;
-    using SOLRELIO.TAG;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 
@@ -38,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             // Wizard is not checked for null here, unlike Controller.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ChangeBlockModeStatus blockModeChange = new ChangeBlockModeStatus(this.Controller, this._Log);
 
@@ -61,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                         this.HideOrShowControl("Returntoautomode", false);
                         this.HideOrShowControl("NotAbleToSetAuto", true);
                         this.HideOrShowControl("CancelPage", false);
-                        this.Wizard.SetActionButtonState(MethodPageButtonState.Completed);
+                        this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         return;
                     }
 
@@ -70,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // On success the completion text is shown, while the API page shows its
                     // cancelled message instead.
                     this.HideOrShowControl("CompletePage", true);
-                    this.Wizard.SetActionButtonState(MethodPageButtonState.Finished);
+                    this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                     return;
                 }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }

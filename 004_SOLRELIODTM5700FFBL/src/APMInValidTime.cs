@@ -28,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((null == Controller) || (null == Wizard))
             {
-                _Log.Error("APMInValidTime :: OnNext : Controller or Wizard is Null.", LogType.FILE | LogType.METHOD);
+                _Log.Error("APMInValidTime :: OnNext : Controller or Wizard is Null.", LogType.FileOnly | LogType.Application);
                 return;
             }
 
@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.RemoveAllPages();
             if (Wizard == null)
             {
-                _Log.Error("WritRealTimeClockValue :: OnNext : Wizard is null.", LogType.FILE | LogType.METHOD);
+                _Log.Error("WritRealTimeClockValue :: OnNext : Wizard is null.", LogType.FileOnly | LogType.Application);
                 return;
             }
             Wizard.AddMethodPage("RealTimeClockPage");

@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((null == Controller) || (null == Controller.Device) || (null == Wizard))
             {
-                _Log.Error("APMOffsetValue :: OnNext : value is Null", LogType.FILE | LogType.METHOD);
+                _Log.Error("APMOffsetValue :: OnNext : value is Null", LogType.FileOnly | LogType.Application);
                 return;
             }
 
@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
             // A missing or empty offset stays on the page with no navigation and no callback.
             if ((null == offset) || (null == offset.UserValue))
             {
-                _Log.Error("APMOffsetValue :: OnNext : value is Null", LogType.FILE | LogType.METHOD);
+                _Log.Error("APMOffsetValue :: OnNext : value is Null", LogType.FileOnly | LogType.Application);
                 return;
             }
 
@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("APMOffsetValue :: OnNext : Wizard is null.", LogType.FILE | LogType.METHOD);
+                    _Log.Error("APMOffsetValue :: OnNext : Wizard is null.", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.Standard, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
                 {
                     if ((null == Controller) || (null == Controller.Device) ||
                         (null == Wizard))
@@ -95,13 +95,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if ((null == writeResponse) || (null == writeResponse.ResultCollection))
                     {
-                        _Log.Error("APMOffsetValue :: OnNext : writeResponse or Collection is Null", LogType.METHOD | LogType.FILE);
+                        _Log.Error("APMOffsetValue :: OnNext : writeResponse or Collection is Null", LogType.Application | LogType.FileOnly);
                         return;
                     }
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error(string.Format("APMOffsetValue : Write is Failed, Response Code : {0}", writeResponse.Status.Code), LogType.METHOD | LogType.FILE);
+                        _Log.Error(string.Format("APMOffsetValue : Write is Failed, Response Code : {0}", writeResponse.Status.Code), LogType.Application | LogType.FileOnly);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

@@ -84,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
             this.Controller.WriteAsync(
                 new OperationContext
                 {
-                    OperationMode = OperationMode.Foreground,
+                    OperationMode = OperationMode.Online,
                     Priority = Priorities.High
                 },
                 valueCollection,

@@ -33,7 +33,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Repeat and then Disabled are set in this order, so the buttons stay inactive while
             // the mode change runs.
-            Wizard.SetActionButtonState(MethodPageButtonState.Repeat);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Log);
             if (changeBlockModeStatus != null)
@@ -48,13 +48,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // message.
                     if (resultCallback == false)
                     {
-                        _Log.Error("APMReturnToAutoMode :: Enter : Failed to write APM TB target value", LogType.METHOD | LogType.FILE);
+                        _Log.Error("APMReturnToAutoMode :: Enter : Failed to write APM TB target value", LogType.Application | LogType.FileOnly);
                         this.HideOrShowControl("Returntoautomode", false);
 
                         this.HideOrShowControl("NotAbleToSetAuto", true);
                         this.HideOrShowControl("CancelPage",false);
 
-                        Wizard.SetActionButtonState(MethodPageButtonState.Invisible);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                         
                         return;
                     }
@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                     this.HideOrShowControl("Returntoautomode", false);                   
                     this.HideOrShowControl("NotAbleToSetAuto", false);
                     this.HideOrShowControl("CancelPage", true);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Invisible);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 }), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }
         }

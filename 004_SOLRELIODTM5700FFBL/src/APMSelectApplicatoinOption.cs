@@ -5,7 +5,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using SOLRELIO.FlowConditions;
 using SOLRELIO.Util;
 using System.Linq;
 
@@ -35,11 +34,11 @@ namespace SOLRELIO.DTM5700FFBL
                 _Log.Error("APMSelectApplicatoinOption :: Enter :  Controller or Device is returning Null.", LogType.ExceptionLog);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowingPreviousButtonShowingAbortButton);
+            Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ItemCollection items = new ItemCollection { new Item("PAO_FLUID_TYPE") };
-            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Automatic }, items, (readResponse) =>
+            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, items, (readResponse) =>
             {
                 if (Controller == null || Wizard == null)
                 {
@@ -89,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
 
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
 
         }
@@ -102,7 +101,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             ItemCollection items = new ItemCollection { new Item("PAO_FLUID_TYPE") };
             // Unlike Enter, this context sets a priority and no SessionID.
-            Controller.ReadAsync(new OperationContext() { Priority=Priorities.Auto, OperationMode = OperationMode.Automatic }, items, (readresponse) =>
+            Controller.ReadAsync(new OperationContext() { Priority=Priorities.Normal, OperationMode = OperationMode.Online }, items, (readresponse) =>
             {
                 if (Controller == null || Wizard == null)
                 {
@@ -216,7 +215,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     new ItemValue ("PAO_FLUID_TYPE",enumVal)
                 };
-                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Automatic, Priority = Priorities.Auto }, values, (writeresponse) =>
+                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, values, (writeresponse) =>
                {
                    if (Controller == null || Controller.Device == null)
                    {

@@ -2,8 +2,6 @@ using System;
 using SOLRELIO.Client;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
-using SOLRELIO.Utils;
-using SOLRELIO.FlowConditions;
 using SOLRELIO.Util;
 using System.Windows;
 using SOLRELIO.Data;
@@ -42,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                 _Log.Error("APMSelectedOptoinIsEnabledRead :: OnNext : Verification value is NULL", LogType.ExceptionLog);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowingPreviousButtonShowingAbortButton);
+            Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
 
             if (Controller == null || Controller.Device == null || Wizard == null)
             {

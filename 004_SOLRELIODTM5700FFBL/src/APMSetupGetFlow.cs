@@ -4,7 +4,6 @@ namespace SOLRELIO.DTM5700FFBL
 
     using SOLRELIO.Controls;
     using SOLRELIO.Device;
-    using SOLRELIO.TAG;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 

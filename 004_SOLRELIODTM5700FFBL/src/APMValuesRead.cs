@@ -6,7 +6,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Core;
     using SOLRELIO.Data;
     using SOLRELIO.Delegates;
-    using SOLRELIO.TAG;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 
@@ -43,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
             this.Wizard.IsWidgetEnabled = true;
         }
 
@@ -59,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             // Invalid pending values abort the method before anything is written.
             bool existingValue = this.Controller.IsInValidHotItemsExist();
@@ -164,7 +163,7 @@ namespace SOLRELIO.DTM5700FFBL
             else
             {
                 // Enabled and then Disabled leaves the button disabled during the mode change.
-                this.Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);            
                 ChangeBlockModeStatus changestatus = new ChangeBlockModeStatus(this.Controller, this._Log);
                object blockVal = this.Controller.GetObject("blockmodeVal");

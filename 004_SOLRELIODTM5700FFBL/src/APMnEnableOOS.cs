@@ -1,6 +1,5 @@
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
-using SOLRELIO.FlowConditions;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL

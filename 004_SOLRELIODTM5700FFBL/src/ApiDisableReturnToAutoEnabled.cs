@@ -5,8 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.Delegates;
-using SOLRELIO.Method;
-using SOLRELIO.Offline;
 
 namespace SOLRELIO.DTM5700FFBL
 {    
@@ -42,10 +40,10 @@ namespace SOLRELIO.DTM5700FFBL
             // is 8, set when this method took the block out of service.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("ApiDisableReturnToAutoEnabled:OnNext:Controller is null", LogType.FILE);
+                _Log.Error("ApiDisableReturnToAutoEnabled:OnNext:Controller is null", LogType.FileOnly);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.HiddenDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             int result;
             object variableValue = Controller.GetObject("DeviceMode");
@@ -72,7 +70,7 @@ namespace SOLRELIO.DTM5700FFBL
                             
                             if (!resultCallback)
                             {
-                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                                 Wizard.AddMethodPage("NotAbleToSetAUTO");
                                 callback();
                                 return;

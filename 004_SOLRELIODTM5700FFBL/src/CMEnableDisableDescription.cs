@@ -1,10 +1,10 @@
 using System;
 using SOLRELIO.Client;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -78,14 +78,14 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
                 {
-                    _Log.Error("CM_EnableDisableDescription::Enter:Response or ResultCollection is null", LogType.Error);
+                    _Log.Error("CM_EnableDisableDescription::Enter:Response or ResultCollection is null", LogType.Application);
                     return;
                 }
 
                 _Result = Int32.TryParse(readResponse.ResultCollection["CM_CURVE_LOCK"].Value.ToString(), out value);
                 if (!_Result)
                 {
-                    _Log.Error("CM_EnableDisableDescription::Enter:Fail to parse blockInstance value.", LogType.Error);
+                    _Log.Error("CM_EnableDisableDescription::Enter:Fail to parse blockInstance value.", LogType.Application);
                     return;
                 }
 

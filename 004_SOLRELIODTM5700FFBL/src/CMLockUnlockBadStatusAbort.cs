@@ -1,6 +1,6 @@
 using SOLRELIO.Controls;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
             // restore the block mode.
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("CMLockUnlockBadStatusAbort::Controller is Null", LogType.Error);
+                _Log.Error("CMLockUnlockBadStatusAbort::Controller is Null", LogType.Application);
                 return;
             }
 

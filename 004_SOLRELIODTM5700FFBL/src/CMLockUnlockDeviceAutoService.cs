@@ -1,6 +1,6 @@
 using SOLRELIO.Controls;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("CMLockUnlockDeviceAutoService::Controller or Wizard is Null", LogType.Error);
+                _Log.Error("CMLockUnlockDeviceAutoService::Controller or Wizard is Null", LogType.Application);
                 return;
             }
 
@@ -63,13 +63,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (!resultCallback)
                     {
-                        _Log.Error("CMLockUnlockDeviceAutoService::OnNext:Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("CMLockUnlockDeviceAutoService::OnNext:Failed to write Device TB target value", LogType.Application);
                         return;
                     }
 
                     HideOrShowControl("Returntoautomode", false);
                     HideOrShowControl("MethodComplete", true);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Close);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString());
             }
         }

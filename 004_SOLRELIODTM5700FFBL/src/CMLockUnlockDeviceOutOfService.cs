@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null || Wizard == null)
                 return;
-            Wizard.SetActionButtonState(MethodPageButtonState.Waiting);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var blockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
 
             if(blockModeStatus != null)

@@ -1,7 +1,7 @@
 #region Using Directives
 using SOLRELIO.Controls;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 #endregion
 
@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("CMLockUnlockReturnCMToAutoMode::Controller is Null", LogType.Error);
+                _Log.Error("CMLockUnlockReturnCMToAutoMode::Controller is Null", LogType.Application);
                 return;
             }
 
@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700FFBL
             object deviceModeObj = Controller.GetObject("blockmodeVal");
             if (deviceModeObj == null)
             {
-                _Log.Error("CMLockUnlockReturnCMToAutoMode :: deviceModeObj is Null", LogType.Error);
+                _Log.Error("CMLockUnlockReturnCMToAutoMode :: deviceModeObj is Null", LogType.Application);
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // mode change is running.
                     Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
-                    Wizard.SetActionButtonState(MethodPageButtonState.Progress);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
                     ChangeBlockModeStatus changeMode = new ChangeBlockModeStatus(Controller, _Logger);
                     if (changeMode != null)
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (Controller == null || Wizard == null)
                             {
-                                _Log.Error("CMLockUnlockReturnCMToAutoMode::Controller is Null", LogType.Error);
+                                _Log.Error("CMLockUnlockReturnCMToAutoMode::Controller is Null", LogType.Application);
                                 return;
                             }
 
@@ -80,25 +80,25 @@ namespace SOLRELIO.DTM5700FFBL
                             // allows Close.
                             if (!resultCallback)
                             {
-                                _Log.Error("CMLockUnlockReturnCMToAutoMode::OnNext:Failed to write Device TB target value", LogType.Error);
+                                _Log.Error("CMLockUnlockReturnCMToAutoMode::OnNext:Failed to write Device TB target value", LogType.Application);
                                 HideOrShowControl("Returntoautomode", false);
                                 HideOrShowControl("MethodCancelled", false);
                                 HideOrShowControl("NotAbleToSetAuto", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.Close);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                                 return;
                             }
 
                             HideOrShowControl("NotAbleToSetAuto", false);
                             HideOrShowControl("Returntoautomode", false);
                             HideOrShowControl("MethodCancelled", true);
-                            Wizard.SetActionButtonState(MethodPageButtonState.Close);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString());
                     }
                 }
                 else
                 {
                     Wizard.AddMethodPage("CancelPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.Close);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
             }
         }

@@ -1,12 +1,12 @@
 using System;
 using SOLRELIO.Client;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
-using DPI.Core;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -95,7 +95,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // both checked before parsing.
                 if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
                 {
-                    _Log.Error("CMOption::Enter:Response or ResultCollection is null", LogType.Error);
+                    _Log.Error("CMOption::Enter:Response or ResultCollection is null", LogType.Application);
                     return;
                 }
 
@@ -104,7 +104,7 @@ namespace SOLRELIO.DTM5700FFBL
                 _Result = Int32.TryParse(readResponse.ResultCollection["CM_CURVE_LOCK"].Value.ToString(), out value);
                 if (!_Result)
                 {
-                    _Log.Error("CMOption::Enter:Fail to parse blockInstance value.", LogType.Error);
+                    _Log.Error("CMOption::Enter:Fail to parse blockInstance value.", LogType.Application);
                     return;
                 }
 
@@ -151,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItemCollection items = (Controller as WidgetController).BindableItemCollection;
             if (items == null)
             {
-                _Log.Error("CMOption::OnNext:dataCollection is null", LogType.Error);
+                _Log.Error("CMOption::OnNext:dataCollection is null", LogType.Application);
                 return;
             }
 
@@ -172,7 +172,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // The write is sent only when the Yes button is selected. The page that follows is
                 // chosen from the write result.
-                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Medium }, itemsToWrite, delegate(WriteResponse cmOptionResponse)
+                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, itemsToWrite, delegate(WriteResponse cmOptionResponse)
                 {
                     if (Wizard == null || Controller == null || Controller.Device == null)
                     {
@@ -193,7 +193,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(cmOptionResponse.ResultCollection["CM_CURVE_LOCK"].StatusCode))
                         {
-                            _Log.Error("CMOption::OnNext:Failed to write Device TB target value", LogType.Error);
+                            _Log.Error("CMOption::OnNext:Failed to write Device TB target value", LogType.Application);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                         }
                         else

@@ -66,14 +66,14 @@ namespace SOLRELIO.DTM5700FFBL
                                 HideOrShowControl("MethodCancelled", false);
                                 HideOrShowControl("DeviceTB_blk_not_Auto_label_failed", true);
                                 // Ok is offered only once the outcome is known.
-                                Wizard.SetActionButtonState(MethodPageButtonState.OkOnly);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                             }
                             else
                             {
                                 HideOrShowControl("DeviceTB_blk_not_Auto_label_failed", false);
                                 HideOrShowControl("Returntoautomode", false);
                                 HideOrShowControl("MethodCancelled", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.OkOnly);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                             }
                         }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
                     }
@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // Nothing to restore when the mode is not 0x08, so the cancelled page follows.
                     Wizard.AddMethodPage("MethodCancelledPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.OkOnly);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
             }
         }

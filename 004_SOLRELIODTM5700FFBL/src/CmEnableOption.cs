@@ -34,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
             // Previous, Cancel and Next are offered so the user can answer Yes or No before
             // anything is written.
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousCancelNext);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
         }
 

@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Switched before the asynchronous calls so the Ok button set is already shown when
             // the result arrives.
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousCancelOk);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)

@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Set before the asynchronous work so the button set is already switched to Ok when
             // the result arrives.
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousCancelOk);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)

@@ -25,7 +25,7 @@ namespace SOLRELIO.DTM5700FFBL
             // stays.
             if (Controller == null || Controller.Device == null || Wizard == null)
                 return;
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousCancelOk);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Log);
             if(changeBlockModeStatus != null)
             {

@@ -187,10 +187,10 @@ namespace SOLRELIO.DTM5700FFBL
 			//Set Confirm file as 1
 			itemsToWrite.Add(new ItemValue("CONF_FILE_SAVE", (byte)1));
 
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 			// The file type and save confirmation go first. The curve number and file name are
 			// only written after that write reports no error.
-			this.Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Blocking, Priority = Priorities.Normal}, itemsToWrite,
+			this.Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal}, itemsToWrite,
 
 				delegate(WriteResponse writeResponse)
 				{
@@ -224,7 +224,7 @@ namespace SOLRELIO.DTM5700FFBL
 					itemsToWrite.Add(new ItemValue("CONF_FILE_CURVE_NUM", matrixItem.UserValue));
 					//Setting New File name
 					itemsToWrite.Add(new ItemValue("CONF_FILE_NAME", fileItem.UserValue));
-					this.Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Blocking, Priority = Priorities.Normal}, itemsToWrite,
+					this.Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal}, itemsToWrite,
 
 						delegate(WriteResponse writeResult)
 						{  //re-write to take the response of confirming Matrix file name into account.
@@ -273,7 +273,7 @@ namespace SOLRELIO.DTM5700FFBL
 			{
 				ItemCollection ItemsToRead = new ItemCollection();
 				ItemsToRead.Add(new Item("CONF_FILE_STATUS"));
-				this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Blocking }, ItemsToRead,
+				this.Controller.ReadAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, ItemsToRead,
 				delegate(ReadResponse readresponse)
 				{
 					if (this.Controller == null || this.Wizard == null)

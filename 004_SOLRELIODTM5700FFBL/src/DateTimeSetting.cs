@@ -32,7 +32,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -44,14 +44,14 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((null == Controller) || (null == Controller.Device) || (null == Wizard))
             {
-                _Log.Error("DateTimeSetting: OnNext: Controller Not Found, Controller or wizard is null", LogType.FILE | LogType.METHOD);
+                _Log.Error("DateTimeSetting: OnNext: Controller Not Found, Controller or wizard is null", LogType.FileOnly | LogType.Application);
                 return;
             }
 
             DataItemCollection bindableItemCollection = Controller.BindableItemCollection;
             if (null == bindableItemCollection)
             {
-                _Log.Error("DateTimeSetting:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FILE | LogType.METHOD);
+                _Log.Error("DateTimeSetting:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FileOnly | LogType.Application);
                 return;
             }
             // Only the string "True" counts as chosen, so a null or any other user value falls
@@ -64,7 +64,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("DateTimeSetting :: OnNext : Wizard is null.", LogType.FILE | LogType.METHOD);
+                    _Log.Error("DateTimeSetting :: OnNext : Wizard is null.", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 // Choosing Yes leads to the time zone page first; from there the flow continues to
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("DateTimeSetting :: OnNext : Wizard is null.", LogType.FILE | LogType.METHOD);
+                    _Log.Error("DateTimeSetting :: OnNext : Wizard is null.", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 // Choosing No skips the time zone, offset and daylight pages and goes straight to
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             else
             {
-                _Log.Error("DateTimeSetting::OnNext:Cannot Find Controls", LogType.METHOD | LogType.FILE);
+                _Log.Error("DateTimeSetting::OnNext:Cannot Find Controls", LogType.Application | LogType.FileOnly);
                 Wizard.AddMethodPage("BadStatusAbortPage");
                 callback.Invoke();
             }

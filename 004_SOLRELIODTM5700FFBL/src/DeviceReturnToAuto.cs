@@ -34,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
             object bModeVal = Controller.GetObject("blockmodeVal");
             if (null == bModeVal)
             {
-                Wizard.SetActionButtonState(MethodPageButtonState.Invisible);
+                Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 HideOrShowControl("NotAbleToSetAuto", false);
                 HideOrShowControl("Returntoautomode", false);   
                 HideOrShowControl("MethodComplete", true);                
@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Repeat and then Disabled are set, so the buttons stay off while the mode change
                 // is in progress.
-                Wizard.SetActionButtonState(MethodPageButtonState.Repeat);
+                Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 HideOrShowControl("Returntoautomode", true);
                 HideOrShowControl("NotAbleToSetAuto", false);
@@ -59,13 +59,13 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if ((null == Controller) || (null == Controller.Device) || (null == Wizard))
                     {
-                        _Log.Error("DeviceReturnToAuto :: Enter : Controller or Wizard or Device is Null.", LogType.FILE | LogType.METHOD);
+                        _Log.Error("DeviceReturnToAuto :: Enter : Controller or Wizard or Device is Null.", LogType.FileOnly | LogType.Application);
                         return;
                     }
 
                     if (resultCallback == true)
                     {
-                        Wizard.SetActionButtonState(MethodPageButtonState.Invisible);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                         Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                         HideOrShowControl("Returntoautomode", false);                        
                         HideOrShowControl("NotAbleToSetAuto", false);
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                         HideOrShowControl("Returntoautomode", false);                       
                         HideOrShowControl("MethodComplete", false);
                         HideOrShowControl("NotAbleToSetAuto", true);
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
                 }), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }
@@ -93,13 +93,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((null == Controller) || (null == Controller.Device))
             {
-                _Log.Error("DeviceReturnToAuto :: OnNext : Controller or  Controller.Device is Null.", LogType.FILE | LogType.METHOD);
+                _Log.Error("DeviceReturnToAuto :: OnNext : Controller or  Controller.Device is Null.", LogType.FileOnly | LogType.Application);
                 return;
             }
 
             if (null == Wizard)
             {
-                _Log.Error("DeviceReturnToAuto :: OnNext : Wizard is Null.", LogType.FILE | LogType.METHOD);
+                _Log.Error("DeviceReturnToAuto :: OnNext : Wizard is Null.", LogType.FileOnly | LogType.Application);
                 return;
             }
 

@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
                           }
                           if (resultCallback == false)
                           {
-                              _Log.Error("ResetMatrixDataEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Debug);
+                              _Log.Error("ResetMatrixDataEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.FileOnly);
                               Wizard.AddMethodPage("NotAbleToSetOOSPage");
                               callback();
                               return;

@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 else 
                 {
-                    _Log.Error("ResetMatrixDataFlow :: GetFlow : Features are not enabled.", LogType.Debug);
+                    _Log.Error("ResetMatrixDataFlow :: GetFlow : Features are not enabled.", LogType.FileOnly);
                     callback("CancelPage");
                 }
             }, propertyNameList);

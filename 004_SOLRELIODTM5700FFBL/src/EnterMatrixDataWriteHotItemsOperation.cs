@@ -98,7 +98,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
             // The read runs at lowest priority and Continue is enabled only after every item has
             // arrived.
-            Controller.Device.ReadAsync(new OperationContext{Priority = Priorities.Lowest}, item, (readResponse) =>
+            Controller.Device.ReadAsync(new OperationContext{Priority = Priorities.Low}, item, (readResponse) =>
             {
                 if (Controller == null || Wizard == null)
                 {
@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {
-                    _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Readresponse is null", LogType.Debug);
+                    _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Readresponse is null", LogType.FileOnly);
                     return;
                 }
                 // A single missing or null item stops the page before any value is shown, so the
@@ -115,12 +115,12 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (readResponse.ResultCollection.Contains(currentItem) == false)
                     {
-                        _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Item not found", LogType.Debug);
+                        _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Item not found", LogType.FileOnly);
                         return;
                     }
                     if (readResponse.ResultCollection[currentItem].Value == null)
                     {
-                        _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Item is null", LogType.Debug);
+                        _Log.Error("EnterMatrixDataWriteHotItemsOperation::OnEnter(): Item is null", LogType.FileOnly);
                         return;
                     }
                 }
@@ -144,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowlayouts("FluidDensityRefLayout", true);
                 HideOrShowTable("RefTempTableLayout", true);
 
-                Wizard.SetActionButtonState(MethodPageButtonState.Continue);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
         public override void OnNext(LoadNextCallback callback)
@@ -161,7 +161,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Wizard is null.", LogType.Debug);
+                    _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -199,13 +199,13 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     if (writeresponse == null || writeresponse.ResultCollection == null)
                     {
-                        _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : writeresponse or writeresponse.ResultCollection is Null", LogType.Debug);
+                        _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : writeresponse or writeresponse.ResultCollection is Null", LogType.FileOnly);
                         return;
                     }
                     // Any error status on the whole write sends the wizard to the abort page.
                     if (StatusCode.IsError(writeresponse.Status))
                     {
-                        _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Write is Failed", LogType.Debug);
+                        _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Write is Failed", LogType.FileOnly);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
                         return;
@@ -223,7 +223,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Wizard is null.", LogType.Debug);
+                    _Log.Error("EnterMatrixDataWriteHotItemsOperation :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("EnterMatrixDataComplete");

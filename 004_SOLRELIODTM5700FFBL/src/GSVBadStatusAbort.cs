@@ -26,7 +26,7 @@ namespace SOLRELIO.DTM5700FFBL
            // page does not advance.
            if(Controller == null)
            {
-               _Log.Error("GSVBadStatusAbort:OnNext: Controller is null", LogType.ErrorLog);
+               _Log.Error("GSVBadStatusAbort:OnNext: Controller is null", LogType.Application);
                return;
            }
                object readResult = Controller.GetObject("ModeVal");
@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
            {
                // Next is hidden while the asynchronous mode change runs so the page cannot be left
                // mid-write.
-               this.Wizard.SetActionButtonState(MethodPageButtonState.NextHiddenBackCancelEnabled);
+               this.Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
                // The abort message is replaced by the auto-mode label to show that the restore is
                // running.
                HideOrShowControl("BadStatusAbortMessage", false);
@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         if (false == resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                             // If auto mode cannot be restored, the user is sent to a page saying
                             // so rather than to the cancelled page.
                             Wizard.AddMethodPage("NotAbleToSetAUTO");

@@ -8,6 +8,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Delegates;
 using SOLRELIO.Client;
 using SOLRELIO.FoundationFieldbus;
+using SOLRELIO.Data;
 namespace SOLRELIO.DTM5700FFBL
 {
     /// <summary>
@@ -33,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if(Controller == null)
             {
-                _Log.Error("GSVDisableOption:OnNext: Controller is null", LogType.ErrorLog);
+                _Log.Error("GSVDisableOption:OnNext: Controller is null", LogType.Application);
                 return;
             }
 
@@ -47,7 +48,7 @@ namespace SOLRELIO.DTM5700FFBL
             var ItemColl = Controller.BindableItemCollection;
             if (ItemColl == null)
             {
-                _Log.Error("GSV_DisableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.ErrorLog);
+                _Log.Error("GSV_DisableOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
 
@@ -71,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // The flow-type parameter is written with 0; this page and the out-of-service page
                 // write the same value.
                 itemValues.Add(new ItemValue("VOL_FLOW_TYPE", 0));
-                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Medium, OperationMode = OperationMode.Auto }, itemValues,
+                Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, itemValues,
                 delegate(WriteResponse gsvwriteResponse)
                 {
                     if (Controller == null || this.Wizard == null)
@@ -81,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (gsvwriteResponse == null || gsvwriteResponse.ResultCollection == null || 
                         !(gsvwriteResponse.ResultCollection.Contains("VOL_FLOW_TYPE")))
                     {
-                        _Log.Error("GSVDisableOption:OnNext: gsvwriteResponse or Controller is null", LogType.ErrorLog);
+                        _Log.Error("GSVDisableOption:OnNext: gsvwriteResponse or Controller is null", LogType.Application);
                         this.Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();                        
                         return;
@@ -90,7 +91,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // the written parameter.
                     if (StatusCode.IsError(gsvwriteResponse.Status.Code))
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                         this.Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

@@ -26,7 +26,7 @@ namespace SOLRELIO.DTM5700FFBL
            // enable page.
            if(Controller == null || Controller.Device == null)
            {
-               _Log.Error("GSVDisableReturnToAutoEnabled:OnNext: Controller is null", LogType.ErrorLog);
+               _Log.Error("GSVDisableReturnToAutoEnabled:OnNext: Controller is null", LogType.Application);
                return;
            }
 
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         if (false == resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                             // A failure page is queued only when the write fails; success advances
                             // the wizard with no extra page.
                             Wizard.AddMethodPage("NotAbleToSetAUTO");

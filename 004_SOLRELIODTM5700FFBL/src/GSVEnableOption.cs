@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using DPI.UI;
+using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
-using DPI.Common;
-using DPI.Core;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Util;
+using SOLRELIO.Util;
 using System.Windows;
 
 
@@ -84,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // block mode change.
                     writeValues.Add(new ItemValue("VOL_FLOW_TYPE", 1));
                     //Write data to device for the Obtained items
-                    Controller.WriteAsync(new OperationContext() {Priority=Priorities.First,OperationMode = OperationMode.Offline }, writeValues, delegate(WriteResponse gsvwriteResponse)
+                    Controller.WriteAsync(new OperationContext() {Priority=Priorities.High,OperationMode = OperationMode.Offline }, writeValues, delegate(WriteResponse gsvwriteResponse)
                     {
                         if(this.Controller == null || this.Wizard == null)
                         {

@@ -28,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
        {
            if(Controller == null)
            {
-               _Log.Error("GSVEnabledReturnToAutoEnabled:OnNext: Controller is null", LogType.ErrorLog);
+               _Log.Error("GSVEnabledReturnToAutoEnabled:OnNext: Controller is null", LogType.Application);
                return;
            }
 
@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                         if (false == resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                             // On failure a page telling the user auto mode could not be set is
                             // queued before advancing; on success the wizard advances with no page
                             // added.

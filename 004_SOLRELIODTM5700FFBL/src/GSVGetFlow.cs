@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
-using DPI.Common;
-using DPI.Core;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Device;
+using SOLRELIO.Device;
 
 
 namespace SOLRELIO.DTM5700FFBL
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                         gsvItems.Add(new Item("MEA_DEV_FEA_APM_VAR_FLOW"));
                         gsvItems.Add(new Item("MEA_DEV_FEA_APM_CONT_NOC"));
                         gsvItems.Add(new Item("device_tb_block_actual"));
-                        Controller.ReadAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.First, SessionID = Controller.SessionID }, gsvItems, delegate(ReadResponse readresponse)
+                        Controller.ReadAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.High, SessionID = Controller.SessionID }, gsvItems, delegate(ReadResponse readresponse)
                         {
                             if (Controller == null || Controller.Device == null)
                             {

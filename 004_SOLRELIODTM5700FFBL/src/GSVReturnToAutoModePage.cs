@@ -25,12 +25,12 @@ namespace SOLRELIO.DTM5700FFBL
        {
            if(Controller== null)
            {
-               _Log.Error("GSVReturnToAutoModePage:OnNext: Controller is null", LogType.ErrorLog);
+               _Log.Error("GSVReturnToAutoModePage:OnNext: Controller is null", LogType.Application);
                return;
            }
                // Next stays hidden until the mode write answers, so the outcome is shown before
                // the user can move on.
-               this.Wizard.SetActionButtonState(MethodPageButtonState.NextHiddenBackCancelEnabled);
+               this.Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
 
                ChangeBlockModeStatus blockMode = new ChangeBlockModeStatus(Controller,_Logger);
                if(blockMode != null)
@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         if (false == resultCallback)
                         {
-                            _Log.Error("GSVReturnToAutoModePage::Enter:Failed to write Device TB target value", LogType.ErrorLog);
+                            _Log.Error("GSVReturnToAutoModePage::Enter:Failed to write Device TB target value", LogType.Application);
                             // On failure both the progress and cancelled texts are hidden so only
                             // the failure label remains visible.
                             HideOrShowControl("Returntoautomode", false);

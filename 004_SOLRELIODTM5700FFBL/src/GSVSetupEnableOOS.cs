@@ -1,10 +1,10 @@
-using DPI.UI;
+using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
-using DPI.Common;
-using DPI.Util;
-using DPI.Delegates;
+using SOLRELIO.Common;
+using SOLRELIO.Util;
+using SOLRELIO.Delegates;
 
 namespace SOLRELIO.DTM5700FFBL
 {    
@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             //To disable the Next button in Method page
-            Wizard.SetActionButtonState(MethodPageButtonState.Cancellable);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockMode != null)
             {

@@ -9,7 +9,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.Client;
     using SOLRELIO.Core;
     using SOLRELIO.DTM;
-	using SOLRELIO.FoundationFieldbus.DD.Resource;
     using SOLRELIO.Data;
     using SOLRELIO.Delegates;
     using SOLRELIO.Common;

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
-using DPI.UI;
+using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
-using DPI.Core;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Common;
-using DPI.Util;
-using DPI.Device;
+using SOLRELIO.Common;
+using SOLRELIO.Util;
+using SOLRELIO.Device;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
            
             // The page stays Busy until the read completes; on a failed read it stays Busy.
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             //ItemCollection to read item values.
             ItemCollection gsvItems = new ItemCollection();            
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }                        
                         Wizard.IsWidgetEnabled = true;
                         //Toset the next button control is available in the method page,Use the Action button available in the Wizard.
-                        Wizard.SetActionButtonState(MethodPageButtonState.Next1);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
                     return;
                 }
@@ -132,13 +132,13 @@ namespace SOLRELIO.DTM5700FFBL
             }
             else
             {
-                Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+                Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                 //Write variables to the device
                 if (Controller.IsDirty)
                 {
                     // Only changed items are written; with nothing changed the block mode routing
                     // below runs directly.
-                    Controller.WriteHotItemsAsync(Priorities.First, delegate(WriteResponse writeResponse)
+                    Controller.WriteHotItemsAsync(Priorities.High, delegate(WriteResponse writeResponse)
                     {
                         //Validate Controller, writeResponse and writeResponse result collection.
                         if (Controller == null || Wizard == null)
@@ -220,7 +220,7 @@ namespace SOLRELIO.DTM5700FFBL
         public void PlaceInAutoMode(LoadNextCallback callback)
         {            
             //To disable the Next button in Method page 
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             //Manage stack for bin value display
             this.HideOrShowControl("Stack1", false);
             this.HideOrShowControl("Stack2", true);

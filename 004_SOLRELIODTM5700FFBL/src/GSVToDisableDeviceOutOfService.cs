@@ -6,6 +6,7 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.FoundationFieldbus;
+using SOLRELIO.Data;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -28,13 +29,13 @@ namespace SOLRELIO.DTM5700FFBL
            // any device access.
            if(Controller == null || Wizard==null)
            {
-               _Log.Error("GSVToDisableDeviceOutOfService:OnNext: Controller is null", LogType.ErrorLog);
+               _Log.Error("GSVToDisableDeviceOutOfService:OnNext: Controller is null", LogType.Application);
                return;
            }
 
             // Next is hidden during the asynchronous mode change so the user cannot advance before
             // the result arrives.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.NextHiddenBackCancelEnabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.BackCancel);
 
                ChangeBlockModeStatus blockMode = new ChangeBlockModeStatus(Controller,_Logger);
                if(blockMode != null)
@@ -47,7 +48,7 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         if (false == resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                             // If the block cannot be taken out of service, the flow type is never
                             // written and the wizard goes to a failure page.
                             Wizard.AddMethodPage("NotAbleToSetOOS");
@@ -65,14 +66,14 @@ namespace SOLRELIO.DTM5700FFBL
                             // Same value as the direct write in GSVDisableOption; the two paths
                             // must stay consistent.
                             itemValues.Add(new ItemValue("VOL_FLOW_TYPE", 0));
-                            Controller.WriteAsync(new OperationContext() { Priority = Priorities.Medium }, itemValues,
+                            Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, itemValues,
                             delegate(WriteResponse gsvwriteResponse)
                             {
                                 if (Controller == null || Wizard == null)
                                     return;
                                 if (gsvwriteResponse == null || gsvwriteResponse.ResultCollection == null || Controller == null)
                                 {
-                                    _Log.Error("GSVToDisableDeviceOutOfService:OnNext: gsvwriteResponse or Controller is null", LogType.ErrorLog);
+                                    _Log.Error("GSVToDisableDeviceOutOfService:OnNext: gsvwriteResponse or Controller is null", LogType.Application);
                                     this.Wizard.AddMethodPage("BadStatusAbortPage");
                                     callback.Invoke();
                                     return ;
@@ -81,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                                 // then restores auto mode because "ModeVal" is set.
                                 if (StatusCode.IsError(gsvwriteResponse.Status))
                                 {
-                                    _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.ErrorLog);
+                                    _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Measurement TB target value", LogType.Application);
                                     this.Wizard.AddMethodPage("BadStatusAbortPage");
                                     callback.Invoke();
                                     return;

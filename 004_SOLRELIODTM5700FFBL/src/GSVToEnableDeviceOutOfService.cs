@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
-using DPI.UI;
+using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
-using DPI.Common;
-using DPI.Core;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Util;
+using SOLRELIO.Util;
 using System.Windows;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -33,7 +33,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             //To disable the Next button in Method page 
-            Wizard.SetActionButtonState(MethodPageButtonState.Cancellable);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             // The block must be out of service before the flow type is written; the target and
             // actual parameter names passed at the end say which block parameters the mode change
             // writes and checks.
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                         //Writing to the volumetric flow type variable
                         writeItemValueCollection.Add(new ItemValue("VOL_FLOW_TYPE", 1));
                         //Write data to device for the Obtained items
-                        Controller.WriteAsync(new OperationContext() { Priority = Priorities.First, OperationMode = OperationMode.Offline }, writeItemValueCollection, delegate(WriteResponse gsvwriteResponse)
+                        Controller.WriteAsync(new OperationContext() { Priority = Priorities.High, OperationMode = OperationMode.Offline }, writeItemValueCollection, delegate(WriteResponse gsvwriteResponse)
                         {
                             if (Controller == null || Wizard == null)
                             {

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
-using DPI.UI;
+using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.Client;
-using DPI.Core;
-using DPI.Util;
+using SOLRELIO.Core;
+using SOLRELIO.Util;
 using SOLRELIO.Data;
-using DPI.Common;
-using DPI.Device;
+using SOLRELIO.Common;
+using SOLRELIO.Device;
 
 
 namespace SOLRELIO.DTM5700FFBL
@@ -72,13 +72,13 @@ namespace SOLRELIO.DTM5700FFBL
                }
 
                // The Busy state keeps the user from pressing Next again while the write runs.
-               Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+               Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                //Write variables to the device
                if (Controller.IsDirty)
                {
                    // Only changed items are written; when nothing changed the write is skipped and
                    // the same routing runs below.
-                   Controller.WriteHotItemsAsync(Priorities.First, delegate(WriteResponse writeResponse)
+                   Controller.WriteHotItemsAsync(Priorities.High, delegate(WriteResponse writeResponse)
                    {
                        //Validate Controller, writeResponse and writeResponse result collection.
                        if (Controller == null || Wizard == null)
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="callback" type="LoadNextCallback">To server tell whether to go to next page or not</param>
         public void PlaceInAutoMode(LoadNextCallback callback)
         {            
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             //Manage stack for bin value display
             this.HideOrShowControl("Stack1", false);
             this.HideOrShowControl("Stack2", true);

@@ -29,7 +29,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.RemoveAllPages();
             if (Wizard == null)
             {
-                _Log.Error("InValidTime :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                _Log.Error("InValidTime :: OnNext : Wizard is null.", Util.LogType.Application);
                 return;
             }
             // Sends the user back to re-enter the date and time.

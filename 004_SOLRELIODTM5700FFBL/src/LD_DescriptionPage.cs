@@ -31,8 +31,8 @@ namespace SOLRELIO.DTM5700FFBL
                return;
             // Action buttons stay hidden and waiting until the read returns; any early return
             // leaves them in that state.
-            Wizard.SetActionButtonState(MethodPageButtonState.Hidden);
-            Wizard.SetActionButtonState(MethodPageButtonState.Waiting);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             // The control names are inverted on purpose: when the feature is enabled, the page
             // shows the "disable" description, offering the opposite action.
@@ -86,7 +86,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 
             });
             

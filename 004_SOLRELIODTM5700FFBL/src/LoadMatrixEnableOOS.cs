@@ -1,6 +1,6 @@
 using SOLRELIO.Controls;
-using DPI.Util;
-using DPI.UI;
+using SOLRELIO.Util;
+using SOLRELIO.UI;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Progress);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ChangeBlockModeStatus changeMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeMode != null)
@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (!resultCallback)
                     {
-                        _Log.Error("SaveMatrixEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("SaveMatrixEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback();
                         return;

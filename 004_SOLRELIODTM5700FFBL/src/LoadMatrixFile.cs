@@ -1,10 +1,10 @@
 using System.Threading;
 using SOLRELIO.Client;
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -44,14 +44,14 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem matrixItem = Controller.GetItem("CONF_FILE_CURVE_NUM") as DataItem;
             if (matrixItem == null || matrixItem.UserValue == null)
             {
-                _Log.Error("SaveMatrixFile :: OnNext: matrixItem  or matrixItem.UserValue is Null.", LogType.Error);
+                _Log.Error("SaveMatrixFile :: OnNext: matrixItem  or matrixItem.UserValue is Null.", LogType.Application);
                 return;
             }
 
             DataItem fileItem = Controller.GetItem("CONF_FILE_NAME") as DataItem;
             if (fileItem == null || fileItem.UserValue == null)
             {
-                _Log.Error("SaveMatrixFile :: OnNext: fileItem  or fileItem.UserValue is Null.", LogType.Error);
+                _Log.Error("SaveMatrixFile :: OnNext: fileItem  or fileItem.UserValue is Null.", LogType.Application);
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Cyclic, Priority = Core.Priorities.Medium }, itemsToWrite, delegate(WriteResponse writeResponse)
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Core.Priorities.Normal }, itemsToWrite, delegate(WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)
                 {
@@ -73,13 +73,13 @@ namespace SOLRELIO.DTM5700FFBL
                 // A null response only logs and returns, which leaves the action button disabled.
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("SaveMatrixFile :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Error);
+                    _Log.Error("SaveMatrixFile :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
                 if (StatusCode.IsError(writeResponse.Status.Code))
                 {
-                    _Log.Error(string.Format("SaveMatrixFile :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.Error);
+                    _Log.Error(string.Format("SaveMatrixFile :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.Application);
                     Wizard.AddMethodPage("AbortPage");
                     callback();
                     return;
@@ -96,7 +96,7 @@ namespace SOLRELIO.DTM5700FFBL
                 itemsToWrite.Add(new ItemValue("CONF_FILE_CURVE_NUM", matrixItem.UserValue));
                 itemsToWrite.Add(new ItemValue("CONF_FILE_NAME", fileItem.UserValue));
 
-                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Cyclic, Priority = Core.Priorities.Medium }, itemsToWrite, delegate(WriteResponse writeResult)
+                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Core.Priorities.Normal }, itemsToWrite, delegate(WriteResponse writeResult)
                 {
                     if (Controller == null || Wizard == null)
                     {
@@ -105,13 +105,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (writeResult == null || writeResult.ResultCollection == null)
                     {
-                        _Log.Error("SaveMatrixFile :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Error);
+                        _Log.Error("SaveMatrixFile :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
                     if (StatusCode.IsError(writeResult.Status.Code))
                     {
-                        _Log.Error(string.Format("SaveMatrixFile :: OnNext : Write is Failed : Response code : {0}", writeResult.Status.Code), LogType.Error);
+                        _Log.Error(string.Format("SaveMatrixFile :: OnNext : Write is Failed : Response code : {0}", writeResult.Status.Code), LogType.Application);
                         Wizard.AddMethodPage("AbortPage");
                         callback();
                         return;
@@ -147,7 +147,7 @@ namespace SOLRELIO.DTM5700FFBL
                 ItemCollection items = new ItemCollection();
                 items.Add(new SOLRELIO.Data.Item("CONF_FILE_STATUS"));
 
-                Controller.ReadAsync(new OperationContext() { Priority = Core.Priorities.Medium, OperationMode = OperationMode.Cyclic }, items, delegate(ReadResponse readresponse)
+                Controller.ReadAsync(new OperationContext() { Priority = Core.Priorities.Normal, OperationMode = OperationMode.Online }, items, delegate(ReadResponse readresponse)
                 {
                     if (Controller == null || Wizard == null)
                     {
@@ -156,7 +156,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (readresponse == null || readresponse.ResultCollection == null)
                     {
-                        _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Error);
+                        _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
@@ -164,13 +164,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // collection.
                     if (readresponse.ResultCollection["CONF_FILE_STATUS"].Value == null)
                     {
-                        _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Error);
+                        _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
                     if (StatusCode.IsError(readresponse.Status))
                     {
-                        _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.Error);
+                        _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.Application);
                        return;
                     }
 
@@ -178,7 +178,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (!ushort.TryParse(readresponse.ResultCollection["CONF_FILE_STATUS"].Value.ToString(), out value))
                     {
-                        _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Failed to Convert the Value {0}", readresponse.ResultCollection["CONF_FILE_STATUS"].Value), LogType.Error);
+                        _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Failed to Convert the Value {0}", readresponse.ResultCollection["CONF_FILE_STATUS"].Value), LogType.Application);
                         return;
                     }
 
@@ -186,7 +186,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if ((Controller == null) || (array == null) || (array.Length <= 0))
                     {
-                        _Log.Error("SaveMatrixFile :: MatrixResult : array or array.Length is Null", LogType.Error);
+                        _Log.Error("SaveMatrixFile :: MatrixResult : array or array.Length is Null", LogType.Application);
                         return;
                     }
 
@@ -194,7 +194,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (callback == null)
                     {
-                        _Log.Error("SaveMatrixFile :: MatrixResult : callback object is Null", LogType.Error);
+                        _Log.Error("SaveMatrixFile :: MatrixResult : callback object is Null", LogType.Application);
                         return;
                     }
 

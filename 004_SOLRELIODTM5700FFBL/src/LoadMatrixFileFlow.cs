@@ -1,10 +1,10 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
-using DPI.Core;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using DPI.Device;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Device;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System.Collections.Generic;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("LoadMatrixFileFlow :: GetFlow : Features are not enabled.", LogType.Error);
+                    _Log.Error("LoadMatrixFileFlow :: GetFlow : Features are not enabled.", LogType.Application);
                     callback("CancelPage");
                 }
             }, fetureList);

@@ -44,8 +44,8 @@ namespace SOLRELIO.DTM5700FFBL
                 // and neither shows a result nor enables Next.
                 this.Controller.SetObject("SMVAborted", 1);
 
-                this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledDefault);
-                this.Wizard.SetActionButtonState(MethodPageButtonState.Hidden);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
                 ItemCollection item = new ItemCollection();
                 item.Add(new Item("FRF_LAST_RUN_INDEX"));
@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
                 this.Controller.ReadAsync(
                          new OperationContext
                          {
-                             OperationMode = OperationMode.ForegroundBackground,
+                             OperationMode = OperationMode.Online,
                              Priority = Priorities.Normal
                          },
                          item,
@@ -95,7 +95,7 @@ namespace SOLRELIO.DTM5700FFBL
                              this.Controller.WriteAsync(
                                  new OperationContext
                                  {
-                                     OperationMode = OperationMode.ForegroundBackground,
+                                     OperationMode = OperationMode.Online,
                                      Priority = Priorities.Normal
                                  },
                                  item1,
@@ -125,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     {
                                         this.HideOrShowControl("MeterVerificationAborted", false);
                                         this.HideOrShowControl("MethodCancelled", true);
-                                        this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledCancel);
+                                        this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                     }
                                     else
                                     {
@@ -152,13 +152,13 @@ namespace SOLRELIO.DTM5700FFBL
                                                 {
                                                     this.HideOrShowControl("ReturnToAuto", false);
                                                     this.HideOrShowControl("MethodCancelled", true);
-                                                    this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledCancel);
+                                                    this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                                 }
                                                 else
                                                 {                                                    
                                                     this.HideOrShowControl("ReturnToAuto", false);
                                                     this.HideOrShowControl("MV_blk_not_Auto_label", true);
-                                                    this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledCancel);
+                                                    this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                                 }
                                             }), SOLRELIO.Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.MVTBTargetParam).ToString(),
                                             SOLRELIO.Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.MVTBActualParam).ToString());

@@ -1,6 +1,6 @@
 using SOLRELIO.Controls;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System.Collections.Generic;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (Controller == null || Controller.Device == null)
                 {
-                    _Log.Error("SelectOutputBehaviour:OnEnter(): Controller Not Found, Controller is null", LogType.ML);
+                    _Log.Error("SelectOutputBehaviour:OnEnter(): Controller Not Found, Controller is null", LogType.Application);
                     return;
                 }
                 // The checks run in order and the first match decides the page: write lock, then
@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // If the features cannot be read, the method is cancelled instead of guessing
                     // the device state.
-                    _Log.Error("SelectOutputBehaviour::GetFLow(): Features not read.", LogType.ML);
+                    _Log.Error("SelectOutputBehaviour::GetFLow(): Features not read.", LogType.Application);
 
                     // Invoke Method Cancelled Page
                     callback("MethodCancelledPage");

@@ -1,11 +1,9 @@
 using SOLRELIO.Common;
-using SOLRELIO.ConfigurationSet.ReferenceSet;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.ConfigurationSet;
 using SOLRELIO.Core;
 using SOLRELIO.UI;
 using System.Timers;
@@ -44,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             // The user cannot act until the timer fires. Leaving the page does not stop the timer.
             SetDelayfor35Secs();
         }
@@ -86,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Wizard != null && Controller != null && Controller.Device != null)
             {
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             }
         }
 

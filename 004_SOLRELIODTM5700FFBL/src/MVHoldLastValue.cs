@@ -1,11 +1,9 @@
 using SOLRELIO.Client;
 using SOLRELIO.Common;
-using SOLRELIO.Communication.ErrorHandling;
 using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
-using SOLRELIO.Events;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
@@ -31,8 +29,8 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledDefault);
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Hidden);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var writeData = new ItemValueCollection
                          {
                             new ItemValue("FRF_EN",1),
@@ -43,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
                      new OperationContext
                      {
                          Priority = Priorities.Normal,
-                         OperationMode = OperationMode.ForegroundBackground
+                         OperationMode = OperationMode.Online
                      },
                      writeData,
                      new DeviceWriteCallback(delegate(WriteResponse writeResponse)

@@ -6,7 +6,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
-using SOLRELIO.Events;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
@@ -53,8 +52,8 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     return;
                 }
-                this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledDefault);
-                this.Wizard.SetActionButtonState(MethodPageButtonState.Hidden);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
                 var outputBehavior = this.Controller.GetObject("OutputBehaviour");
                 if(outputBehavior != null)
@@ -71,7 +70,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if(outputType != 0)
                     {
-                        this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledDefault);
+                        this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
 
                 }
@@ -310,10 +309,10 @@ namespace SOLRELIO.DTM5700FFBL
                         var enumDef = this.Controller.Device.FDADeviceConfiguration.GetEnumeration("FRFMAbortEnum");
                         if (enumDef != null)
                         {
-                            var enumItemDef = enumDef.GetItemMatchingValue(Convert.ToInt16(_Results["FRF_MV_ABORTCODE"].Value));
+                            var enumItemDef = enumDef.GetItemMatchingValue(Convert.ToInt16(_Results["FRF_MV_ABORTCODE"].Value).ToString());
                             if (enumItemDef != null)
                             {
-                                var smvAbortedString = string.Format(this.Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), this.Controller.Device.ResourceProvider.GetString(enumItemDef.Label));
+                                var smvAbortedString = string.Format(this.Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), this.Controller.Device.ResourceProvider.GetString(enumItemDef.Text));
                                 if (string.IsNullOrEmpty(smvAbortedString) == false)
                                 {
                                     this.HideOrShowOrUpdateTextControls("MeterVerificationInProgresstxt", true, true, base.Controller.ResourceProvider.GetString(smvAbortedString));
@@ -359,7 +358,7 @@ namespace SOLRELIO.DTM5700FFBL
                 this.Controller.WriteAsync(
                      new OperationContext
                      {
-                         OperationMode = OperationMode.ForegroundBackground
+                         OperationMode = OperationMode.Online
                      },
                      writeItems,
                      new DeviceWriteCallback(writeResponse =>
@@ -386,7 +385,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // enabled here.
                         if (smvAbortdeValue == null)
                         {
-                            this.Wizard.SetActionButtonState(MethodPageButtonState.EnabledNext);
+                            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         }
 
                          return;

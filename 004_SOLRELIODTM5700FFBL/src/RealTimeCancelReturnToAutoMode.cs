@@ -24,8 +24,8 @@ namespace SOLRELIO.DTM5700FFBL
             // user cancels part-way through.
             if (Controller == null || Controller.Device == null || Wizard == null)
             { return; }
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextDisabled);
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Normal);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.NextDisabled);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
             ChangeBlockModeStatus chngeModeStatus = new ChangeBlockModeStatus(Controller, _Log);
 
             // On both outcomes, Next and Cancel end up in the LoadNextCancelDisabled state; only
@@ -38,18 +38,18 @@ namespace SOLRELIO.DTM5700FFBL
                    }
                    if (resultCallback == false)
                    {
-                       _Log.Error("APMReturnToAutoMode :: Enter : Failed to write APM TB target value", Util.LogType.ByDefault);
+                       _Log.Error("APMReturnToAutoMode :: Enter : Failed to write APM TB target value", Util.LogType.Application);
                        HideOrShowControl("Returntoautomode", false);
                        HideOrShowControl("NotAbleToSetAuto", true);
                        HideOrShowControl("CancelPage", false);
-                       Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextCancelDisabled);
+                       Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
                    }
                    else
                    {
                        HideOrShowControl("Returntoautomode", false);
                        HideOrShowControl("NotAbleToSetAuto", false);
                        HideOrShowControl("CancelPage", true);
-                       Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextCancelDisabled);
+                       Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
                    }
                }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(),
                   Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());

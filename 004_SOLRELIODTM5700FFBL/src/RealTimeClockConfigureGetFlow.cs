@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                    }
                    else
                    {
-                       _Log.Error("RealTimeClockConfigureAPMTotalGetFlow :: GetFlow : Features is not enabled.", Util.LogType.ByDefault);
+                       _Log.Error("RealTimeClockConfigureAPMTotalGetFlow :: GetFlow : Features is not enabled.", Util.LogType.Application);
                        // A failed feature read cancels the method instead of guessing which flow
                        // applies.
                        callback(NavigationPage.MethodCancelPage);

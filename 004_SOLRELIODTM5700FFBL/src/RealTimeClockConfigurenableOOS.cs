@@ -24,7 +24,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Normal);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
             ChangeBlockModeStatus chngeModeStatus = new ChangeBlockModeStatus(Controller, _Log);
 
             // Writes the TB target to out of service and reads back the actual mode, passing both
@@ -34,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
                    if (Controller == null || Wizard == null) { return; }
                    if (resultCallback == false)
                    {
-                       _Log.Error("RealTimeClockConfifureAPMEnableOOS :: OnNext :  Failed to write APM TB target value", Util.LogType.ByDefault);
+                       _Log.Error("RealTimeClockConfifureAPMEnableOOS :: OnNext :  Failed to write APM TB target value", Util.LogType.Application);
                        // The clock pages are never queued when out of service cannot be set.
                        Wizard.AddMethodPage(NavigationPage.NotAbleToSetOOSPage);
                        callback();

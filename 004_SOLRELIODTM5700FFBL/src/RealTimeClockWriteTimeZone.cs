@@ -1,4 +1,5 @@
 using System;
+using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -27,26 +28,26 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next stays disabled until the time zone read completes, so OnNext uses the value
             // just read from the device.
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextDisabled);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.NextDisabled);
             Data.ItemCollection items = new Data.ItemCollection();
             items.Add(new Data.Item(DeviceHotItems.RTC_TIME_ZONE.ToString()));
             Controller.ReadAsync(new SOLRELIO.Common.OperationContext(), items, (Client.ReadResponse readResponse) =>
                 {
                     if (Controller == null || Controller.Device == null || Wizard == null || readResponse == null)
                     {
-                        _Log.Error("RealTimeClockWriteTimeZone:: Enter: value is Null", Util.LogType.ByDefault);
+                        _Log.Error("RealTimeClockWriteTimeZone:: Enter: value is Null", Util.LogType.Application);
                         return;
                     }
                     if (SOLRELIO.Common.StatusCode.IsGood(readResponse.Status))
                     {
-                        _Log.Info("RealTimeClockWriteTimeZone:: Enter: Read successfull", Util.LogType.ByDefault);
+                        _Log.Info("RealTimeClockWriteTimeZone:: Enter: Read successfull", Util.LogType.Application);
                         // Next is re-enabled on success and on failure alike, so a failed read
                         // does not stall the wizard; OnNext then falls back to a time zone of 0.
                         Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                     }
                     else
                     {
-                        _Log.Error("RealTimeClockWriteTimeZone :: Enter : Read Failed", Util.LogType.ByDefault);
+                        _Log.Error("RealTimeClockWriteTimeZone :: Enter : Read Failed", Util.LogType.Application);
                         Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                     }
                 });
@@ -73,7 +74,7 @@ namespace SOLRELIO.DTM5700FFBL
             // on the value read in Enter.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Core.Priorities.None, (writeresponse) =>
+                Controller.WriteHotItemsAsync(Core.Priorities.Normal, (writeresponse) =>
                    {
                        if (Controller == null || Controller.Device == null || Wizard == null)
                        {
@@ -83,13 +84,13 @@ namespace SOLRELIO.DTM5700FFBL
                        // on this page.
                        if (writeresponse == null || writeresponse.ResultCollection == null)
                        {
-                           _Log.Error("RealTimeClockWriteTimeZone :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", Util.LogType.ByDefault);
+                           _Log.Error("RealTimeClockWriteTimeZone :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", Util.LogType.Application);
                            return;
                        }
 
                        if (SOLRELIO.Common.StatusCode.IsError(writeresponse.Status))
                        {
-                           _Log.Error(string.Format("RealTimeClockWriteTimeZone :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), Util.LogType.ByDefault);
+                           _Log.Error(string.Format("RealTimeClockWriteTimeZone :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), Util.LogType.Application);
                            Wizard.AddMethodPage(SOLRELIO.DTM5700FFBL.NavigationPage.BadStatusAbortPage);
                            callback();
                            return;

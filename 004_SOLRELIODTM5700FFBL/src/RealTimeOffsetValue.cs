@@ -1,4 +1,5 @@
 using System;
+using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -32,7 +33,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null || Wizard == null)
             {
-                _Log.Error("RealTimeOffsetValue :: OnNext : value is Null", Util.LogType.ByDefault);
+                _Log.Error("RealTimeOffsetValue :: OnNext : value is Null", Util.LogType.Application);
                 return;
             }
 
@@ -41,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
             // the range check below applies to what the user typed.
             if (rtc_offset == null || rtc_offset.UserValue == null)
             {
-                _Log.Error("RealTimeOffsetValue :: OnNext : value is Null", Util.LogType.ByDefault);
+                _Log.Error("RealTimeOffsetValue :: OnNext : value is Null", Util.LogType.Application);
                 return;
             }
 
@@ -55,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Wizard.
                 if (Wizard == null)
                 {
-                    _Log.Error("RealTimeOffsetValue :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                    _Log.Error("RealTimeOffsetValue :: OnNext : Wizard is null.", Util.LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage(SOLRELIO.DTM5700FFBL.NavigationPage.BadStatusAbortPage);
@@ -81,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (Controller.IsDirty)
                     {
-                        Controller.WriteHotItemsAsync(Core.Priorities.None, (writeResponse) =>
+                        Controller.WriteHotItemsAsync(Core.Priorities.Normal, (writeResponse) =>
                             {
                                 if (Controller == null || Controller.Device == null || Wizard == null)
                                 {
@@ -89,12 +90,12 @@ namespace SOLRELIO.DTM5700FFBL
                                 }
                                 if (writeResponse == null || writeResponse.ResultCollection == null)
                                 {
-                                    _Log.Error("RealTimeOffsetValue :: OnNext : writeResponse or Collection is Null", Util.LogType.ByDefault);
+                                    _Log.Error("RealTimeOffsetValue :: OnNext : writeResponse or Collection is Null", Util.LogType.Application);
                                     return;
                                 }
                                 if (SOLRELIO.Common.StatusCode.IsError(writeResponse.Status))
                                 {
-                                    _Log.Error(string.Format("RealTimeOffsetValue : Write is Failed, Response Code : {0}", writeResponse.Status.Code), Util.LogType.ByDefault);
+                                    _Log.Error(string.Format("RealTimeOffsetValue : Write is Failed, Response Code : {0}", writeResponse.Status.Code), Util.LogType.Application);
                                     Wizard.AddMethodPage(SOLRELIO.DTM5700FFBL.NavigationPage.BadStatusAbortPage);
                                     callback();
                                 }

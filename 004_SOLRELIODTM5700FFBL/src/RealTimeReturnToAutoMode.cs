@@ -26,14 +26,14 @@ namespace SOLRELIO.DTM5700FFBL
             object resultFlag = Controller.GetObject(ContextFlags.blockmodeVal.ToString());
             if (resultFlag == null)
             {
-                Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextCancelDisabled);
+                Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
                 HideOrShowControl("NotAbleToSetAuto", false);
                 HideOrShowControl("Returntoautomode", false);
                 HideOrShowControl("MethodComplete", true);
                 return;
             }
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextDisabled);
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Normal);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.NextDisabled);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
             HideOrShowControl("Returntoautomode", true);
             HideOrShowControl("NotAbleToSetAuto", false);
             HideOrShowControl("MethodComplete", false);
@@ -43,13 +43,13 @@ namespace SOLRELIO.DTM5700FFBL
                {
                    if (Controller == null || Controller.Device == null || Wizard == null)
                    {
-                       _Log.Error("RealTimeReturnToAutoMode :: Enter : Controller or Wizard is Null.", Util.LogType.ByDefault);
+                       _Log.Error("RealTimeReturnToAutoMode :: Enter : Controller or Wizard is Null.", Util.LogType.Application);
                        return;
                    }
                    if (resultCallback == true)
                    {
-                       Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextCancelDisabled);
-                       Wizard.SetActionButtonState(UI.MethodPageButtonState.Normal);
+                       Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
+                       Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                        HideOrShowControl("Returntoautomode", false);
                        HideOrShowControl("NotAbleToSetAuto", false);
                        HideOrShowControl("MethodComplete", true);
@@ -72,12 +72,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null)
             {
-                _Log.Error("DeviceReturnToAuto :: OnNext : Controller or  Controller.Device is Null.", Util.LogType.ByDefault);
+                _Log.Error("DeviceReturnToAuto :: OnNext : Controller or  Controller.Device is Null.", Util.LogType.Application);
                 return;
             }
             if (Wizard == null)
             {
-                _Log.Error("DeviceReturnToAuto :: OnNext : Wizard is Null.", Util.LogType.ByDefault);
+                _Log.Error("DeviceReturnToAuto :: OnNext : Wizard is Null.", Util.LogType.Application);
                 return;
             }
             /// Clears the Bad Status Read failure Abort on Required Method. 

@@ -26,7 +26,7 @@ namespace SOLRELIO.DTM5700FFBL
             base.Enter();
             if (Controller == null)
             {
-                _Log.Error("RealTimeWritRealTimeClockValue :: Enter : Controller is Null", Util.LogType.ByDefault);
+                _Log.Error("RealTimeWritRealTimeClockValue :: Enter : Controller is Null", Util.LogType.Application);
                 return;
             }
 
@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Controls.TextControl rtc_textControl = Rtc_DateTime as Controls.TextControl;
                 if (rtc_textControl == null)
                 {
-                    _Log.Error("RealTimeWritRealTimeClockValue :: Enter : Verification value is Null", Util.LogType.ByDefault);
+                    _Log.Error("RealTimeWritRealTimeClockValue :: Enter : Verification value is Null", Util.LogType.Application);
                     return;
                 }
                 string DateTimeFormatText = string.Format("Enter Date-Time ({0})", shortDatePattern);
@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                    _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage(NavigationPage.InValidTimePage);
@@ -76,21 +76,21 @@ namespace SOLRELIO.DTM5700FFBL
             else
             {
                 // The button state is toggled to disabled and then back to normal.
-                Wizard.SetActionButtonState(UI.MethodPageButtonState.LoadNextDisabled);
-                Wizard.SetActionButtonState(UI.MethodPageButtonState.Normal);
+                Wizard.SetActionButtonState(UI.MethodPageButtonState.NextDisabled);
+                Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
 
                 if (Controller.IsDirty)
                 {
-                    Controller.WriteHotItemsAsync(Core.Priorities.None, (writeResponse) =>
+                    Controller.WriteHotItemsAsync(Core.Priorities.Normal, (writeResponse) =>
                     {
                         if (Controller == null || Wizard == null)
                         {
-                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext: Returning Null", Util.LogType.ByDefault);
+                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext: Returning Null", Util.LogType.Application);
                             return;
                         }
                         if (writeResponse == null || writeResponse.ResultCollection == null)
                         {
-                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext: Returning Null", Util.LogType.ByDefault);
+                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext: Returning Null", Util.LogType.Application);
                             return;
                         }
                         // After a successful write, the flow depends on blockmodeVal, which
@@ -103,7 +103,7 @@ namespace SOLRELIO.DTM5700FFBL
                             Wizard.RemoveAllPages();
                             if (Wizard == null)
                             {
-                                _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                                _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.Application);
                                 return;
                             }
                             Wizard.AddMethodPage(NavigationPage.BadStatusAbortPage);
@@ -114,7 +114,7 @@ namespace SOLRELIO.DTM5700FFBL
                             Wizard.RemoveAllPages();
                             if (Wizard == null)
                             {
-                                _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                                _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.Application);
                                 return;
                             }
                             Wizard.AddMethodPage(NavigationPage.MethodCompletePage);
@@ -160,7 +160,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.RemoveAllPages();
                         if (Wizard == null)
                         {
-                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.ByDefault);
+                            _Log.Error("RealTimeWritRealTimeClockValue :: OnNext : Wizard is null.", Util.LogType.Application);
                             return;
                         }
                         Wizard.AddMethodPage(NavigationPage.MethodCompletePage);

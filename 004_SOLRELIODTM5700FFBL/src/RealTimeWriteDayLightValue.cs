@@ -43,18 +43,18 @@ namespace SOLRELIO.DTM5700FFBL
                 // date-time page.
                 if (Controller.IsDirty)
                 {
-                    Controller.WriteHotItemsAsync(Core.Priorities.None, (writeResponse) =>
+                    Controller.WriteHotItemsAsync(Core.Priorities.Normal, (writeResponse) =>
                         {
                             if (Controller == null || Wizard == null)
                             {
-                                _Log.Error("WriteDayLightValue :: OnNext: Returning Null", Util.LogType.ByDefault);
+                                _Log.Error("WriteDayLightValue :: OnNext: Returning Null", Util.LogType.Application);
                                 return;
                             }
                             // A null response returns without calling callback, which leaves the
                             // wizard on this page.
                             if (writeResponse == null || writeResponse.ResultCollection == null)
                             {
-                                _Log.Error("WriteDayLightValue :: OnNext: Returning Null", Util.LogType.ByDefault);
+                                _Log.Error("WriteDayLightValue :: OnNext: Returning Null", Util.LogType.Application);
                                 return;
                             }
                             if (SOLRELIO.Common.StatusCode.IsError(writeResponse.Status))

@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // A failed feature read cancels the method instead of guessing at the lock or
                     // licence state.
-                    _Log.Error("ResetMatrixDataFlow :: GetFlow : Features are not enabled.", LogType.Error);
+                    _Log.Error("ResetMatrixDataFlow :: GetFlow : Features are not enabled.", LogType.Application);
                     callback("CancelPage");
                     return;
                 }
@@ -112,7 +112,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Next is held in the wait state until the mode change reports back, so the user
             // cannot advance twice.
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var changeblockmode = new ChangeBlockModeStatus(Controller, _Logger);
 
             if (changeblockmode != null)
@@ -121,7 +121,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (!resultCallback)
                     {
-                        _Log.Error("ResetMatrixDataEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("ResetMatrixDataEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback();
                         return;
@@ -166,7 +166,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var PushValue = new ItemValueCollection
             {
                 new ItemValue("CM_CURVE_RESET", 1),
@@ -176,8 +176,8 @@ namespace SOLRELIO.DTM5700FFBL
             // traffic interleaves with the reset request.
             Controller.WriteAsync(new OperationContext
             {
-                OperationMode = OperationMode.Synchronous,
-                Priority = Priorities.Exclusive
+                OperationMode = OperationMode.Online,
+                Priority = Priorities.High
             },
                 PushValue, delegate (WriteResponse writeresponse)
                 {
@@ -190,7 +190,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // so the wizard stays on this page in the wait state.
                     if (writeresponse == null || writeresponse.ResultCollection == null)
                     {
-                        _Log.Error("ResetMatrixData :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Error);
+                        _Log.Error("ResetMatrixData :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
@@ -198,7 +198,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // CM_CURVE_RESET.
                     if (StatusCode.IsError(writeresponse.Status))
                     {
-                        _Log.Error(string.Format("ResetMatrixData :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.Error);
+                        _Log.Error(string.Format("ResetMatrixData :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.Application);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback();
                         return;
@@ -251,7 +251,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("ResetMatrixDataComplete :: OnNext : Wizard is null.", LogType.Error);
+                    _Log.Error("ResetMatrixDataComplete :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
 
@@ -374,8 +374,8 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The button state is set to Previous and then immediately to Wait, which leaves the
             // buttons blocked while the mode write is pending.
-            Wizard.SetActionButtonState(MethodPageButtonState.Previous);
-            Wizard.SetActionButtonState(MethodPageButtonState.Wait);
+            Wizard.SetActionButtonState(MethodPageButtonState.Back);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var changeblockmode = new ChangeBlockModeStatus(Controller, _Logger);
 
             if (changeblockmode != null)
@@ -391,7 +391,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Next remains available to leave the wizard.
                     if (!resultCallback)
                     {
-                        _Log.Error("ReturnCMToAutoMode :: Enter : Failed to write Measurement TB target value", LogType.Error);
+                        _Log.Error("ReturnCMToAutoMode :: Enter : Failed to write Measurement TB target value", LogType.Application);
                         HideOrShowControl("Returntoautomode", false);
                         HideOrShowControl("NotAbleToSetAuto", true);
                         HideOrShowControl("CancelPage", false);

@@ -23,7 +23,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // The second call leaves the Cancel state in force while the mode change runs.
-            Wizard.SetActionButtonState(MethodPageButtonState.Abort);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                 }
                                                                                 if (resultCallback == false)
                                                                                 {
-                                                                                    _Log.Error("ReturnCMToAutoMode :: Enter : Failed to write Measurement TB target value", LogType.Debug);
+                                                                                    _Log.Error("ReturnCMToAutoMode :: Enter : Failed to write Measurement TB target value", LogType.FileOnly);
                                                                                     // On failure the progress text is hidden and the
                                                                                     // failure text shown, and Continue lets the user
                                                                                     // move on.
@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                     HideOrShowControl("NotAbleToSetAuto", true);
                                                                                     HideOrShowControl("CancelPage", false);
 
-                                                                                    Wizard.SetActionButtonState(MethodPageButtonState.Continue);
+                                                                                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                                                                                     return;
                                                                                 }
                                                                                 else
@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                     HideOrShowControl("Returntoautomode", false);
                                                                                     HideOrShowControl("NotAbleToSetAuto", false);
                                                                                     HideOrShowControl("CancelPage", true);
-                                                                                    Wizard.SetActionButtonState(MethodPageButtonState.Done);
+                                                                                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                                                                                     return; 
                                                                                 }
                                                                             }, DeviceBlockConfigParam.CMTBTargetParam.GetEnumDescription().ToString(), DeviceBlockConfigParam.CMTBActualParam.GetEnumDescription().ToString());
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowControl("Returntoautomode", false);
                 HideOrShowControl("NotAbleToSetAuto", false);
                 HideOrShowControl("CancelPage", true);
-                Wizard.SetActionButtonState(MethodPageButtonState.Done);
+                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
             }
         }
 

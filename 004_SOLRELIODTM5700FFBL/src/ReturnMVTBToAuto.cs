@@ -1,16 +1,12 @@
 using SOLRELIO.Common;
-using SOLRELIO.ConfigurationSet.ReferenceSet;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.ConfigurationSet;
 using SOLRELIO.Core;
 using SOLRELIO.UI;
 using System.Resources;
-using SOLRELIO.Resource;
-using SOLRELIO.DTM5700FFControls;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -49,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Working is set before BackDisabled so that, while the mode write runs, the user can
             // neither advance nor go back.
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             Wizard.SetActionButtonState(MethodPageButtonState.BackDisabled);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
@@ -67,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                         HideOrShowControl("Returntoautomode", false);
                         HideOrShowControl("NotAbleToSetAuto", true);
                         HideOrShowControl("CancelPage", false);
-                        Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
                     else
                     {

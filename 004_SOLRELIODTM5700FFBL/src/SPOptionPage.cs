@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null || Wizard == null)
                 return;
-            Wizard.SetActionButtonState(MethodPageButtonState.Hidden);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             var yesCntrl = Controller.GetControl("btn_Yes");
             var noCntrl = Controller.GetControl("btn_No");
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // A parsed value other than 0 or 1 leaves Optionvalue unchanged and all texts
                 // hidden, yet still enables the buttons.
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             });
 

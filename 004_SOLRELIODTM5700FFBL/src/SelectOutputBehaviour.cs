@@ -1,10 +1,10 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.Device;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.Device;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 using System.Threading;
 using System.Windows.Threading;
@@ -34,20 +34,20 @@ namespace SOLRELIO.DTM5700FFBL
             // carried over.
             if (Wizard == null || Controller == null)
             {
-                _Log.Error("SelectOutputBehaviour::Enter(): Wizard is null.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::Enter(): Wizard is null.", LogType.Application);
                 return;
             }
 
             Wizard.IsWidgetEnabled = true;
 
-            Wizard.SetActionButtonState(MethodPageButtonState.CanEnableFinish);
+            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
 
             // Get the Hotted Item COllection
             DataItemCollection hotItemsCol = Controller.BindableItemCollection;
 
             if (hotItemsCol == null)
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): BindableItemCollection is null.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): BindableItemCollection is null.", LogType.Application);
                 return;
             }
 
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
             // logged.
             if (!(hotItemsCol.Contains("ContinueMeasuring") && hotItemsCol.Contains("OutputHeldAtLastValue") && hotItemsCol.Contains("OutputHeldAtFault")))
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): Radio buttons are not initialized.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): Radio buttons are not initialized.", LogType.Application);
                 return;
             }
 
@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null)
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): Controller is null.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): Controller is null.", LogType.Application);
                 return;
             }
 
@@ -82,13 +82,13 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (hotItemsCol == null)
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): BindableItemCollection is null.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): BindableItemCollection is null.", LogType.Application);
                 return;
             }
 
             if(!(hotItemsCol.Contains("ContinueMeasuring") && hotItemsCol.Contains("OutputHeldAtLastValue") && hotItemsCol.Contains("OutputHeldAtFault")))
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): Radio buttons are not initialized.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): Radio buttons are not initialized.", LogType.Application);
                 return;
             }
 
@@ -96,7 +96,7 @@ namespace SOLRELIO.DTM5700FFBL
             // all of them.
             if (hotItemsCol["ContinueMeasuring"].UserValue == null || hotItemsCol["OutputHeldAtLastValue"].UserValue == null || hotItemsCol["OutputHeldAtFault"].UserValue == null)
             {
-                _Log.Error("SelectOutputBehaviour::OnNext(): None of the radio buttons are selected.", LogType.ML);
+                _Log.Error("SelectOutputBehaviour::OnNext(): None of the radio buttons are selected.", LogType.Application);
                 return;
             }
 
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        if (Controller == null || Wizard == null || writeResponse == null || writeResponse.ResultCollection == null)
                        {
-                           _Log.Error("SelectOutputBehaviour :: OnNext : Controller is null.", LogType.ML);
+                           _Log.Error("SelectOutputBehaviour :: OnNext : Controller is null.", LogType.Application);
                            return;
                        }
 
@@ -131,7 +131,7 @@ namespace SOLRELIO.DTM5700FFBL
                        if (!writeResponse.ResultCollection.Contains("FRF_ONLINE_MV_START") || StatusCode.IsError(writeResponse.ResultCollection["FRF_ONLINE_MV_START"].StatusCode))
                        {
                            // Log
-                           _Log.Error(String.Format("SelectOutputBehaviour :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.ML);
+                           _Log.Error(String.Format("SelectOutputBehaviour :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.Application);
 
                            //Next will be bad Status Page
                            Wizard.AddMethodPage("BadStatusAbortPage");
@@ -223,7 +223,7 @@ namespace SOLRELIO.DTM5700FFBL
             Thread.Sleep(2000);
             if (Controller == null || Wizard == null)
             {
-                _Log.Error("SelectOutputBehaviour :: MVSetDelay3Secs : Controller or Wizard is Null", LogType.ML);
+                _Log.Error("SelectOutputBehaviour :: MVSetDelay3Secs : Controller or Wizard is Null", LogType.Application);
                 return;
             }
 
@@ -286,7 +286,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // back as a short to compare with the enum.
                         if (!short.TryParse(outputBehaviourObj.ToString(), out mvMethodval))
                         {
-                            _Log.Error("MeterVerificationEnableOOS :: OnNext : Failed to convert the object", LogType.ML);
+                            _Log.Error("MeterVerificationEnableOOS :: OnNext : Failed to convert the object", LogType.Application);
                             return;
                         }
 
@@ -305,7 +305,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     else
                     {
-                        _Log.Error("MeterVerificationEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.ML);
+                        _Log.Error("MeterVerificationEnableOOS :: OnNext :  Failed to write Measurement TB target value", LogType.Application);
 
                         // If the block cannot be taken out of service, verification does not start
                         // and the user is sent to an explanation page.

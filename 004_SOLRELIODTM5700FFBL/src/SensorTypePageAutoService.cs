@@ -74,7 +74,7 @@ namespace SOLRELIO.DTM5700FFBL
                             this.HideOrShowControl("TB_blk_not_Auto_label_Failed", true);
 
                             // enable finish button
-                            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_FinishOnly);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         
                         }
 
@@ -84,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
                             this.HideOrShowControl("SensorType_device_inServiceMode", false);
                             this.HideOrShowControl("SensorType_device_inServiceMode_Completed", true);
                             // enable finish button
-                            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_FinishOnly);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         }
                     }
                     // convert the enun values to its string ids 

@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             // Next is held back while the mode write is in progress.
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_NoNext);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             ChangeBlockModeStatus changeBlockStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockStatus != null)

@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
             
             // disable finish button
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_NoNext);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             // check For OOS mode
             int currentModeValue = 0;            
@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     HideOrShowControl("MethodCancelled", false);
                                     HideOrShowControl("MeasurementTB_blk_not_Auto_label_failed", true);
                                     // enable finish button
-                                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled_FinishOnly);
+                                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                                 }
 
                                     // on success, show the method canceled status.
@@ -91,7 +91,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     HideOrShowControl("Returntoautomode", false);
                                     HideOrShowControl("MethodCancelled", true);
                                     // enable finish button
-                                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled_FinishOnly);
+                                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                                 }
                             }
                             // convert the enun values to its string ids 
@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // cancelled page is added directly.
                     Wizard.AddMethodPage("MethodCancelledPage");
                     // enable finish button
-                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled_FinishOnly);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                    
                 }
             }

@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
 
             // enable the action buttons
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled);            
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);            
         }
 
         /// <summary>

@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using SOLRELIO.Common;
-using SOLRELIO.ConfigurationSet.ReferenceSet;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.ConfigurationSet;
 using SOLRELIO.Core;
 using SOLRELIO.UI;
-using SOLRELIO.Resource;
 using SOLRELIO.FoundationFieldbus;
 using System.Resources;
 

@@ -1,15 +1,12 @@
 using System;
 using SOLRELIO.Common;
-using SOLRELIO.ConfigurationSet.ReferenceSet;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.ConfigurationSet;
 using SOLRELIO.Core;
 using SOLRELIO.UI;
-using SOLRELIO.Resource;
 using SOLRELIO.FoundationFieldbus;
 using System.Resources;
 
@@ -95,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
             
             Controller.ReadAsync(new OperationContext() 
             {
-                Priority = Priorities.Method 
+                Priority = Priorities.Normal 
             }, collection, (readresponse) =>
             {
                 // The table is only built when the last run index came back with a value.
@@ -144,7 +141,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             itemNameValueCollection.Add(new ItemValue("FRF_DS_INDEX", _LastRunNumberIndex));
 
-            Controller.WriteAsync(new OperationContext() { Priority = Priorities.Method }, itemNameValueCollection,
+            Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, itemNameValueCollection,
                 delegate(WriteResponse writeresponse)
                 {
                     if (Controller == null || Wizard == null || writeresponse == null || writeresponse.ResultCollection == null || 
@@ -161,7 +158,7 @@ namespace SOLRELIO.DTM5700FFBL
                     itemCollection.Add(new Item("FRF_DS_ABORT_CODE"));
                     itemCollection.Add(new Item("FRF_DS_ABORT_STATE"));
                     
-                    Controller.ReadAsync(new OperationContext() {Priority = Priorities.Method },itemCollection,
+                    Controller.ReadAsync(new OperationContext() {Priority = Priorities.Normal },itemCollection,
                         delegate(ReadResponse readresponse)
                         {
                             if (Controller == null || Wizard == null || readresponse == null || readresponse.ResultCollection == null ||
@@ -315,7 +312,7 @@ namespace SOLRELIO.DTM5700FFBL
                                 {
                                     layout.Visible = true;
                                 }
-                                Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             }
                         });
                 });

@@ -38,8 +38,8 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (_deviceMode == 8)
                 {
-                    Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextDisabled);
-                    Wizard.SetActionButtonState(MethodPageButtonState.CancelEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     ChangeBlockModeStatus _ChangeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
                     // The "UploadLicenceReturnToAutoMode" abort method is removed only when mode 8
                     // triggers this write, and before the write starts.
@@ -58,13 +58,13 @@ namespace SOLRELIO.DTM5700FFBL
                                 HideOrShowControl("Returntoautomode", false);
                                 HideOrShowControl("MethodCancelled", false);
                                 HideOrShowControl("DeviceTB_blk_not_Auto_label_failed", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextCancelEnabled);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                                 return;
                             }
                             HideOrShowControl("DeviceTB_blk_not_Auto_label_failed", false);
                             HideOrShowControl("Returntoautomode", false);
                             HideOrShowControl("MethodCancelled", true);
-                            Wizard.SetActionButtonState(MethodPageButtonState.PreviousFinishCancelEnabled);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                         }
                                 , EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString()
                                 , EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // A mode other than 8 needs no change. The cancelled page is queued and Finish
                     // is enabled at once.
                     Wizard.AddMethodPage("MethodCancelledPage");
-                    Wizard.SetActionButtonState(MethodPageButtonState.PreviousFinishCancelEnabled);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
             }
         }

@@ -41,19 +41,19 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // The starting mode is stored so the abort page knows whether to
                             // return the device to auto.
-                            Controller.SetObject("DeviceMode", (int)DeviceMode.AUTO);
+                            Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                             callback("UploadPageOutOfService");
                         }
                         else // device mode is OOS
                         {
-                            Controller.SetObject("DeviceMode", (int)DeviceMode.OOS);
+                            Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                             callback("UploadSelectLicencePage");
                         }
                     }
                 }
                 else
                 {
-                    _Log.Error("UploadGetFlow:OnNext: Features not enabled.", LogType.FILE);
+                    _Log.Error("UploadGetFlow:OnNext: Features not enabled.", LogType.FileOnly);
                     // If the features cannot be read, the flow goes to the bad-status page instead
                     // of guessing the mode.
                     callback("BadStatusFeaturePage");

@@ -43,8 +43,8 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // The second call comes after the first so that Cancel stays usable while the mode
                 // write is pending.
-                Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextDisabled);
-                Wizard.SetActionButtonState(MethodPageButtonState.CancelEnabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
+                Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                 ChangeBlockModeStatus _ChangeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
 
                 if (_ChangeBlockModeStatus != null)
@@ -63,13 +63,13 @@ namespace SOLRELIO.DTM5700FFBL
                             HideOrShowControl("Returntoautomode", false);
                             HideOrShowControl("MethodComplete", false);
                             HideOrShowControl("TB_blk_not_Auto_label_Failed", true);
-                            Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextCancelEnabled);
+                            Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             return;
                         }
                         HideOrShowControl("Returntoautomode", false);
                         HideOrShowControl("TB_blk_not_Auto_label_Failed", false);
                         HideOrShowControl("MethodComplete", true);
-                        Wizard.SetActionButtonState(MethodPageButtonState.PreviousFinishCancelEnabled);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Finish);
 
                     }
                             , EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString()
@@ -81,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                 HideOrShowControl("Returntoautomode", false);
                 HideOrShowControl("TB_blk_not_Auto_label_Failed", false);
                 HideOrShowControl("MethodComplete", true);
-                Wizard.SetActionButtonState(MethodPageButtonState.PreviousFinishCancelEnabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 return;
             }
         }

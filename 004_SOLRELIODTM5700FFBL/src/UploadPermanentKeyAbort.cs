@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The TryParse result is ignored. A value that does not parse gives 0, which then
             // counts as AUTO only if AUTO equals 0.
             int.TryParse(deviceModeObj.ToString(), out DeviceModeVal);
-            if (DeviceModeVal ==(int)DeviceMode.AUTO)
+            if (DeviceModeVal ==(int)DeviceMode.Service)
             {
 
                 HideOrShowControl("PermanentLicensePageAborted", false);
@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         if (resultCallback == false)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                             Wizard.AddMethodPage("NotAbleToSetAUTO");
                             callback();
                         }

@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Buttons stay hidden until the ID read ends. On a null response or an unparsable ID
             // they never reappear.
-            Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.TOGGLE_VISIBILITY);
+            Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Disabled);
 
             ItemCollection readCollection = new ItemCollection();
             readCollection.Add(new Item("DEVICE_UNIQUE_ID"));
@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {
-                    _Log.Error("UploadPermanentKeyValidate::Enter:Response or ResultCollection is null", LogType.FILE);
+                    _Log.Error("UploadPermanentKeyValidate::Enter:Response or ResultCollection is null", LogType.FileOnly);
                     return;
                 }
 
@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
                     _Result = UInt32.TryParse(readResponse.ResultCollection["DEVICE_UNIQUE_ID"].Value.ToString(), out value);
                     if (_Result == false)
                     {
-                        _Log.Error("UploadPermanentKeyValidate::Enter:Fail to parse blockInstance value.", LogType.FILE);
+                        _Log.Error("UploadPermanentKeyValidate::Enter:Fail to parse blockInstance value.", LogType.FileOnly);
                         return;
                     }
 
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Reached even when the ID item is missing, so the page is still usable without
                 // the label.
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.NEXT_IS_VISIBLE_AND_ENABLED);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
 
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
             // passed without a write.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(SOLRELIO.Core.Priorities.HIGH, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+                Controller.WriteHotItemsAsync(SOLRELIO.Core.Priorities.High, delegate(SOLRELIO.Client.WriteResponse writeResponse)
                 {
                     if (Controller == null || Wizard == null)
                         return;
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.RemoveAllPages();
                         if (Wizard == null)
                         {
-                            _Log.Error("UploadPermanentKeyValidate :: OnNext : Wizard is null.", LogType.FILE);
+                            _Log.Error("UploadPermanentKeyValidate :: OnNext : Wizard is null.", LogType.FileOnly);
                             return;
                         }
                         Wizard.AddMethodPage("PermanentLicencePassedPage");
@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("UploadPermanentKeyValidate :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("UploadPermanentKeyValidate :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("PermanentLicencePassedPage");

@@ -23,7 +23,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Wizard == null)
                 return;
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NEXT_IS_VISIBLE_AND_ENABLED);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
@@ -31,10 +31,10 @@ namespace SOLRELIO.DTM5700FFBL
             if (Controller == null || Wizard == null)
                 return;
 
-            Data.DataItemCollection itemCollection = Controller.BindableItemCollection;
+            Controls.DataItemCollection itemCollection = Controller.BindableItemCollection;
             if (itemCollection == null || itemCollection.Count == 0)
             {
-                _Log.Error("UploadPermanentOrTemporyKey:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FILE);
+                _Log.Error("UploadPermanentOrTemporyKey:OnNext:Failed to navigate, BindableItemCollection is null", LogType.FileOnly);
                 return;
             }
 
@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             else
             {
-                _Log.Error("UploadPermanentOrTemporyKey::OnNext:Cannot find controls.", LogType.FILE);
+                _Log.Error("UploadPermanentOrTemporyKey::OnNext:Cannot find controls.", LogType.FileOnly);
                 // If neither button is set, the flow falls back to returning the device to auto
                 // mode.
                 Wizard.AddMethodPage("UploadLicenceReturnToAutoMode");

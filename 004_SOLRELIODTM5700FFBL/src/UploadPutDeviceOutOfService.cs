@@ -21,8 +21,8 @@ namespace SOLRELIO.DTM5700FFBL
             
             // Buttons are hidden and Back is disabled while the mode change runs, so it cannot be
             // started twice.
-            Wizard.SetActionButtonState(MethodPageButtonState.TOGGLE_VISIBILITY);
-            Wizard.SetActionButtonState(MethodPageButtonState.BACK_IS_VISIBLE_BUT_DISABLED);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.BackDisabled);
                 
             ChangeBlockModeStatus blockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (blockModeStatus != null)
@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (!resultCallback)
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly);
                         Wizard.AddMethodPage("NotAbleToSetOOS");
                         callback();
                     }

@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Previous and Next stay disabled until the read callback turns them back on. The
             // early returns in the callback leave them disabled.
-            Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextDisabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
             ItemCollection items = new ItemCollection();
             items.Add(new Item("DEVICE_UNIQUE_ID"));
             Controller.ReadAsync(new OperationContext(), items, delegate(ReadResponse readResponse)
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
                 Wizard.IsWidgetEnabled = true;
-                Wizard.SetActionButtonState(MethodPageButtonState.PreviousNextCancelEnabled);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
         public override void OnNext(LoadNextCallback callback)

@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (null == Controller)
             {
-                _Log.Error("WritRealTimeClockValue :: Enter : Controller is Null", LogType.FILE | LogType.METHOD);
+                _Log.Error("WritRealTimeClockValue :: Enter : Controller is Null", LogType.FileOnly | LogType.Application);
                 return;
             }
             // The date pattern comes from the current culture, so the device value is entered in
@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
                 TextControl txtControl = control as TextControl;
                 if (null == txtControl)
                 {
-                    _Log.Error("WritRealTimeClockValue :: Enter : Verification value is Null", LogType.FILE | LogType.METHOD);
+                    _Log.Error("WritRealTimeClockValue :: Enter : Verification value is Null", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 //// Update the time label with the date format
@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("WritRealTimeClockValue :: OnNext : Wizard is null.", LogType.FILE | LogType.METHOD);
+                    _Log.Error("WritRealTimeClockValue :: OnNext : Wizard is null.", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("InValidTimePage");
@@ -88,12 +88,12 @@ namespace SOLRELIO.DTM5700FFBL
             }
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.Standard, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
                 {
                     if ((null == Controller) ||
                         (null == Wizard))
                     {
-                        _Log.Error("WritRealTimeClockValue :: OnNext: Returning Null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WritRealTimeClockValue :: OnNext: Returning Null", LogType.FileOnly | LogType.Application);
 
                         return;
                     }
@@ -101,7 +101,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // this page.
                     if ((null == writeResponse) || (null == writeResponse.ResultCollection))
                     {
-                        _Log.Error("WritRealTimeClockValue :: OnNext: Returning Null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WritRealTimeClockValue :: OnNext: Returning Null", LogType.FileOnly | LogType.Application);
                         return;
                     }
                     if (StatusCode.IsError(writeResponse.Status))

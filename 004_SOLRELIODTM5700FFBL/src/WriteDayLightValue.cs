@@ -51,12 +51,12 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Only the changed hot items are written; on error the flow goes to the abort
                 // page.
-                Controller.WriteHotItemsAsync(Priorities.Standard, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
                 {
                     if ((null == Controller) ||
                         (null == Wizard))
                     {
-                        _Log.Error("WriteDayLightValue :: OnNext: Returning Null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WriteDayLightValue :: OnNext: Returning Null", LogType.FileOnly | LogType.Application);
 
                         return;
                     }
@@ -64,7 +64,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // this page.
                     if ((null == writeResponse) || (null == writeResponse.ResultCollection))
                     {
-                        _Log.Error("WriteDayLightValue :: OnNext: Returning Null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WriteDayLightValue :: OnNext: Returning Null", LogType.FileOnly | LogType.Application);
                         return;
                     }
                     if (StatusCode.IsError(writeResponse.Status))

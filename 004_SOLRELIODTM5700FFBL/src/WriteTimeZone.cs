@@ -32,7 +32,7 @@ namespace SOLRELIO.DTM5700FFBL
             base.Enter();
             // The buttons stay in the Repeat state until the read callback returns and enables
             // them.
-            Wizard.SetActionButtonState(MethodPageButtonState.Repeat);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             var paramCollection = new ItemCollection();
             paramCollection.Add(new Item("APM_TIME_ZONE"));   
             // The read only refreshes the time zone item; on success and on failure the buttons
@@ -44,19 +44,19 @@ namespace SOLRELIO.DTM5700FFBL
                     if ((null == Controller) ||
                         (null == Controller.Device) || (null == Wizard))
                     {
-                        _Log.Error("WriteTimeZone:: Enter: value is Null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WriteTimeZone:: Enter: value is Null", LogType.FileOnly | LogType.Application);
                         return;
                     }
 
                     if (StatusCode.IsGood(readResponse.Status))
                     {
-                        _Log.Info("WriteTimeZone:: Enter: Read successfull", LogType.FILE | LogType.METHOD);
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                        _Log.Info("WriteTimeZone:: Enter: Read successfull", LogType.FileOnly | LogType.Application);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         return;
                     }
 
-                    _Log.Error("WriteTimeZone :: Enter : Read Failed", LogType.FILE | LogType.METHOD);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                    _Log.Error("WriteTimeZone :: Enter : Read Failed", LogType.FileOnly | LogType.Application);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }));
         }
@@ -92,22 +92,22 @@ namespace SOLRELIO.DTM5700FFBL
                 // Only the time zone item is written here, not every hot item.
                 valueCollection.Add(new ItemValue("APM_TIME_ZONE", TimeZone.UserValue));
 
-                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Server, Priority = Priorities.Standard }, valueCollection, (DeviceWriteCallback)(writeresponse =>
+                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, valueCollection, (DeviceWriteCallback)(writeresponse =>
                 {
                     if ((null == Controller) ||
                         (null == Controller.Device) || (null == Wizard))
                     {
-                        _Log.Error("WriteTimeZone :: OnNext : Returning null", LogType.FILE | LogType.METHOD);
+                        _Log.Error("WriteTimeZone :: OnNext : Returning null", LogType.FileOnly | LogType.Application);
                         return;
                     }
                     if (null == writeresponse || null == writeresponse.ResultCollection)
                     {
-                        _Log.Error("WriteTimeZone :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.METHOD | LogType.FILE);
+                        _Log.Error("WriteTimeZone :: OnNext : writeresponse or  writeresponse.ResultCollection is Null.", LogType.Application | LogType.FileOnly);
                         return;
                     }
                     if (StatusCode.IsError(writeresponse.Status))
                     {
-                        _Log.Error(string.Format("RealTimeClock :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.METHOD | LogType.FILE);
+                        _Log.Error(string.Format("RealTimeClock :: OnNext : Write is Failed , Response code : {0}", writeresponse.Status.Code), LogType.Application | LogType.FileOnly);
                         Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

@@ -36,13 +36,13 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (Wizard == null)
                 {
-                    _Log.Error("UploadPermanentKeyRetry :: OnNext : Wizard is Null.", LogType.FILE);
+                    _Log.Error("UploadPermanentKeyRetry :: OnNext : Wizard is Null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("UploadPermanentKeyRetry :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("UploadPermanentKeyRetry :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("AbortPermanentLicencePage");

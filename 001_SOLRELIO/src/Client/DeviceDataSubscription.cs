@@ -11,7 +11,12 @@ namespace SOLRELIO.Client
     public interface IDeviceDataSubscription
     {
         string Name { get; }
+        Priorities Priority { get; set; }
+        int SubscriptionInterval { get; set; }
         event DeviceSubscriptionEventDelegate DeviceSubscriptionEvent;
+        void AddItem(Item item);
+        void Subscribe();
+        void Unsubscribe();
     }
 
     /// <summary>

@@ -39,7 +39,9 @@ namespace SOLRELIO.UI
         BlockCancel,
         BlockNextAndHidePrevious,
         BlockPreviousAndEnableNext,
-        HideNextAndNotEnablePrevious
+        HideNextAndNotEnablePrevious,
+        /// <summary>Back and Cancel, Next hidden.</summary>
+        BackCancel
     }
 
     /// <summary>What a method page reaches the wizard that runs it through.</summary>

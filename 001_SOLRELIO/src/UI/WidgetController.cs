@@ -60,6 +60,18 @@ namespace SOLRELIO.UI
         object GetObject(string key);
         void SetObject(string key, object value);
 
+        /// <summary>Whether a value the user entered failed its validation.</summary>
+        bool IsInValidHotItemsExist();
+
+        /// <summary>Drops the user's entry of the item: it shows the device's value again.</summary>
+        void ClearHotItem(string name);
+
+        /// <summary>Drops the user's entries of all items.</summary>
+        void ClearAllHotItems();
+
+        /// <summary>Logs the error statuses of a write; true when the write failed.</summary>
+        bool HandleErrorWarningMessages(WriteResponse response);
+
         IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
 
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
@@ -283,6 +295,44 @@ namespace SOLRELIO.UI
             {
                 _Objects[key] = value;
             }
+        }
+
+        public bool IsInValidHotItemsExist()
+        {
+            lock (_Items)
+            {
+                return _Items.Any(item => item != null && item.IsHot && !string.IsNullOrEmpty(item.ValidationError));
+            }
+        }
+
+        public void ClearHotItem(string name)
+        {
+            DataItem item = GetItem(name);
+            if (item != null)
+            {
+                item.SetDeviceValue(item.DeviceValue);
+            }
+        }
+
+        public void ClearAllHotItems()
+        {
+            lock (_Items)
+            {
+                foreach (DataItem item in _Items.Where(item => item != null && item.IsHot))
+                {
+                    item.SetDeviceValue(item.DeviceValue);
+                }
+            }
+        }
+
+        public bool HandleErrorWarningMessages(WriteResponse response)
+        {
+            bool failed = response == null || StatusCode.IsError(response.Status);
+            if (failed)
+            {
+                _Log.Error(string.Format("{0}: the write failed", Name), LogType.FileOnly);
+            }
+            return failed;
         }
 
         public IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback)
