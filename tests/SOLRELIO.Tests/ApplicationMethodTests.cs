@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Jigfdt.Fdt100;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceRegister;
+using SOLRELIO.DTM;
+using SOLRELIO.DTM5700FF;
+using SOLRELIO.DTM5700FFBL;
+using SOLRELIO.UI;
+using Transmitter;
+using Xunit;
+
+namespace SOLRELIO.Tests
+{
+    /// <summary>Issue 10's methods launched by name as the UI device does, against the transmitter stand-in.</summary>
+    public class ApplicationMethodTests : IDisposable
+    {
+        class AuditingFrame : IFdtContainer, IFdtAuditTrail
+        {
+            public readonly List<string> Audit = new List<string>();
+            public bool SaveRequest(string systemTag) { return true; }
+            public bool StartAuditTrailSequence(string systemTag) { return true; }
+            public bool EndAuditTrailSequence(string systemTag) { return true; }
+            public bool AuditTrailEvent(string systemTag, string logEntry) { Audit.Add(logEntry); return true; }
+        }
+
+        /// <summary>The business object with its device part at hand, for the print items.</summary>
+        class PrintingDtm : Device5700FFDTM
+        {
+            public DeviceDTMBase DtmBase { get { return _DtmBase; } }
+        }
+
+        readonly AuditingFrame _Frame = new AuditingFrame();
+        readonly PrintingDtm _Dtm = new PrintingDtm();
+        readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
+        readonly DTM5700FFUIDevice _Device;
+
+        public ApplicationMethodTests()
+        {
+            Assert.True(_Dtm.SetEnvironment("FT-101", _Frame));
+            _Dtm.SetCommunication(_Transmitter);
+            Assert.True(_Dtm.Connect());
+            _Device = Build();
+        }
+
+        DTM5700FFUIDevice Build()
+        {
+            var container = new SOLRELIOContainer(TestPackage.Log);
+            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
+            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(_Dtm);
+            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
+            DeviceDefinition definition;
+            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
+            {
+                Assert.True(registry.Load());
+                definition = registry.GetDeviceDefinitions().First();
+            }
+            var device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
+            device.DtmBO = _Dtm;
+            device.OperationMode = OperationMode.Online;
+            Assert.True(device.Initialize());
+            return device;
+        }
+
+        public void Dispose()
+        {
+            _Device.Dispose();
+            _Dtm.Dispose();
+        }
+
+        MethodWizard Launch(string method)
+        {
+            MethodWizard wizard = MethodWizard.Create(_Device, method, TestPackage.Log);
+            Assert.NotNull(wizard);
+            var shown = new ManualResetEvent(false);
+            wizard.PageChanged += page => shown.Set();
+            wizard.Start();
+            Assert.True(shown.WaitOne(10000), method + " showed no page");
+            return wizard;
+        }
+
+        [Theory]
+        [InlineData("RunMeterVerificationMethod")]
+        [InlineData("ShowLast20ResultsMethod")]
+        [InlineData("SaveMatrixMethod")]
+        [InlineData("LoadMatrixMethod")]
+        [InlineData("EnterMatrixDataMethod")]
+        [InlineData("ResetMatrixMethod")]
+        [InlineData("CMLockUnlockMethod")]
+        [InlineData("EnableDisableAPIMethod")]
+        [InlineData("EnableDisableCMMethod")]
+        [InlineData("EnableDisableGSVMethod")]
+        [InlineData("EnableDisableAPMMethod")]
+        [InlineData("APIReferralSetupMethod")]
+        [InlineData("APMSetupMethod")]
+        [InlineData("APMContractTotalsMethod")]
+        [InlineData("RealTimeClockMethod")]
+        [InlineData("GSVSetupMethod")]
+        [InlineData("SensorTypeMethod")]
+        [InlineData("LicenceUploadMethod")]
+        [InlineData("LDOptimizationMethod")]
+        [InlineData("ServicePortMethod")]
+        public void MethodStartsOnItsFirstPage(string method)
+        {
+            MethodWizard wizard = Launch(method);
+            Assert.NotNull(wizard.CurrentPage);
+            TestPackage.Log.Error(method + " -> " + wizard.CurrentPage.Name + " (" + wizard.CurrentPage.GetType().Name + ")");
+        }
+    }
+}
