@@ -13,6 +13,18 @@ namespace SOLRELIO.DTM5700FFBL
         public const string ResetInvent_WriteLockFlowPage = "ResetInvent_WriteLockFlowPage";
         public const string ResetTotal_EnableFlowPage = "ResetTotal_EnableFlowPage";
         public const string ResetTotal_WriteLockFlowPage = "ResetTotal_WriteLockFlowPage";
+        public const string DayLightPage = "DayLightPage";
+        public const string InValidTimePage = "InValidTimePage";
+        public const string MethodCancelPage = "MethodCancelPage";
+        public const string MethodCompletePage = "MethodCompletePage";
+        public const string NotAbleToSetAutoPage = "NotAbleToSetAutoPage";
+        public const string NotAbleToSetOOSPage = "NotAbleToSetOOSPage";
+        public const string OffsetPage = "OffsetPage";
+        public const string OffsetValidationPage = "OffsetValidationPage";
+        public const string RealTimeCancelReturnToAutoMode = "RealTimeCancelReturnToAutoMode";
+        public const string RealTimeClockPage = "RealTimeClockPage";
+        public const string RealTimeReturnToAutoMode = "RealTimeReturnToAutoMode";
+        public const string TimeZonePage = "TimeZonePage";
     }
 
     /// <summary>Page names of the methods, by their member names (ToString()).</summary>
@@ -48,7 +60,10 @@ namespace SOLRELIO.DTM5700FFBL
     /// <summary>Feature names the methods ask the device (ToString()).</summary>
     public enum FeaturesEnum
     {
-        IsWriteLockEnabled
+        IsWriteLockEnabled,
+        IsPhysicalWriteLockEnabled,
+        IsDeviceTBAUTO,
+        IsDeviceTBOOS
     }
 
     /// <summary>Feature names the methods ask the device (ToString()).</summary>
@@ -61,7 +76,10 @@ namespace SOLRELIO.DTM5700FFBL
     /// <summary>FF items the methods write (ToString()).</summary>
     public enum DeviceHotItems
     {
-        TOT_INV_CON
+        TOT_INV_CON,
+        RTC_TIME_ZONE,
+        RTC_TIME_ZONE_OFFSET,
+        RTC_DATE_TIME
     }
 
     /// <summary>

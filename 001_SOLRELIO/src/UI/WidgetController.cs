@@ -66,6 +66,12 @@ namespace SOLRELIO.UI
         /// <summary>Drops the user's entry of the item: it shows the device's value again.</summary>
         void ClearHotItem(string name);
 
+        /// <summary>Drops the user's entries of all items.</summary>
+        void ClearAllHotItems();
+
+        /// <summary>Logs the error statuses of a write; true when the write failed.</summary>
+        bool HandleErrorWarningMessages(WriteResponse response);
+
         IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
 
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
@@ -306,6 +312,27 @@ namespace SOLRELIO.UI
             {
                 item.SetDeviceValue(item.DeviceValue);
             }
+        }
+
+        public void ClearAllHotItems()
+        {
+            lock (_Items)
+            {
+                foreach (DataItem item in _Items.Where(item => item != null && item.IsHot))
+                {
+                    item.SetDeviceValue(item.DeviceValue);
+                }
+            }
+        }
+
+        public bool HandleErrorWarningMessages(WriteResponse response)
+        {
+            bool failed = response == null || StatusCode.IsError(response.Status);
+            if (failed)
+            {
+                _Log.Error(string.Format("{0}: the write failed", Name), LogType.FileOnly);
+            }
+            return failed;
         }
 
         public IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback)
