@@ -1,4 +1,3 @@
-using SOLRELIO.Control.Redstone.WidgetControls;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
@@ -42,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
                 new OperationContext()
                 {
                     OperationMode = OperationMode.Offline,
-                    Priority = Priorities.Operator
+                    Priority = Priorities.Normal
                 },
                 itemValuesCollection, (writeResponse) =>
                 {

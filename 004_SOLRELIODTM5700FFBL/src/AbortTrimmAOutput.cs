@@ -28,23 +28,23 @@ namespace SOLRELIO.DTM5700FFBL
             object blockVal = Controller.GetObject("blockmodeVal");
 
             //Disable Action Buttons
-            Wizard.SetActionButtonState(MethodPageButtonState.TOGGLE_VISIBILITY);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             Data.ItemValueCollection dataCollection = new Data.ItemValueCollection();
             // Same cleanup values as TrimmAOutputExit: fixed current and simulation both set to 0.
             dataCollection.Add(new Data.ItemValue("MAO_FIXED_CURRENT", 0));
             dataCollection.Add(new Data.ItemValue("MAO_SIMULATE", 0));
 
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.DIRECT, Priority = Priorities.HIGH }, dataCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.High }, dataCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)
                 {
-                    _Log.Error("AbortTrimmAOutput : Enter: Controller or Wizard is Null.", LogType.FILE);
+                    _Log.Error("AbortTrimmAOutput : Enter: Controller or Wizard is Null.", LogType.FileOnly);
                     return;
                 }
 
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("AbortTrimmAOutput : Enter: writeResponse or writeResponse.ResultCollection is Null.", LogType.FILE);
+                    _Log.Error("AbortTrimmAOutput : Enter: writeResponse or writeResponse.ResultCollection is Null.", LogType.FileOnly);
                     return;
                 }
 
@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // current state.
                 if (StatusCode.IsError(writeResponse.Status))
                 {
-                    _Log.Error(string.Format("AbortTrimmAOutput : Enter: Write is Failed. Response Code {0}", writeResponse.Status), LogType.FILE);
+                    _Log.Error(string.Format("AbortTrimmAOutput : Enter: Write is Failed. Response Code {0}", writeResponse.Status), LogType.FileOnly);
                     return;
                 }
 
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (blockVal == null)
                 {
                     HideOrShowControl("MethodCancelled", true);
-                    Wizard.SetActionButtonState(MethodPageButtonState.FINISH_IS_VISIBLE_AND_ENABLED);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                 }
                 else
                 {
@@ -75,23 +75,23 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (Controller == null || Wizard == null)
                             {
-                                _Log.Error("AbortTrimmAOutput : ChangeToAutoServiceMode : Controller or Wizard is Null.", LogType.FILE);
+                                _Log.Error("AbortTrimmAOutput : ChangeToAutoServiceMode : Controller or Wizard is Null.", LogType.FileOnly);
                                 return;
                             }
                             // On failure Next is offered instead of Finish, so the wizard can move
                             // on to its own pages.
                             if (!resultCallback)
                             {
-                                _Log.Error("AbortTrimmAOutput :: Enter : Failed to write Device TB target value", LogType.FILE);
+                                _Log.Error("AbortTrimmAOutput :: Enter : Failed to write Device TB target value", LogType.FileOnly);
                                 HideOrShowControl("ReturnToAutoMode", false);
                                 HideOrShowControl("FailedToReturnAuto", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.NEXT_IS_VISIBLE_AND_ENABLED);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                             }
                             else
                             {
                                 HideOrShowControl("ReturnToAutoMode", false);
                                 HideOrShowControl("MethodCancelled", true);
-                                Wizard.SetActionButtonState(MethodPageButtonState.FINISH_IS_VISIBLE_AND_ENABLED);
+                                Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                             }
                         }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(),
                         EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());

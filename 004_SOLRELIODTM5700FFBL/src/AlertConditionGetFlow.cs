@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (Controller == null || Controller.Device == null)
                         {
-                            _Log.Error("AlertConditionGetFlow : OnNext: Controller Not Found, Controller is null", LogType.ErrorLog);
+                            _Log.Error("AlertConditionGetFlow : OnNext: Controller Not Found, Controller is null", LogType.Application);
                             return;
                         }
                         // Either lock routes to the write-lock page. Execution does not stop here,
@@ -54,12 +54,12 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (readResponse == null || readResponse.ResultCollection == null)
                             {
-                                _Log.Error("AlertConditionGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                _Log.Error("AlertConditionGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                 return;
                             }
                             if (StatusCode.IsError(readResponse.Status))
                             {
-                                _Log.Error("AlertConditionGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                _Log.Error("AlertConditionGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                 return;
                             }
                             short simmulationLockValue;

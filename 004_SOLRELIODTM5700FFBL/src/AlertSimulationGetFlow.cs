@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Device;
 using SOLRELIO.UI;
@@ -39,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (Controller == null || Controller.Device == null)
                         {
-                            _Log.Error("AlertSimulationGetFlow : OnNext: Controller Not Found, Controller is null", LogType.ErrorLog);
+                            _Log.Error("AlertSimulationGetFlow : OnNext: Controller Not Found, Controller is null", LogType.Application);
                             return;
                         }
                         // Only the write lock is checked here, unlike AlertConditionGetFlow, which
@@ -58,19 +59,19 @@ namespace SOLRELIO.DTM5700FFBL
                                 itemCollection.Add(new Item("FF_SIMULATION"));
                                 // A read failure or a missing value returns without calling back,
                                 // so no page is chosen.
-                                Controller.ReadAsync(new OperationContext() { OperationMode = OperationMode.Realtime, Priority = Priorities.Normal }, itemCollection, readResponse =>
+                                Controller.ReadAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, itemCollection, readResponse =>
                                 {
                                     if (Controller == null)
                                         return;
 
                                     if (readResponse == null || readResponse.ResultCollection == null)
                                     {
-                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                         return;
                                     }
                                     if (StatusCode.IsError(readResponse.Status))
                                     {
-                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                         return;
                                     }
                                     var itemValueResult = readResponse.ResultCollection.Where(RCB => RCB.Name == "FF_SIMULATION").FirstOrDefault();
@@ -100,12 +101,12 @@ namespace SOLRELIO.DTM5700FFBL
                                 {
                                     if (readResponse == null || readResponse.ResultCollection == null)
                                     {
-                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                         return;
                                     }
                                     if (StatusCode.IsError(readResponse.Status))
                                     {
-                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.ErrorLog);
+                                        _Log.Error("AlertSimulationGetFlow :Read Response or ResultCollection is null", LogType.Application);
                                         return;
                                     }
                                     var itemValueResult = readResponse.ResultCollection.Where(RCB => RCB.Name == "FD_SIMULATE").FirstOrDefault();
@@ -129,7 +130,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     else
                     {
-                        _Log.Error("AlertSimulationGetFlow::GetFLow(): Features not read.", LogType.ErrorLog);
+                        _Log.Error("AlertSimulationGetFlow::GetFLow(): Features not read.", LogType.Application);
                         // A failed feature read cancels the method.
                         callback("MethodCancelledPage");
                     }

@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
             ItemValueCollection valueToWrite = new ItemValueCollection();
             valueToWrite.Add(new ItemValue("FO_DIR", freqDirectionItem.UserValue));
 
-            Controller.WriteAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.UIOperation },
+            Controller.WriteAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online },
                                 valueToWrite, (WriteResponse writeResponse) =>
             {
                 if (Controller == null || Wizard == null)
@@ -104,7 +104,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemCollection.Clear();
             itemCollection.Add(new Item("FO_DIR"));
 
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.UIOperation },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                                     itemCollection, (ReadResponse readResponse) =>
             {
                 if (Controller == null || Wizard == null)
@@ -139,7 +139,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     Wizard.IsWidgetEnabled = true;
                     // Only Next is offered, because fault action always follows direction.
-                    Wizard.SetActionButtonState(MethodPageButtonState.NextOnly);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
             });
         }

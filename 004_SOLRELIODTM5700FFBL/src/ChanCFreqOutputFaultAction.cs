@@ -71,14 +71,14 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemValueCollection valueToWrite = new ItemValueCollection();
             // Action and level are written together, so a failed status applies neither and
             // aborts.
             valueToWrite.Add(new ItemValue("FO_FLT_ACT", freqFaultAcItem.UserValue));
             valueToWrite.Add(new ItemValue("FO_FLT_LEV", freqFaultLevItem.UserValue));
 
-            Controller.WriteAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.UIOperation },
+            Controller.WriteAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online },
                                 valueToWrite, (WriteResponse writeResponse) =>
             {
                 if (Controller == null || Wizard == null)
@@ -125,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
             base.OnBack();
             // The page before this one offers only Next, so the button state is reset to NextOnly
             // when going back.
-            Wizard.SetActionButtonState(MethodPageButtonState.NextOnly);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemCollection.Add(new Item("FO_FLT_ACT"));
             itemCollection.Add(new Item("FO_FLT_LEV"));
 
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.UIOperation },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                                     itemCollection, (ReadResponse readResponse) =>
             {
                 if (Controller == null || Wizard == null)

@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The read goes to the physical device, so the page shows device values rather than
             // cached ones.
             Controller.ReadAsync(new OperationContext()
-                                {SessionID = Controller.SessionID, OperationMode = OperationMode.PHYSICAL},
+                                {SessionID = Controller.SessionID, OperationMode = OperationMode.Online},
                 items, (readResponse) =>
                 {
                     // The page may be torn down before the response arrives; a late callback must
@@ -103,7 +103,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // applied.
                         Wizard.IsWidgetEnabled = true;
 
-                        Wizard.SetActionButtonState(MethodPageButtonState.Enabled_BackNext_FinishInappropriate);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                         
                     }
                 });
@@ -120,7 +120,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             // Buttons are disabled first so a second click cannot start another navigation while
             // the async work runs.
-            Wizard.SetActionButtonState(MethodPageButtonState.Disabled_BackNext_FinishInappropriate);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             object findBlockVal = Controller.GetObject("blockmodeVal");
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
             DataItem freqoutput = Controller.GetItem("FREQUENT_OUTPUT_SCALING") as DataItem;
@@ -190,7 +190,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             base.OnBack();
             // Returning to this page re-enables Back/Next, which OnNext had disabled.
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_BackNext_FinishInappropriate);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }        
         #endregion
     }

@@ -1,6 +1,7 @@
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
@@ -54,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The read runs asynchronously, so the page stays with Next blocked and Previous
             // hidden until the callback enables the buttons.
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.SimulationIfPossible }, readItems, (DeviceReadCallback)((readResponse) =>
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (DeviceReadCallback)((readResponse) =>
                 {
                     // The callback may arrive after the page has been torn down, so it does
                     // nothing once Controller or Wizard is gone.
@@ -133,7 +134,7 @@ namespace SOLRELIO.DTM5700FFBL
                         HideOrShowControl("Layout6", false);
                         HideOrShowControl("Layout1", true);
                         Wizard.IsWidgetEnabled = true;
-                        Wizard.SetActionButtonState(MethodPageButtonState.EnableAllButtons);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
                 }));
         }
@@ -177,8 +178,8 @@ namespace SOLRELIO.DTM5700FFBL
             if (!float.TryParse(chaVarResult.UserValue.ToString(), out chaVarVal))
             {
                 _Log.Error("ChannelBFaultPage :: OnNext : Validation value is Null.");
-                Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Informational, MessageDefault.Button1, false);
-                Wizard.SetActionButtonState(MethodPageButtonState.EnableAllButtons);
+                Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button1, false);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 return;
             }
             // The fault level range depends on the action: for 0 it must lie within 21 to 23, for
@@ -187,8 +188,8 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (chaVarVal > 23f || chaVarVal < 21f)
                 {
-                    Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Informational, MessageDefault.Button1, false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.EnableAllButtons);
+                    Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button1, false);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }
             }
@@ -196,8 +197,8 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (chaVarVal > 3.6 || chaVarVal < 1d)
                 {
-                    Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Informational, MessageDefault.Button1, false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.EnableAllButtons);
+                    Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button1, false);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }
             }

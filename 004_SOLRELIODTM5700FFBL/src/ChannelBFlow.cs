@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                    }
                    else
                    {
-                       _Log.Error("ChannelBFlow :: GetFlow : Features are not enabled.", LogType.FILE);
+                       _Log.Error("ChannelBFlow :: GetFlow : Features are not enabled.", LogType.FileOnly);
                        callback("CancelPage");
                    }
                }),
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.BUSYCCLOSING);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)
@@ -117,7 +117,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (!resultCallback)
                     {
-                        _Log.Error("ChannelBEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.FILE);
+                        _Log.Error("ChannelBEnableOOS :: OnNext :  Failed to write Device TB target value", LogType.FileOnly);
                         Wizard.AddMethodPage("NotAbleToSetOOSPage");
                         callback();
                     }
@@ -162,10 +162,10 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.NEXTVISIBLEENABLED);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
             // Next is made visible first and then the buttons are put in the busy state until the
             // read of CH_SEL_B finishes; on any read failure they stay busy.
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.BUSYCCLOSING);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Disabled);
 
             ItemCollection items = new ItemCollection();
             items.Add(new Item("CH_SEL_B"));
@@ -174,7 +174,7 @@ namespace SOLRELIO.DTM5700FFBL
                   new OperationContext
                   {
                       SessionID = Controller.SessionID,
-                      OperationMode = OperationMode.ONLINEMODE
+                      OperationMode = OperationMode.Online
                   },
                   items,
                   new DeviceReadCallback(readResponse =>
@@ -186,20 +186,20 @@ namespace SOLRELIO.DTM5700FFBL
 
                       if ((readResponse == null) || (readResponse.ResultCollection == null))
                       {
-                          _Log.Error("ChannelBOptionsPage :: Enter : readresponse or  readresponse.ResultCollection is Null.", LogType.FILE);
+                          _Log.Error("ChannelBOptionsPage :: Enter : readresponse or  readresponse.ResultCollection is Null.", LogType.FileOnly);
                           return;
                       }
 
                       if (StatusCode.IsError(readResponse.Status))
                       {
-                          _Log.Error(string.Format("ChannelBOptionsPage :: Enter : Read is Failed, Response code : {0}", readResponse.Status.Code), LogType.FILE);
+                          _Log.Error(string.Format("ChannelBOptionsPage :: Enter : Read is Failed, Response code : {0}", readResponse.Status.Code), LogType.FileOnly);
                           return;
                       }
 
                       ItemValueResult itemValueResult = readResponse.ResultCollection.Where(RC => RC.Name == "CH_SEL_B").FirstOrDefault();
                       if ((itemValueResult == null) || (itemValueResult.Value == null))
                       {
-                          _Log.Error("ChannelBOptionsPage :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FILE);
+                          _Log.Error("ChannelBOptionsPage :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FileOnly);
                           return;
                       }
 
@@ -211,7 +211,7 @@ namespace SOLRELIO.DTM5700FFBL
                           string enumText = Controller.ResourceProvider.GetString(Controller.Device.FDADeviceConfiguration.GetEnumLabel(itemValueResult.Name, itemValueResult.Value.ToString()));
                           if (string.IsNullOrEmpty(enumText))
                           {
-                              _Log.Error("ChannelBOptionsPage :: Enter : string is Null.", LogType.FILE);
+                              _Log.Error("ChannelBOptionsPage :: Enter : string is Null.", LogType.FileOnly);
                               return;
                           }
 
@@ -220,7 +220,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                           if (control == null)
                           {
-                              _Log.Error("ChannelBOptionsPage :: Enter : Failed to get the control", LogType.FILE);
+                              _Log.Error("ChannelBOptionsPage :: Enter : Failed to get the control", LogType.FileOnly);
                               return;
                           }
 
@@ -232,7 +232,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                           Wizard.IsWidgetEnabled = true;
 
-                          Wizard.SetActionButtonState(UI.MethodPageButtonState.NEXTENABLED);
+                          Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                       }
                   }));
         }
@@ -251,7 +251,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem outputItem = Controller.GetItem("maOutput") as DataItem;
             if ((outputItem == null) || (outputItem.UserValue == null))
             {
-                _Log.Error("ChannelBOptionsPage :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.FILE);
+                _Log.Error("ChannelBOptionsPage :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.FileOnly);
                 return;
             }
 
@@ -260,7 +260,7 @@ namespace SOLRELIO.DTM5700FFBL
             // the page without writing.
             if (!bool.TryParse(outputItem.UserValue.ToString(), out status))
             {
-                _Log.Error(string.Format("ChannelBOptionsPage :: OnNext : Failed to TryParse the object {0}.", outputItem.UserValue), LogType.FILE);
+                _Log.Error(string.Format("ChannelBOptionsPage :: OnNext : Failed to TryParse the object {0}.", outputItem.UserValue), LogType.FileOnly);
                 return;
             }
 
@@ -277,8 +277,8 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.WriteAsync(
                  new OperationContext
                  {
-                     Priority = Priorities.STANDARD,
-                     OperationMode = OperationMode.ONLINEMODE,
+                     Priority = Priorities.Normal,
+                     OperationMode = OperationMode.Online,
                  },
                  itemValues,
                  new DeviceWriteCallback(writeResponse =>
@@ -290,13 +290,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                      if ((writeResponse == null) || (writeResponse.ResultCollection == null))
                      {
-                         _Log.Error("ChannelBOptionsPage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FILE);
+                         _Log.Error("ChannelBOptionsPage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FileOnly);
                          return;
                      }
 
                      if (StatusCode.IsError(writeResponse.Status))
                      {
-                         _Log.Error(string.Format("ChannelBOptionsPage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                         _Log.Error(string.Format("ChannelBOptionsPage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
 
                          Wizard.AddMethodPage("AbortPage");
                          callback();
@@ -395,7 +395,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.NEXTVISIBLEENABLED);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
 
             ItemCollection items = new ItemCollection();
             items.Add(new Item("MAO_SRC_VAR"));
@@ -404,7 +404,7 @@ namespace SOLRELIO.DTM5700FFBL
                   new OperationContext
                   {
                       SessionID = Controller.SessionID,
-                      OperationMode = OperationMode.ONLINEMODE
+                      OperationMode = OperationMode.Online
                   },
                   items,
                   new DeviceReadCallback(readResponse =>
@@ -416,13 +416,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                       if ((readResponse == null) || (readResponse.ResultCollection == null))
                       {
-                          _Log.Error("ChannelBSourceVariablePage :: Enter : readresponse or  readresponse.ResultCollection is Null.", LogType.FILE);
+                          _Log.Error("ChannelBSourceVariablePage :: Enter : readresponse or  readresponse.ResultCollection is Null.", LogType.FileOnly);
                           return;
                       }
 
                       if (StatusCode.IsError(readResponse.Status))
                       {
-                          _Log.Error(string.Format("ChannelBSourceVariablePage :: Enter : Read is Failed, Response code : {0}", readResponse.Status.Code), LogType.FILE);
+                          _Log.Error(string.Format("ChannelBSourceVariablePage :: Enter : Read is Failed, Response code : {0}", readResponse.Status.Code), LogType.FileOnly);
                           return;
                       }
 
@@ -432,14 +432,14 @@ namespace SOLRELIO.DTM5700FFBL
                           ItemValueResult itemValueResult = readResponse.ResultCollection.Where(RC => RC.Name == "MAO_SRC_VAR").FirstOrDefault();
                           if ((itemValueResult == null) || (itemValueResult.Value == null))
                           {
-                              _Log.Error("ChannelBSourceVariablePage :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FILE);
+                              _Log.Error("ChannelBSourceVariablePage :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FileOnly);
                               return;
                           }
 
                           string enumText = Controller.ResourceProvider.GetString(Controller.Device.FDADeviceConfiguration.GetEnumLabel(itemValueResult.Name, itemValueResult.Value.ToString()));
                           if (string.IsNullOrEmpty(enumText))
                           {
-                              _Log.Error("ChannelBSourceVariablePage :: Enter : enumText string is Null.", LogType.FILE);
+                              _Log.Error("ChannelBSourceVariablePage :: Enter : enumText string is Null.", LogType.FileOnly);
                               return;
                           }
 
@@ -448,7 +448,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                           if (control == null)
                           {
-                              _Log.Error("ChannelBSourceVariablePage :: Enter : Failed to get the Control", LogType.FILE);
+                              _Log.Error("ChannelBSourceVariablePage :: Enter : Failed to get the Control", LogType.FileOnly);
                               return;
                           }
 
@@ -475,7 +475,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                           Wizard.IsWidgetEnabled = true;
 
-                          Wizard.SetActionButtonState(UI.MethodPageButtonState.NEXTENABLED);
+                          Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                       }
                   }));
         }
@@ -492,7 +492,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem maSourceItem = Controller.GetItem("MAO_SRC_VAR") as DataItem;
             if ((maSourceItem == null) || (maSourceItem.UserValue == null))
             {
-                _Log.Error("ChannelBSourceVariablePage :: OnNext : maSourceItem or  maSourceItem.UserValue is Null.", LogType.FILE);
+                _Log.Error("ChannelBSourceVariablePage :: OnNext : maSourceItem or  maSourceItem.UserValue is Null.", LogType.FileOnly);
                 return;
             }
 
@@ -506,8 +506,8 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.WriteAsync(
                   new OperationContext
                   {
-                      Priority = Priorities.STANDARD,
-                      OperationMode = OperationMode.ONLINEMODE,
+                      Priority = Priorities.Normal,
+                      OperationMode = OperationMode.Online,
                   },
                   itemValues,
                   new DeviceWriteCallback(writeResponse =>
@@ -519,13 +519,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                       if ((writeResponse == null) || (writeResponse.ResultCollection == null))
                       {
-                          _Log.Error("ChannelBSourceVariablePage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FILE);
+                          _Log.Error("ChannelBSourceVariablePage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FileOnly);
                           return;
                       }
 
                       if (StatusCode.IsError(writeResponse.Status))
                       {
-                          _Log.Error(string.Format("ChannelBSourceVariablePage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                          _Log.Error(string.Format("ChannelBSourceVariablePage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
 
                           Wizard.AddMethodPage("AbortPage");
                           callback();
@@ -571,7 +571,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (Wizard == null)
                 {
-                    _Log.Error("ChannelBRangePage :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("ChannelBRangePage :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
 
@@ -587,7 +587,7 @@ namespace SOLRELIO.DTM5700FFBL
             // afterwards so stale edits are not written by a later page.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.STANDARD, new DeviceWriteCallback(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, new DeviceWriteCallback(writeResponse =>
                 {
                     if ((Controller == null) || (Wizard == null))
                     {
@@ -596,7 +596,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if ((writeResponse == null) || (writeResponse.ResultCollection == null))
                     {
-                        _Log.Error("ChannelBRangePage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FILE);
+                        _Log.Error("ChannelBRangePage :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.", LogType.FileOnly);
 
                         Wizard.AddMethodPage("AbortPage");
                         callback();
@@ -606,7 +606,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error(string.Format("ChannelBRangePage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                        _Log.Error(string.Format("ChannelBRangePage :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
 
                         Wizard.AddMethodPage("AbortPage");
                         callback();
@@ -642,7 +642,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Going back from a later page drops the fault page so it is not shown twice when Next
             // is pressed again.
             Wizard.RemovePage("ChannelBFaultPage");
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.NEXTENABLED);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
                
         }
     }

@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.SetActionButtonState(MethodPageButtonState.BlockNextAndHidePrevious);
             ItemCollection readItems = new ItemCollection();
             readItems.Add(new Item("CH_SEL_C"));
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.SimulationIfPossible }, readItems, delegate(Client.ReadResponse readResponse)
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, delegate(Client.ReadResponse readResponse)
             {
 
                 if (Controller == null || Wizard == null)

@@ -91,14 +91,14 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             Wizard.IsWidgetEnabled = false;
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemValueCollection valueToWrite = new ItemValueCollection();
             valueToWrite.Add(new ItemValue("FLW_RATE_SW_SOURCE", sourceItem.UserValue));
             valueToWrite.Add(new ItemValue("FLW_RATE_SW_SETPOINT", setpointItem.UserValue));
             valueToWrite.Add(new ItemValue("FLW_RATE_SW_HYS", hysterisisItem.UserValue));
             // The three settings are written together, so a failed status leaves the flow switch
             // on its old configuration and aborts.
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.UIOperation, SessionID = Controller.SessionID, Priority = Priorities.Medium },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, SessionID = Controller.SessionID, Priority = Priorities.Normal },
                                 valueToWrite, (WriteResponse writeResponse) =>
                                 {
                                     if (Controller == null || Wizard == null)

@@ -92,14 +92,14 @@ namespace SOLRELIO.DTM5700FFBL
             // Widgets stay disabled from here on; only a later read enables them again, so a
             // failed path leaves them disabled.
             Wizard.IsWidgetEnabled = false;
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemValueCollection valueToWrite = new ItemValueCollection();
             // The three values go out in one write, so a failed status aborts them together.
             valueToWrite.Add(new ItemValue("DO_VAR", diSourceitem.UserValue));
             valueToWrite.Add(new ItemValue("DO_POLARITY", polarityitem.UserValue));
             valueToWrite.Add(new ItemValue("DO_FLT_ACT", faultActionitem.UserValue));
 
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.UIOperation, SessionID = Controller.SessionID, Priority = Priorities.Medium },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, SessionID = Controller.SessionID, Priority = Priorities.Normal },
                                 valueToWrite, (SOLRELIO.Client.WriteResponse writeResponse) =>
                                     {
                                         if (Controller == null || Wizard == null)
@@ -226,7 +226,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The buttons stay in Working until the read callback switches them to Finish; a
             // failed read leaves them in Working.
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemCollection itemCollection = new ItemCollection();
             itemCollection.Clear();
 
@@ -235,7 +235,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemCollection.Add(new Item("DO_POLARITY"));
             itemCollection.Add(new Item("DO_FLT_ACT"));
 
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.UIOperation },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                                     itemCollection, (ReadResponse readResponse) =>
                                     {
                                         if (Controller == null || Wizard == null)

@@ -36,11 +36,11 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             // The buttons stay in Working until the read succeeds and the current source is shown.
-            Wizard.SetActionButtonState(MethodPageButtonState.Working);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemCollection itemCollection = new ItemCollection();
             itemCollection.Add(new Item("FO_SRC_VAR"));
             
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.UIOperation },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                                     itemCollection, (ReadResponse readResponse) =>
             {
                 if (Controller == null || Wizard == null)
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.IsWidgetEnabled = true;
                         // Only Next is offered, because this page always leads on to the direction
                         // page.
-                        Wizard.SetActionButtonState(MethodPageButtonState.NextOnly);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
                     else
                     {
@@ -147,7 +147,7 @@ namespace SOLRELIO.DTM5700FFBL
             valueToWrite.Add(new ItemValue("FO_SRC_VAR", maSourceItem.UserValue));
 
             // This write, unlike the reads, passes no SessionID in its operation context.
-            Controller.WriteAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.UIOperation },
+            Controller.WriteAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online },
                                 valueToWrite, (WriteResponse writeResponse) =>
             {
                 if (Controller == null || Wizard == null)

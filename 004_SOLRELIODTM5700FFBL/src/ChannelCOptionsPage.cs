@@ -1,5 +1,6 @@
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
@@ -45,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
             readItems.Add(new Item("CH_SEL_C"));
 
             // Read the values from the device
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.SimulationIfPossible }, readItems, (DeviceReadCallback)((readResponse) =>
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (DeviceReadCallback)((readResponse) =>
                  {
                      if (Controller == null || Wizard == null)
                      {
@@ -134,7 +135,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = false;
             ItemValueCollection itemsValues = new ItemValueCollection();
             itemsValues.Add(new ItemValue("CH_SEL_C", channelCUserVal));
-            Controller.WriteAsync(new OperationContext { Priority = Priorities.Medium, OperationMode = OperationMode.SimulationIfPossible }, itemsValues, delegate(Client.WriteResponse writeResponse)
+            Controller.WriteAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, itemsValues, delegate(Client.WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)
                 {

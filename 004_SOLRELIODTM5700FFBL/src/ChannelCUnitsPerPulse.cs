@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
             ItemValueCollection itemValue = new ItemValueCollection();
             itemValue.Add(new ItemValue("FO_UNITS_PER_PULSE", pulsesPerUnitItem.UserValue));
             Controller.WriteAsync(new OperationContext()
-                {Priority = Priorities.Medium, OperationMode = OperationMode.PHYSICAL}, itemValue,
+                {Priority = Priorities.Normal, OperationMode = OperationMode.Online}, itemValue,
                 (writeResponse) =>
                 {
                     if (Controller == null || Wizard == null)

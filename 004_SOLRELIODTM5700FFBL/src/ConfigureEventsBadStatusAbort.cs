@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (null == this.Controller || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsBadStatusAbort::Controller is Null", LogType.Error);
+                _Log.Error("ConfigureEventsBadStatusAbort::Controller is Null", LogType.Application);
                 return;
             }
 

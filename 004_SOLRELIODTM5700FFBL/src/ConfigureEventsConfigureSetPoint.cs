@@ -37,12 +37,12 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (null == this.Controller || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsConfigureSetPoint::Controller or Wizard is null", LogType.Error);
+                _Log.Error("ConfigureEventsConfigureSetPoint::Controller or Wizard is null", LogType.Application);
                 return;
             }
 
             // OK is disabled for the whole write or navigation step.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             DataItem dataitemAction = this.Controller.GetItem("DIS_EVENT_ACTION") as DataItem;
             DataItem dataItemVariable = this.Controller.GetItem("DIS_EVENT_PV") as DataItem;
@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
             // neither writes nor advances.
             if (null == dataitemAction || null == dataitemAction.UserValue || null == dataItemVariable || null == dataItemVariable.UserValue)
             {
-                _Log.Error("ConfigureEventsConfigureSetPoint :: dataitemAction or dataitemAction.ResultCollection is Null", LogType.Error);
+                _Log.Error("ConfigureEventsConfigureSetPoint :: dataitemAction or dataitemAction.ResultCollection is Null", LogType.Application);
                 return;
             }
 
@@ -76,13 +76,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                             if (null == writeResponse || null == writeResponse.ResultCollection)
                             {
-                                _Log.Error("ConfigureEventsConfigureSetPoint::WriteResponse or writeResponse.ResultCollection is Null", LogType.Error);
+                                _Log.Error("ConfigureEventsConfigureSetPoint::WriteResponse or writeResponse.ResultCollection is Null", LogType.Application);
                                 return;
                             }
 
                             if (StatusCode.IsError(writeResponse.Status))
                             {
-                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Error);
+                                _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Application);
                                 this.Wizard.AddMethodPage("BadStatusAbortPage");
                                 callback.Invoke();
                                 return;

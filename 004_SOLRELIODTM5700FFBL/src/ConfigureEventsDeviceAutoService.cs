@@ -41,12 +41,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (this.Controller == null || this.Wizard == null)
             {
-                _Log.Error("ConfigureEventsDeviceAutoService::Controller or Wizard is Null", LogType.Error);
+                _Log.Error("ConfigureEventsDeviceAutoService::Controller or Wizard is Null", LogType.Application);
                 return;
             }
 
             // OK is disabled until the mode change reports success.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             // The return-to-auto abort step is removed before the mode change, so it cannot run as
             // well as this page.
@@ -66,13 +66,13 @@ namespace SOLRELIO.DTM5700FFBL
                         // and OK stays disabled.
                         if (!resultCallback)
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Error);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Application);
                             return;
                         }
 
                         this.HideOrShowControl("ConfigureEventsDeviceAutoService_inServiceMode", false);
                         this.HideOrShowControl("ConfigureEventsDeviceAutoServiceFinished", true);
-                        this.Wizard.SetActionButtonState(MethodPageButtonState.DoneEnabled);
+                        this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
                     }),
                 EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(),
                 EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());

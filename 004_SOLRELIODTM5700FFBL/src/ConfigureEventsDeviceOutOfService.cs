@@ -22,7 +22,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if ((null == Controller) || (null == Wizard))
             {
-                _Log.Error("ConfigureEventsDeviceOutOfService::Controller or Wizard is null", LogType.FILE | LogType.METHOD);
+                _Log.Error("ConfigureEventsDeviceOutOfService::Controller or Wizard is null", LogType.FileOnly | LogType.Application);
                 return;
             }
             // Disabled stops a second press while the mode write is running.
@@ -34,7 +34,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (resultCallback == false)
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FILE | LogType.METHOD);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.FileOnly | LogType.Application);
                         Wizard.AddMethodPage("NotAbleToSetOOS");
                         callback.Invoke();
                         return;

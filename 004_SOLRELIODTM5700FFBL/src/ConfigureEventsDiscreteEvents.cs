@@ -37,12 +37,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (null == this.Controller || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsDiscreteEvents::Controller or Wizard is Null", LogType.Error);
+                _Log.Error("ConfigureEventsDiscreteEvents::Controller or Wizard is Null", LogType.Application);
                 return;
             }
 
             // OK is disabled while the final write is pending.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             if (this.Controller.IsDirty)
             {
@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                         if (StatusCode.IsError(writeResponse.Status))
                         {
-                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Error);
+                            _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Application);
                             this.Wizard.AddMethodPage("BadStatusAbortPage");
                             callback.Invoke();
                             return;

@@ -28,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if ((null == Controller) || (null == Controller.Device))
                 {
-                    _Log.Error("ConfigureEventsGetFlow::Controller or Wizard is null", LogType.FILE | LogType.METHOD);
+                    _Log.Error("ConfigureEventsGetFlow::Controller or Wizard is null", LogType.FileOnly | LogType.Application);
                     return;
                 }
                 if (resultCallback == true)
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 else
                 {
-                    _Log.Error("ConfigureEventsGetFlow:OnNext: Features not enabled.", LogType.FILE | LogType.METHOD);
+                    _Log.Error("ConfigureEventsGetFlow:OnNext: Features not enabled.", LogType.FileOnly | LogType.Application);
                     callback("BadStatusFeaturePage");
                 }
             }), features);

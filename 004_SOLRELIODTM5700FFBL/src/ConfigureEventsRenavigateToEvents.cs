@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (this.Controller == null || this.Wizard == null)
             {
-                _Log.Error("ConfigureEventsRenavigateToEvents:Enter::Controller is Null", LogType.Error);
+                _Log.Error("ConfigureEventsRenavigateToEvents:Enter::Controller is Null", LogType.Application);
                 return;
             }
 
@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (null == this.Controller || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsRenavigateToEvents:OnNext::Controller is Null", LogType.Error);
+                _Log.Error("ConfigureEventsRenavigateToEvents:OnNext::Controller is Null", LogType.Application);
                 return;
             }
 
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItemCollection bindableItemCollection = this.Controller.BindableItemCollection;
             if (null == bindableItemCollection)
             {
-                _Log.Error("ConfigureEventsRenavigateToEvents:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Error);
+                _Log.Error("ConfigureEventsRenavigateToEvents:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
 
@@ -89,7 +89,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (null == this.Wizard)
                 {
-                    _Log.Error("ConfigureEventsRenavigateToEvents :: OnNext : Wizard is null.", LogType.Error);
+                    _Log.Error("ConfigureEventsRenavigateToEvents :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
 
@@ -145,13 +145,13 @@ namespace SOLRELIO.DTM5700FFBL
             Thread.Sleep(3 * 1000);
             if (this.Controller == null || this.Controller.Device == null || this.Wizard == null)
             {
-                _Log.Error("CMAutoServiceMode :: OnTimerElapsed : Controller or Controller.Device is Null.", LogType.Error);
+                _Log.Error("CMAutoServiceMode :: OnTimerElapsed : Controller or Controller.Device is Null.", LogType.Application);
                 return;
             }
 
             this.HideOrShowControl("Pagelayout_2", false);
             this.HideOrShowControl("Stack_Option", true);
-            this.Wizard.SetActionButtonState(MethodPageButtonState.CancelEnabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
     }
 }

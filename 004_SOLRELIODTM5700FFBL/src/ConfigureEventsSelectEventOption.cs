@@ -38,14 +38,14 @@ namespace SOLRELIO.DTM5700FFBL
             // the page stays as it was and only logs.
             if (this.Controller == null || this.Wizard == null)
             {
-                _Log.Error("ConfigureEventsSelectEventOption::Controller is null", LogType.Error);
+                _Log.Error("ConfigureEventsSelectEventOption::Controller is null", LogType.Application);
                 return;
             }
 
             // The widget is enabled and only Cancel is offered until the user presses Next, so no
             // write can start before an event is picked.
             this.Wizard.IsWidgetEnabled = true;
-            this.Wizard.SetActionButtonState(MethodPageButtonState.CancelEnabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         /// <summary>
@@ -56,13 +56,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (null == this.Controller || null == this.Controller.Device || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsSelectEventOption: Controller is null", LogType.Error);
+                _Log.Error("ConfigureEventsSelectEventOption: Controller is null", LogType.Application);
                 return;
             }
 
             // OK is disabled first so a second Next cannot start another write while this one is
             // pending; the callback later re-enables navigation by loading the next page.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             // The selection layout is hidden and the second layout shown while the device write
             // runs.
             this.HideOrShowControl("Pagelayout", false);
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItemCollection bindableItemCollection = this.Controller.BindableItemCollection;
             if (null == bindableItemCollection)
             {
-                _Log.Error("ConfigureTotalizersAndInventoriesSelectOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Error);
+                _Log.Error("ConfigureTotalizersAndInventoriesSelectOption:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
 
@@ -109,7 +109,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // If no button is "True", itemToWrite stays empty and WriteAsync is still called
                 // with an empty collection.
-                this.Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Immediate, Priority = SOLRELIO.Core.Priorities.Low }, this.itemToWrite, (DeviceWriteCallback)((WriteResponse writeResponse) =>
+                this.Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = SOLRELIO.Core.Priorities.Low }, this.itemToWrite, (DeviceWriteCallback)((WriteResponse writeResponse) =>
                 {
                     // If the response or the page state is null, the method returns without
                     // invoking the callback, so the wizard does not advance.
@@ -120,7 +120,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Application);
                         // A failed write adds the abort page and advances to it; the pages after
                         // this one are not cleared here.
                         this.Wizard.AddMethodPage("BadStatusAbortPage");

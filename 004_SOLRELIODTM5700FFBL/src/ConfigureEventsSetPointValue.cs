@@ -32,12 +32,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (this.Controller == null || this.Wizard == null)
             {
-                _Log.Error("ConfigureEventsSetPointValue::Controller or Wizard is Null", LogType.Error);
+                _Log.Error("ConfigureEventsSetPointValue::Controller or Wizard is Null", LogType.Application);
                 return;
             }
 
             // OK stays disabled until the read completes and the layouts are switched.
-            this.Wizard.SetActionButtonState(MethodPageButtonState.OkDisabled);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             // All fourteen totalizer and inventory source items, the unit and label strings, and
             // the four event items are read together, so every value is refreshed by one device
             // read.
@@ -75,13 +75,13 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 if (null == this.Controller || null == this.Wizard)
                 {
-                    _Log.Error("ConfigureEventsSetPointValue :: Enter : Controller or Wizard is Null.", LogType.Error);
+                    _Log.Error("ConfigureEventsSetPointValue :: Enter : Controller or Wizard is Null.", LogType.Application);
                     return;
                 }
 
                 if (null == readResponse || null == readResponse.ResultCollection)
                 {
-                    _Log.Error("ConfigureEventsSetPointValue :: Enter : readresponse or readResponse.ResultCollection is Null.", LogType.Error);
+                    _Log.Error("ConfigureEventsSetPointValue :: Enter : readresponse or readResponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
@@ -89,7 +89,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // check Status directly.
                 if (StatusCode.IsError(readResponse.Status.Code))
                 {
-                    _Log.Error("ConfigureEventsSetPointValue :: Enter : Read is Failed ,Response code : " + readResponse.Status.Code, LogType.Error);
+                    _Log.Error("ConfigureEventsSetPointValue :: Enter : Read is Failed ,Response code : " + readResponse.Status.Code, LogType.Application);
                     return;
                 }
 
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // the visibility of set point B can be decided.
                 if (null == readResponse.ResultCollection["DIS_EVENT_ACTION"].Value)
                 {
-                    _Log.Error("ConfigureEventsSetPointValue :: Enter : DIS_EVENT_ACTION Value is Null.", LogType.Error);
+                    _Log.Error("ConfigureEventsSetPointValue :: Enter : DIS_EVENT_ACTION Value is Null.", LogType.Application);
                     return;
                 }
 
@@ -153,7 +153,7 @@ namespace SOLRELIO.DTM5700FFBL
                 this.HideOrShowControl("Pagelayout_2", false);
                 this.HideOrShowControl("Layout_Variables", true);
                 this.Wizard.IsWidgetEnabled = true;
-                this.Wizard.SetActionButtonState(MethodPageButtonState.CancelEnabled);
+                this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
             }));
         }
 
@@ -165,7 +165,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (null == this.Controller || null == this.Wizard)
             {
-                _Log.Error("ConfigureEventsSetPointValue::Controller is Null", LogType.Error);
+                _Log.Error("ConfigureEventsSetPointValue::Controller is Null", LogType.Application);
                 return;
             }
 
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // before the abort page is added.
                 if (null == this.Wizard)
                 {
-                    _Log.Error("ConfigureEventsSetPointValue :: OnNext : Wizard is null.", LogType.Error);
+                    _Log.Error("ConfigureEventsSetPointValue :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
 
@@ -205,13 +205,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // this page.
                     if (null == writeResponse || null == writeResponse.ResultCollection)
                     {
-                        _Log.Error("ChangeBlockModeStatus :: OnNext : writeResponse or writeResponse.ResultCollection is Null.", LogType.Error);
+                        _Log.Error("ChangeBlockModeStatus :: OnNext : writeResponse or writeResponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
-                        _Log.Error("ChangeBlockModeStatus :: OnNext : Failed to write Device TB target value", LogType.Error);
+                        _Log.Error("ChangeBlockModeStatus :: OnNext : Failed to write Device TB target value", LogType.Application);
                         this.Wizard.AddMethodPage("BadStatusAbortPage");
                         callback.Invoke();
                         return;

@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             eventList.Add(new ItemValue("SIMU_VAR_SEL", 1));
             // The write runs asynchronously, so the callback re-checks Controller and Device
             // because the page may have been torn down meanwhile.
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventList,
                                 (writeresponse) =>
                                 {
                                     if (Controller == null || Controller.Device == null)
@@ -88,11 +88,11 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 // Busy state blocks further button presses while the asynchronous write is
                 // pending.
-                Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+                Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                     ItemValueCollection eventlist = new ItemValueCollection();
                     eventlist.Add(new ItemValue("SIMU_VAR_WAVEFORM_SEL", processVarsSimulate.UserValue));
                     
-                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventlist,
+                Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventlist,
                                          (writeresponse) =>
                                          {
                                              if (Controller == null || Controller.Device == null)

@@ -3,7 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
 using SOLRELIO.Util;
-using SOLRELIO.OCE;
 using SOLRELIO.UI;
 
 using SOLRELIO.Client;
@@ -95,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Enabled_NoNext);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             ItemValueCollection itemCollection = new ItemValueCollection();
             // The user's value is written as it stands; the branch below accepts only "1", "2" or

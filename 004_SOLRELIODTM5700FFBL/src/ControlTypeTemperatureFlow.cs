@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             eventList.Add(new ItemValue("SIMU_VAR_SEL", 2));
             // The callback re-checks Controller and Device because they may be cleared while the
             // write is pending.
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventList,
                                 (writeresponse) =>
                                 {
                                     if (Controller == null || Controller.Device == null)
@@ -82,11 +82,11 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // Busy state prevents a second write while this one is pending.
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             ItemValueCollection eventlist = new ItemValueCollection();
             eventlist.Add(new ItemValue("SIMU_VAR_WAVEFORM_SEL", processVarsSimulate.UserValue));
 
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventlist,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventlist,
                                         (writeresponse) =>
                                         {
                                             if (Controller == null || Controller.Device == null)

@@ -28,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             ItemValueCollection eventList = new ItemValueCollection();
             eventList.Add(new ItemValue("SIMU_VAR_SEL", 1));
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventList,
                                 (writeresponse) =>
                                 {
                                     if (Controller == null || Controller.Device == null)

@@ -29,7 +29,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Wizard == null)
                 return;
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.HideAction);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -37,21 +37,21 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Controller == null)
             {
-                _Log.Error("DisableAlertCondition::OnNext: Controller Not Found, Controller is null", LogType.ErrorLog);
+                _Log.Error("DisableAlertCondition::OnNext: Controller Not Found, Controller is null", LogType.Application);
                 return;
             }
             if (Wizard == null)
             {
-                _Log.Error("DisableAlertCondition::OnNext: Wizard is null", LogType.ErrorLog);
+                _Log.Error("DisableAlertCondition::OnNext: Wizard is null", LogType.Application);
                 return;
             }
             // Both buttons are shown again before the write, so they remain available if the
             // method continues.
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowBoth);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             DataItemCollection bindableItemCollection = Controller.BindableItemCollection;
             if (bindableItemCollection == null)
             {
-                _Log.Error("DisableAlertCondition:OnNext:Failed to navigate, BindableItemCollection is null", LogType.ErrorLog);
+                _Log.Error("DisableAlertCondition:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
             if (bindableItemCollection.Contains("btn_Continue") && bindableItemCollection["btn_Continue"].UserValue != null && bindableItemCollection["btn_Continue"].UserValue.ToString() == "True")
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(apiWriteResponse.ResultCollection["SIMULATE_ALERT_CONDITION"].StatusCode))
                         {
-                            _Log.Error("DisableAlertCondition::OnNext:Failed to write Alert Condition value", LogType.ErrorLog);
+                            _Log.Error("DisableAlertCondition::OnNext:Failed to write Alert Condition value", LogType.Application);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.RemoveAllPages();
                         if (Wizard == null)
                         {
-                            _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.ErrorLog);
+                            _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.Application);
                             return;
                         }
                         Wizard.AddMethodPage("AlertConditionDisablePage");
@@ -103,7 +103,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.ErrorLog);
+                    _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("MethodCompletePage");
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             else
             {
-                _Log.Error("DisableAlertCondition::OnNext:Cannot Find Controls", LogType.ErrorLog);
+                _Log.Error("DisableAlertCondition::OnNext:Cannot Find Controls", LogType.Application);
                 Wizard.AddMethodPage("BadStatusAbortPage");
                 callback();
             }

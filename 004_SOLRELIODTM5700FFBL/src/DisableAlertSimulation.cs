@@ -26,7 +26,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return ;
 
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.Continue);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             
         }
 
@@ -34,13 +34,13 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null)
             {
-                _Log.Error("DisableAlertSimulation:OnNext: Controller Not Found, Controller is null", LogType.Debug);
+                _Log.Error("DisableAlertSimulation:OnNext: Controller Not Found, Controller is null", LogType.Application);
                 return;
             }
 
             if (Wizard == null)
             {
-                _Log.Error("DisableAlertSimulation::OnNext: Wizard is null", LogType.Debug);
+                _Log.Error("DisableAlertSimulation::OnNext: Wizard is null", LogType.Application);
                 return;
             }
 
@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (fieldItems == null)
             {
-                _Log.Error("DisableAlertSimulation:OnNext:Failed to navigate, BindableItemCollection is null",LogType.Debug);
+                _Log.Error("DisableAlertSimulation:OnNext:Failed to navigate, BindableItemCollection is null",LogType.Application);
                 return;
             } 
             // The button items carry their pressed state as a user value whose string form is
@@ -83,7 +83,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                    {
                                                                                        if (Common.StatusCode.IsError(apiWriteResponse.ResultCollection["FD_SIMULATE"].StatusCode))
                                                                                        {
-                                                                                           _Log.Error("DisableAlertSimulation::OnNext:Failed to write Alert Condition value", LogType.Debug);
+                                                                                           _Log.Error("DisableAlertSimulation::OnNext:Failed to write Alert Condition value", LogType.Application);
                                                                                            Wizard.AddMethodPage("BadStatusAbortPage");
                                                                                            callback();
                                                                                             return;
@@ -93,7 +93,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                                        Wizard.RemoveAllPages();
                                                                                         if (Wizard == null)
                                                                                         {
-                                                                                            _Log.Error("DisableAlertSimulation :: OnNext : Wizard is null.", LogType.Debug);
+                                                                                            _Log.Error("DisableAlertSimulation :: OnNext : Wizard is null.", LogType.Application);
                                                                                             return;
                                                                                         }
                                                                                         Wizard.AddMethodPage("AlertSimulationDisablePage");
@@ -110,7 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("DisableAlertSimulation :: OnNext : Wizard is null.", LogType.Debug);
+                    _Log.Error("DisableAlertSimulation :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("MethodCompletePage");
@@ -120,7 +120,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Neither button is marked pressed, so the page cannot tell what was chosen and
                 // aborts.
-                _Log.Error("DisableAlertSimulation::OnNext:Cannot Find Controls", LogType.Debug);
+                _Log.Error("DisableAlertSimulation::OnNext:Cannot Find Controls", LogType.Application);
                 Wizard.AddMethodPage("BadStatusAbortPage");
                 callback();
 

@@ -1,4 +1,3 @@
-using SOLRELIO.Control.Redstone.WidgetControls;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
@@ -9,7 +8,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
-using SOLRELIO.DTM5700FFControls;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -97,7 +95,7 @@ namespace SOLRELIO.DTM5700FFBL
                 new OperationContext()
                 {
                     OperationMode = OperationMode.Offline,
-                    Priority = Priorities.Operator
+                    Priority = Priorities.Normal
                 },
                 itemValuesCollection, (writeResponse) =>
                 {

@@ -10,7 +10,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
-using SOLRELIO.DTM5700FFControls;
 
 namespace SOLRELIO.DTM5700FFBL
 {

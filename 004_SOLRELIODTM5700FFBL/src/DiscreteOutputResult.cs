@@ -29,14 +29,14 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             // The action button stays disabled until the read has completed and the label has been
             // filled in; any early return in the callback leaves it disabled.
-            Wizard.SetActionButtonState(MethodPageButtonState.Disable);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             //Reading the DO_FIX_STATE configured value 
             var itemCollection = new ItemCollection();
             itemCollection.Add(new Item("DO_FIX_STATE"));
             // The read is asynchronous. The callback runs later and checks Controller and Wizard
             // again, because the page may have been left in the meantime.
-            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Realtime }, itemCollection,
+            Controller.ReadAsync(new OperationContext() { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, itemCollection,
                 readResponse =>
                 {
                     if (Controller == null || Wizard == null)
@@ -45,13 +45,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // Checks whether the return value is null 
                     if (readResponse == null || readResponse.ResultCollection == null)
                     {
-                        _Log.Error("DiscreteOutputResult :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.ErrorLog);
+                        _Log.Error("DiscreteOutputResult :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.Application);
                         return;
                     }
                     // checks whether the Read is success or failure 
                     if (StatusCode.IsError(readResponse.Status))
                     {
-                        _Log.Error(String.Format("DiscreteOutputResult :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code), LogType.ErrorLog);
+                        _Log.Error(String.Format("DiscreteOutputResult :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code), LogType.Application);
                         return;
                     }
                     // The item is looked up by name rather than by position, so extra or reordered
@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // checks whether the Item-value result has null value 
                     if (itemValueResult == null || itemValueResult.Value == null)
                     {
-                        _Log.Error("DiscreteOutputResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.ErrorLog);
+                        _Log.Error("DiscreteOutputResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.Application);
                         return;
                     }
                     //Lod the DO string and  the Enum value 
@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (string.IsNullOrEmpty(discreteString) || string.IsNullOrEmpty(EnumText))
                     {
-                        _Log.Error("DiscreteOutputResult :: Enter : discreteString or EnumText is Null or Empty", LogType.ErrorLog);
+                        _Log.Error("DiscreteOutputResult :: Enter : discreteString or EnumText is Null or Empty", LogType.Application);
                         return;
 
                     }
@@ -81,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                     var discreteoutmsgTextblock = Controller.GetControl("DiscreteOutputmsg");
                     if (discreteoutmsgTextblock == null)
                     {
-                        _Log.Error("DiscreteOutputResult :: Enter : Failed to get the control DiscreteOutputmsg ", LogType.ErrorLog);
+                        _Log.Error("DiscreteOutputResult :: Enter : Failed to get the control DiscreteOutputmsg ", LogType.Application);
                         return;
                     }
                     // The discrete_out_fix_label resource must contain a {0} placeholder, which
@@ -93,7 +93,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     // The action button is hidden only on the success path, after the label has
                     // been set.
-                    Wizard.SetActionButtonState(MethodPageButtonState.HideAction);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 });
         }
 
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.RemoveAllPages();
             if (Wizard == null)
             {
-                _Log.Error("DiscreteOutputResult :: OnNext : Wizard is null.", LogType.ErrorLog);
+                _Log.Error("DiscreteOutputResult :: OnNext : Wizard is null.", LogType.Application);
                 return;
             }
             // The wizard restarts at the entry page, so the discrete output flow can be run again.

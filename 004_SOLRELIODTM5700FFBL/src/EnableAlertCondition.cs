@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.IsWidgetEnabled = true;
             // The widget is enabled and the action button hidden, so the user must choose Continue
             // or Cancel.
-            Wizard.SetActionButtonState(MethodPageButtonState.HideAction);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -39,19 +39,19 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Controller == null)
             {
-                _Log.Error("EnableAlertCondition::OnNext: Controller Not Found, Controller is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertCondition::OnNext: Controller Not Found, Controller is null", LogType.Application);
                 return;
             }
             if (Wizard == null)
             {
-                _Log.Error("EnableAlertCondition::OnNext: Wizard is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertCondition::OnNext: Wizard is null", LogType.Application);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowBoth);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             DataItemCollection bindableItemCollection = Controller.BindableItemCollection;
             if (bindableItemCollection == null)
             {
-                _Log.Error("EnableAlertCondition::OnNext:Failed to navigate, BindableItemCollection is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertCondition::OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
             // The button state arrives as a bound user value and is compared with the string
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (StatusCode.IsError(alertWriteResponse.ResultCollection["SIMULATE_ALERT_CONDITION"].StatusCode))
                         {
-                            _Log.Error("EnableAlertCondition::OnNext:Failed to write Alert Condition value", LogType.ErrorLog);
+                            _Log.Error("EnableAlertCondition::OnNext:Failed to write Alert Condition value", LogType.Application);
                             Wizard.AddMethodPage("BadStatusAbortPage");
                             callback();
                             return;
@@ -90,7 +90,7 @@ namespace SOLRELIO.DTM5700FFBL
                             Wizard.RemoveAllPages();
                             if (Wizard == null)
                             {
-                                _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.ErrorLog);
+                                _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.Application);
                                 return;
                             }
                             Wizard.AddMethodPage("AlertConditionEnablePage");
@@ -115,7 +115,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.ErrorLog);
+                    _Log.Error("EnableAlertCondition :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("MethodCompletePage");
@@ -125,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Neither button reported True, so the user's choice is unknown and the method
                 // aborts.
-                _Log.Error("EnableAlertCondition::OnNext:Cannot Find Controls", LogType.ErrorLog);
+                _Log.Error("EnableAlertCondition::OnNext:Cannot Find Controls", LogType.Application);
                 Wizard.AddMethodPage("BadStatusAbortPage");
                 callback();
             }

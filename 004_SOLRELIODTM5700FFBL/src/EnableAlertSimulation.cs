@@ -29,7 +29,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Wizard == null)
                 return;
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.HideAction);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -37,19 +37,19 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Controller == null)
             {
-                _Log.Error("EnableAlertSimulation:OnNext: Controller Not Found, Controller is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertSimulation:OnNext: Controller Not Found, Controller is null", LogType.Application);
                 return;
             }
             if (Wizard == null)
             {
-                _Log.Error("EnableAlertSimulation::OnNext: Wizard is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertSimulation::OnNext: Wizard is null", LogType.Application);
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.ShowBoth);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             DataItemCollection bindableItemCollection = Controller.BindableItemCollection;
             if (bindableItemCollection == null)
             {
-                _Log.Error("EnableAlertSimulation:OnNext:Failed to navigate, BindableItemCollection is null", LogType.ErrorLog);
+                _Log.Error("EnableAlertSimulation:OnNext:Failed to navigate, BindableItemCollection is null", LogType.Application);
                 return;
             }
             if (bindableItemCollection.Contains("btn_Continue") && bindableItemCollection["btn_Continue"].UserValue != null && bindableItemCollection["btn_Continue"].UserValue.ToString() == "True")
@@ -72,11 +72,11 @@ namespace SOLRELIO.DTM5700FFBL
                         // simulation-specific abort page, not the generic abort page.
                         if (StatusCode.IsError(alertWriteResponse.ResultCollection["FD_SIMULATE"].StatusCode))
                         {
-                            _Log.Error("EnableAlertSimulation::OnNext:Failed to write Alert Condition value", LogType.ErrorLog);
+                            _Log.Error("EnableAlertSimulation::OnNext:Failed to write Alert Condition value", LogType.Application);
                             Wizard.RemoveAllPages();
                             if (Wizard == null)
                             {
-                                _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.ErrorLog);
+                                _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.Application);
                                 return;
                             }
                             Wizard.AddMethodPage("SimulateBadStatusAbortPage");
@@ -91,7 +91,7 @@ namespace SOLRELIO.DTM5700FFBL
                             Wizard.RemoveAllPages();
                             if (Wizard == null)
                             {
-                                _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.ErrorLog);
+                                _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.Application);
                                 return;
                             }
                             Wizard.AddMethodPage("AlertSimulationEnablePage");
@@ -113,7 +113,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.ErrorLog);
+                    _Log.Error("EnableAlertSimulation :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
                 Wizard.AddMethodPage("MethodCompletePage");
@@ -122,7 +122,7 @@ namespace SOLRELIO.DTM5700FFBL
             else
             {
                 // Neither button reported True, so the method aborts.
-                _Log.Error("EnableAlertSimulation::OnNext:Cannot Find Controls", LogType.ErrorLog);
+                _Log.Error("EnableAlertSimulation::OnNext:Cannot Find Controls", LogType.Application);
                 Wizard.AddMethodPage("BadStatusAbortPage");
                 callback();
             }

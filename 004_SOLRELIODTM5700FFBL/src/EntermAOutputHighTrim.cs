@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EntermAOutputHighTrim :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("EntermAOutputHighTrim :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT") as DataItem;
             if (maoFixedCurrent == null)
             {
-                _Log.Error("EntermAOutputLowTrim: OnNext: maoFixedCurrent control is Null.", LogType.FILE);
+                _Log.Error("EntermAOutputLowTrim: OnNext: maoFixedCurrent control is Null.", LogType.FileOnly);
                 return;
             }
             //Write fixed Current
@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The high-trim start flag replaces the low-trim one. The fixed current is written in
             // the same request.
             dataCollection.Add(new ItemValue("MAO_START_HO_TRM", 1));
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.DIRECT, Priority = Priorities.HIGH },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.High },
                                     dataCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 // The write completes later, so the page may already be torn down. Nothing is
@@ -61,13 +61,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("EntermAOutputLowTrim :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FILE);
+                    _Log.Error("EntermAOutputLowTrim :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FileOnly);
                     return;
                 }
 
                 if (StatusCode.IsError(writeResponse.Status))
                 {
-                    _Log.Error(string.Format("EntermAOutputLowTrim :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                    _Log.Error(string.Format("EntermAOutputLowTrim :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
                     Wizard.AddMethodPage("BadStatusAbortPage");
                 }
                 else

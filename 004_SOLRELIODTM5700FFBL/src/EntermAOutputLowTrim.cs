@@ -32,7 +32,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("EntermAOutputLowTrim :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("EntermAOutputLowTrim :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT") as DataItem;
             if (maoFixedCurrent == null)
             {
-                _Log.Error("EntermAOutputLowTrim: OnNext: maoFixedCurrent control is Null.", LogType.FILE);
+                _Log.Error("EntermAOutputLowTrim: OnNext: maoFixedCurrent control is Null.", LogType.FileOnly);
                 return;
             }
             //Write fixed Current
@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM5700FFBL
             // trim with the value the technician entered.
             dataCollection.Add(new ItemValue("MAO_FIXED_CURRENT", maoFixedCurrent.UserValue));
             dataCollection.Add(new ItemValue("MAO_START_LO_TRM", 1));
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.DIRECT, Priority = Priorities.HIGH },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.High },
                                     dataCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 // The write completes later, so the page may already be torn down. Nothing is
@@ -64,13 +64,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("EntermAOutputLowTrim :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FILE);
+                    _Log.Error("EntermAOutputLowTrim :: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FileOnly);
                     return;
                 }
 
                 if (StatusCode.IsError(writeResponse.Status))
                 {
-                    _Log.Error(string.Format("EntermAReading :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                    _Log.Error(string.Format("EntermAReading :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
                     Wizard.AddMethodPage("BadStatusAbortPage");
                 }
                 else

@@ -9,7 +9,6 @@ namespace SOLRELIO.DTM5700FFBL
     using SOLRELIO.UI;
     using SOLRELIO.Util;
     using SOLRELIO.Device;
-	using SOLRELIO.FoundationFieldbus.DD.Resource;
     using SOLRELIO.Client;
     using SOLRELIO.Core;
     using SOLRELIO.Data;
@@ -109,10 +108,10 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-			Wizard.SetActionButtonState(MethodPageButtonState.Execute); // disable next and finish buttons
+			Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
             // The second call replaces the Execute state, so the page shows Abort while the
             // restore write is in progress.
-            Wizard.SetActionButtonState(MethodPageButtonState.Abort);
+            Wizard.SetActionButtonState(MethodPageButtonState.AbortMethod);
 
             ItemValueCollection itemValueCollection = new ItemValueCollection();
             // A fixed value of 0 with simulate off puts the frequency output back to normal
@@ -341,7 +340,7 @@ namespace SOLRELIO.DTM5700FFBL
 			ItemCollection items = new ItemCollection();
 			items.Add(new Item("FO_OUT"));
 
-            Wizard.SetActionButtonState(MethodPageButtonState.Execute); // disable next and finish buttons
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
 
 			this.Controller.ReadAsync(new OperationContext() { SessionID = this.Controller.SessionID, OperationMode = OperationMode.Online, Priority = Priorities.Low }, items, delegate(ReadResponse readResponse)
 			{

@@ -6,15 +6,10 @@ using SOLRELIO.Core;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.Common.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions.Attributes;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
-using SOLRELIO.Attributes;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
-using SOLRELIO.XmlExtensions;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -42,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             base.Enter();
             // Nothing is read on entry; the page shows the values already held by the controller,
             // so Ok is enabled at once.
-            Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(LoadNextCallback callback)
@@ -98,7 +93,7 @@ namespace SOLRELIO.DTM5700FFBL
             writeCollection.Add(new ItemValue("FLW_RATE_SW_SETPOINT", setPointItem.UserValue));
             writeCollection.Add(new ItemValue("FLW_RATE_SW_HYS", hysterisisItem.UserValue));
 
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Normal, SessionID = Controller.SessionID, Priority = Priorities.MethodPage },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, SessionID = Controller.SessionID, Priority = Priorities.Normal },
               writeCollection,
               delegate(WriteResponse writeResponse)
               {

@@ -6,15 +6,10 @@ using SOLRELIO.Core;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.Common.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions.Attributes;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
-using SOLRELIO.Attributes;
 using SOLRELIO.Util;
 using SOLRELIO.Data;
-using SOLRELIO.XmlExtensions;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -86,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // All three values are written in one request whatever changed, unlike the hot-item
             // write on the channel B page.
-            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Normal, SessionID = Controller.SessionID, Priority = Priorities.MethodPage },
+            Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, SessionID = Controller.SessionID, Priority = Priorities.Normal },
              writeCollection,
              delegate(WriteResponse writeResponse)
              {
@@ -161,7 +156,7 @@ namespace SOLRELIO.DTM5700FFBL
             readItems.Add(new Item("DO_POLARITY"));
             readItems.Add(new Item("DO_FLT_ACT"));
 
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Normal },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                  readItems,
                  delegate(ReadResponse readResponse)
                  {
@@ -199,7 +194,7 @@ namespace SOLRELIO.DTM5700FFBL
                              }
                          }                         
                          Wizard.IsWidgetEnabled = true;
-                         Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                         Wizard.SetActionButtonState(MethodPageButtonState.Next);
                      }
                  });
         }

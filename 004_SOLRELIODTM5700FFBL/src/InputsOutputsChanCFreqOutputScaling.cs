@@ -6,15 +6,10 @@ using SOLRELIO.Core;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.Common.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions.Attributes;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
-using SOLRELIO.Attributes;
 using SOLRELIO.Util;
 using SOLRELIO.Data;
-using SOLRELIO.XmlExtensions;
 
 
 
@@ -49,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
             readItems.Add(new Item("FO_UNITS_PER_PULSE"));
             readItems.Add(new Item("FO_SRC_UNITS"));
 
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Normal },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
                readItems,
                delegate(ReadResponse readResponse)
                {
@@ -86,7 +81,7 @@ namespace SOLRELIO.DTM5700FFBL
                       }
                       
                        Wizard.IsWidgetEnabled = true;
-                       Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                       Wizard.SetActionButtonState(MethodPageButtonState.Next);
                    }
                });
         }
@@ -126,7 +121,7 @@ namespace SOLRELIO.DTM5700FFBL
             base.OnBack();
             // After Back the Ok button is set again, since the next page may have left it in the
             // Next state.
-            Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
         #endregion MethodPage Overrides
     }

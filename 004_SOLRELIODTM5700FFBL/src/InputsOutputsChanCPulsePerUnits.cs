@@ -6,15 +6,10 @@ using SOLRELIO.Core;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.Common.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions.Attributes;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
-using SOLRELIO.Attributes;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
-using SOLRELIO.XmlExtensions;
 
 
 namespace SOLRELIO.DTM5700FFBL
@@ -69,7 +64,7 @@ namespace SOLRELIO.DTM5700FFBL
             writeCollection.Add(new ItemValue("FO_PULSES_PER_UNIT", pulsesPerUnitItem.UserValue));
 
             // This write carries no SessionID, unlike the reads and writes on the other pages.
-            Controller.WriteAsync(new OperationContext { Priority = Priorities.MethodPage, OperationMode = OperationMode.Normal },
+            Controller.WriteAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online },
                writeCollection,
                delegate(WriteResponse writeResponse)
                {

@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
             Controller.WriteAsync(new OperationContext
                                                           {
                                                               Priority = Priorities.Normal,
-                                                              OperationMode = OperationMode.Interactive
+                                                              OperationMode = OperationMode.Online
                                                           }, writeCollection, writeResponse =>
                                                                                   {
                                                                                       // The page may have been torn down while the write

@@ -6,15 +6,10 @@ using SOLRELIO.Core;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Device;
-using SOLRELIO.Common.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions;
-using SOLRELIO.Device.XmlExtensions.Attributes;
 using SOLRELIO.Controls;
 using SOLRELIO.Delegates;
-using SOLRELIO.Attributes;
 using SOLRELIO.Util;
 using SOLRELIO.Data;
-using SOLRELIO.XmlExtensions;
 
 namespace SOLRELIO.DTM5700FFBL
 {
@@ -55,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
             readItems.Add(new Item("MAO_SRC_VAR"));
             // The callback runs after the read completes; by then the page may have been left, so
             // Controller and Wizard are checked again first.
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Normal },
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online },
               readItems,
               delegate(ReadResponse readResponse)
               {
@@ -144,7 +139,7 @@ namespace SOLRELIO.DTM5700FFBL
                       HideOrShowControl("Layout1", true);    
                      
                       Wizard.IsWidgetEnabled = true;
-                      Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                      Wizard.SetActionButtonState(MethodPageButtonState.Next);
                   }
               });
         }
@@ -194,7 +189,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 _Log.Error("InputsOutputsChannelBFaultPage :: OnNext : Validation value is Null.", LogType.FileOnly);
                 Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button4, false);
-                Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 return;
             }
 
@@ -205,7 +200,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (fault_value > 23 || fault_value < 21)
                 {
                     Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button4, false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }
             }
@@ -214,7 +209,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (fault_value > 3.6 || fault_value < 1.0)
                 {
                     Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button4, false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Ok);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }
             }
@@ -244,7 +239,7 @@ namespace SOLRELIO.DTM5700FFBL
            if (Controller.IsDirty)
             {
 
-                Controller.WriteHotItemsAsync(Priorities.MethodPage, delegate(WriteResponse writeResponse)
+                Controller.WriteHotItemsAsync(Priorities.Normal, delegate(WriteResponse writeResponse)
                 {
 
                     if (Controller == null || Wizard == null)

@@ -1,9 +1,9 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 
 namespace SOLRELIO.DTM5700FFBL
@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Any result page left from an earlier test run is removed, so the next page is chosen
             // only by this page's OnNext.
             Wizard.RemovePage("mAOutputResultPage");
-            Wizard.SetActionButtonState(MethodPageButtonState.CanEnableFinish);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
             // The abort page is registered so that cancelling from any later page restores the
             // output first.
             Wizard.AddAbortMethod("AbortmAOutputLoopTest", true);
@@ -99,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
             // callers.
             if (string.IsNullOrEmpty(maoFixedCurrent))
             {
-                _Log.Error("MAOutputEntry :: mAOutputLoopValue : maFixedCurrent string is Null", LogType.ML);
+                _Log.Error("MAOutputEntry :: mAOutputLoopValue : maFixedCurrent string is Null", LogType.Application);
                 return;
             }
 
@@ -144,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Check Null
                     if (writeResponse == null || writeResponse.ResultCollection == null)
                     {
-                        _Log.Error("MAOutputEntry: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.ML);
+                        _Log.Error("MAOutputEntry: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Application);
 
                         return;
                     }
@@ -153,7 +153,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (StatusCode.IsError(writeResponse.Status))
                     {
                         // Log
-                        _Log.Error(String.Format("MAOutputEntry :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.ML);
+                        _Log.Error(String.Format("MAOutputEntry :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.Application);
 
                         //Next will be bad Status Page
                         Wizard.AddMethodPage("BadStatusAbortPage");

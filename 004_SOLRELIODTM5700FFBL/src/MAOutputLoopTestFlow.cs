@@ -1,7 +1,8 @@
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 using System.Collections.Generic;
 
@@ -62,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                 else
                 {
                     // Features Read is Failed
-                    _Log.Error("MAOutputLoopTestFlow:Flow: Features not enabled.", LogType.ML);
+                    _Log.Error("MAOutputLoopTestFlow:Flow: Features not enabled.", LogType.Application);
 
                     // Invoke Method Cancelled Page
                     callback("MethodCancelledPage");
@@ -125,7 +126,7 @@ namespace SOLRELIO.DTM5700FFBL
                    // Check Null
                    if (writeResponse == null || writeResponse.ResultCollection == null)
                    {
-                       _Log.Error("AbortmAOutputLoopTest : Enter: writeResponse or writeResponse.ResultCollection is Null.", LogType.ML);
+                       _Log.Error("AbortmAOutputLoopTest : Enter: writeResponse or writeResponse.ResultCollection is Null.", LogType.Application);
 
                        return;
                    }
@@ -133,7 +134,7 @@ namespace SOLRELIO.DTM5700FFBL
                    if (StatusCode.IsError(writeResponse.Status))
                    {
                        // Log
-                       _Log.Error(String.Format("AbortmAOutputLoopTest : Enter: Write is Failed. Response Code {0}", writeResponse.Status), LogType.ML);
+                       _Log.Error(String.Format("AbortmAOutputLoopTest : Enter: Write is Failed. Response Code {0}", writeResponse.Status), LogType.Application);
                        // On a failed or empty write the abort text stays visible and the buttons
                        // stay at Cancel, so the cancelled message only appears after the output
                        // has really been restored.
@@ -143,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
                    HideOrShowControl("AbortLoopTest", false);
                    HideOrShowControl("MethodCancelled", true);
 
-                   Wizard.SetActionButtonState(MethodPageButtonState.Enabled);
+                   Wizard.SetActionButtonState(MethodPageButtonState.Next);
                });
         }
 

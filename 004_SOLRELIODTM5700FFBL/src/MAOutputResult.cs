@@ -1,9 +1,9 @@
-using DPI.Common;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Delegates;
-using DPI.UI;
-using DPI.Util;
+using SOLRELIO.Delegates;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
 using System;
 using System.Linq;
 
@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 SessionID =Controller.SessionID,
                 OperationMode = OperationMode.Offline,
-                Priority = Core.Priorities.Immediate
+                Priority = Core.Priorities.High
             },
             itemCol,
             delegate(Client.ReadResponse readResponse)
@@ -61,14 +61,14 @@ namespace SOLRELIO.DTM5700FFBL
                 // An empty response leaves the page with no value and the buttons still disabled.
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {
-                    _Log.Error("MAOutputResult :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.ML);
+                    _Log.Error("MAOutputResult :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
                 // A failed status is only logged and the message control keeps its previous text.
                 if (StatusCode.IsError(readResponse.Status))
                 {
-                    _Log.Error(string.Format("MAOutputResult :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code.ToString()), LogType.ML);
+                    _Log.Error(string.Format("MAOutputResult :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code.ToString()), LogType.Application);
                     return;
                 }
 
@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
                 ItemValueResult itemValueResult = readResponse.ResultCollection.Where(RC => RC.Name == "MAO_ACTUAL_CURRENT").FirstOrDefault();
                 if (itemValueResult == null || itemValueResult.Value == null)
                 {
-                    _Log.Error("MAOutputResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.ML);
+                    _Log.Error("MAOutputResult :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.Application);
                     return;
                 }
 
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // nothing to show.
                 if (string.IsNullOrEmpty(mAOutputString))
                 {
-                    _Log.Error("MAOutputResult :: Enter : mAOutputString is Null.", LogType.ML);
+                    _Log.Error("MAOutputResult :: Enter : mAOutputString is Null.", LogType.Application);
                     return;
                 }
 
@@ -99,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                 IControl control = Controller.GetControl("MAOutputmsg");
                 if (control == null)
                 {
-                    _Log.Error("MAOutputResult :: Enter : Failed to get the control mAOutputString ", LogType.ML);
+                    _Log.Error("MAOutputResult :: Enter : Failed to get the control mAOutputString ", LogType.Application);
                     return;
                 }
                 // A control that is not a StaticTextBlock is skipped without an error, but Finish
@@ -112,7 +112,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
 
                 // Finish is enabled only after a value was read and formatted.
-                Wizard.SetActionButtonState(MethodPageButtonState.CanEnableFinish);
+                Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
 
@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Wizard == null)
             {
-                _Log.Error("MAOutputResult :: OnNext : Wizard is null.", LogType.ML);
+                _Log.Error("MAOutputResult :: OnNext : Wizard is null.", LogType.Application);
                 return;
             }
 
@@ -191,7 +191,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Check Null
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("MAOutputExit: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.ML);
+                    _Log.Error("MAOutputExit: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.Application);
 
                     return;
                 }
@@ -200,7 +200,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (StatusCode.IsError(writeResponse.Status))
                 {
                     // Log
-                    _Log.Error(String.Format("MAOutputExit :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.ML);
+                    _Log.Error(String.Format("MAOutputExit :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.Application);
 
                     //Next will be bad Status Page
                     Wizard.AddMethodPage("BadStatusAbortPage");
@@ -254,7 +254,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (Wizard == null)
                 {
-                    _Log.Error("EntermAoutputValue :: OnNext : Wizard is null.", LogType.ML);
+                    _Log.Error("EntermAoutputValue :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
 
@@ -267,7 +267,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Without a user value the method stops, and the user stays on the edit page.
             if (maoFixedCurrent == null || maoFixedCurrent.UserValue == null)
             {
-                _Log.Error("EntermAoutputValue: OnNext: maoFixedCurrent or maoFixedCurrent.UserValue is Null.", LogType.ML);
+                _Log.Error("EntermAoutputValue: OnNext: maoFixedCurrent or maoFixedCurrent.UserValue is Null.", LogType.Application);
                 return;
             }
 
@@ -277,7 +277,7 @@ namespace SOLRELIO.DTM5700FFBL
             // logged and nothing is written.
             if (!float.TryParse(maoFixedCurrent.UserValue.ToString(), out floatval))
             {
-                _Log.Error(string.Format("EntermAoutputValue: OnNext: Failed to TryParse the object {0}", maoFixedCurrent.UserValue.ToString()), LogType.ML);
+                _Log.Error(string.Format("EntermAoutputValue: OnNext: Failed to TryParse the object {0}", maoFixedCurrent.UserValue.ToString()), LogType.Application);
                 return;
             }
 
@@ -289,7 +289,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (Wizard == null)
                 {
-                    _Log.Error("EntermAoutputValue :: OnNext : Wizard is null.", LogType.ML);
+                    _Log.Error("EntermAoutputValue :: OnNext : Wizard is null.", LogType.Application);
                     return;
                 }
 
@@ -321,7 +321,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Check Null
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("EntermAoutputValue: OnNext: writeResponse or writeResponse.ResultCollection is Null.", LogType.ML);
+                    _Log.Error("EntermAoutputValue: OnNext: writeResponse or writeResponse.ResultCollection is Null.", LogType.Application);
                     return;
                 }
 
@@ -340,7 +340,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
                 // Log
-                _Log.Error(String.Format("EntermAoutputValue: OnNext: Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.ML);
+                _Log.Error(String.Format("EntermAoutputValue: OnNext: Write is Failed : Response code : {0}", writeResponse.Status.Code.ToString()), LogType.Application);
 
                 //Next will be bad Status Page
                 Wizard.AddMethodPage("BadStatusAbortPage");
@@ -379,7 +379,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (Wizard == null)
             {
-                _Log.Error("InValidValue :: OnNext : Wizard is null.", LogType.ML);
+                _Log.Error("InValidValue :: OnNext : Wizard is null.", LogType.Application);
                 return;
             }
 

@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Controller == null || Controller.ResourceProvider == null || String.IsNullOrEmpty(Controller.Name))
                 return;
 
-            Wizard.SetActionButtonState(MethodPageButtonState.eDone);
+            Wizard.SetActionButtonState(MethodPageButtonState.Finish);
 
             // An unlisted method name leaves the label text unchanged. Add a case here when a new
             // block method is added.

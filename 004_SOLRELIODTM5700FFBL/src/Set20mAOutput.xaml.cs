@@ -1,6 +1,6 @@
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
+using SOLRELIO.Core;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows;
@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
             dataList.Add(new ItemValue("MAO_FIXED_CURRENT", 20));
             dataList.Add(new ItemValue("MAO_SIMULATE", 1));
 
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.UserMethods }, dataList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, dataList,
                delegate(SOLRELIO.Client.WriteResponse writeResponse)
                {
                    if (Controller == null || Wizard == null)

@@ -29,7 +29,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             ItemValueCollection eventList = new ItemValueCollection();
             eventList.Add(new ItemValue("SIMU_VAR_SEL", 2));
-            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.User }, eventList,
+            Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventList,
                                 (writeresponse) =>
                                 {
                                     // Re-checked because the page may be gone when the

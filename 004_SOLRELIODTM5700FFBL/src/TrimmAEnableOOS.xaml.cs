@@ -1,6 +1,5 @@
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
 using SOLRELIO.Delegates;
 using SOLRELIO.Data;
 using System.Windows;
@@ -34,7 +33,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.AbortEnabled);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
 
             ChangeBlockModeStatus changeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeStatus != null)

@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700FFBL
             // together.
             dataCollection.Add(new Data.ItemValue("MAO_FIXED_CURRENT", 0));
             dataCollection.Add(new Data.ItemValue("MAO_SIMULATE", 0));
-            Controller.WriteAsync(new SOLRELIO.Common.OperationContext { OperationMode = SOLRELIO.Common.OperationMode.DIRECT, Priority = Priorities.HIGH },
+            Controller.WriteAsync(new SOLRELIO.Common.OperationContext { OperationMode = SOLRELIO.Common.OperationMode.Online, Priority = Priorities.High },
                                      dataCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 if (Controller == null || Wizard == null)
@@ -38,13 +38,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
-                    _Log.Error("TrimmaOutputExitPage: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FILE);
+                    _Log.Error("TrimmaOutputExitPage: OnNext: writeResponse  or writeResponse.ResultCollection is Null.", LogType.FileOnly);
                     return;
                 }
 
                 if (StatusCode.IsError(writeResponse.Status))
                 {
-                    _Log.Error(string.Format("TrimmaOutputExitPage :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FILE);
+                    _Log.Error(string.Format("TrimmaOutputExitPage :: OnNext : Write is Failed : Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
                     Wizard.AddMethodPage("BadStatusAbortPage");
                     callback();
                 }

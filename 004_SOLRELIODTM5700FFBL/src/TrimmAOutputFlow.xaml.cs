@@ -1,6 +1,5 @@
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
-using SOLRELIO.Controller;
 using SOLRELIO.Delegates;
 using System.Collections.Generic;
 using SOLRELIO.Data;

@@ -19,7 +19,7 @@ namespace SOLRELIO.DTM5700FFBL
         public override void Enter()
         {
             Wizard.IsWidgetEnabled = true;
-            Wizard.SetActionButtonState(MethodPageButtonState.NEXT_IS_VISIBLE_AND_ENABLED);
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
         }
 
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("VerifymAOutput :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("VerifymAOutput :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 // Accepted low end goes on to the 20 mA setup. Accepted high end finishes the
@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.RemoveAllPages();
                 if (Wizard == null)
                 {
-                    _Log.Error("VerifymAOutput :: OnNext : Wizard is null.", LogType.FILE);
+                    _Log.Error("VerifymAOutput :: OnNext : Wizard is null.", LogType.FileOnly);
                     return;
                 }
                 // A rejected reading repeats the same trim step. The non-null marker means the low

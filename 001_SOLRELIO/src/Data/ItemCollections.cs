@@ -64,6 +64,11 @@ namespace SOLRELIO.Data
     [Serializable]
     public class ItemValueResultCollection : NamedItemCollection<ItemValueResult>
     {
+        /// <summary>The results as the pages iterate them.</summary>
+        public static explicit operator System.Collections.ObjectModel.Collection<ItemValueResult>(ItemValueResultCollection results)
+        {
+            return new System.Collections.ObjectModel.Collection<ItemValueResult>(results);
+        }
     }
 
     [Serializable]

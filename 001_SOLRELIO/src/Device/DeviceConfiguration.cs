@@ -52,6 +52,15 @@ namespace SOLRELIO.Device
             return item == null ? null : item.Text;
         }
 
+        /// <summary>The text key of this value of an enumerated variable, or null.</summary>
+        public string GetEnumLabel(string variableName, string value)
+        {
+            VariableDefinition variable = GetVariableDefinition(variableName);
+            EnumerationDefinition enumeration = variable == null || string.IsNullOrEmpty(variable.Enum) ? null : GetEnumeration(variable.Enum);
+            EnumItemDefinition item = enumeration == null ? null : enumeration.GetItemMatchingValue(value);
+            return item == null ? null : item.Text;
+        }
+
         protected T Find<T>(string sectionName, string name) where T : class, IConfigurationElement
         {
             Section section = GetSection(sectionName);

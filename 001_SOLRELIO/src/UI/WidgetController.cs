@@ -60,6 +60,15 @@ namespace SOLRELIO.UI
         object GetObject(string key);
         void SetObject(string key, object value);
 
+        /// <summary>Whether a value the user entered failed its validation.</summary>
+        bool IsInValidHotItemsExist();
+
+        /// <summary>Drops the user's entry of the item: it shows the device's value again.</summary>
+        void ClearHotItem(string name);
+
+        /// <summary>Drops every entry the user made.</summary>
+        void ClearAllHotItems();
+
         IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
 
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
@@ -282,6 +291,31 @@ namespace SOLRELIO.UI
             lock (_Objects)
             {
                 _Objects[key] = value;
+            }
+        }
+
+        public bool IsInValidHotItemsExist()
+        {
+            lock (_Items)
+            {
+                return _Items.Any(item => item != null && item.IsHot && !string.IsNullOrEmpty(item.ValidationError));
+            }
+        }
+
+        public void ClearHotItem(string name)
+        {
+            DataItem item = GetItem(name);
+            if (item != null)
+            {
+                item.SetDeviceValue(item.DeviceValue);
+            }
+        }
+
+        public void ClearAllHotItems()
+        {
+            lock (_Items)
+            {
+                _Items.Where(item => item != null && item.IsHot).ToList().ForEach(item => item.SetDeviceValue(item.DeviceValue));
             }
         }
 
