@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Jigfdt.Fdt100;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceRegister;
+using SOLRELIO.DTM;
+using SOLRELIO.DTM5700FF;
+using SOLRELIO.UI;
+using Transmitter;
+using Xunit;
+
+namespace SOLRELIO.Tests
+{
+    /// <summary>
+    /// Issue 9's methods (outputs, loop tests, simulation) launched by name as the method widget
+    /// does, driven with Next against the transmitter stand-in. Pages call back from pool threads,
+    /// so the tests poll the wizard.
+    /// </summary>
+    public class OutputMethodTests : IDisposable
+    {
+        class Frame : IFdtContainer, IFdtAuditTrail
+        {
+            public bool SaveRequest(string systemTag) { return true; }
+            public bool StartAuditTrailSequence(string systemTag) { return true; }
+            public bool EndAuditTrailSequence(string systemTag) { return true; }
+            public bool AuditTrailEvent(string systemTag, string logEntry) { return true; }
+        }
+
+        readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
+        readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
+        DTM5700FFUIDevice _Device;
+
+        public OutputMethodTests()
+        {
+            Assert.True(_Dtm.SetEnvironment("FT-101", new Frame()));
+            _Dtm.SetCommunication(_Transmitter);
+            Assert.True(_Dtm.Connect());
+            var container = new SOLRELIOContainer(TestPackage.Log);
+            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
+            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(_Dtm);
+            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
+            DeviceDefinition definition;
+            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
+            {
+                Assert.True(registry.Load());
+                definition = registry.GetDeviceDefinitions().First();
+            }
+            _Device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
+            _Device.DtmBO = _Dtm;
+            _Device.OperationMode = OperationMode.Online;
+            Assert.True(_Device.Initialize());
+        }
+
+        public void Dispose()
+        {
+            _Device.Dispose();
+            _Dtm.Dispose();
+        }
+
+        MethodWizard Launch(string method, string firstPage)
+        {
+            MethodWizard wizard = MethodWizard.Create(_Device, method, TestPackage.Log);
+            Assert.NotNull(wizard);
+            wizard.Start();
+            WaitPage(wizard, firstPage);
+            return wizard;
+        }
+
+        static void WaitFor(Func<bool> condition, string what)
+        {
+            for (int i = 0; i < 750 && !condition(); i++)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.True(condition(), what);
+        }
+
+        static void WaitPage(MethodWizard wizard, string page)
+        {
+            WaitFor(() => wizard.CurrentPage != null && wizard.CurrentPage.Name == page, "page " + page + ", at " + (wizard.CurrentPage == null ? "none" : wizard.CurrentPage.Name));
+        }
+
+        static void Next(MethodWizard wizard, string page)
+        {
+            wizard.Next();
+            WaitPage(wizard, page);
+        }
+
+        /// <summary>The user's choice or entry on the current page.</summary>
+        static void Enter(MethodWizard wizard, string item, object value)
+        {
+            wizard.Controller.GetOrCreateBindableDataItem(item).Value = value;
+        }
+
+        double DeviceValue(string name)
+        {
+            _Device.ExpireCache();
+            _Dtm.ExpireCache();
+            ReadResponse response = null;
+            var items = new ItemCollection();
+            items.AddItems(new[] { name });
+            _Device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
+            return Convert.ToDouble(response.ResultCollection[name].Value);
+        }
+
+        [Fact]
+        public void MAOutputLoopTestFixesTheOutputThenReleasesIt()
+        {
+            MethodWizard wizard = Launch("MAOutputLoopTestMethod", "mAOutputEntryPage");
+            Enter(wizard, "rdb_4ma", true);
+            Next(wizard, "mAOutputResultPage");
+            Assert.Equal(4.0, DeviceValue("MAO_FIXED_CURRENT"));
+            Assert.Equal(1, DeviceValue("MAO_SIMULATE"));
+
+            Next(wizard, "mAOutputEntryPage");
+            Enter(wizard, "rdb_4ma", false);
+            Next(wizard, "mAOutputExitPage");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(0, DeviceValue("MAO_SIMULATE"));
+        }
+
+        [Fact]
+        public void MAOutputLoopTestRejectsAValueOutOfRange()
+        {
+            MethodWizard wizard = Launch("MAOutputLoopTestMethod", "mAOutputEntryPage");
+            Enter(wizard, "rdb_other", true);
+            Next(wizard, "mAOutputEditPage");
+            Enter(wizard, "MAO_FIXED_CURRENT", "25");
+            Next(wizard, "InValidValuePage");
+            Assert.Equal(0, DeviceValue("MAO_SIMULATE"));
+            Next(wizard, "mAOutputEditPage");
+        }
+
+        [Fact]
+        public void CancelPartWayReleasesTheFixedOutput()
+        {
+            MethodWizard wizard = Launch("MAOutputLoopTestMethod", "mAOutputEntryPage");
+            Enter(wizard, "rdb_20ma", true);
+            Next(wizard, "mAOutputResultPage");
+            Assert.Equal(20.0, DeviceValue("MAO_FIXED_CURRENT"));
+
+            wizard.Cancel();
+            WaitPage(wizard, "AbortmAOutputLoopTest");
+            WaitFor(() => DeviceValue("MAO_SIMULATE") == 0, "output released");
+        }
+
+        [Fact]
+        public void DiscreteOutputLoopTestFixesTheStateThenReleasesIt()
+        {
+            MethodWizard wizard = Launch("DiscreteOutputLoopTestMethod", "DiscreteOutputEntryPage");
+            Enter(wizard, "rdbHigh", true);
+            Next(wizard, "DiscreteOutputResultPage");
+            Assert.Equal(1, DeviceValue("DO_FIX_STATE"));
+            Assert.Equal(1, DeviceValue("DO_SIMULATE"));
+
+            Next(wizard, "DiscreteOutputEntryPage");
+            Enter(wizard, "rdbHigh", false);
+            Next(wizard, "DiscreteOutputExitPage");
+            Assert.Equal(255, DeviceValue("DO_FIX_STATE"));
+        }
+
+        [Fact]
+        public void MassFlowSimulationOffSwitchesTheSimulationOff()
+        {
+            _Transmitter.SetValue("SIMU_VAR_SEL", "1");
+            MethodWizard wizard = Launch("SimulateMassFlowMethod", "SimulationMode_OffPage");
+            WaitFor(() => DeviceValue("SIMU_VAR_SEL") == 0, "simulation off");
+        }
+    }
+}
