@@ -38,7 +38,11 @@ namespace SOLRELIO.DTM5700FFBL
         ConfigureTotalizersAndInventoriesReturnToAutoModePage,
         MethodCancelledPage,
         MethodCompletePage,
-        WriteLockEnabledFlowPage
+        WriteLockEnabledFlowPage,
+        AbortDiscreteOutputloopTest,
+        DiscreteOutputEntryPage,
+        DiscreteOutputExitPage,
+        DiscreteOutputResultPage
     }
 
     /// <summary>Page names of the start all totalizers method.</summary>
@@ -70,7 +74,8 @@ namespace SOLRELIO.DTM5700FFBL
     public enum DeviceFeatures
     {
         IsWriteLockEnabled,
-        IsTotalizerInventoryTBAUTO
+        IsTotalizerInventoryTBAUTO,
+        IsPhysicalWriteLockEnabled
     }
 
     /// <summary>FF items the methods write (ToString()).</summary>
