@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The original user value is written, not the parsed int, so the device gets the same
             // representation the item holds.
             Controller.WriteAsync(new OperationContext()
-                {Priority = Priorities.Medium, OperationMode = OperationMode.PHYSICAL}, itemValue,
+                {Priority = Priorities.Normal, OperationMode = OperationMode.Online}, itemValue,
                 (writeResponse) =>
                 {
                     if (Controller == null || Wizard == null)

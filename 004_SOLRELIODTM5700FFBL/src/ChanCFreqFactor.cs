@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
             ItemValueCollection itemValue = new ItemValueCollection();
             itemValue.Add(new ItemValue("FO_FRQ_FAC", freqFactorItem.UserValue));
             Controller.WriteAsync(new OperationContext()
-            { Priority = Priorities.Medium, OperationMode = OperationMode.PHYSICAL }, itemValue,
+            { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, itemValue,
                 (writeResponse) =>
                 {
                     if (Controller == null || Wizard == null)

@@ -1,6 +1,7 @@
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
+using SOLRELIO.Core;
 using SOLRELIO.Delegates;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
@@ -40,12 +41,12 @@ namespace SOLRELIO.DTM5700FFBL
                 callback();
                 return;
             }
-            Wizard.SetActionButtonState(MethodPageButtonState.Busy);
+            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             // Only edited values are written; with no edits the write is skipped.
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.User, (writeResponse) =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, (writeResponse) =>
                 {
                     if (Controller == null || Wizard == null)
                     {
