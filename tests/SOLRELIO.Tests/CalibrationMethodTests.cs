@@ -79,6 +79,7 @@ namespace SOLRELIO.Tests
         {
             _Transmitter.SetValue(Target, "8");
             _Transmitter.SetValue(Actual, "8");
+            _Dtm.ExpireCache();
         }
 
         /// <summary>What the transmitter holds, read past the DTM's data set.</summary>
@@ -214,6 +215,69 @@ namespace SOLRELIO.Tests
 
             Assert.Equal(998.2f, Convert.ToSingle(Read(density)));
             Assert.Equal(1, Convert.ToInt32(Read(command)));
+        }
+
+        [Fact]
+        public void DensityCalibrationWithTheBlockInAutoTakesItOutOfServiceAndReturnsIt()
+        {
+            BlockInAuto();
+            MethodWizard wizard = Launch("DensityCalibrationPoint1Method");
+
+            Next(wizard, "EnableOOSPage");
+            Assert.Equal(128, Convert.ToInt32(Read(Actual)));
+            wizard.Controller.SetValue("D1", 998.2f);
+            Next(wizard, "SetFlowZeroPage", 20000);
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "the calibration's result");
+            Next(wizard, "CalibrationStatusPage");
+            Drive(wizard, "MethodCompletePage");
+
+            Assert.Equal(1, Convert.ToInt32(Read("LOW_DENSITY_CAL")));
+            Assert.Equal(8, Convert.ToInt32(Read(Target)));
+            Assert.Equal(8, Convert.ToInt32(Read(Actual)));
+        }
+
+        [Fact]
+        public void ACalibrationTheDeviceReportsFailedLeavesTheBlockOutOfService()
+        {
+            BlockInAuto();
+            _Transmitter.SetValue("MEA_DEV_FEA_CAL_STATUS", "True");
+            MethodWizard wizard = Launch("DensityCalibrationPoint1Method");
+
+            Next(wizard, "EnableOOSPage");
+            wizard.Controller.SetValue("D1", 998.2f);
+            Next(wizard, "SetFlowZeroPage", 20000);
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "the calibration's result");
+            Assert.Equal(1, wizard.Controller.GetObject("calibFailed"));
+            Next(wizard, "CalibrationStatusPage");
+            Drive(wizard, "MethodCompletePage");
+
+            Assert.Equal(1, Convert.ToInt32(Read("LOW_DENSITY_CAL")));
+            Assert.Equal(128, Convert.ToInt32(Read(Actual)));
+        }
+
+        [Fact]
+        public void CancelWhileTheZeroRunsStopsItAndReturnsTheBlockToAuto()
+        {
+            BlockInAuto();
+            _Transmitter.SetValue("ZERO_IN_PROGRESS", "1");
+            MethodWizard wizard = Launch("AutoZeroMethod");
+
+            Next(wizard, "EnableOOSPage");
+            Assert.Equal(128, Convert.ToInt32(Read(Actual)));
+            wizard.Controller.SetValue("ZERO_TIME", "20");
+            Next(wizard, "EnterZeroTimePage");
+            Next(wizard, "ZeroCalibrationPage");
+            Assert.Equal("ZeroCalibrationStatusPage", wizard.CurrentPage.Name);
+            Assert.Equal(MethodPageButtonState.Cancel, wizard.ButtonState);
+            wizard.Cancel();
+            WaitFor(() => wizard.CurrentPage.Name == "ReturnToAutoModePage", "the abort page");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "the block back in Auto");
+            Assert.True(((StaticTextBlock)wizard.Controller.GetControl("CancelPage")).Visible);
+            wizard.Finish();
+
+            Assert.Equal(0, Convert.ToInt32(Read("ZERO_CAL")));
+            Assert.Equal(8, Convert.ToInt32(Read(Target)));
+            Assert.Equal(8, Convert.ToInt32(Read(Actual)));
         }
     }
 }
