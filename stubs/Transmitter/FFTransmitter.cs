@@ -1,6 +1,7 @@
 // Stands in for the device: a Foundation Fieldbus Coriolis flow transmitter behind the frame's
 // communication channel. It keeps the raw bytes of each parameter record, keyed by FF index and
-// subIndex, stores the records written to it and answers reads with them.
+// subIndex, stores the records written to it and answers reads with them. A licence key written to
+// it is refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace Transmitter
         private readonly Dictionary<string, FFParamDefinition> _Parameters = new Dictionary<string, FFParamDefinition>();
         private readonly Dictionary<string, int> _ParameterKeys = new Dictionary<string, int>();
         private readonly HashSet<int> _ModeBlocks = new HashSet<int>();
+        private readonly HashSet<int> _LicenceKeys = new HashSet<int>();
         private readonly ILogger _Log;
 
         /// <summary>
@@ -51,6 +53,10 @@ namespace Transmitter
                     }
                     _Parameters[parameter.Name] = parameter;
                     _ParameterKeys[parameter.Name] = key;
+                    if (parameter.Group == "LICENSE_KEY")
+                    {
+                        _LicenceKeys.Add(key);
+                    }
                     if (parameter.Group == "MODE_BLK")
                     {
                         _ModeBlocks.Add(command.Index);
@@ -84,6 +90,11 @@ namespace Transmitter
             {
                 int key = Key(frame.Index, frame.SubIndex);
                 _Records.TryGetValue(key, out reply);
+                // A licence key is refused: this stand-in licenses nothing.
+                if (_LicenceKeys.Contains(key))
+                {
+                    reply = null;
+                }
                 if (reply != null && frame.Data != null)
                 {
                     _Records[key] = frame.Data;

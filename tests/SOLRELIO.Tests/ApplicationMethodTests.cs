@@ -112,5 +112,38 @@ namespace SOLRELIO.Tests
             Assert.NotNull(wizard.CurrentPage);
             TestPackage.Log.Error(method + " -> " + wizard.CurrentPage.Name + " (" + wizard.CurrentPage.GetType().Name + ")");
         }
+
+        static void WaitFor(MethodWizard wizard, string page)
+        {
+            for (int i = 0; i < 1000 && (wizard.CurrentPage == null || wizard.CurrentPage.Name != page); i++) Thread.Sleep(10);
+            Assert.Equal(page, wizard.CurrentPage.Name);
+        }
+
+        [Fact]
+        public void ConcentrationMatrixTakesItsNotLicensedPathUntilTheDeviceLicensesIt()
+        {
+            Assert.Equal("FeatureNotEnabledPage", Launch("ResetMatrixMethod").CurrentPage.Name);
+
+            _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", "8");
+            _Dtm.ExpireCache();
+            MethodWizard licensed = MethodWizard.Create(Build(), "ResetMatrixMethod", TestPackage.Log);
+            licensed.Start();
+            WaitFor(licensed, "ResetMatrixDataPage");
+        }
+
+        [Fact]
+        public void UploadedLicenceKeyIsRefusedAndLicensesNothing()
+        {
+            MethodWizard wizard = Launch("LicenceUploadMethod");
+            WaitFor(wizard, "UploadSelectLicencePage");
+            wizard.Controller.GetOrCreateBindableDataItem("Permanent_License_Btn").SetDeviceValue(true);
+            wizard.Next();
+            WaitFor(wizard, "PermanentLicencePage");
+            wizard.Controller.SetValue("PERM_LICENSE_KEY", "0123456789ABCDEF");
+            wizard.Next();
+
+            WaitFor(wizard, "PermanentLicenceFailedPage");
+            Assert.False(_Device.IsFeatureEnabled("IsCMFeatureLicensed"));
+        }
     }
 }

@@ -117,9 +117,13 @@ namespace SOLRELIO.Tests
         public void ChangeCounterMapIsKeptByTheBusinessObject()
         {
             _Transmitter.SetValue("RB_ST_REV", "7");
-            var watch = (DeviceDataSubscription)_Device.GetSubscription("ConfigChangeManager");
-            for (int i = 0; i < 300 && !watch.UpdatedOnce; i++) Thread.Sleep(10);
-            _Device.Dispose();
+            _Dtm.ExpireCache();
+            DTM5700FFUIDevice device = Build();
+            var watch = (DeviceDataSubscription)device.GetSubscription("ConfigChangeManager");
+            for (int i = 0; i < 2000 && !watch.UpdatedOnce; i++) Thread.Sleep(10);
+            // The manager takes the values in the handler that runs right after.
+            Thread.Sleep(1000);
+            device.Dispose();
 
             string map = _Dtm.GetDTMData("ChangeCounterMap", null);
             Assert.Contains("RB_ST_REV", map);

@@ -69,12 +69,19 @@ namespace SOLRELIO.Device
 
         public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
         {
-            return DataSource.Read(context, itemsToRead, out values, out diagnosticInfo);
+            // One transaction at a time, as on the fieldbus: the commands keep what they read.
+            lock (DataSource)
+            {
+                return DataSource.Read(context, itemsToRead, out values, out diagnosticInfo);
+            }
         }
 
         public StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
         {
-            return DataSource.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            lock (DataSource)
+            {
+                return DataSource.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            }
         }
 
         public bool IsFeatureSetMatch(string includeIf)

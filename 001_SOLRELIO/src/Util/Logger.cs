@@ -53,11 +53,18 @@ namespace SOLRELIO.Util
             string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} [{2}] {3}", DateTime.Now, level, logType, message);
             lock (_Lock)
             {
-                // Shared, so that another process with the DTM loaded can append too.
-                using (var stream = new FileStream(_FilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
-                using (var writer = new StreamWriter(stream))
+                // Shared, so that another process with the DTM loaded can append too; a line that
+                // cannot be written then is dropped rather than failing the DTM's work.
+                try
                 {
-                    writer.WriteLine(line);
+                    using (var stream = new FileStream(_FilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                    using (var writer = new StreamWriter(stream))
+                    {
+                        writer.WriteLine(line);
+                    }
+                }
+                catch (IOException)
+                {
                 }
             }
             if (logType == _EventType)
