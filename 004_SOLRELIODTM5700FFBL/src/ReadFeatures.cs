@@ -20,7 +20,7 @@ namespace SOLRELIO.DTM5700FFBL
         private IWidgetController _Controller;
         private ILogger _Logger;        
         private List<IFeature> _Features;
-        private bool allFeaturesRead;
+        private int allFeaturesRead;
         private ResultCallback _Callback;
         
         /// <summary>
@@ -96,7 +96,7 @@ namespace SOLRELIO.DTM5700FFBL
                  
             // allFeaturesRead keeps the callback from firing more than once if events arrive after
             // completion.
-            if (isAllFeaturesRead && !allFeaturesRead)
+            if (isAllFeaturesRead && System.Threading.Interlocked.Exchange(ref allFeaturesRead, 1) == 0)
             {
                     foreach (IFeature tempFeature in _Features.ToList())
                     {
@@ -108,7 +108,6 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                     }
                     _Callback.Invoke(true);
-                    allFeaturesRead = true;
                 return;
             }
                 
@@ -130,6 +129,9 @@ namespace SOLRELIO.DTM5700FFBL
                                         LogType.FileOnly);
                         }
                     }
+                    // A feature that was read meanwhile lost its handler above, and its event may have found none.
+                    if (allFeaturesRead == 0 && _Features.All(F => F.IsInitialized))
+                        Feature_OnFeatureRead(sender, args);
                 }
             }
     }

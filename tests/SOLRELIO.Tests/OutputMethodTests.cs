@@ -171,5 +171,33 @@ namespace SOLRELIO.Tests
             MethodWizard wizard = Launch("SimulateMassFlowMethod", "SimulationMode_OffPage");
             WaitFor(() => DeviceValue("SIMU_VAR_SEL") == 0, "simulation off");
         }
+
+        [Fact]
+        public void AlertConditionSimulationOnWritesTheCondition()
+        {
+            MethodWizard wizard = Launch("AlertConditionSimulationMethod", "AlertConditionSimulationNotePage");
+            Enter(wizard, "btn_Continue", true);
+            Next(wizard, "AlertConditionEnablePage");
+            Assert.Equal(1, DeviceValue("SIMULATE_ALERT_CONDITION"));
+        }
+
+        [Fact]
+        public void ChannelBAsDiscreteOutputWritesTheAssignment()
+        {
+            MethodWizard wizard = Launch("ChannelBConfigurationMethod", "ChannelBOptionsPage");
+            Enter(wizard, "maOutput", false);
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(6, DeviceValue("CH_SEL_B"));
+        }
+
+        [Fact]
+        public void FieldDiagnosticAlertSimulationOnWritesTheSwitch()
+        {
+            _Transmitter.SetValue("BCK_SimulationActive", "True");
+            MethodWizard wizard = Launch("AlertSimulationMethod", "AlertSimulationNotePage");
+            Enter(wizard, "btn_Continue", true);
+            Next(wizard, "AlertSimulationEnablePage");
+            Assert.Equal(2, DeviceValue("FD_SIMULATE"));
+        }
     }
 }
