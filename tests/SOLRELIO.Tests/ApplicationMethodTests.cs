@@ -119,6 +119,59 @@ namespace SOLRELIO.Tests
             Assert.Equal(page, wizard.CurrentPage.Name);
         }
 
+        static void Next(MethodWizard wizard, string page)
+        {
+            wizard.Next();
+            WaitFor(wizard, page);
+        }
+
+        static void Finish(MethodWizard wizard)
+        {
+            wizard.Next();
+            for (int i = 0; i < 1000 && !wizard.IsFinished; i++) Thread.Sleep(10);
+            Assert.True(wizard.IsFinished);
+        }
+
+        /// <summary>The value the transmitter holds, read again.</summary>
+        object DeviceValue(string name)
+        {
+            _Device.ExpireCache();
+            _Dtm.ExpireCache();
+            ReadResponse response = null;
+            var items = new ItemCollection();
+            items.AddItems(new[] { name });
+            _Device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
+            return response.ResultCollection[name].Value;
+        }
+
+        void InAuto(string actual, string target)
+        {
+            _Transmitter.SetValue(target, "8");
+            _Transmitter.SetValue(actual, "8");
+            _Dtm.ExpireCache();
+        }
+
+        [Fact]
+        public void RealTimeClockWritesZoneAndOffsetAndCancelReturnsTheBlockToAuto()
+        {
+            InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
+            MethodWizard wizard = Launch("RealTimeClockMethod");
+            WaitFor(wizard, "ConfigureEnableOOSPage");
+            Next(wizard, "TimeZonePage");
+            Assert.Equal(128, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+            wizard.Controller.GetOrCreateBindableDataItem("RTC_TIME_ZONE").Value = 33;
+            Next(wizard, "OffsetPage");
+            wizard.Controller.GetOrCreateBindableDataItem("RTC_TIME_ZONE_OFFSET").Value = 5.5f;
+            Next(wizard, "DayLightPage");
+            // RealTimeClockPage casts its date control to the WPF TextControl: not shown under Mono
+            Assert.Equal(33, Convert.ToInt32(DeviceValue("RTC_TIME_ZONE")));
+            Assert.Equal(5.5f, Convert.ToSingle(DeviceValue("RTC_TIME_ZONE_OFFSET")));
+            wizard.Cancel();
+            WaitFor(wizard, "RealTimeCancelReturnToAutoMode");
+            for (int i = 0; i < 500 && Convert.ToInt32(DeviceValue("device_tb_block_actual")) != 8; i++) Thread.Sleep(20);
+            Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+        }
+
         [Fact]
         public void ConcentrationMatrixTakesItsNotLicensedPathUntilTheDeviceLicensesIt()
         {
