@@ -6,6 +6,7 @@ using System.Threading;
 using Jigfdt.Fdt100;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceRegister;
@@ -170,6 +171,23 @@ namespace SOLRELIO.Tests
             WaitFor(wizard, "RealTimeCancelReturnToAutoMode");
             for (int i = 0; i < 500 && Convert.ToInt32(DeviceValue("device_tb_block_actual")) != 8; i++) Thread.Sleep(20);
             Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+        }
+
+        [Fact]
+        public void SensorTypeWritesTheStraightTubeCodeAndReturnsTheBlockToAuto()
+        {
+            InAuto("measurement_tb_mode_blk_actual", "measurementTB_mode_blk_target");
+            MethodWizard wizard = Launch("SensorTypeMethod");
+            WaitFor(wizard, "SensorTypePageOutOfService");
+            Next(wizard, "SensorTypeSelectionFlowPage");
+            Assert.Equal(128, Convert.ToInt32(DeviceValue("measurement_tb_mode_blk_actual")));
+            wizard.Controller.GetOrCreateBindableDataItem("SensorType_Straight_Btn").SetDeviceValue(true);
+            Next(wizard, "SensorTypeStraightTubePage");
+            for (int i = 0; i < 500 && !((StaticTextBlock)wizard.Controller.GetControl("SensorType_device_inServiceMode_Completed")).Visible; i++) Thread.Sleep(20);
+            Finish(wizard);
+
+            Assert.Equal(1, Convert.ToInt32(DeviceValue("SENSOR_CODE_MEASURE")));
+            Assert.Equal(8, Convert.ToInt32(DeviceValue("measurement_tb_mode_blk_actual")));
         }
 
         [Fact]
