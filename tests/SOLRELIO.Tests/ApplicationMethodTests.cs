@@ -191,6 +191,38 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void EnableConcentrationMeasurementWritesCMEnWithTheBlockOutOfServiceAndReturnsItToAuto()
+        {
+            _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", "8");
+            InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
+            MethodWizard wizard = Launch("EnableDisableCMMethod");
+            WaitFor(wizard, "CM_EnableOptionFlowPage");
+            wizard.Controller.GetOrCreateBindableDataItem("btn_Yes").Value = true;
+            Next(wizard, "CM_EnableDeviceOutOfServicePage");
+            Next(wizard, "CMIsEnabledFlowPage");
+            Assert.True(Convert.ToBoolean(DeviceValue("CM_EN")));
+            Next(wizard, "MethodCompletePage");
+            Finish(wizard);
+            Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+        }
+
+        [Fact]
+        public void EnableAPIReferralWritesPMEnWithTheBlockOutOfServiceAndReturnsItToAuto()
+        {
+            _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", "16");
+            InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
+            MethodWizard wizard = Launch("EnableDisableAPIMethod");
+            WaitFor(wizard, "API_EnableOptionFlowPage");
+            wizard.Controller.GetOrCreateBindableDataItem("btn_Yes").Value = true;
+            Next(wizard, "APIToEnableflowOutOfServiceFlowPage");
+            Next(wizard, "APIisEnabledFlowPage");
+            Assert.True(Convert.ToBoolean(DeviceValue("PM_EN")));
+            // ApiEnabledReturnToAutoEnabled queues no page once the block is back in Auto: the method ends there
+            Finish(wizard);
+            Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+        }
+
+        [Fact]
         public void ConcentrationMatrixTakesItsNotLicensedPathUntilTheDeviceLicensesIt()
         {
             Assert.Equal("FeatureNotEnabledPage", Launch("ResetMatrixMethod").CurrentPage.Name);
