@@ -223,6 +223,19 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ServicePortIsEnabledWhenTheUserAgrees()
+        {
+            MethodWizard wizard = Launch("ServicePortMethod");
+            WaitFor(wizard, "SPOptionPage");
+            for (int i = 0; i < 500 && ((StaticTextBlock)wizard.Controller.GetControl("PleaseWaitMessage")).Visible; i++) Thread.Sleep(20);
+            Assert.True(((StaticTextBlock)wizard.Controller.GetControl("SPDisable")).Visible);
+            wizard.Controller.GetOrCreateBindableDataItem("btn_Yes").Value = true;
+            Next(wizard, "SPEnableDescriptionPage");
+            Finish(wizard);
+            Assert.Equal(1, Convert.ToInt32(DeviceValue("USB_PORT_EN")));
+        }
+
+        [Fact]
         public void ConcentrationMatrixTakesItsNotLicensedPathUntilTheDeviceLicensesIt()
         {
             Assert.Equal("FeatureNotEnabledPage", Launch("ResetMatrixMethod").CurrentPage.Name);
