@@ -121,7 +121,7 @@ namespace SOLRELIO.DTM5700FFBL
                                         IControl controlObj = Controller.GetControl("DirectionLayout");
                                         if (controlObj != null)
                                         {
-                                            StackLayout control = controlObj as StackLayout;
+                                            IControl control = controlObj as IControl;
                                             if (control != null)
                                             {
                                                 control.Visible = true;
@@ -349,7 +349,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl controlObj = Controller.GetControl(name);
             if (controlObj != null)
             {
-                StackLayout control = controlObj as StackLayout;
+                IControl control = controlObj as IControl;
                 if (control != null)
                 {
                     control.Visible = status;

@@ -366,7 +366,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackControl = control as StackLayout;
+                IControl stackControl = control as IControl;
                 if (stackControl != null)
                 {
                     stackControl.Visible = status;

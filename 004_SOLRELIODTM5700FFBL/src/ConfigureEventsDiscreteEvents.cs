@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                StackLayout stackLayout = currentControl as StackLayout;
+                IControl stackLayout = currentControl as IControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

@@ -42,15 +42,13 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            // Enabling the widget and starting the delay are posted to the current dispatcher so
-            // they run after Enter returns.
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
-                {
-                    // SetDelay sleeps on a thread-pool thread, so the three-second wait does not
-                    // block the dispatcher.
-                    System.Threading.ThreadPool.QueueUserWorkItem(SetDelay);
-                    this.Wizard.IsWidgetEnabled = true;
-                }));
+            // The delay starts on the thread pool (no dispatcher hop: nothing pumps one under Mono).
+            {
+                // SetDelay sleeps on a thread-pool thread, so the three-second wait does not
+                // block the caller.
+                System.Threading.ThreadPool.QueueUserWorkItem(SetDelay);
+                this.Wizard.IsWidgetEnabled = true;
+            }
         }
 
         /// <summary>
@@ -126,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                StackLayout stackLayout = currentControl as StackLayout;
+                IControl stackLayout = currentControl as IControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

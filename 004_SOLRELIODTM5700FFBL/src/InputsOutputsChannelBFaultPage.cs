@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                                         IControl control = Controller.GetControl("DirectionLayout");
                                         if (control != null)
                                         {
-                                            StackLayout parent = control as StackLayout;
+                                            IControl parent = control as IControl;
                                             if (parent != null)
                                                 parent.Visible = true;
                                         }
@@ -311,7 +311,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout parent = control as StackLayout;
+                IControl parent = control as IControl;
                 if (parent != null)
                     parent.Visible = status;
             }

@@ -36,6 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (Controller.Device.IsFeatureEnabled("IsWriteLockEnabled"))
                     {
                         callback("Simulate_WriteLockFlowPage");
+                        return;
                     }
                     if (!Controller.Device.IsFeatureEnabled("IsProcessVarsSimulateEnabled"))
                     {

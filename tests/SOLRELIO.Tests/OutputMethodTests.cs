@@ -199,5 +199,93 @@ namespace SOLRELIO.Tests
             Next(wizard, "AlertSimulationEnablePage");
             Assert.Equal(2, DeviceValue("FD_SIMULATE"));
         }
+
+        [Fact]
+        public void DensitySimulationOnWritesTheVariableAndTheWaveform()
+        {
+            _Transmitter.SetValue("PROC_VAR_SIMULATION", "1");
+            MethodWizard wizard = Launch("SimulateDensityMethod", "DensityConfigurationPage");
+            WaitFor(() => DeviceValue("SIMU_VAR_SEL") == 1, "density selected");
+            Enter(wizard, "SIMU_VAR_WAVEFORM_SEL", 1);
+            Next(wizard, "FixedValuePage");
+            Assert.Equal(1, DeviceValue("SIMU_VAR_WAVEFORM_SEL"));
+        }
+
+        [Fact]
+        public void TemperatureSimulationOnWritesTheVariableAndTheWaveform()
+        {
+            _Transmitter.SetValue("PROC_VAR_SIMULATION", "1");
+            MethodWizard wizard = Launch("SimulateTemperatureMethod", "TemperatureConfigurationPage");
+            WaitFor(() => DeviceValue("SIMU_VAR_SEL") == 2, "temperature selected");
+            Enter(wizard, "SIMU_VAR_WAVEFORM_SEL", 2);
+            Next(wizard, "SineOrSawtoothPage");
+            Assert.Equal(2, DeviceValue("SIMU_VAR_WAVEFORM_SEL"));
+        }
+
+        [Fact]
+        public void MassFlowSimulationOnWritesTheWaveform()
+        {
+            _Transmitter.SetValue("PROC_VAR_SIMULATION", "1");
+            MethodWizard wizard = Launch("SimulateMassFlowMethod", "MassFlowRateConfigurationPage");
+            Enter(wizard, "SIMU_VAR_WAVEFORM_SEL", 1);
+            Next(wizard, "FixedValuePage");
+            Assert.Equal(1, DeviceValue("SIMU_VAR_WAVEFORM_SEL"));
+            Assert.Equal(0, DeviceValue("SIMU_VAR_SEL"));
+        }
+
+        [Fact]
+        public void ChannelBAsMAOutputWritesTheFaultSettingsAndReturnsTheBlockToAuto()
+        {
+            _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
+            _Transmitter.SetValue("device_tb_block_actual", "8");
+            MethodWizard wizard = Launch("ChannelBConfigurationMethod", "EnableOOSPage");
+            Next(wizard, "ChannelBOptionsPage");
+            Assert.Equal(128, DeviceValue("device_tb_block_actual"));
+            Enter(wizard, "maOutput", true);
+            Next(wizard, "ChannelBAssignmentPage");
+            Assert.Equal(3, DeviceValue("CH_SEL_B"));
+            Enter(wizard, "MAO_SRC_VAR", 1);
+            Next(wizard, "ChannelBRangePage");
+            Assert.Equal(1, DeviceValue("MAO_SRC_VAR"));
+            Next(wizard, "ChannelBFaultPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "fault settings read");
+            Enter(wizard, "MAO_FLT_ACT", 0);
+            Enter(wizard, "MAO_FLT_LEV", "22");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(22.0, DeviceValue("MAO_FLT_LEV"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ConfigureDiscreteEventsWritesTheEventAndReturnsTheBlockToAuto()
+        {
+            _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
+            _Transmitter.SetValue("device_tb_block_actual", "8");
+            MethodWizard wizard = Launch("ConfigureDiscreteEventsMethod", "ConfigureEventsDeviceOutOfServicePage");
+            Next(wizard, "ConfigureEventsSelectEhancedEventToConfigurePage");
+            Assert.Equal(128, DeviceValue("device_tb_block_actual"));
+            // the five radio buttons of the view, the second one chosen
+            for (int i = 1; i <= 5; i++)
+            {
+                Enter(wizard, "DiscreteEvent_" + i + "_Btn", i == 2);
+            }
+            Next(wizard, "ConfigureEventsSelectSetPointOptionPage");
+            Assert.Equal(1, DeviceValue("DIS_EVENT_INDEX"));
+            Enter(wizard, "DIS_EVENT_ACTION", 1);
+            Enter(wizard, "DIS_EVENT_PV", 0);
+            Next(wizard, "ConfigureEventsConfigureSetPointPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "set points read");
+            Enter(wizard, "DIS_EVENT_SETPOINTA", "5");
+            Next(wizard, "ConfigureEventsDiscreteEventsPage");
+            Next(wizard, "ConfigureEventsNavigateToCongigureEventsPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "options shown");
+            Enter(wizard, "btn_Yes", false);
+            Enter(wizard, "btn_No", true);
+            Next(wizard, "ConfigureEventsDeviceAutoServicePage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "back in auto");
+            Assert.Equal(1, DeviceValue("DIS_EVENT_ACTION"));
+            Assert.Equal(5.0, DeviceValue("DIS_EVENT_SETPOINTA"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
     }
 }
