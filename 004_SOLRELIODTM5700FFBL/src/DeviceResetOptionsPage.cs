@@ -147,17 +147,10 @@ namespace SOLRELIO.DTM5700FFBL
                     callback.Invoke();
                     return;
                  }
-                // CurrentDispatcher belongs to whichever thread runs this callback; the wait
-                // itself runs on a pool thread so the UI is not blocked.
-                Dispatcher disp = Dispatcher.CurrentDispatcher;
- 
+                // The wait runs on a pool thread so the UI is not blocked. (A dispatcher of this
+                // callback's thread would never run what it is handed.)
                 // Delay callback invoke for 10 seconds.
-                disp.BeginInvoke(
-                        DispatcherPriority.Normal,
-                        new Action(() =>
-                        {
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(Reset30SecondsDelay), new object[] { callback });
-                        }));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(Reset30SecondsDelay), new object[] { callback });
             });
         }
 
@@ -168,7 +161,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Unlike the other pages, this helper toggles StackLayout controls, because the
                 // reset layouts are stack panels.
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

@@ -24,8 +24,10 @@ namespace SOLRELIO.Controls
         public IWidgetController Controller { get; set; }
         public IMethodWizard Wizard { get; set; }
 
+        /// <summary>A flow page that chooses no other page starts the method with itself.</summary>
         public virtual void GetFlow(GenericCallback callback)
         {
+            callback(Name);
         }
 
         public virtual void Enter()

@@ -261,5 +261,20 @@ namespace SOLRELIO.Tests
             WaitFor(wizard, "PermanentLicenceFailedPage");
             Assert.False(_Device.IsFeatureEnabled("IsCMFeatureLicensed"));
         }
+
+        [Fact]
+        public void DeviceResetWritesTheChosenRestart()
+        {
+            MethodWizard wizard = Launch("DeviceResetMethod");
+            wizard.Controller.GetOrCreateBindableDataItem("btn_Processor").SetDeviceValue(true);
+            wizard.Next();
+            for (int i = 0; i < 3000 && !wizard.IsFinished; i++) Thread.Sleep(10);
+
+            Assert.True(wizard.IsFinished);
+            _Dtm.ExpireCache();
+            ReadResponse response = null;
+            _Device.ReadAsync(new OperationContext(), new ItemCollection { new Item("RESTART") }, r => response = r).AsyncWaitHandle.WaitOne(5000);
+            Assert.Equal("4", response.ResultCollection["RESTART"].Value.ToString());
+        }
     }
 }

@@ -116,6 +116,9 @@ namespace SOLRELIO.Tests
         [Fact]
         public void ChangeCounterMapIsKeptByTheBusinessObject()
         {
+            // The first device stops polling, so no read of the old value is in flight.
+            _Device.Dispose();
+            Thread.Sleep(500);
             _Transmitter.SetValue("RB_ST_REV", "7");
             _Dtm.ExpireCache();
             DTM5700FFUIDevice device = Build();

@@ -325,12 +325,13 @@ namespace SOLRELIO.UI
                 {
                     return;
                 }
-                revisit = _Pages.TryGetValue(pageName, out page);
-                if (!revisit)
+                if (!_Pages.TryGetValue(pageName, out page))
                 {
                     MethodPageDefinition definition = _Definition.GetPageDefinition(pageName);
                     page = CreatePage(definition == null ? null : definition.Type, pageName);
                 }
+                // Shown before (the flow page itself may be the first page shown).
+                revisit = _PageControls.ContainsKey(page);
                 if (CurrentPage != null)
                 {
                     _History.Push(CurrentPage);
