@@ -268,7 +268,7 @@ namespace SOLRELIO.Tests
             Next(wizard, "EnterZeroTimePage");
             Next(wizard, "ZeroCalibrationPage");
             Assert.Equal("ZeroCalibrationStatusPage", wizard.CurrentPage.Name);
-            Assert.Equal(MethodPageButtonState.Cancel, wizard.ButtonState);
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Cancel, "only Cancel while the zero runs");
             wizard.Cancel();
             WaitFor(() => wizard.CurrentPage.Name == "ReturnToAutoModePage", "the abort page");
             WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "the block back in Auto");

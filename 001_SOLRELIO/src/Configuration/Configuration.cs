@@ -90,7 +90,7 @@ namespace SOLRELIO.Configuration
         /// </summary>
         private static Type GetElementType(string tag)
         {
-            lock (_ElementTypes)
+            lock (TypeScanLock)
             {
                 Type type;
                 if (_ElementTypes.TryGetValue(tag, out type))
@@ -134,6 +134,12 @@ namespace SOLRELIO.Configuration
                 return false;
             }
         }
+
+        /// <summary>
+        /// Held while the project's assemblies' types are scanned (here and by the type loader):
+        /// Mono can abort when two threads load the types of one assembly at once.
+        /// </summary>
+        internal static readonly object TypeScanLock = new object();
 
         private static readonly Dictionary<string, Type> _ElementTypes = new Dictionary<string, Type>();
         private static readonly HashSet<Assembly> _ScannedAssemblies = new HashSet<Assembly>();

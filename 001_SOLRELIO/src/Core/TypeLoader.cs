@@ -25,7 +25,7 @@ namespace SOLRELIO.Core
             {
                 return null;
             }
-            lock (_Cache)
+            lock (Configuration.Configuration.TypeScanLock)
             {
                 Type type;
                 if (_Cache.TryGetValue(typeName, out type))
