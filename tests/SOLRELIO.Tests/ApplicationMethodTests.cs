@@ -31,14 +31,8 @@ namespace SOLRELIO.Tests
             public bool AuditTrailEvent(string systemTag, string logEntry) { Audit.Add(logEntry); return true; }
         }
 
-        /// <summary>The business object with its device part at hand, for the print items.</summary>
-        class PrintingDtm : Device5700FFDTM
-        {
-            public DeviceDTMBase DtmBase { get { return _DtmBase; } }
-        }
-
         readonly AuditingFrame _Frame = new AuditingFrame();
-        readonly PrintingDtm _Dtm = new PrintingDtm();
+        readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
         readonly DTM5700FFUIDevice _Device;
 
@@ -52,21 +46,7 @@ namespace SOLRELIO.Tests
 
         DTM5700FFUIDevice Build()
         {
-            var container = new SOLRELIOContainer(TestPackage.Log);
-            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
-            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(_Dtm);
-            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
-            DeviceDefinition definition;
-            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
-            {
-                Assert.True(registry.Load());
-                definition = registry.GetDeviceDefinitions().First();
-            }
-            var device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
-            device.DtmBO = _Dtm;
-            device.OperationMode = OperationMode.Online;
-            Assert.True(device.Initialize());
-            return device;
+            return TestPackage.BuildUIDevice(_Dtm);
         }
 
         public void Dispose()

@@ -58,20 +58,7 @@ namespace SOLRELIO.Tests
             {
                 return _Device;
             }
-            var container = new SOLRELIOContainer(TestPackage.Log);
-            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
-            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(_Dtm);
-            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
-            DeviceDefinition definition;
-            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
-            {
-                Assert.True(registry.Load());
-                definition = registry.GetDeviceDefinitions().First();
-            }
-            _Device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
-            _Device.DtmBO = _Dtm;
-            _Device.OperationMode = OperationMode.Online;
-            Assert.True(_Device.Initialize());
+            _Device = TestPackage.BuildUIDevice(_Dtm);
             return _Device;
         }
 

@@ -44,17 +44,7 @@ namespace SOLRELIO.Tests
             Assert.True(_Dtm.SetEnvironment("FT-101", new PlainFrame()));
             _Dtm.SetCommunication(_Transmitter);
             Assert.True(_Dtm.Connect());
-            var container = new SOLRELIOContainer(TestPackage.Log);
-            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
-            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
-            DeviceDefinition definition;
-            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
-            {
-                Assert.True(registry.Load());
-                definition = registry.GetDeviceDefinitions().First();
-            }
-            _Device = new DTM5700FFUIDevice(definition, container) { DtmBO = _Dtm, OperationMode = OperationMode.Online };
-            Assert.True(_Device.Initialize());
+            _Device = TestPackage.BuildUIDevice(_Dtm);
         }
 
         public void Dispose()

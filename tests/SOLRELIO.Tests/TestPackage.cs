@@ -1,7 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
+using SOLRELIO.Common;
 using SOLRELIO.Core;
+using SOLRELIO.DeviceRegister;
+using SOLRELIO.DTM5700FF;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
+using Xunit;
 
 namespace SOLRELIO.Tests
 {
@@ -13,5 +19,28 @@ namespace SOLRELIO.Tests
         public static ILogger Log = new Logger(Path.Combine(Path.GetTempPath(), "solrelio-tests"), Path.Combine(Folder, "logConfig.xml"), LogType.FileOnly, LogType.EventLogOnly);
 
         public static IDPIPackage Package = new SOLRELIOPackage(new AssemblyPackageInformation("DTM5700FFPackage", "1.0.0.0", "5670a39c585cdc63", Folder), Log);
+
+        /// <summary>
+        /// The user interface device as the control builds it: a container holding the business
+        /// object, the class and files the device registry names, initialized online.
+        /// </summary>
+        public static DTM5700FFUIDevice BuildUIDevice(I5700FFDeviceDtm dtm)
+        {
+            var container = new SOLRELIOContainer(Log);
+            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
+            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(dtm);
+            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(Package);
+            DeviceDefinition definition;
+            using (var registry = new DeviceRegistry(Package, Log))
+            {
+                Assert.True(registry.Load());
+                definition = registry.GetDeviceDefinitions().First();
+            }
+            var device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
+            device.DtmBO = dtm;
+            device.OperationMode = OperationMode.Online;
+            Assert.True(device.Initialize());
+            return device;
+        }
     }
 }

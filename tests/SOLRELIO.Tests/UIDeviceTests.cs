@@ -54,21 +54,7 @@ namespace SOLRELIO.Tests
 
         DTM5700FFUIDevice Build()
         {
-            var container = new SOLRELIOContainer(TestPackage.Log);
-            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
-            container.RegisterInstanceWithLifetimeManager<I5700FFDeviceDtm>(_Dtm);
-            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
-            DeviceDefinition definition;
-            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
-            {
-                Assert.True(registry.Load());
-                definition = registry.GetDeviceDefinitions().First();
-            }
-            var device = (DTM5700FFUIDevice)Activator.CreateInstance(container.TypeLoader.LoadType(definition.ClientDeviceType), definition, container);
-            device.DtmBO = _Dtm;
-            device.OperationMode = OperationMode.Online;
-            Assert.True(device.Initialize());
-            return device;
+            return TestPackage.BuildUIDevice(_Dtm);
         }
 
         public void Dispose()

@@ -45,18 +45,7 @@ namespace SOLRELIO.Tests
 
         DTM5700FFUIDevice Build()
         {
-            var container = new SOLRELIOContainer(TestPackage.Log);
-            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
-            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(TestPackage.Package);
-            DeviceDefinition definition;
-            using (var registry = new DeviceRegistry(TestPackage.Package, TestPackage.Log))
-            {
-                Assert.True(registry.Load());
-                definition = registry.GetDeviceDefinitions().First();
-            }
-            var device = new DTM5700FFUIDevice(definition, container) { DtmBO = _Dtm, OperationMode = OperationMode.Online };
-            Assert.True(device.Initialize());
-            return device;
+            return TestPackage.BuildUIDevice(_Dtm);
         }
 
         [Fact]
