@@ -20,7 +20,7 @@ using Xunit;
 namespace SOLRELIO.Tests
 {
     /// <summary>Issue 10's methods launched by name as the UI device does, against the transmitter stand-in.</summary>
-    public class ApplicationMethodTests : IDisposable
+    public partial class ApplicationMethodTests : IDisposable
     {
         class AuditingFrame : IFdtContainer, IFdtAuditTrail
         {
