@@ -234,7 +234,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
 
                 if (stackLayout != null)
                 {

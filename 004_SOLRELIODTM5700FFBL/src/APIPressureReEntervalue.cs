@@ -257,7 +257,7 @@ namespace SOLRELIO.DTM5700FFBL
 
         }
         /// <summary>
-        /// Visibility changes apply only when the named control is a StackLayout.
+        /// Visibility changes apply only when the named control exists.
         /// </summary>
         void HideOrShowControl(string name, bool status)
         {
@@ -265,7 +265,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

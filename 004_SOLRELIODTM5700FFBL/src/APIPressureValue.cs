@@ -263,8 +263,7 @@ namespace SOLRELIO.DTM5700FFBL
 
         }
         /// <summary>
-        /// Sets the visibility of a named control; does nothing unless it exists and is a
-        /// StackLayout.
+        /// Sets the visibility of a named control; does nothing unless it exists.
         /// </summary>
         void HideOrShowControl(string name, bool status)
         {
@@ -272,7 +271,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

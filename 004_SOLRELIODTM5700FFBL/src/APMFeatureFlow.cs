@@ -289,7 +289,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // This helper toggles StackLayout containers, unlike the text-block helpers on the
                 // other pages.
-                StackLayout mControl = control as StackLayout;
+                IControl mControl = control as IControl;
 
                 if (mControl != null)
                 {

@@ -30,10 +30,12 @@ namespace SOLRELIO.DTM5700FFBL
         {
             ReadFeatures getFlow = new ReadFeatures(this.Controller, this._Log);
             List<string> features = new List<string>();
-            // All three features are read in one request before any of them is tested below.
+            // All four features are read in one request before any of them is tested below.
             features.Add("IsAPMTBAUTO");
             features.Add("IsWriteLockEnabled");
             features.Add("IsAPMEnabled");
+            // IsAPMEnabled asks the licence feature too, which answers all three APM licence names.
+            features.Add("IsAPMSingleLiquidLicensed");
             getFlow.VerifyFeatureRead(resultCallBack =>
             {
                 if (resultCallBack)

@@ -222,7 +222,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout mControl = control as StackLayout;
+                IControl mControl = control as IControl;
 
                 if (mControl != null)
                 {

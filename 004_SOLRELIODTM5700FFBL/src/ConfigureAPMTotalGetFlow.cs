@@ -22,6 +22,7 @@ namespace SOLRELIO.DTM5700FFBL
             featuresCollection.Add("IsAPMTBAUTO");        ///  Verify whether the APM TB is in Auto mode.
             featuresCollection.Add("IsWriteLockEnabled"); ///  Verify for Write Lock.
             featuresCollection.Add("IsAPMEnabled");       ///  Verify whether APM is enabled.
+            featuresCollection.Add("IsAPMSingleLiquidLicensed"); ///  The APM licences, which IsAPMEnabled asks.
 
             feature.VerifyFeatureRead(new ResultCallback(delegate (bool resultCallBack)
             {
