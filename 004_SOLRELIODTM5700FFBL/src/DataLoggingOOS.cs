@@ -348,7 +348,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				StackLayout ctrl = control as StackLayout;
+				IControl ctrl = control as IControl;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;

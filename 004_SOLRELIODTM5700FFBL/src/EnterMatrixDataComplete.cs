@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
             HideOrShowControl("Returntoautomode", true);
             // The abort method is removed before the mode change, so an abort from here does not
             // try to restore the mode twice.
-            Wizard.RemoveAbortMethod("ReturnCMToAutoMode");
+            Wizard.RemoveAbortMethod("ReturnEnterMatrixDataCMToAutoMode");
             if (changeBlockMode != null)
             {
                 changeBlockMode.ChangeToAutoServiceMode((resultCallback) =>

@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // Loads the read value as the device value, so only what the user
                             // edits afterwards counts as changed.
-                            item1.SetDeviceValue(value);
+                            item1.SetDeviceValue(value.Value);
                         }
                     }
                 }
@@ -171,7 +171,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl("EnterMatrixDataLayout");
             if (control != null)
             {
-                StackLayout layout = control as StackLayout;
+                IControl layout = control as IControl;
                 if (layout != null)
                 {
                     layout.Visible = false;
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control1 = Controller.GetControl("ResetMatrixLayout");
             if (control1 != null)
             {
-                StackLayout layout = control1 as StackLayout;
+                IControl layout = control1 as IControl;
                 if (layout != null)
                 {
                     layout.Visible = true;
@@ -237,7 +237,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (control == null)
                 return;
 
-            StackLayout layout = control as StackLayout;
+            IControl layout = control as IControl;
             if (layout == null)
                 return;
 

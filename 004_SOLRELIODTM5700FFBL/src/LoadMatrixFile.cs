@@ -229,7 +229,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayoutCntrl = control as StackLayout;
+                IControl stackLayoutCntrl = control as IControl;
 
                 if (stackLayoutCntrl != null)
                 {
