@@ -37,6 +37,8 @@ namespace SOLRELIO.DTM5700FFBL
 			featureNames.Add("IsDeviceTBAUTO");
 			featureNames.Add("IsWriteLockEnabled");
 			featureNames.Add("IsCMEnabled");
+			// IsCMEnabled asks the CM licence too.
+			featureNames.Add("IsCMFeatureLicensed");
 			featureNames.Add("IsPhysicalWriteLockEnabled");
 		
 			// The lambda runs after the feature read finishes. A controller or device gone by then

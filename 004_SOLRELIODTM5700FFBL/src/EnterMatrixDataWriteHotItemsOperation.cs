@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // Loads the read value as the device value, so only what the user
                             // edits afterwards counts as changed.
-                            item1.SetDeviceValue(value.Value);
+                            item1.SetDeviceValue(value);
                         }
                     }
                 }

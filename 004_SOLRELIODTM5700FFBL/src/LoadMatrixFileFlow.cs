@@ -37,6 +37,8 @@ namespace SOLRELIO.DTM5700FFBL
             fetureList.Add("IsDeviceTBAUTO");
             fetureList.Add("IsWriteLockEnabled");
             fetureList.Add("IsCMEnabled");
+            // IsCMEnabled asks the CM licence too.
+            fetureList.Add("IsCMFeatureLicensed");
             fetureList.Add("IsPhysicalWriteLockEnabled");
 
             //// Verify the device features

@@ -108,6 +108,12 @@ namespace SOLRELIO.Controls
             IsHot = false;
         }
 
+        /// <summary>Takes a read result; its value replaces the shown value.</summary>
+        public void SetDeviceValue(ItemValue result)
+        {
+            SetDeviceValue(result.Value);
+        }
+
         public virtual void SetValue(object value)
         {
             _UserValue = value;

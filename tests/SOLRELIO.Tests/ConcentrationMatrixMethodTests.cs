@@ -17,9 +17,6 @@ namespace SOLRELIO.Tests
             _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", "8");
             _Transmitter.SetValue("CM_EN", "True");
             InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
-            // IsCMEnabled counts only with the licence read before: these flows don't read it themselves
-            _Device.FeatureManager.ReadFeature("IsCMFeatureLicensed");
-            for (int i = 0; i < 500 && !_Device.IsFeatureEnabled("IsCMFeatureLicensed"); i++) Thread.Sleep(10);
             foreach (string method in new[] { "SaveMatrixMethod", "LoadMatrixMethod" })
             {
                 bool save = method == "SaveMatrixMethod";
