@@ -63,12 +63,10 @@ namespace SOLRELIO.DTM5700FFBL
                          }
                         // Moves the 2-second wait off the calling thread. MVSetDelay2Secs blocks
                         // its own thread with Thread.Sleep.
-                        Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(delegate () {
-                            System.Threading.ThreadPool.QueueUserWorkItem(delegate (Object state)
-                            {
-                                MVSetDelay2Secs(callback);
-                            });
-                        }));
+                        System.Threading.ThreadPool.QueueUserWorkItem(delegate (Object state)
+                        {
+                            MVSetDelay2Secs(callback);
+                        });
 
 
                      })

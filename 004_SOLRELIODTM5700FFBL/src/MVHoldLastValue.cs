@@ -67,12 +67,10 @@ namespace SOLRELIO.DTM5700FFBL
 
                         // The 2-second wait runs on a pool thread so the dispatcher is not
                         // blocked. The callback is then invoked from that pool thread.
-                        Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(delegate () {
-                            System.Threading.ThreadPool.QueueUserWorkItem(delegate (Object state)
-                            {
-                                MVSetDelay2Secs(callback);
-                            });   
-                        }));
+                        System.Threading.ThreadPool.QueueUserWorkItem(delegate (Object state)
+                        {
+                            MVSetDelay2Secs(callback);
+                        });
 
 
                      })

@@ -457,7 +457,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (resControl != null)
                 {
-                    var resultControl = resControl as SOLRELIO.Controls.StackLayout;
+                    var resultControl = resControl as IControl;
                     if (resultControl != null)
                     {
                         resultControl.Visible = status;

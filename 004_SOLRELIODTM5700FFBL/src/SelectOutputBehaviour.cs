@@ -140,15 +140,12 @@ namespace SOLRELIO.DTM5700FFBL
                        }
 
                        //Hide the Dock panel
-                       Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(delegate
+                       HideOrShowControl("Stack2", false);
+                       HideOrShowControl("Stack3", true);
+                       ThreadPool.QueueUserWorkItem(new WaitCallback(state =>
                        {
-                           HideOrShowControl("Stack2", false);
-                           HideOrShowControl("Stack3", true);
-                           ThreadPool.QueueUserWorkItem(new WaitCallback(state =>
-                           {
-                               // Set 2 Sec Delay and Continue Flow.
-                               MVSetDelay2Secs(callback);
-                           }));
+                           // Set 2 Sec Delay and Continue Flow.
+                           MVSetDelay2Secs(callback);
                        }));
                    });
                 return;
@@ -201,11 +198,11 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="status"></param>
         void HideOrShowControl(string name, bool status)
         {
-            // Only StackLayout controls are toggled; other control types are ignored.
+            // The named control (a stack layout) is shown or hidden.
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

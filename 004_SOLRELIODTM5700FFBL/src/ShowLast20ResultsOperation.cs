@@ -330,11 +330,7 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem property1 = Controller.GetItem(parameterName) as DataItem;
             if (property1 != null)
             {
-                property1.SetDeviceValue(new ItemValueResult
-                {
-                    Name = parameterName,
-                    Value = value
-                });
+                property1.SetDeviceValue(value);
             }
         }
 
