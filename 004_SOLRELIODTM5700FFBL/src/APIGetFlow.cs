@@ -36,6 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
             deviceFeatures.Add("IsCMEnabled");
             deviceFeatures.Add("IsGSVCoilEnabled");
             deviceFeatures.Add("IsAPIEnabled");
+            deviceFeatures.Add("IsAPIFeatureLicensed");
             deviceFeatures.Add("IsDeviceTBAUTO");
             deviceFeatures.Add("IsPhysicalWriteLockEnabled");
             readFeatures.VerifyFeatureRead((resultCallback) =>

@@ -25,9 +25,9 @@ namespace SOLRELIO.DTM5700FFBL
         public override void GetFlow(UI.GenericCallback callback)
         {
             ReadFeatures ReadFeatures = new ReadFeatures(Controller, _Log);
-            // These names are handed to VerifyFeatureRead; IsPhysicalWriteLockEnabled and
-            // IsAPMTMRGasLicensed are tested below but are not in this list.
-            List<string> features = new List<string> { "IsWriteLockEnabled", "IsCMEnabled", "IsGSVCoilEnabled", "IsAPIEnabled", "IsAPMTBAUTO", "IsAPMNetOilEnabled", "IsAPMTMREnabled", "IsAPMSingleLiquidEnabled", "IsAPMEnabled"};
+            // These names are handed to VerifyFeatureRead; IsPhysicalWriteLockEnabled is tested
+            // below but is not in this list.
+            List<string> features = new List<string> { "IsWriteLockEnabled", "IsCMEnabled", "IsGSVCoilEnabled", "IsAPIEnabled", "IsAPMTBAUTO", "IsAPMNetOilEnabled", "IsAPMTMREnabled", "IsAPMSingleLiquidEnabled", "IsAPMEnabled", "IsAPMTMRGasLicensed"};
 
             ReadFeatures.VerifyFeatureRead((resultCallback) =>
             {

@@ -128,15 +128,14 @@ namespace SOLRELIO.DTM5700FFBL
         }
 
         /// <summary>
-        /// Only StackLayout controls are toggled; other control types are ignored without any
-        /// message.
+        /// Missing controls are ignored without any message.
         /// </summary>
         private void HideOrShowControls(string name, bool status)
         {
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                StackLayout itemControl = ctrl as StackLayout;
+                IControl itemControl = ctrl as IControl;
                 if (itemControl != null)
                     itemControl.Visible = status;
             }

@@ -41,6 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             requiredFeatures.Add("IsAPIEnabled");
             requiredFeatures.Add("IsGSVCoilEnabled");
             requiredFeatures.Add("IsCMEnabled");
+            requiredFeatures.Add("IsCMFeatureLicensed");
             requiredFeatures.Add("IsDeviceTBAUTO");
             requiredFeatures.Add("IsPhysicalWriteLockEnabled");
             _readFeatures.VerifyFeatureRead(new ResultCallback((resultFeatureRead) =>             

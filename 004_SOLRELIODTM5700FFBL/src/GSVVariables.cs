@@ -161,12 +161,12 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="status">Boolean value to Show or Hide the control; if true then it will be visible.</param>
         public void HideOrShowControl(string name, bool status)
         {
-            // Controls that are missing or are not a StackLayout are ignored without error.
+            // Controls that are missing are ignored without error.
             IControl control = Controller.GetControl(name);
 
             if (control != null)
             {
-                StackLayout stack = control as StackLayout;
+                IControl stack = control as IControl;
 
                 if (stack != null)
                 {
