@@ -330,7 +330,11 @@ namespace SOLRELIO.DTM5700FFBL
             DataItem property1 = Controller.GetItem(parameterName) as DataItem;
             if (property1 != null)
             {
-                property1.SetDeviceValue(value);
+                property1.SetDeviceValue(new ItemValueResult
+                {
+                    Name = parameterName,
+                    Value = value
+                });
             }
         }
 
