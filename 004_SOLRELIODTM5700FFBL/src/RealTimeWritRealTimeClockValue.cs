@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             SOLRELIO.UI.IControl Rtc_DateTime = Controller.GetControl(DeviceHotItems.RTC_DATE_TIME.ToString());
             if (Rtc_DateTime != null && !string.IsNullOrEmpty(shortDatePattern))
             {
-                Controls.TextControl rtc_textControl = Rtc_DateTime as Controls.TextControl;
+                Controls.DataItem rtc_textControl = Controller.GetOrCreateBindableDataItem(DeviceHotItems.RTC_DATE_TIME.ToString());
                 if (rtc_textControl == null)
                 {
                     _Log.Error("RealTimeWritRealTimeClockValue :: Enter : Verification value is Null", Util.LogType.Application);
@@ -200,7 +200,7 @@ namespace SOLRELIO.DTM5700FFBL
             SOLRELIO.UI.IControl stackLayout = Controller.GetControl(name);
             if (stackLayout != null)
             {
-                Controls.StackLayout static_TextBlock = stackLayout as Controls.StackLayout;
+                SOLRELIO.UI.IControl static_TextBlock = stackLayout as SOLRELIO.UI.IControl;
                 if (static_TextBlock != null)
                 {
                     static_TextBlock.Visible = status;

@@ -133,7 +133,7 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
-        public void RealTimeClockWritesZoneAndOffsetAndCancelReturnsTheBlockToAuto()
+        public void RealTimeClockWritesZoneOffsetAndDateTimeAndReturnsTheBlockToAuto()
         {
             InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
             MethodWizard wizard = Launch("RealTimeClockMethod");
@@ -144,12 +144,14 @@ namespace SOLRELIO.Tests
             Next(wizard, "OffsetPage");
             wizard.Controller.GetOrCreateBindableDataItem("RTC_TIME_ZONE_OFFSET").Value = 5.5f;
             Next(wizard, "DayLightPage");
-            // RealTimeClockPage casts its date control to the WPF TextControl: not shown under Mono
+            Next(wizard, "RealTimeClockPage");
+            var clock = new DateTime(2024, 5, 14, 10, 20, 30);
+            wizard.Controller.GetOrCreateBindableDataItem("RTC_DATE_TIME").Value = clock;
+            Next(wizard, "MethodCompletePage");
+            Finish(wizard);
             Assert.Equal(33, Convert.ToInt32(DeviceValue("RTC_TIME_ZONE")));
             Assert.Equal(5.5f, Convert.ToSingle(DeviceValue("RTC_TIME_ZONE_OFFSET")));
-            wizard.Cancel();
-            WaitFor(wizard, "RealTimeCancelReturnToAutoMode");
-            for (int i = 0; i < 500 && Convert.ToInt32(DeviceValue("device_tb_block_actual")) != 8; i++) Thread.Sleep(20);
+            Assert.Equal(clock, Convert.ToDateTime(DeviceValue("RTC_DATE_TIME")));
             Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
         }
 
