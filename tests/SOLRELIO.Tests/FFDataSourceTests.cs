@@ -55,7 +55,7 @@ namespace SOLRELIO.Tests
             var written = new[]
             {
                 new ItemValue("FLOW_DAMPING", 2.5f),
-                new ItemValue("EN_LD_OPTIMIZATION", true),
+                new ItemValue("CM_EN", true),
                 new ItemValue("ALERT_KEY", (byte)200),
                 new ItemValue("TIME_ZONE_OFFSET", (sbyte)-5),
                 new ItemValue("STRATEGY", (ushort)65000),
