@@ -13,7 +13,8 @@ namespace SOLRELIO.Tests
         {
             MethodWizard wizard = Launch("RunMeterVerificationMethod");
             WaitFor(wizard, "SelectOutputBehaviour");
-            foreach (string option in new[] { "ContinueMeasuring", "OutputHeldAtLastValue", "OutputHeldAtFault" })
+            // the page's Enter chooses continue measuring
+            foreach (string option in behaviour == "ContinueMeasuring" ? new string[0] : new[] { "ContinueMeasuring", "OutputHeldAtLastValue", "OutputHeldAtFault" })
             {
                 wizard.Controller.GetOrCreateBindableDataItem(option).Value = option == behaviour;
             }

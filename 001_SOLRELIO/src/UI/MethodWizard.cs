@@ -353,6 +353,7 @@ namespace SOLRELIO.UI
                 {
                     controls = page.PageDefinition == null ? new List<IControl>() : CreateControls(page.PageDefinition).ToList();
                     _PageControls[page] = controls;
+                    CreateItems(page.PageDefinition);
                 }
             }
             foreach (IControl control in controls)
@@ -402,6 +403,19 @@ namespace SOLRELIO.UI
             catch (TypeLoadException)
             {
                 return false;
+            }
+        }
+
+        /// <summary>The items of the page's controls, which the view binds after Enter (Enter may set them).</summary>
+        private void CreateItems(ControlDefinition definition)
+        {
+            foreach (ControlDefinition child in definition == null ? new ControlDefinition[0] : definition.Children.OfType<ControlDefinition>())
+            {
+                if (!string.IsNullOrEmpty(child.DataItem))
+                {
+                    _Controller.GetOrCreateBindableDataItem(child.DataItem);
+                }
+                CreateItems(child);
             }
         }
 
