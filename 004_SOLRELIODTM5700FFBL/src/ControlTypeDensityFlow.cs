@@ -91,8 +91,6 @@ namespace SOLRELIO.DTM5700FFBL
                 Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
                     ItemValueCollection eventlist = new ItemValueCollection();
                     eventlist.Add(new ItemValue("SIMU_VAR_WAVEFORM_SEL", processVarsSimulate.UserValue));
-                    // ClearAllHotItems below sets the item back to its device value, so the choice is kept here.
-                    string waveform = processVarsSimulate.UserValue.ToString();
                     
                 Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Offline, Priority = Priorities.Normal }, eventlist,
                                          (writeresponse) =>
@@ -124,12 +122,12 @@ namespace SOLRELIO.DTM5700FFBL
                                              Controller.ClearAllHotItems();
                                              // The value is compared as text, so both an integer 1
                                              // and the string "1" select the fixed-value page.
-                                             if (waveform == "1")
+                                             if (processVarsSimulate.UserValue.ToString() == "1")
                                              {
                                                  Wizard.AddMethodPage("FixedValuePage");
                                                  callback();
                                              }
-                                             else if ((waveform == "2") || (waveform == "3"))
+                                             else if ((processVarsSimulate.UserValue.ToString() == "2") || (processVarsSimulate.UserValue.ToString() == "3"))
                                              {
                                                  Wizard.AddMethodPage("SineOrSawtoothPage");
                                                  callback();

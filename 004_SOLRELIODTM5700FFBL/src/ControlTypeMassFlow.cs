@@ -99,9 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
             ItemValueCollection itemCollection = new ItemValueCollection();
             // The user's value is written as it stands; the branch below accepts only "1", "2" or
             // "3".
-            itemCollection.Add(new SOLRELIO.Data.ItemValue("SIMU_VAR_WAVEFORM_SEL", processVarsSimulate.UserValue));
-            // ClearAllHotItems below sets the item back to its device value, so the choice is kept here.
-            string waveform = processVarsSimulate.UserValue.ToString();
+            itemCollection.Add(new SOLRELIO.Data.ItemValue("SIMU_VAR_WAVEFORM_SEL", processVarsSimulate.UserValue));            
             Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = SOLRELIO.Core.Priorities.High }, itemCollection, new DeviceWriteCallback(delegate(SOLRELIO.Client.WriteResponse writeresponse)
             {
                 if ((Controller == null) || (Controller.Device == null))
@@ -129,13 +127,13 @@ namespace SOLRELIO.DTM5700FFBL
 
                
                 // UserValue is compared as a string, so "1" picks the fixed value page.
-                if (waveform == "1")
+                if (processVarsSimulate.UserValue.ToString() == "1")
                 {
                     Wizard.AddMethodPage("FixedValuePage");
                     callback();
                 }
                
-                else if ( waveform == "2" || waveform == "3" )
+                else if ( processVarsSimulate.UserValue.ToString() == "2" || processVarsSimulate.UserValue.ToString() == "3" )
                 {
                     Wizard.AddMethodPage("SineOrSawtoothPage");
                     callback();

@@ -42,7 +42,7 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
-        public void APMSetupWritesTheFluidTypeWithTheBlockOutOfServiceAndReturnsItToAuto()
+        public void APMSetupWritesTheFluidAndProductionTypeWithTheBlockOutOfServiceAndReturnsItToAuto()
         {
             _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", ApmLicensed);
             _Transmitter.SetValue("PAO_FLUID_TYPE", "1");
@@ -51,12 +51,15 @@ namespace SOLRELIO.Tests
             WaitFor(wizard, "APMAppSetupEnableOOSPage");
             Next(wizard, "SelectFluidTypePage");
             Assert.Equal(128, Convert.ToInt32(DeviceValue("APM_transducer_block_actual")));
-            wizard.Controller.GetOrCreateBindableDataItem("GaswitLiquid_btn").Value = true;
-            Next(wizard, "GasWithLiquidPage");
+            wizard.Controller.GetOrCreateBindableDataItem("Liquidwitgas_btn").Value = true;
+            Next(wizard, "APMProductionTypePage");
+            wizard.Controller.GetOrCreateBindableDataItem("PAO_PRODUCTION_TYPE").Value = 1;
+            Next(wizard, "LiquidWithGasPage");
             Next(wizard, "MethodCompletePage");
             Finish(wizard);
 
-            Assert.Equal(3, Convert.ToInt32(DeviceValue("PAO_FLUID_TYPE")));
+            Assert.Equal(1, Convert.ToInt32(DeviceValue("PAO_FLUID_TYPE")));
+            Assert.Equal(1, Convert.ToInt32(DeviceValue("PAO_PRODUCTION_TYPE")));
             Assert.Equal(8, Convert.ToInt32(DeviceValue("APM_transducer_block_actual")));
         }
 

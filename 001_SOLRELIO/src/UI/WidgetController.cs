@@ -63,7 +63,7 @@ namespace SOLRELIO.UI
         /// <summary>Whether a value the user entered failed its validation.</summary>
         bool IsInValidHotItemsExist();
 
-        /// <summary>Drops the user's entry of the item: it shows the device's value again.</summary>
+        /// <summary>Drops the user's entry of the item: it shows the device's value again, where one was read.</summary>
         void ClearHotItem(string name);
 
         /// <summary>Drops the user's entries of all items.</summary>
@@ -310,7 +310,7 @@ namespace SOLRELIO.UI
             DataItem item = GetItem(name);
             if (item != null)
             {
-                item.SetDeviceValue(item.DeviceValue);
+                ClearHot(item);
             }
         }
 
@@ -320,9 +320,19 @@ namespace SOLRELIO.UI
             {
                 foreach (DataItem item in _Items.Where(item => item != null && item.IsHot))
                 {
-                    item.SetDeviceValue(item.DeviceValue);
+                    ClearHot(item);
                 }
             }
+        }
+
+        /// <summary>As the alert widget clears its items: the device's value comes back where there is one, else the entry stays, no longer hot.</summary>
+        private static void ClearHot(DataItem item)
+        {
+            if (item.DeviceValue != null && item.Value != null)
+            {
+                item.SetDeviceValue(item.DeviceValue);
+            }
+            item.IsHot = false;
         }
 
         public bool HandleErrorWarningMessages(WriteResponse response)
