@@ -22,16 +22,7 @@ namespace SOLRELIO.Tests
     /// <summary>Issue 10's methods launched by name as the UI device does, against the transmitter stand-in.</summary>
     public partial class ApplicationMethodTests : IDisposable
     {
-        class AuditingFrame : IFdtContainer, IFdtAuditTrail
-        {
-            public readonly List<string> Audit = new List<string>();
-            public bool SaveRequest(string systemTag) { return true; }
-            public bool StartAuditTrailSequence(string systemTag) { return true; }
-            public bool EndAuditTrailSequence(string systemTag) { return true; }
-            public bool AuditTrailEvent(string systemTag, string logEntry) { Audit.Add(logEntry); return true; }
-        }
-
-        readonly AuditingFrame _Frame = new AuditingFrame();
+        readonly TestPackage.AuditingFrame _Frame = new TestPackage.AuditingFrame();
         readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
         readonly DTM5700FFUIDevice _Device;
@@ -116,13 +107,7 @@ namespace SOLRELIO.Tests
         /// <summary>The value the transmitter holds, read again.</summary>
         object DeviceValue(string name)
         {
-            _Device.ExpireCache();
-            _Dtm.ExpireCache();
-            ReadResponse response = null;
-            var items = new ItemCollection();
-            items.AddItems(new[] { name });
-            _Device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
-            return response.ResultCollection[name].Value;
+            return TestPackage.DeviceValue(_Device, _Dtm, name);
         }
 
         void InAuto(string actual, string target)

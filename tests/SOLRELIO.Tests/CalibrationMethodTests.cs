@@ -24,11 +24,6 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class CalibrationMethodTests : IDisposable
     {
-        class Frame : IFdtContainer
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-        }
-
         const string Target = "measurementTB_mode_blk_target";
         const string Actual = "measurement_tb_mode_blk_actual";
         readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
@@ -37,7 +32,7 @@ namespace SOLRELIO.Tests
 
         public CalibrationMethodTests()
         {
-            Assert.True(_Dtm.SetEnvironment("FT-101", new Frame()));
+            Assert.True(_Dtm.SetEnvironment("FT-101", new TestPackage.PlainFrame()));
             _Dtm.SetCommunication(_Transmitter);
             Assert.True(_Dtm.Connect());
         }

@@ -20,11 +20,6 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class FFCommandTests
     {
-        class Frame : IFdtContainer
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-        }
-
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
 
         /// <summary>Reads one item through a newly joined data source, so the read reaches the transmitter.</summary>
@@ -46,7 +41,7 @@ namespace SOLRELIO.Tests
             string result, diagnostics;
             using (var dtm = new Device5700FFDTM())
             {
-                Assert.True(dtm.SetEnvironment("FT-101", new Frame()));
+                Assert.True(dtm.SetEnvironment("FT-101", new TestPackage.PlainFrame()));
                 dtm.SetCommunication(_Transmitter);
                 var items = new ItemCollection();
                 items.AddItems(names);

@@ -29,11 +29,6 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class MediatorTests : IDisposable
     {
-        class PlainFrame : IFdtContainer
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-        }
-
         readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
         readonly DTM5700FFUIDevice _Device;
@@ -41,7 +36,7 @@ namespace SOLRELIO.Tests
 
         public MediatorTests()
         {
-            Assert.True(_Dtm.SetEnvironment("FT-101", new PlainFrame()));
+            Assert.True(_Dtm.SetEnvironment("FT-101", new TestPackage.PlainFrame()));
             _Dtm.SetCommunication(_Transmitter);
             Assert.True(_Dtm.Connect());
             _Device = TestPackage.BuildUIDevice(_Dtm);

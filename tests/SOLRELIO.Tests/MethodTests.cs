@@ -26,14 +26,6 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class MethodTests : IDisposable
     {
-        class Frame : IFdtContainer, IFdtAuditTrail
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-            public bool StartAuditTrailSequence(string systemTag) { return true; }
-            public bool EndAuditTrailSequence(string systemTag) { return true; }
-            public bool AuditTrailEvent(string systemTag, string logEntry) { return true; }
-        }
-
         static readonly string FFConfiguration = Path.Combine(TestPackage.Folder, "FFConfiguration.xml");
         static readonly string[] Actuals = { "rb_mode_blk_actual", "measurement_tb_mode_blk_actual", "device_tb_block_actual", "tot_inv_TB_blk_actual",
                                              "MV_TB_blk_actual", "PM_transducer_blk_actual", "CM_transducer_blk_actual", "APM_transducer_block_actual" };
@@ -56,7 +48,7 @@ namespace SOLRELIO.Tests
         {
             if (_Device == null)
             {
-                Assert.True(_Dtm.SetEnvironment("FT-101", new Frame()));
+                Assert.True(_Dtm.SetEnvironment("FT-101", new TestPackage.AuditingFrame()));
                 _Dtm.SetCommunication(_Transmitter);
                 Assert.True(_Dtm.Connect());
             }
@@ -107,13 +99,7 @@ namespace SOLRELIO.Tests
         /// <summary>The value the transmitter holds (the data set's cache dropped first).</summary>
         int DeviceValue(string name)
         {
-            _Device.ExpireCache();
-            _Dtm.ExpireCache();
-            ReadResponse response = null;
-            var items = new ItemCollection();
-            items.AddItems(new[] { name });
-            _Device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
-            return Convert.ToInt32(response.ResultCollection[name].Value);
+            return Convert.ToInt32(TestPackage.DeviceValue(_Device, _Dtm, name));
         }
 
         void SetMode(string actual, string target, int mode)

@@ -23,21 +23,13 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class OutputMethodTests : IDisposable
     {
-        class Frame : IFdtContainer, IFdtAuditTrail
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-            public bool StartAuditTrailSequence(string systemTag) { return true; }
-            public bool EndAuditTrailSequence(string systemTag) { return true; }
-            public bool AuditTrailEvent(string systemTag, string logEntry) { return true; }
-        }
-
         readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
         DTM5700FFUIDevice _Device;
 
         public OutputMethodTests()
         {
-            Assert.True(_Dtm.SetEnvironment("FT-101", new Frame()));
+            Assert.True(_Dtm.SetEnvironment("FT-101", new TestPackage.AuditingFrame()));
             _Dtm.SetCommunication(_Transmitter);
             Assert.True(_Dtm.Connect());
             _Device = TestPackage.BuildUIDevice(_Dtm);
@@ -86,13 +78,7 @@ namespace SOLRELIO.Tests
 
         double DeviceValue(string name)
         {
-            _Device.ExpireCache();
-            _Dtm.ExpireCache();
-            ReadResponse response = null;
-            var items = new ItemCollection();
-            items.AddItems(new[] { name });
-            _Device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
-            return Convert.ToDouble(response.ResultCollection[name].Value);
+            return Convert.ToDouble(TestPackage.DeviceValue(_Device, _Dtm, name));
         }
 
         [Fact]

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Jigfdt.Fdt100;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
+using SOLRELIO.Data;
 using SOLRELIO.DeviceRegister;
 using SOLRELIO.DTM5700FF;
 using SOLRELIO.UI;
@@ -41,6 +45,33 @@ namespace SOLRELIO.Tests
             device.OperationMode = OperationMode.Online;
             Assert.True(device.Initialize());
             return device;
+        }
+
+        /// <summary>The value the transmitter holds, read through the user interface device with its and the DTM's caches dropped.</summary>
+        public static object DeviceValue(DTM5700FFUIDevice device, Device5700FFDTM dtm, string name)
+        {
+            device.ExpireCache();
+            dtm.ExpireCache();
+            ReadResponse response = null;
+            var items = new ItemCollection();
+            items.AddItems(new[] { name });
+            device.ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne(5000);
+            return response.ResultCollection[name].Value;
+        }
+
+        /// <summary>A frame container and no more: it takes no audit trail and hears of no closed application.</summary>
+        public class PlainFrame : IFdtContainer
+        {
+            public bool SaveRequest(string systemTag) { return true; }
+        }
+
+        /// <summary>A frame that keeps the audit trail entries the DTM sends it.</summary>
+        public class AuditingFrame : PlainFrame, IFdtAuditTrail
+        {
+            public readonly List<string> Audit = new List<string>();
+            public bool StartAuditTrailSequence(string systemTag) { return true; }
+            public bool EndAuditTrailSequence(string systemTag) { return true; }
+            public bool AuditTrailEvent(string systemTag, string logEntry) { Audit.Add(logEntry); return true; }
         }
     }
 }

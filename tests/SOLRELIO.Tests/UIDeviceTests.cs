@@ -24,22 +24,13 @@ namespace SOLRELIO.Tests
     /// </summary>
     public class UIDeviceTests : IDisposable
     {
-        class AuditingFrame : IFdtContainer, IFdtAuditTrail
-        {
-            public readonly List<string> Audit = new List<string>();
-            public bool SaveRequest(string systemTag) { return true; }
-            public bool StartAuditTrailSequence(string systemTag) { return true; }
-            public bool EndAuditTrailSequence(string systemTag) { return true; }
-            public bool AuditTrailEvent(string systemTag, string logEntry) { Audit.Add(logEntry); return true; }
-        }
-
         /// <summary>The business object with its device part at hand, for the print items.</summary>
         class PrintingDtm : Device5700FFDTM
         {
             public DeviceDTMBase DtmBase { get { return _DtmBase; } }
         }
 
-        readonly AuditingFrame _Frame = new AuditingFrame();
+        readonly TestPackage.AuditingFrame _Frame = new TestPackage.AuditingFrame();
         readonly PrintingDtm _Dtm = new PrintingDtm();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
         readonly DTM5700FFUIDevice _Device;

@@ -22,18 +22,12 @@ namespace SOLRELIO.Tests
     /// <summary>The user interface's logic: its configuration, the alert widget's controller, the views a function call opens and the control's release.</summary>
     public class UITests : IDisposable
     {
-        /// <summary>A frame container that cannot be told of closed applications.</summary>
-        class PlainFrame : IFdtContainer
-        {
-            public bool SaveRequest(string systemTag) { return true; }
-        }
-
         readonly Device5700FFDTM _Dtm = new Device5700FFDTM();
         readonly FFTransmitter _Transmitter = new FFTransmitter(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"), TestPackage.Log);
 
         public UITests()
         {
-            Assert.True(_Dtm.SetEnvironment("FT-101", new PlainFrame()));
+            Assert.True(_Dtm.SetEnvironment("FT-101", new TestPackage.PlainFrame()));
             _Dtm.SetCommunication(_Transmitter);
             Assert.True(_Dtm.Connect());
         }
