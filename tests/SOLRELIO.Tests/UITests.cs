@@ -79,6 +79,34 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ConfigurationPageApplyWritesItsValidEntriesAndCancelBringsTheDeviceValueBack()
+        {
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "ConfigurationWidget", Definition = (WidgetDefinition)device.UIConfiguration.GetWidgetDefinition("ConfigurationWidget") };
+                DataItem temperature = controller.GetOrCreateBindableDataItem("PM_REF_TEMP");
+                DataItem factor = controller.GetOrCreateBindableDataItem("FO_FLOW_FAC");
+                controller.Subscribe();
+                for (int i = 0; i < 500 && (temperature.DeviceValue == null || factor.DeviceValue == null); i++) Thread.Sleep(10);
+
+                temperature.Value = "30";
+                controller.ClearAllHotItems();
+                Assert.Equal(20f, temperature.Value);
+                Assert.False(controller.IsDirty);
+
+                temperature.Value = "21.5";
+                factor.Value = "2";
+                factor.ValidationError = "invalid";
+                controller.WriteHotItemsAsync(Priorities.Normal, r => { }).AsyncWaitHandle.WaitOne();
+                controller.Deactivate();
+
+                Assert.Equal(21.5f, Convert.ToSingle(TestPackage.DeviceValue(device, _Dtm, "PM_REF_TEMP")));
+                Assert.Equal(1f, TestPackage.DeviceValue(device, _Dtm, "FO_FLOW_FAC"));
+                Assert.True(factor.IsHot);
+            }
+        }
+
+        [Fact]
         public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
         {
             var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));

@@ -76,7 +76,7 @@ namespace SOLRELIO.UI
 
         IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
 
-        /// <summary>Writes the values the user entered; those the device took are no longer hot.</summary>
+        /// <summary>Writes the values the user entered but those marked invalid; those the device took are no longer hot.</summary>
         IAsyncResult WriteHotItemsAsync(Core.Priorities priority, DeviceWriteCallback callback);
     }
 
@@ -355,7 +355,7 @@ namespace SOLRELIO.UI
             List<DataItem> hot;
             lock (_Items)
             {
-                hot = _Items.Where(item => item != null && item.IsHot).ToList();
+                hot = _Items.Where(item => item != null && item.IsHot && string.IsNullOrEmpty(item.ValidationError)).ToList();
             }
             var values = new ItemValueCollection();
             values.AddRange(hot.Select(item => new ItemValue(item.Name, item.UserValue)));
