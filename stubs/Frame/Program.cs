@@ -199,6 +199,10 @@ Commands (as arguments, or one per line on standard input):
             string results, diagnostics;
             int status = _Dtm.Write(Serializer<OperationContext>.Serialize(new OperationContext()), Serializer<ItemValueCollection>.Serialize(items), out results, out diagnostics);
             Console.WriteLine("status {0}", (StatusCode)status);
+            foreach (ItemResult result in Serializer<ItemResultCollection>.Deserialize(results) as ItemResultCollection ?? new ItemResultCollection())
+            {
+                Console.WriteLine("{0}: {1}", result.Name, result.StatusCode);
+            }
             return StatusCode.IsGood((StatusCode)status);
         }
 
