@@ -23,8 +23,8 @@ namespace SOLRELIO.DTM5700FFBL
 
         #region override public methods implementation
         /// <summary>
-        /// The nested reads below set _Unit in their own callbacks. Those can run after callback
-        /// has already reported the status.
+        /// The nested reads below set _Unit in their own callbacks. They are waited for, so callback
+        /// reports the status with the unit set.
         /// </summary>
         public override void Read(PrintItemReadDelegate callback)
         {
@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                              _Unit = readresponse.ResultCollection[SpecialPVVar.SpecialUnit].Value.ToString();
                                                         }
                                                     }
-                                                });
+                                                }).AsyncWaitHandle.WaitOne();
                                             }
                                             else if (!string.IsNullOrEmpty(suvar.Enum))
                                             {
@@ -140,7 +140,7 @@ namespace SOLRELIO.DTM5700FFBL
                                                                             _Unit = readresponse.ResultCollection[unitVar.SpecialUnit].Value.ToString();
                                                                         }
                                                                     }
-                                                                });
+                                                                }).AsyncWaitHandle.WaitOne();
                                                             }
                                                         }
                                                         else

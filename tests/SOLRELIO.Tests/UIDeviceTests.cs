@@ -173,7 +173,6 @@ namespace SOLRELIO.Tests
             var done = new ManualResetEvent(false);
             print.Read(status => done.Set());
             Assert.True(done.WaitOne(5000));
-            Thread.Sleep(200);
             return print.Value + " " + print.Unit;
         }
 
