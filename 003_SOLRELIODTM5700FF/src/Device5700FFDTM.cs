@@ -4,11 +4,13 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Device;
 using SOLRELIO.DTM;
+using SOLRELIO.DTM5700FFBL;
 using SOLRELIO.Util;
 using Microsoft.Win32;
 using Jigfdt.Fdt100;
@@ -190,6 +192,25 @@ namespace SOLRELIO.DTM5700FF
         }
 
         #endregion
+
+        /// <summary>
+        /// The frame's print request: each variable the device configuration lists in its
+        /// printSection, read through a PVVariablesPrint, as a line of its label, value and unit.
+        /// </summary>
+        public override string GetDocumentation(string functionCall)
+        {
+            StringBuilder document = new StringBuilder();
+            foreach (var item in _DtmBase.OnlineDevice.DeviceConfiguration.GetSection("printSection").Children)
+            {
+                PVVariablesPrint print = new PVVariablesPrint(item.Name, _DtmBase, _Log);
+                ManualResetEvent read = new ManualResetEvent(false);
+                print.Read(status => read.Set());
+                read.WaitOne();
+                string label = _DtmBase.OnlineDevice.ResourceProvider.GetString(_DtmBase.GetVariableDefinition(item.Name).Label);
+                document.AppendLine(string.Format("{0}: {1} {2}", label, print.Value, print.Unit));
+            }
+            return document.ToString();
+        }
 
         /// <summary>
         /// Name, version and token are the same values the control's GetPackageAssemblyInfo uses,

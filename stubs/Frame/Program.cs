@@ -29,6 +29,7 @@ Commands (as arguments, or one per line on standard input):
   write NAME=VALUE[,...]       write parameters through the DTM
   expire                       drop the DTM's cached values, so reads go to the device
   download                     write the DTM's data set (its cached values) to the device
+  print                        ask the DTM for its documentation and print it
   replace                      connect a new transmitter with its default values
   open about | parameterize    open the DTM's user interface control in a window on that view,
                                then release and close it
@@ -113,6 +114,9 @@ Commands (as arguments, or one per line on standard input):
                     Console.WriteLine("cache expired: {0}", _Dtm.ExpireCache());
                     return true;
                 case "download": return Download();
+                case "print":
+                    Console.Write(_Dtm.GetDocumentation(string.Empty));
+                    return true;
                 case "replace": return Replace();
                 case "open": return Open(argument);
                 default:

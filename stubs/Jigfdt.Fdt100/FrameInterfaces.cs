@@ -10,6 +10,9 @@ namespace Jigfdt.Fdt100
 
         /// <summary>Writes the DTM's data set to the device; the end is told through IDtmEvents.</summary>
         bool DownloadRequest(string invokeId);
+
+        /// <summary>The documentation of the DTM's data, which the frame prints.</summary>
+        string GetDocumentation(string functionCall);
     }
 
     /// <summary>The DTM's user interface control as the frame sees it.</summary>

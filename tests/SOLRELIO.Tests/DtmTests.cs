@@ -116,6 +116,17 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void PrintRequestListsTheProcessVariablesWithTheirUnits()
+        {
+            FFTransmitter transmitter = Start("MFLOW", "1.5");
+            transmitter.SetValue("MFLOW_UNIT", "253");
+            transmitter.SetValue("MFLOW_SPECIAL_UNIT_STR", "lb/day");
+            Assert.True(_Dtm.Connect());
+
+            Assert.Equal("Mass flow: 1.5 Special\nMass flow cutoff: 0 lb/day\n", _Dtm.GetDocumentation(string.Empty));
+        }
+
+        [Fact]
         public void DownloadWritesTheDataSetToAReplacedDevice()
         {
             Start();

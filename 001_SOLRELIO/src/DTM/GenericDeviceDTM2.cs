@@ -48,6 +48,8 @@ namespace SOLRELIO.DTM
         {
             return _DtmBase != null && _DtmBase.Download(invokeId);
         }
+
+        public abstract string GetDocumentation(string functionCall);
         #endregion
 
         #region IDeviceDtm
