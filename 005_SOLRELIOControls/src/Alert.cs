@@ -25,11 +25,16 @@ namespace SOLRELIO.Controls
         {
             _Definition = alertDefinition;
             _Device = device;
+            AlertLinkDefinition link = alertDefinition.Children.OfType<AlertLinkDefinition>().FirstOrDefault();
+            Link = link == null ? null : new AlertLink(link, device, logger);
         }
 
         public string Name { get { return _Definition.Name; } }
 
-        public string Label { get { return _Device.ResourceProvider.GetString(_Definition.Label); } }
+        public string DisplayText { get { return _Device.ResourceProvider.GetString(_Definition.Label); } }
+
+        /// <summary>The link to the widget that deals with the alert (its AlertLinkDefinition), or null.</summary>
+        public AlertLink Link { get; private set; }
 
         public Visibility Visible
         {
@@ -57,6 +62,11 @@ namespace SOLRELIO.Controls
             {
                 AlertContent.Dispose();
                 AlertContent = null;
+            }
+            if (disposing && Link != null)
+            {
+                Link.Dispose();
+                Link = null;
             }
             base.Dispose(disposing);
         }
