@@ -91,6 +91,18 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void LaunchMethodShowsTheMethodOnlyWhileTheDtmIsOnline()
+        {
+            var shown = new List<string>();
+            _Device.ShowMethodOverlay += shown.Add;
+            _Device.LaunchMethod("AutoZeroMethod");
+            _Dtm.Disconnect();
+            _Device.LaunchMethod("ZeroVerificationMethod");
+
+            Assert.Equal(new[] { "AutoZeroMethod" }, shown);
+        }
+
+        [Fact]
         public void ChangeCounterMapIsKeptByTheBusinessObject()
         {
             // The first device stops polling, so no read of the old value is in flight.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -10,6 +11,7 @@ using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceRegister;
+using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM5700FF;
 using SOLRELIO.UI;
@@ -48,13 +50,28 @@ namespace SOLRELIO.Tests
             var ui = new UIConfiguration(new TypeLoader(TestPackage.Package, TestPackage.Log), TestPackage.Log);
             Assert.True(ui.Load("UIConfiguration.xml"));
 
-            var entries = ui.GetMenuGroupDefinition().Children.OfType<ControlDefinition>().ToList();
+            var entries = ui.GetMenuGroupDefinition().Children.OfType<ControlDefinition>().Take(4).ToList();
             Assert.Equal(new[] { "OverviewWidget", "ConfigurationWidget", "AlertsWidget", "AboutView" }, entries.Select(e => e.Name));
             Assert.All(entries, e => Assert.IsAssignableFrom<WidgetDefinition>(ui.GetWidgetDefinition(e.Name)));
             var alerts = (AlertWidgetDefinition)ui.GetWidgetDefinition("AlertsWidget");
             Assert.Equal(new[] { "ALERT_FAILED", "ALERT_CHECK", "ALERT_OFFSPEC", "ALERT_MAINTENANCE" },
                 alerts.View.Children.OfType<AlertGroupDefinition>().SelectMany(g => g.Children.OfType<AlertDefinition>()).Select(a => a.Name));
             Assert.Equal("Static", ((GaugeControlDefinition)((LayoutDefinition)ui.GetWidgetDefinition("OverviewWidget").GetElement("OverviewLayout")).GetElement("MassFlowGauge")).GuageType);
+        }
+
+        [Fact]
+        public void MainMenuReachesEveryMethodAndMediatorWidget()
+        {
+            var ui = new UIConfiguration(new TypeLoader(TestPackage.Package, TestPackage.Log), TestPackage.Log);
+            Assert.True(ui.Load("UIConfiguration.xml"));
+            Func<IConfigurationElement, IEnumerable<ControlDefinition>> entries = null;
+            entries = parent => parent.Children.OfType<ControlDefinition>().SelectMany(e => new[] { e }.Concat(entries(e)));
+            var named = entries(ui.GetMenuGroupDefinition()).Select(e => e.Name).ToList();
+            var widgets = ui.GetSection("widgetSection").Children.OfType<WidgetDefinition>().ToList();
+
+            Assert.Equal(102, widgets.OfType<MethodWidgetDefinition>().Count());
+            Assert.Equal(16, widgets.Count(w => w.Children.OfType<MediatorDefinition>().Any()));
+            Assert.Empty(widgets.Where(w => w is MethodWidgetDefinition || w.Children.OfType<MediatorDefinition>().Any()).Select(w => w.Name).Except(named));
         }
 
         [Fact]
