@@ -10,6 +10,7 @@ using SOLRELIO.Device;
 using SOLRELIO.Formatters;
 using SOLRELIO.Localization;
 using SOLRELIO.Util;
+using SOLRELIO.Validators;
 
 namespace SOLRELIO.Controls
 {
@@ -25,6 +26,7 @@ namespace SOLRELIO.Controls
         protected object _UserValue;
         protected string _Text = string.Empty;
         private FormatterBase _Formatter;
+        private Validator _Validator;
         private string _Label;
         private bool _IsHot;
         private bool _Enabled = true;
@@ -45,18 +47,36 @@ namespace SOLRELIO.Controls
                 _Formatter = (FormatterBase)Activator.CreateInstance(type, device, formatter, logger);
                 _Formatter.InitializeFormatter();
             }
+            ValidatorDefinition validator = device == null || device.FDADeviceConfiguration == null || string.IsNullOrEmpty(dataItemDefinition.Validator)
+                ? null : device.FDADeviceConfiguration.GetValidatorDefinition(dataItemDefinition.Validator);
+            type = validator == null ? null : device.FDADeviceConfiguration.TypeLoader.LoadType(validator.Type);
+            if (type != null)
+            {
+                _Validator = (Validator)Activator.CreateInstance(type, device, logger);
+                _Validator.Definition = validator;
+                _Validator.InitializeValidator();
+            }
         }
+
+        /// <summary>The type each FF data type is packed from (FFParameter.Pack); the text types take any entry.</summary>
+        private static readonly Dictionary<string, Type> PackedTypes = new Dictionary<string, Type>
+        {
+            { "Bool", typeof(bool) }, { "Byte", typeof(byte) }, { "Int8", typeof(sbyte) }, { "Int16", typeof(short) }, { "UInt16", typeof(ushort) },
+            { "Int24", typeof(int) }, { "Int32", typeof(int) }, { "UInt24", typeof(uint) }, { "UInt32", typeof(uint) }, { "Float", typeof(float) },
+            { "Date", typeof(DateTime) }, { "Time", typeof(DateTime) }
+        };
 
         public string Name { get { return Definition.Name; } }
         public VariableDefinition Definition { get; private set; }
 
-        /// <summary>The value shown: the user's entry, else the device's.</summary>
+        /// <summary>The value shown: the user's entry, else the device's. An entry the variable cannot take sets ValidationError.</summary>
         public object Value
         {
             get { return _UserValue; }
             set
             {
                 SetValue(value);
+                ValidationError = Accepts(_UserValue) ? null : _ResourceProvider == null ? "res_InvalidValue" : _ResourceProvider.GetString("res_InvalidValue");
                 IsHot = !Equals(value, DeviceValue);
             }
         }
@@ -105,6 +125,7 @@ namespace SOLRELIO.Controls
         {
             DeviceValue = value;
             SetValue(value);
+            ValidationError = null;
             IsHot = false;
         }
 
@@ -112,6 +133,28 @@ namespace SOLRELIO.Controls
         public void SetDeviceValue(ItemValue result)
         {
             SetDeviceValue(result.Value);
+        }
+
+        /// <summary>Whether an entry converts to its variable's data type as the device packs it, and its validator, if any, takes it.</summary>
+        private bool Accepts(object value)
+        {
+            Type type;
+            try
+            {
+                if (value != null && Definition.DataType != null && PackedTypes.TryGetValue(Definition.DataType, out type))
+                {
+                    Convert.ChangeType(value.ToString(), type);
+                }
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch (OverflowException)
+            {
+                return false;
+            }
+            return value == null || _Validator == null || _Validator.isValid(value);
         }
 
         public virtual void SetValue(object value)

@@ -29,6 +29,10 @@ namespace SOLRELIO.Common
         [ConfigXMLField("formatter")]
         public string Formatter { get; set; }
 
+        /// <summary>Name of the validator definition that checks the values the user enters.</summary>
+        [ConfigXMLField("validator")]
+        public string Validator { get; set; }
+
         [ConfigXMLField("formatString")]
         public string FormatString { get; set; }
 

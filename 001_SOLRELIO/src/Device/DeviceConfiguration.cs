@@ -34,6 +34,11 @@ namespace SOLRELIO.Device
             return Find<FormatterDefinition>("formatterSection", name);
         }
 
+        public ValidatorDefinition GetValidatorDefinition(string name)
+        {
+            return Find<ValidatorDefinition>("validatorSection", name);
+        }
+
         public EnumerationDefinition GetEnumeration(string name)
         {
             return Find<EnumerationDefinition>("enumSection", name);
