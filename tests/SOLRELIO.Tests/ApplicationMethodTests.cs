@@ -141,6 +141,20 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void RealTimeClockEntryThatIsNoDateTakesTheInvalidTimePage()
+        {
+            InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
+            MethodWizard wizard = Launch("RealTimeClockMethod");
+            WaitFor(wizard, "ConfigureEnableOOSPage");
+            Next(wizard, "TimeZonePage");
+            Next(wizard, "DayLightPage");
+            Next(wizard, "RealTimeClockPage");
+            wizard.Controller.GetOrCreateBindableDataItem("RTC_DATE_TIME").Value = "no date";
+            Next(wizard, "InValidTimePage");
+            Assert.Equal(new DateTime(2000, 1, 1), Convert.ToDateTime(DeviceValue("RTC_DATE_TIME")));
+        }
+
+        [Fact]
         public void SensorTypeWritesTheStraightTubeCodeAndReturnsTheBlockToAuto()
         {
             InAuto("measurement_tb_mode_blk_actual", "measurementTB_mode_blk_target");

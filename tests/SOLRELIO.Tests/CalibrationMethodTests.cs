@@ -178,6 +178,23 @@ namespace SOLRELIO.Tests
             Assert.Equal(1.25f, Convert.ToSingle(Read("TEMP_CAL_SLOPE")));
         }
 
+        [Fact]
+        public void TemperatureOffsetThatIsNoWholeNumberTakesTheBadStatusPageAndIsNotWritten()
+        {
+            _Transmitter.SetValue("TEMP_CAL_OFFSET", "7");
+            MethodWizard wizard = Launch("TemperatureCalibrationMethod");
+
+            wizard.Controller.SetValue("TEMP_CAL_OFFSET", "abc");
+            Next(wizard, "TemperatureOffsetPage");
+            Assert.Equal("OffsetBadStatusPage", wizard.CurrentPage.Name);
+            Assert.Equal(7, Convert.ToInt32(Read("TEMP_CAL_OFFSET")));
+            Next(wizard, "OffsetBadStatusPage");
+            wizard.Controller.SetValue("TEMP_CAL_OFFSET", "3");
+            Next(wizard, "TemperatureOffsetPage");
+            Assert.Equal("TemperatureSlopePage", wizard.CurrentPage.Name);
+            Assert.Equal(3, Convert.ToInt32(Read("TEMP_CAL_OFFSET")));
+        }
+
         [Theory]
         [InlineData("DensityCalibrationPoint1Method", "SetFlowZeroPage", "D1", "LOW_DENSITY_CAL", "K1Text", "K1 = 1000.00000 ")]
         [InlineData("FlowingDensityCalibrationMethod", "VerifyFlowZeroPage", "FD_VALUE", "FLOWING_DENSITY_CAL", "FDValText", null)]
