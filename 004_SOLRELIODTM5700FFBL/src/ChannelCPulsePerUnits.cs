@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700FFBL
                 });
         }
         /// <summary>
-        /// Sets visibility of a named StackLayout; other or missing controls are ignored.
+        /// Sets visibility of a named layout, reached as IControl; a missing control is ignored.
         /// </summary>
         private void HideOrShowControl(string name, bool status)
         {
@@ -141,7 +141,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

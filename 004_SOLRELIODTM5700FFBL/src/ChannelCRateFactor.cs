@@ -134,7 +134,7 @@ namespace SOLRELIO.DTM5700FFBL
                 });
         }
         /// <summary>
-        /// Sets visibility of a named StackLayout; other or missing controls are ignored.
+        /// Sets visibility of a named layout, reached as IControl; a missing control is ignored.
         /// </summary>
         private void HideOrShowControl(string name, bool status)
         {
@@ -142,7 +142,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

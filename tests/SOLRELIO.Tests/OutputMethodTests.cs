@@ -81,6 +81,35 @@ namespace SOLRELIO.Tests
             return Convert.ToDouble(TestPackage.DeviceValue(_Device, _Dtm, name));
         }
 
+        /// <summary>The page has read this item of the device (the user's entry goes after it).</summary>
+        static void WaitRead(MethodWizard wizard, string item)
+        {
+            WaitFor(() => wizard.Controller.GetOrCreateBindableDataItem(item).DeviceValue != null, item + " read");
+        }
+
+        /// <summary>Channel C made a frequency output, its block taken out of service, up to the choice of the output's scaling method.</summary>
+        MethodWizard ChannelCFrequencyOutputUpToItsScaling()
+        {
+            _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
+            _Transmitter.SetValue("device_tb_block_actual", "8");
+            _Transmitter.SetValue("FO_SCALING_METHOD", "2");
+            MethodWizard wizard = Launch("ChannelCConfigurationMethod", "EnableOOSPage");
+            Next(wizard, "ChannelCOptionsPage");
+            Enter(wizard, "FreqOutput", true);
+            Next(wizard, "ChannelCAssignmentPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.BlockPreviousAndEnableNext, "assignment read");
+            Next(wizard, "ChannelCFreqOutSourcePage");
+            WaitRead(wizard, "FO_SRC_VAR");
+            Next(wizard, "ChanCFreqOutputDirectionPage");
+            WaitRead(wizard, "FO_DIR");
+            Next(wizard, "ChanCFreqFaultActionPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "fault settings read");
+            Next(wizard, "ChanCFreqScalingPage");
+            Enter(wizard, "FREQUENT_OUTPUT_SCALING", 1);
+            Next(wizard, "ChooseFreqOutScalingPage");
+            return wizard;
+        }
+
         [Fact]
         public void MAOutputLoopTestFixesTheOutputThenReleasesIt()
         {
@@ -258,6 +287,35 @@ namespace SOLRELIO.Tests
             WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "back in auto");
             Assert.Equal(1, DeviceValue("DIS_EVENT_ACTION"));
             Assert.Equal(5.0, DeviceValue("DIS_EVENT_SETPOINTA"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ChannelCFrequencyOutputScaledByFrequencyAndRateFactorWritesThemAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ChannelCFrequencyOutputUpToItsScaling();
+            Enter(wizard, "FO_SCALING_METHOD", 0);
+            Next(wizard, "FrequencyFactorPage");
+            Enter(wizard, "FO_FRQ_FAC", "2000");
+            Next(wizard, "RateFactorPage");
+            Enter(wizard, "FO_FLOW_FAC", "50");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(0, DeviceValue("FO_SCALING_METHOD"));
+            Assert.Equal(2000.0, DeviceValue("FO_FRQ_FAC"));
+            Assert.Equal(50.0, DeviceValue("FO_FLOW_FAC"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ChannelCFrequencyOutputScaledByPulsesPerUnitWritesThemAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ChannelCFrequencyOutputUpToItsScaling();
+            Enter(wizard, "FO_SCALING_METHOD", 1);
+            Next(wizard, "EnterPulseperUnitPage");
+            Enter(wizard, "FO_PULSES_PER_UNIT", "10");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(1, DeviceValue("FO_SCALING_METHOD"));
+            Assert.Equal(10.0, DeviceValue("FO_PULSES_PER_UNIT"));
             Assert.Equal(8, DeviceValue("device_tb_block_actual"));
         }
     }
