@@ -150,6 +150,7 @@ namespace SOLRELIO.Tests
             Assert.Equal(128, Convert.ToInt32(DeviceValue("measurement_tb_mode_blk_actual")));
             wizard.Controller.GetOrCreateBindableDataItem("SensorType_Straight_Btn").SetDeviceValue(true);
             Next(wizard, "SensorTypeStraightTubePage");
+            Next(wizard, "SensorTypeAutoServicePage");
             for (int i = 0; i < 500 && !((StaticTextBlock)wizard.Controller.GetControl("SensorType_device_inServiceMode_Completed")).Visible; i++) Thread.Sleep(20);
             Finish(wizard);
 
