@@ -79,6 +79,23 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void AboutViewShowsTheSoftwareRevisionAsItsFormatterWritesIt()
+        {
+            _Transmitter.SetValue("TRANSMITTER_SW_REV", "205");
+            _Dtm.ExpireCache();
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "AboutView" };
+                Controls.DataItem revision = controller.GetOrCreateBindableDataItem("TRANSMITTER_SW_REV");
+                controller.Subscribe();
+                for (int i = 0; i < 500 && revision.DeviceValue == null; i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal("2.05", revision.Text);
+            }
+        }
+
+        [Fact]
         public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
         {
             var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));
