@@ -112,14 +112,30 @@ namespace SOLRELIO.Tests
                 Assert.False(controller.IsDirty);
 
                 temperature.Value = "21.5";
-                factor.Value = "2";
-                factor.ValidationError = "invalid";
+                factor.Value = "abc";
                 controller.WriteHotItemsAsync(Priorities.Normal, r => { }).AsyncWaitHandle.WaitOne();
                 controller.Deactivate();
 
                 Assert.Equal(21.5f, Convert.ToSingle(TestPackage.DeviceValue(device, _Dtm, "PM_REF_TEMP")));
                 Assert.Equal(1f, TestPackage.DeviceValue(device, _Dtm, "FO_FLOW_FAC"));
                 Assert.True(factor.IsHot);
+            }
+        }
+
+        [Fact]
+        public void AboutViewShowsTheSoftwareRevisionAsItsFormatterWritesIt()
+        {
+            _Transmitter.SetValue("TRANSMITTER_SW_REV", "205");
+            _Dtm.ExpireCache();
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "AboutView" };
+                Controls.DataItem revision = controller.GetOrCreateBindableDataItem("TRANSMITTER_SW_REV");
+                controller.Subscribe();
+                for (int i = 0; i < 500 && revision.DeviceValue == null; i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal("2.05", revision.Text);
             }
         }
 
