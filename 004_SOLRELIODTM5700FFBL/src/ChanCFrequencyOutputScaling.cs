@@ -168,7 +168,7 @@ namespace SOLRELIO.DTM5700FFBL
         }
 
         /// <summary>
-        /// Shows or hides a layout by name; names that are missing or not StackLayout are ignored.
+        /// Shows or hides a layout by name, reached as IControl; names that are missing are ignored.
         /// </summary>
         private void HideOrShowControl(string name, bool status)
         {
@@ -176,7 +176,7 @@ namespace SOLRELIO.DTM5700FFBL
            
             if (control != null)
             {
-                StackLayout stackLayout = control as StackLayout;
+                IControl stackLayout = control as IControl;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

@@ -206,7 +206,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                StackLayout layout = control as StackLayout;
+                IControl layout = control as IControl;
                 if (layout != null)
                 {
                     layout.Visible = status;

@@ -214,7 +214,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl controlObj = Controller.GetControl(name);
             if (controlObj != null)
             {
-                StackLayout control = controlObj as StackLayout;
+                IControl control = controlObj as IControl;
                 if (control != null)
                 {
                     control.Visible = status;

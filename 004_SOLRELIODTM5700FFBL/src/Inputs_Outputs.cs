@@ -281,7 +281,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl imageControl = Controller.GetControl(name);
             if (imageControl != null)
             {
-                StackLayout imageWidget = imageControl as StackLayout;
+                IControl imageWidget = imageControl as IControl;
                 if (imageWidget != null)
                 {
                     imageWidget.Visible = status;
@@ -774,12 +774,11 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="status">Status of widget</param>
         private void HideOrShowControl(string name, bool status)
         {
-            // A control that is missing or is not a StackLayout is ignored, so a wrong name fails
-            // silently.
+            // A control that is missing is ignored, so a wrong name fails silently.
             IControl imageControl = Controller.GetControl(name);
             if (imageControl != null)
             {
-                StackLayout imageWidget = imageControl as StackLayout;
+                IControl imageWidget = imageControl as IControl;
                 if (imageWidget != null)
                 {
                     imageWidget.Visible = status;
