@@ -140,6 +140,21 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ConfigurationPageShowsTheAlertConfirmationTimeInSeconds()
+        {
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "ConfigurationWidget" };
+                DataItem confirmTime = controller.GetOrCreateBindableDataItem("CONFIRM_TIME");
+                controller.Subscribe();
+                for (int i = 0; i < 500 && confirmTime.DeviceValue == null; i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal("20", confirmTime.Text);
+            }
+        }
+
+        [Fact]
         public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
         {
             var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));
