@@ -155,6 +155,26 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void TotalizerUnitShowsTheSpecialUnitTextOfItsMassFlowSource()
+        {
+            _Transmitter.SetValue("CFG_TOT1_UNIT", "253");
+            _Transmitter.SetValue("MFLOW_TOTINV_SPL_UNIT_STR", "lb");
+            _Dtm.ExpireCache();
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "TotalizersWidget" };
+                DataItem unit = controller.GetOrCreateBindableDataItem(controller.GetOrCreateBindableDataItem("TOT1_VALUE").Definition.Unit);
+                controller.GetOrCreateBindableDataItem("CFG_TOT1_SRC");
+                controller.GetOrCreateBindableDataItem("MFLOW_TOTINV_SPL_UNIT_STR");
+                controller.Subscribe();
+                for (int i = 0; i < 500 && unit.DeviceValue == null; i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal("lb", unit.Text);
+            }
+        }
+
+        [Fact]
         public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
         {
             var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));
