@@ -172,7 +172,7 @@ namespace SOLRELIO.Controls
                 : _UserValue == null ? string.Empty : _UserValue.ToString();
         }
 
-        /// <summary>Follows a change of an item this one depends on (a unit, a source); nothing here.</summary>
+        /// <summary>Follows a new device value of the item whose unit this one is (the widget controller calls it); nothing here.</summary>
         public virtual void UpdateRelatedItem(ItemValueResult itemValueResult)
         {
         }

@@ -175,6 +175,21 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void MAOutputSourceUnitIsTheUnitOfTheSelectedProcessVariable()
+        {
+            using (DTM5700FFUIDevice device = Build())
+            {
+                var controller = new WidgetController(device, TestPackage.Log) { Name = "ChannelBWidget" };
+                DataItem unit = controller.GetOrCreateBindableDataItem(controller.GetOrCreateBindableDataItem("MAO_SRC_VAR").Definition.Unit);
+                controller.Subscribe();
+                for (int i = 0; i < 500 && unit.Text != "g/s"; i++) Thread.Sleep(10);
+                controller.Deactivate();
+
+                Assert.Equal("g/s", unit.Text);
+            }
+        }
+
+        [Fact]
         public void FunctionCallNamesTheViewTheBusinessObjectDescribes()
         {
             var about = (ActiveXViewDefinition)Serializer<ActiveXViewDefinition>.Deserialize(_Dtm.GetDTMData("ActiveXViewDefinition", "<FDT><FunctionCall applicationId=\"fdtAbout\" /></FDT>"));

@@ -170,7 +170,10 @@ namespace SOLRELIO.UI
             }
         }
 
-        /// <summary>Values read reach the items of the same names, but for a value the user is editing.</summary>
+        /// <summary>
+        /// Values read reach the items of the same names, but for a value the user is editing; the
+        /// item of a changed item's unit follows the new value (UpdateRelatedItem).
+        /// </summary>
         protected virtual void OnSubscriptionEvent(object sender, SubscriptionEvent eventData)
         {
             foreach (ItemValueResult result in eventData.Response.ResultCollection.Where(r => r != null && StatusCode.IsGood(r.StatusCode)))
@@ -179,6 +182,11 @@ namespace SOLRELIO.UI
                 if (item != null && !item.IsHot && !Equals(item.DeviceValue, result.Value))
                 {
                     item.SetDeviceValue(result.Value);
+                    DataItem unit = GetItem(item.Definition.Unit);
+                    if (unit != null)
+                    {
+                        unit.UpdateRelatedItem(result);
+                    }
                     _Mediators.ForEach(m => m.DeviceValueChanged(this, new DataItemEventArgs(item)));
                 }
             }
