@@ -12,11 +12,11 @@ namespace SOLRELIO.DTM5700FFBL
     /// </summary>
     public class TrimmAOutputExit : MethodPage
     {
-        private Logger _Logger = null;
+        private ILogger _Logger = null;
         public TrimmAOutputExit(ILogger logger)
         : base(logger)
         {
-            logger = _Logger;
+            _Logger = logger;
         }
 
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
