@@ -5,6 +5,7 @@ using System.Threading;
 using Jigfdt.Fdt100;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceRegister;
@@ -87,15 +88,54 @@ namespace SOLRELIO.Tests
             WaitFor(() => wizard.Controller.GetOrCreateBindableDataItem(item).DeviceValue != null, item + " read");
         }
 
-        /// <summary>Channel C made a frequency output, its block taken out of service, up to the choice of the output's scaling method.</summary>
-        MethodWizard ChannelCFrequencyOutputUpToItsScaling()
+        /// <summary>The device block in Auto, so the method takes it out of service first and returns it to Auto at its end.</summary>
+        void InAuto()
         {
             _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
             _Transmitter.SetValue("device_tb_block_actual", "8");
-            _Transmitter.SetValue("FO_SCALING_METHOD", "2");
+        }
+
+        /// <summary>From channel B's options, the mA output of source 1 with an upscale fault level of 22 mA, up to the page that follows.</summary>
+        void ChannelBAsMAOutput(MethodWizard wizard, string pageAfter)
+        {
+            Enter(wizard, "maOutput", true);
+            Next(wizard, "ChannelBAssignmentPage");
+            Assert.Equal(3, DeviceValue("CH_SEL_B"));
+            Enter(wizard, "MAO_SRC_VAR", 1);
+            Next(wizard, "ChannelBRangePage");
+            Assert.Equal(1, DeviceValue("MAO_SRC_VAR"));
+            Next(wizard, "ChannelBFaultPage");
+            WaitRead(wizard, "MAO_FLT_LEV");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "fault settings read");
+            Enter(wizard, "MAO_FLT_ACT", 0);
+            Enter(wizard, "MAO_FLT_LEV", "22");
+            Next(wizard, pageAfter);
+            Assert.Equal(22.0, DeviceValue("MAO_FLT_LEV"));
+        }
+
+        /// <summary>Channel C's method, its block taken out of service, this option chosen once the current assignment is shown.</summary>
+        MethodWizard ChannelCOption(string option)
+        {
+            InAuto();
             MethodWizard wizard = Launch("ChannelCConfigurationMethod", "EnableOOSPage");
             Next(wizard, "ChannelCOptionsPage");
-            Enter(wizard, "FreqOutput", true);
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.BlockPreviousAndEnableNext, "assignment shown");
+            Enter(wizard, option, true);
+            return wizard;
+        }
+
+        /// <summary>Channel C made a frequency output, its block taken out of service, up to the choice of the output's scaling method.</summary>
+        MethodWizard ChannelCFrequencyOutputUpToItsScaling()
+        {
+            _Transmitter.SetValue("FO_SCALING_METHOD", "2");
+            MethodWizard wizard = ChannelCOption("FreqOutput");
+            FrequencyOutputUpToItsScaling(wizard);
+            return wizard;
+        }
+
+        /// <summary>From channel C's options with the frequency output chosen, through its source, direction and fault pages to the choice of its scaling method.</summary>
+        static void FrequencyOutputUpToItsScaling(MethodWizard wizard)
+        {
             Next(wizard, "ChannelCAssignmentPage");
             WaitFor(() => wizard.ButtonState == MethodPageButtonState.BlockPreviousAndEnableNext, "assignment read");
             Next(wizard, "ChannelCFreqOutSourcePage");
@@ -107,7 +147,46 @@ namespace SOLRELIO.Tests
             Next(wizard, "ChanCFreqScalingPage");
             Enter(wizard, "FREQUENT_OUTPUT_SCALING", 1);
             Next(wizard, "ChooseFreqOutScalingPage");
+        }
+
+        /// <summary>Channel C made a discrete output, its block taken out of service, at the output's settings as read.</summary>
+        MethodWizard ChannelCDiscreteOutputSettings()
+        {
+            MethodWizard wizard = ChannelCOption("DisOutput");
+            Next(wizard, "ChannelCAssignmentPage");
+            Assert.Equal(11, DeviceValue("CH_SEL_C"));
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.BlockPreviousAndEnableNext, "assignment read");
+            Next(wizard, "ChannelCDiscreteOuputPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "settings read");
             return wizard;
+        }
+
+        /// <summary>The inputs/outputs method, its block taken out of service, at the choice of channel.</summary>
+        MethodWizard InputsOutputsOptions()
+        {
+            InAuto();
+            MethodWizard wizard = Launch("InputsOutputsConfigurationMethod", "EnableOOSPage");
+            Next(wizard, "InputsOutputsOptionsPage");
+            Assert.Equal(128, DeviceValue("device_tb_block_actual"));
+            return wizard;
+        }
+
+        /// <summary>From the inputs/outputs choice of channel, channel C with this option.</summary>
+        static void InputsOutputsChannelC(MethodWizard wizard, string option)
+        {
+            Enter(wizard, "ChannelB", false);
+            Enter(wizard, "ChannelC", true);
+            Next(wizard, "ChannelCOptionsPage");
+            WaitFor(() => ((StaticTextBlock)wizard.Controller.GetControl("CurrentChannelOption")).Text.StartsWith("Current 'Channel C'"), "assignment shown");
+            Enter(wizard, option, true);
+        }
+
+        /// <summary>No further channel: the block goes back to Auto and the method ends.</summary>
+        void InputsOutputsDone(MethodWizard wizard)
+        {
+            Enter(wizard, "btn_Yes", false);
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
         }
 
         [Fact]
@@ -238,31 +317,18 @@ namespace SOLRELIO.Tests
         [Fact]
         public void ChannelBAsMAOutputWritesTheFaultSettingsAndReturnsTheBlockToAuto()
         {
-            _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
-            _Transmitter.SetValue("device_tb_block_actual", "8");
+            InAuto();
             MethodWizard wizard = Launch("ChannelBConfigurationMethod", "EnableOOSPage");
             Next(wizard, "ChannelBOptionsPage");
             Assert.Equal(128, DeviceValue("device_tb_block_actual"));
-            Enter(wizard, "maOutput", true);
-            Next(wizard, "ChannelBAssignmentPage");
-            Assert.Equal(3, DeviceValue("CH_SEL_B"));
-            Enter(wizard, "MAO_SRC_VAR", 1);
-            Next(wizard, "ChannelBRangePage");
-            Assert.Equal(1, DeviceValue("MAO_SRC_VAR"));
-            Next(wizard, "ChannelBFaultPage");
-            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Next, "fault settings read");
-            Enter(wizard, "MAO_FLT_ACT", 0);
-            Enter(wizard, "MAO_FLT_LEV", "22");
-            Next(wizard, "MethodCompletePage");
-            Assert.Equal(22.0, DeviceValue("MAO_FLT_LEV"));
+            ChannelBAsMAOutput(wizard, "MethodCompletePage");
             Assert.Equal(8, DeviceValue("device_tb_block_actual"));
         }
 
         [Fact]
         public void ConfigureDiscreteEventsWritesTheEventAndReturnsTheBlockToAuto()
         {
-            _Transmitter.SetValue("Device_tb_mode_blk_target", "8");
-            _Transmitter.SetValue("device_tb_block_actual", "8");
+            InAuto();
             MethodWizard wizard = Launch("ConfigureDiscreteEventsMethod", "ConfigureEventsDeviceOutOfServicePage");
             Next(wizard, "ConfigureEventsSelectEhancedEventToConfigurePage");
             Assert.Equal(128, DeviceValue("device_tb_block_actual"));
@@ -317,6 +383,152 @@ namespace SOLRELIO.Tests
             Assert.Equal(1, DeviceValue("FO_SCALING_METHOD"));
             Assert.Equal(10.0, DeviceValue("FO_PULSES_PER_UNIT"));
             Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void MATrimTrimsBothEndsThenReleasesTheOutputAndReturnsTheBlockToAuto()
+        {
+            InAuto();
+            MethodWizard wizard = Launch("TrimmAOutputMethod", "EnableOOSPage");
+            Next(wizard, "TrimmAEntryPage");
+            Next(wizard, "EntermAOutputLowTrim");
+            Assert.Equal(1, DeviceValue("MAO_SIMULATE"));
+            Enter(wizard, "MAO_FIXED_CURRENT", "4.02");
+            Next(wizard, "VerifymAOutputPage");
+            Assert.Equal(1, DeviceValue("MAO_START_LO_TRM"));
+            Enter(wizard, "btn_Yes", true);
+            Next(wizard, "SetmAOutputTo20mAPage");
+            Next(wizard, "EntermAOutputHighTrim");
+            Assert.Equal(20.0, DeviceValue("MAO_FIXED_CURRENT"));
+            Enter(wizard, "MAO_FIXED_CURRENT", "19.98");
+            Next(wizard, "VerifymAOutputPage");
+            Assert.Equal(1, DeviceValue("MAO_START_HO_TRM"));
+            Next(wizard, "TrimmaOutputExitPage");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(0, DeviceValue("MAO_SIMULATE"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void FrequencyOutputLoopTestFixesTheOutputThenAnEnteredValueThenEnds()
+        {
+            MethodWizard wizard = Launch("FrequencyOutputLoopTestMethod", "FrequencyOutputEntryPage");
+            Enter(wizard, "rdb1000Hz", true);
+            Next(wizard, "FrequencyOutputResultPage");
+            Assert.Equal(10000.0, DeviceValue("FO_FIXED_VALUE"));
+            Assert.Equal(1, DeviceValue("FO_SIMULATE"));
+            Next(wizard, "FrequencyOutputEntryPage");
+            Enter(wizard, "rdb1000Hz", false);
+            Enter(wizard, "rdb_other", true);
+            Next(wizard, "FrequencyOutputEditPage");
+            Enter(wizard, "FO_FIXED_VALUE", "500");
+            Next(wizard, "FrequencyOutputResultPage");
+            Assert.Equal(500.0, DeviceValue("FO_FIXED_VALUE"));
+            Next(wizard, "FrequencyOutputEntryPage");
+            Enter(wizard, "rdb_other", false);
+            Next(wizard, "FrequencyOutputExitPage");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(0.0, DeviceValue("FO_FIXED_VALUE"));
+        }
+
+        [Fact]
+        public void ChannelCAsNoneWritesTheAssignmentAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ChannelCOption("NoneOutput");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(6, DeviceValue("CH_SEL_C"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ChannelCAsDiscreteOutputWritesItsPolarityAndFaultActionAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ChannelCDiscreteOutputSettings();
+            Enter(wizard, "DO_POLARITY", 1);
+            Enter(wizard, "DO_FLT_ACT", 1);
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(1, DeviceValue("DO_POLARITY"));
+            Assert.Equal(1, DeviceValue("DO_FLT_ACT"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ChannelCAsDiscreteFlowSwitchWritesItsSetpointsAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ChannelCDiscreteOutputSettings();
+            Enter(wizard, "DO_VAR", 101);
+            Next(wizard, "ChannelCDiscreteFlowSwithPage");
+            Assert.Equal(101, DeviceValue("DO_VAR"));
+            Enter(wizard, "FLW_RATE_SW_SOURCE", "0");
+            Enter(wizard, "FLW_RATE_SW_SETPOINT", "12.5");
+            Enter(wizard, "FLW_RATE_SW_HYS", "7");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(12.5, DeviceValue("FLW_RATE_SW_SETPOINT"));
+            Assert.Equal(7.0, DeviceValue("FLW_RATE_SW_HYS"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void InputsOutputsConfiguresChannelBAsMAOutputThenChannelCAsFlowSwitchAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = InputsOutputsOptions();
+            Enter(wizard, "ChannelB", true);
+            Next(wizard, "ChannelBOptionsPage");
+            ChannelBAsMAOutput(wizard, "ConfigurationSuccessful");
+            Enter(wizard, "btn_Yes", true);
+            Next(wizard, "InputsOutputsOptionsPage");
+
+            InputsOutputsChannelC(wizard, "DisOutput");
+            Next(wizard, "ChannelCAssignmentPage");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.BlockPreviousAndEnableNext, "assignment read");
+            Next(wizard, "ChannelCDiscreteOuputPage");
+            WaitRead(wizard, "DO_VAR");
+            Enter(wizard, "DO_VAR", 101);
+            Next(wizard, "ChannelCDiscreteFlowSwithPage");
+            Enter(wizard, "FLW_RATE_SW_SOURCE", "0");
+            Enter(wizard, "FLW_RATE_SW_SETPOINT", "12.5");
+            Enter(wizard, "FLW_RATE_SW_HYS", "7");
+            Next(wizard, "ConfigurationSuccessful");
+            Assert.Equal(101, DeviceValue("DO_VAR"));
+            Assert.Equal(12.5, DeviceValue("FLW_RATE_SW_SETPOINT"));
+            InputsOutputsDone(wizard);
+        }
+
+        [Fact]
+        public void InputsOutputsConfiguresChannelBAsDiscreteOutputThenChannelCAsNoneThenExitsToAuto()
+        {
+            MethodWizard wizard = InputsOutputsOptions();
+            Enter(wizard, "ChannelB", true);
+            Next(wizard, "ChannelBOptionsPage");
+            Enter(wizard, "maOutput", false);
+            Next(wizard, "ConfigurationSuccessful");
+            Assert.Equal(6, DeviceValue("CH_SEL_B"));
+            Enter(wizard, "btn_Yes", true);
+            Next(wizard, "InputsOutputsOptionsPage");
+
+            InputsOutputsChannelC(wizard, "NoneOutput");
+            Next(wizard, "ConfigurationSuccessful");
+            Assert.Equal(6, DeviceValue("CH_SEL_C"));
+            Next(wizard, "InputsOutputsOptionsPage");
+            Enter(wizard, "ChannelC", false);
+            Enter(wizard, "Exit", true);
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void InputsOutputsConfiguresChannelCAsFrequencyOutputScaledByUnitsPerPulseAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = InputsOutputsOptions();
+            InputsOutputsChannelC(wizard, "FreqOutput");
+            FrequencyOutputUpToItsScaling(wizard);
+            Enter(wizard, "FO_SCALING_METHOD", 2);
+            Next(wizard, "EnterUnitsperPulsePage");
+            Enter(wizard, "FO_UNITS_PER_PULSE", "0.5");
+            Next(wizard, "ConfigurationSuccessful");
+            Assert.Equal(2, DeviceValue("FO_SCALING_METHOD"));
+            Assert.Equal(0.5, DeviceValue("FO_UNITS_PER_PULSE"));
+            InputsOutputsDone(wizard);
         }
     }
 }
