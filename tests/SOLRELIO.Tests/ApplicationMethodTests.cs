@@ -253,10 +253,7 @@ namespace SOLRELIO.Tests
             for (int i = 0; i < 3000 && !wizard.IsFinished; i++) Thread.Sleep(10);
 
             Assert.True(wizard.IsFinished);
-            _Dtm.ExpireCache();
-            ReadResponse response = null;
-            _Device.ReadAsync(new OperationContext(), new ItemCollection { new Item("RESTART") }, r => response = r).AsyncWaitHandle.WaitOne(5000);
-            Assert.Equal("4", response.ResultCollection["RESTART"].Value.ToString());
+            Assert.Equal("4", DeviceValue("RESTART").ToString());
         }
     }
 }

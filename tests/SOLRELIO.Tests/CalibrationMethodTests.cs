@@ -67,12 +67,7 @@ namespace SOLRELIO.Tests
         /// <summary>What the transmitter holds, read past the DTM's data set.</summary>
         object Read(string name)
         {
-            Device().ExpireCache();
-            ReadResponse response = null;
-            var items = new ItemCollection();
-            items.AddItems(new[] { name });
-            Device().ReadAsync(new OperationContext(), items, r => response = r).AsyncWaitHandle.WaitOne();
-            return response.ResultCollection[name].Value;
+            return TestPackage.DeviceValue(Device(), _Dtm, name);
         }
 
         static void WaitFor(Func<bool> condition, string what, int milliseconds = 30000)

@@ -143,11 +143,7 @@ namespace SOLRELIO.Tests
 
             controller.SetValue("FRF_STIFFNESS_LIMIT", 5.0);
             controller.WriteHotItemsAsync(Priorities.High, r => { }).AsyncWaitHandle.WaitOne();
-            _Device.ExpireCache();
-            ReadResponse read = null;
-            _Device.ReadAsync(new OperationContext(), new ItemCollection { new Item("FRF_STIFFNESS_LIMIT") }, r => read = r).AsyncWaitHandle.WaitOne();
-            WaitFor(() => read != null);
-            Assert.Equal(0.05, Convert.ToDouble(read.ResultCollection["FRF_STIFFNESS_LIMIT"].Value), 4);
+            Assert.Equal(0.05, Convert.ToDouble(TestPackage.DeviceValue(_Device, _Dtm, "FRF_STIFFNESS_LIMIT")), 4);
         }
     }
 }
