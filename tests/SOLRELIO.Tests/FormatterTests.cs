@@ -20,6 +20,12 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void FloatFormatterFormatsASmallQuotientWithManyDecimals()
+        {
+            Assert.Equal("0.00033", new FloatFormatter(null, Def, TestPackage.Log).Format(1.0 / 3000, "0.00000"));
+        }
+
+        [Fact]
         public void IntegerFormattersScaleAndPad()
         {
             Assert.Equal("00042", new IntFormatter(null, Def, TestPackage.Log).Format(42, "D5"));

@@ -126,10 +126,10 @@ namespace SOLRELIO.Formatters
                
                 else
                 {
-                   // Rounding to as many decimals as the default text shows, or 5 when it has
-                   // none, leaves the value as it is; the format string then decides the display,
-                   // e.g. 12.5 with "0.00" gives "12.50".
-                   int realPrecisionLength = splitValue.Count() > 1 ? splitValue[1].Length : 5;
+                   // Rounding to as many decimals as the default text shows, at most 15, or 5 when
+                   // it has none, leaves the value as it is or nearly so; the format string then
+                   // decides the display, e.g. 12.5 with "0.00" gives "12.50".
+                   int realPrecisionLength = splitValue.Count() > 1 ? Math.Min(splitValue[1].Length, 15) : 5;
                    formattedValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(outDouble), realPrecisionLength));
                 }
                 return formattedValue;
