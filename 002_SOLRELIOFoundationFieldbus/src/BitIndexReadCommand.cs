@@ -63,6 +63,7 @@ namespace SOLRELIO.FoundationFieldbus
             foreach (ItemValueResult valueResult in values)
             {
                 IParameter parameter = null;
+                _ProcessItemValue = string.Empty;
 
                 if (itemsToRead.Contains(valueResult.Name))
                 {
@@ -73,8 +74,8 @@ namespace SOLRELIO.FoundationFieldbus
                     {
                         parameter = _Responses.Find(x => x.Name == param.ProcessItemName) as FFParameter;
 
-                        // The reversed process value is cached in the field, so later reads on
-                        // this instance reuse the first value.
+                        // The reversed process value is cached in the field; it is emptied for
+                        // every result, so each bit item is decoded from its own process item.
                         if (string.IsNullOrEmpty(_ProcessItemValue))
                         {
                             _ProcessItemLength = (parameter.Length * 8);
