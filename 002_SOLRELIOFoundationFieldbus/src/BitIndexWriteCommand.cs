@@ -96,11 +96,16 @@ namespace SOLRELIO.FoundationFieldbus
 
                             result = _DataSource.Read(context, itemCollection, out values, out diagnostics);
 
+                            if (!StatusCode.IsGood(result))
+                            {
+                                return result;
+                            }
+
                             if (StatusCode.IsGood(result) && values.Contains(parameter.Name))
                             {
                                 _ProcessItemLength = (parameter.Length * 8);
-                                int val = 0;
-                                int.TryParse((((ItemValue) values[parameter.Name]).Value).ToString(), out val);
+                                long val = 0;
+                                long.TryParse((((ItemValue) values[parameter.Name]).Value).ToString(), out val);
                                 // Same most-significant-first numbering as the read command: in a
                                 // 16-bit item, Position 0 is bit 15.
                                 int position = _ProcessItemLength - 1 - param.Position;
@@ -110,7 +115,7 @@ namespace SOLRELIO.FoundationFieldbus
                                 // Only 1 sets the bit; any other value clears it.
                                 if (itemValue == 0x1)
                                 {
-                                    val |= (Convert.ToInt32(itemValue << position));
+                                    val |= (Convert.ToInt64(itemValue) << position);
                                     processItemValue[parameter.Name] = val;
                                 }
                                 else
@@ -122,14 +127,14 @@ namespace SOLRELIO.FoundationFieldbus
                         }
                         else
                         {
-                            int val = Convert.ToInt32(processItemValue[parameter.Name]);
-                            int position = _ProcessItemLength - 1 - param.Position;
+                            long val = Convert.ToInt64(processItemValue[parameter.Name]);
+                            int position = (parameter.Length * 8) - 1 - param.Position;
 
                             int itemValue = Convert.ToInt16(item.Value);
 
                             if (itemValue == 0x1)
                             {
-                                val |= (Convert.ToInt32(itemValue << position));
+                                val |= (Convert.ToInt64(itemValue) << position);
                                 processItemValue[parameter.Name] = val;
                             }
                             else
@@ -162,9 +167,9 @@ namespace SOLRELIO.FoundationFieldbus
                     {
                         _ProcessItemLength = (parameter.Length * 8);
                         object data = GetReverseData(valueToWrite.Value);
-                        int outValue = 0;
+                        long outValue = 0;
 
-                        int.TryParse(data.ToString(), out outValue);
+                        long.TryParse(data.ToString(), out outValue);
 
                         parameter.Value = outValue;
                     }
@@ -191,6 +196,7 @@ namespace SOLRELIO.FoundationFieldbus
 
                         if (string.IsNullOrEmpty(parameter.ProcessItemName))
                         {
+                            _ProcessItemLength = (parameter.Length * 8);
                             object data = GetReverseData(parameter.Value);
                             parameter.Value = data;
                         }
@@ -215,7 +221,12 @@ namespace SOLRELIO.FoundationFieldbus
 
                 result = _DataSource.Read(context, readItemCollection, out readDataResults, out diagnostics);
 
-                // On a failed read the unwritten process items keep their previous values.
+                // On a failed read nothing is sent.
+                if (!StatusCode.IsGood(result))
+                {
+                    return result;
+                }
+
                 if (StatusCode.IsGood(result))
                 {
                     foreach (IParameter param in _Requests)
@@ -253,9 +264,13 @@ namespace SOLRELIO.FoundationFieldbus
             ItemResultCollection results = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticsCollection = new DiagnosticInfoCollection();
 
-            // The per-item result and diagnostics are never filled, and Good is returned whatever
-            // the write returned.
-            Write(context, values, out results, out diagnosticsCollection);
+            // The per-item result is taken from the collection write, and its status is returned.
+            statusCode = Write(context, values, out results, out diagnosticsCollection);
+
+            foreach (ItemResult itemResult in results)
+            {
+                result = itemResult;
+            }
 
             return statusCode;
         }

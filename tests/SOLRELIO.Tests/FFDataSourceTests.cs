@@ -115,6 +115,13 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ABitIndexWriteToAWordThatCannotBeReadIsNotSent()
+        {
+            _Transmitter.Store(1020, 0, new byte[1]); // BLOCK_ERR's record holds a 2-byte word
+            Assert.Equal((StatusCode)5104, Write(new ItemValue("BLOCK_ERR_OUT_OF_SERVICE", true))[0].StatusCode);
+        }
+
+        [Fact]
         public void DeviceStatusIsTheActiveAlertOfFirstPriority()
         {
             ItemValueResult good = Read("DEVICE_STATUS")[0];
