@@ -73,6 +73,7 @@ namespace SOLRELIO.FoundationFieldbus
             foreach (ItemValueResult valueResult in values)
             {
                 IParameter parameter = null;
+                _ProcessItemValue = string.Empty;
 
                 if (true == itemsToRead.Contains(valueResult.Name))
                 {
@@ -83,8 +84,8 @@ namespace SOLRELIO.FoundationFieldbus
                     {
                         parameter = _Responses.Find(x => x.Name == bitParam.ProcessItemName) as FFParameter;
 
-                        // The process item is decoded only while the cached string is empty. All
-                        // bit items therefore share the first decoded value.
+                        // The process item is decoded only while the cached string is empty. The
+                        // cached string is emptied for every result, so each bit item is decoded afresh.
                         if (true == string.IsNullOrEmpty(_ProcessItemValue))
                         {
                             _ProcessItemLength = parameter.Length * 8;
@@ -187,8 +188,8 @@ namespace SOLRELIO.FoundationFieldbus
             var bytesReversed = new byte[byteSize];
             reversedArray.CopyTo(bytesReversed, 0);
 
-            // A 2-byte item is read back as a UInt16; every other length is read back as a UInt32.
-            decodeValue=numBytes == 2 ? BitConverter.ToUInt16(bytesReversed, 0).ToString() : BitConverter.ToUInt32(bytesReversed, 0).ToString();
+            // A 1-byte item is read back as a byte, a 2-byte item as a UInt16; every other length is read back as a UInt32.
+            decodeValue=numBytes == 1 ? bytesReversed[0].ToString() : numBytes == 2 ? BitConverter.ToUInt16(bytesReversed, 0).ToString() : BitConverter.ToUInt32(bytesReversed, 0).ToString();
 
             return decodeValue;
         }
