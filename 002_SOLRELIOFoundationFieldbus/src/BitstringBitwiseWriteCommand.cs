@@ -85,9 +85,12 @@ namespace SOLRELIO.FoundationFieldbus
                             ItemCollection readTag = new ItemCollection();
                             readTag.Add(new Item(parameter.Name));
                             statusCode = _DataSource.Read(context, readTag, out resultValues, out diagnostics);
+                            if (false == StatusCode.IsGood(statusCode))
+                            {
+                                return statusCode;
+                            }
 
-                            // If this read fails, the process item gets no entry, and the bits
-                            // requested for it are not applied.
+                            // If this read fails, the write stops and returns the read status.
                             if (StatusCode.IsGood(statusCode) && resultValues.Contains(parameter.Name))
                             {
                                 _ProcessItemLength = parameter.Length * 8;
@@ -95,7 +98,7 @@ namespace SOLRELIO.FoundationFieldbus
                                 // Each bit uses a single-bit mask; for example, position 5 gives
                                 // 0x20. An item value of 0 (or false) clears the bit; any other
                                 // value sets it.
-                                UInt32 mask = Convert.ToUInt32(1 << bitParam.Position);
+                                UInt32 mask = 1u << bitParam.Position;
                                 if (Convert.ToInt16(item.Value) == 0)
                                 {
                                     bitParamValue.Add(parameter.Name, Convert.ToUInt32(resultValues[parameter.Name].Value) & (~mask));
@@ -108,7 +111,7 @@ namespace SOLRELIO.FoundationFieldbus
                         }
                         else
                         {
-                            UInt32 mask = Convert.ToUInt32(1 << bitParam.Position);
+                            UInt32 mask = 1u << bitParam.Position;
                             if (Convert.ToInt16(item.Value) == 0)
                             {
                                 bitParamValue[parameter.Name] = Convert.ToUInt32(bitParamValue[parameter.Name]) & (~mask);
@@ -139,8 +142,8 @@ namespace SOLRELIO.FoundationFieldbus
                     {
                         this._ProcessItemLength = parameter.Length * 8;
                         string decodeValue= this.GetReverseData(valueToWrite.Value);
-                        int value=0;
-                        int.TryParse(decodeValue.ToString(), out value);
+                        long value=0;
+                        long.TryParse(decodeValue.ToString(), out value);
                         parameter.Value = value;
                     }
                     else
@@ -160,6 +163,7 @@ namespace SOLRELIO.FoundationFieldbus
                     else
                     {
                         parameter.Value = bitParamValue[param.Name];
+                        this._ProcessItemLength = parameter.Length * 8;
                         // A combined process item value is bit-reversed before it is sent.
                         if (true == string.IsNullOrEmpty(parameter.ProcessItemName))
                         {
@@ -196,6 +200,10 @@ namespace SOLRELIO.FoundationFieldbus
                         }
                     }
                 }
+                else
+                {
+                    return statusCode;
+                }
             }
 
             #endregion
@@ -208,8 +216,8 @@ namespace SOLRELIO.FoundationFieldbus
         }
 
         /// <summary>
-        /// Wraps the item in a collection and delegates the write. The returned status is Good, and
-        /// result and diagnosticInfo stay new empty objects whatever the inner write returns.
+        /// Wraps the item in a collection and delegates the write. The item's result and the
+        /// status are those of the collection write; diagnosticInfo stays a new empty object.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -223,7 +231,12 @@ namespace SOLRELIO.FoundationFieldbus
 
             ItemResultCollection results = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfos = new DiagnosticInfoCollection();
-            this.Write(context, items, out results, out diagnosticInfos);
+            statusCode = this.Write(context, items, out results, out diagnosticInfos);
+
+            foreach (ItemResult itemResult in results)
+            {
+                result = itemResult;
+            }
 
             return statusCode;
         }
@@ -262,7 +275,7 @@ namespace SOLRELIO.FoundationFieldbus
             var bytesReversed = new byte[byteSize];
             reversedArray.CopyTo(bytesReversed, 0);
 
-            decodeValue = numBytes == 2 ? BitConverter.ToUInt16(bytesReversed, 0).ToString() : BitConverter.ToUInt32(bytesReversed, 0).ToString();
+            decodeValue = numBytes == 1 ? bytesReversed[0].ToString() : numBytes == 2 ? BitConverter.ToUInt16(bytesReversed, 0).ToString() : BitConverter.ToUInt32(bytesReversed, 0).ToString();
 
             return decodeValue;
         }

@@ -122,6 +122,13 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ABitstringWriteToAWordThatCannotBeReadIsNotSent()
+        {
+            _Transmitter.Store(1021, 0, new byte[1]); // ALERT_STATUS's record holds a 2-byte word
+            Assert.Equal((StatusCode)5104, Write(new ItemValue("ALERT_MAINTENANCE", true))[0].StatusCode);
+        }
+
+        [Fact]
         public void DeviceStatusIsTheActiveAlertOfFirstPriority()
         {
             ItemValueResult good = Read("DEVICE_STATUS")[0];
