@@ -108,7 +108,8 @@ namespace SOLRELIO.FoundationFieldbus
             // is treated as no data.
             if (transactionTimer.IsExpired)
             {
-                result.Response.Data = null;
+                if (result.Response != null)
+                    result.Response.Data = null;
                 result.IsCompleted = true;
             }
 
@@ -129,7 +130,7 @@ namespace SOLRELIO.FoundationFieldbus
                 }
                 else
                 {
-                    return result.Response.StatusCode;
+                    return StatusCode.Bad;
                 }
             }
             else if (StatusCode.IsError(result.Response.StatusCode))
