@@ -166,9 +166,9 @@ namespace SOLRELIO.FoundationFieldbus
 									ItemValueResult ivResult = values[itemValueResult.Name];
 									ivResult.Value = itemValueResult.Value;
 									ivResult.StatusCode = itemValueResult.StatusCode;
-									// Values are cached only when the command as a whole returned
-									// good, even if single item results are good.
-									if (StatusCode.IsGood(commandRetVal))
+									// Values are cached only when both the command as a whole and
+									// the single item result returned good.
+									if (StatusCode.IsGood(commandRetVal) && StatusCode.IsGood(ivResult.StatusCode))
 										SetCachedParameterData(ivResult.Name, ivResult.Value);
 								}
 							}
@@ -247,10 +247,19 @@ namespace SOLRELIO.FoundationFieldbus
 							foreach (var processItem in processItems)
 							{
 								ItemResult itemResult = results[processItem.Name];
-								// Each item gets the command's overall status. The per-item
-								// localResults are not used.
-								itemResult.StatusCode = commandRetVal;		
-								if (StatusCode.IsGood(commandRetVal))
+								// Each item gets the command's overall status, or its own
+								// per-item status from localResults when the command is good.
+								StatusCode itemStatus = commandRetVal;
+								if (StatusCode.IsGood(commandRetVal) && localResults != null)
+								{
+									foreach (ItemResult localResult in localResults)
+									{
+										if (localResult != null && localResult.Name == processItem.Name)
+											itemStatus = localResult.StatusCode;
+									}
+								}
+								itemResult.StatusCode = itemStatus;		
+								if (StatusCode.IsGood(itemStatus))
 								{
 									SetCachedParameterData(processItem.Name,processItem.Value);
 								}
