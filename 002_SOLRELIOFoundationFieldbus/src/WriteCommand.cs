@@ -124,6 +124,11 @@ namespace SOLRELIO.FoundationFieldbus
 			}
 
 			// Execute Command
+			if (!StatusCode.IsGood(sc))
+			{
+				return sc;
+			}
+
 			sc = ExecuteCommand(context);
 
 			return sc;
