@@ -39,6 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
             deviceFeatures.Add("IsAPIFeatureLicensed");
             deviceFeatures.Add("IsDeviceTBAUTO");
             deviceFeatures.Add("IsPhysicalWriteLockEnabled");
+            deviceFeatures.Add("IsAPMEnabled");
             readFeatures.VerifyFeatureRead((resultCallback) =>
             {
                 if (resultCallback) //Reads all features sucessfully
@@ -61,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (Controller.Device.IsFeatureEnabled("IsGSVCoilEnabled"))
                         callback("API_GSVEnabledFlowPage");
 
-                    // "IsAPMEnabled" is not among the requested feature names above.
+                    // "IsAPMEnabled" is among the requested feature names above.
                     if (Controller.Device.IsFeatureEnabled("IsAPMEnabled"))
                         callback("API_APMEnabledFlowPage");
 
