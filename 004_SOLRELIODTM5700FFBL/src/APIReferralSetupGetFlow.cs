@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         callback("API_WriteLockFlowPage");
                     }
-                    if (Controller.Device.IsFeatureEnabled("IsPMTBAUTO"))
+                    else if (Controller.Device.IsFeatureEnabled("IsPMTBAUTO"))
                     {
                         // Stores block mode value 8 under "blockmodeVal" before the OOS page runs.
                         // The note says this marks the block as in auto so that it gets moved to
