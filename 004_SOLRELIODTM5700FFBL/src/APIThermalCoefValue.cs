@@ -116,6 +116,15 @@ namespace SOLRELIO.DTM5700FFBL
                         return;
                     }
 
+                    if (StatusCode.IsError(writeCompleted.Status))
+                    {
+                        if (Controller.HandleErrorWarningMessages(writeCompleted))
+                        {
+                            _Log.Error("APIThermalCoefValue :: APIEnterValue : Write Value failed");
+                        }
+                        return;
+                    }
+
                     // The "Six" and "TwentyFour" options share one range and the "FifityFour"
                     // option has another; the names are matched as spelled.
                     if ((dataItemCollection.Contains("Six") && Convert.ToBoolean(dataItemCollection["Six"].UserValue)) ||
