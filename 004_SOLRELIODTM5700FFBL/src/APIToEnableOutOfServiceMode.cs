@@ -88,10 +88,14 @@ namespace SOLRELIO.DTM5700FFBL
                         if (Wizard == null || Controller == null)
                             return;
 
-                        // A null response returns silently. No page is added and the callback is
-                        // not invoked.
+                        // A null response is treated as a failure.
                         if (apiWriteResponse == null || apiWriteResponse.ResultCollection == null )
+                        {
+                            _Log.Error("APIToEnableOutOfServiceMode :: OnNext:Failed to write Device TB target value", LogType.FileOnly);
+                            Wizard.AddMethodPage("BadStatusAbortPage");
+                            callback();
                             return;
+                        }
                         
                         if (apiWriteResponse.ResultCollection.Contains(DeviceVariables.PM_EN))
                         {
