@@ -48,12 +48,14 @@ namespace SOLRELIO.DTM5700FFBL
                     if ((null == writeResponse) || (null == writeResponse.ResultCollection))
                     {
                         _Log.Error("AbortDiscreteOutputloopTest: Enter: writeResponse is Null.");
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                         return;
                     }
 
                     if (StatusCode.IsError(writeResponse.Status))
                     {
                         _Log.Error(string.Format("AbortDiscreteOutputloopTest:Enter: Write is Failed : Response code : {0}", writeResponse.Status.Code));
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                         return;
                     }
                     //Enable Cancel Button
