@@ -42,11 +42,12 @@ namespace SOLRELIO.DTM5700FFBL
                             _Log.Error("AlertConditionGetFlow : OnNext: Controller Not Found, Controller is null", LogType.Application);
                             return;
                         }
-                        // Either lock routes to the write-lock page. Execution does not stop here,
-                        // so the read below still runs and may invoke the callback again.
+                        // Either lock routes to the write-lock page. Execution stops here,
+                        // so the read below does not run.
                         if ((Controller.Device.IsFeatureEnabled("IsWriteLockEnabled")) || Controller.Device.IsFeatureEnabled("IsPhysicalWriteLockEnabled"))
                         {
                             callback("Alert_WriteLockFlowPage");
+                            return;
                         }
                         var itemCollection = new ItemCollection();
                         itemCollection.Add(new Item("SIMULATE_ALERT_CONDITION"));
@@ -80,9 +81,6 @@ namespace SOLRELIO.DTM5700FFBL
                             {
                                 callback("AlertConditionDisableFlowPage");
                             }
-                            // This runs after either branch above, so every successful read also
-                            // passes the abort page to the callback.
-                            callback("BadStatusAbortPage");
                         });
                     }
                 }), new List<string> { "IsWriteLockEnabled", "IsPhysicalWriteLockEnabled"});
