@@ -35,11 +35,11 @@ namespace SOLRELIO.DTM5700FFBL
         {
             ReadFeatures _readFeatures = new ReadFeatures(Controller, _Log);
             List<string> requiredFeatures = new List<string>();
-            // IsAPMEnabled is tested below but not in this list, so its state is not refreshed
-            // before the test.
+            // Every feature tested below is in this list, so none is tested unread.
             requiredFeatures.Add("IsWriteLockEnabled");
             requiredFeatures.Add("IsAPIEnabled");
             requiredFeatures.Add("IsGSVCoilEnabled");
+            requiredFeatures.Add("IsAPMEnabled");
             requiredFeatures.Add("IsCMEnabled");
             requiredFeatures.Add("IsCMFeatureLicensed");
             requiredFeatures.Add("IsDeviceTBAUTO");

@@ -37,6 +37,14 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ConcentrationMeasurementMethodStopsAtTheAPMPageWhileAPMRuns()
+        {
+            _Transmitter.SetValue("PAO_FLUID_TYPE", "1");
+            _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", "32768");
+            WaitFor(Launch("EnableDisableCMMethod"), "CM_APMEnabledFlowPage");
+        }
+
+        [Fact]
         public void GSVIsEnabledAndDisabledThroughTheMeasurementBlockOutOfService()
         {
             // GSVGetFlow goes out of service when the device block is in Auto; the pages change the measurement block
