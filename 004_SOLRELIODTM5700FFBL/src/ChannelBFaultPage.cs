@@ -67,11 +67,13 @@ namespace SOLRELIO.DTM5700FFBL
                     if (readResponse == null || readResponse.ResultCollection == null)
                     {
                         _Log.Error("ChannelBFaultPage :: Enter : readresponse or  readresponse.ResultCollection is Null.");
+                        ShowReadFailure();
                         return;
                     }
                     if (StatusCode.IsError(readResponse.Status))
                     {
                         _Log.Error(string.Format("ChannelBFaultPage :: Enter : Read is Failed, Response code : {0}", readResponse.Status.Code));
+                        ShowReadFailure();
                         return;
                     }
 
@@ -338,6 +340,19 @@ namespace SOLRELIO.DTM5700FFBL
         }
         #endregion
         #region private method(s)
+
+        /// <summary>
+        ///  Informs the user that the device read did not succeed and releases the buttons.
+        /// </summary>
+        private void ShowReadFailure()
+        {
+            if (Controller.Device != null && Controller.Device.ResourceProvider != null)
+            {
+                Controller.Device.ShowUserDialog(Controller.Device.ResourceProvider.GetString("res_Invalidvalue"), "res_headerDevice", MessageButtons.OK, MessageType.Information, MessageDefault.Button1, false);
+            }
+            Wizard.IsWidgetEnabled = true;
+            Wizard.SetActionButtonState(MethodPageButtonState.Next);
+        }
 
         /// <summary>
         ///  Show or hide the control 
