@@ -71,11 +71,13 @@ namespace SOLRELIO.DTM5700FFBL
                     if (Controller == null || Wizard == null)
                         return;
 
-                    // A null response logs and returns with no callback, so navigation stops here.
+                    // A null response logs and goes to the abort page.
                     if (writeResponse == null || writeResponse.ResultCollection == null)
                     {
                         _Log.Error("ChannelCPulsePerUnits :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.",
                                    LogType.FileOnly);
+                        Wizard.AddMethodPage("AbortPage");
+                        callback.Invoke();
                         return;
                     }
                     // A failed write goes to the abort page without touching block mode.
