@@ -80,6 +80,8 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         _Log.Error("ChannelCRateFactor :: OnNext : writeResponse or  writeResponse.ResultCollection is Null.",
                                    LogType.FileOnly);
+                        Wizard.AddMethodPage("AbortPage");
+                        callback.Invoke();
                         return;
                     }
                     // A failed write goes to the abort page and the block mode is left unchanged
