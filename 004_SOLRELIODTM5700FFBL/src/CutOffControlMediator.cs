@@ -80,9 +80,9 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (eventArgs.Item.Name == "StdOrSpclMassFlowRateUnitCode" || eventArgs.Item.Name == "StdOrSpclVolumeFlowRateUnitCode" || eventArgs.Item.Name == "GSV_FLOW_UNITS" || eventArgs.Item.Name == "DENSITY_UNIT")
             {
-                // Re-enabling also requires the edited and device values to differ at the time of
-                // the event.
-                if (eventArgs.Item.Value != null && eventArgs.Item.DeviceValue != null && eventArgs.Item.Value != eventArgs.Item.DeviceValue)
+                // Re-enabling requires both the edited and device values to be present at the time
+                // of the event.
+                if (eventArgs.Item.Value != null && eventArgs.Item.DeviceValue != null)
                 {
                     switch (eventArgs.Item.Name)
                     {
