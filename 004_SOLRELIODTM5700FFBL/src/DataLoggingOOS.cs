@@ -259,6 +259,17 @@ namespace SOLRELIO.DTM5700FFBL
 				});
 		}
 		
+		private void AbortPolling(object State)
+		{
+			object[] objects = State as object[];
+			LoadNextCallback callback = (objects != null && objects.Length > 0) ? objects[0] as LoadNextCallback : null;
+			if (callback != null && this.Wizard != null)
+			{
+				this.Wizard.AddMethodPage("AbortPage");
+				callback();
+			}
+		}
+
 		//read till the CONF_FILE_STATUS changes to value others than 2. 
 		
 		public void MatrixResult( object State)
@@ -297,6 +308,7 @@ namespace SOLRELIO.DTM5700FFBL
 					if (Common.StatusCode.IsError(readresponse.Status))
 					{
 						_Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.FileOnly);
+						AbortPolling(State);
 						return;
 					}
 					
@@ -304,10 +316,11 @@ namespace SOLRELIO.DTM5700FFBL
 					if (!UInt16.TryParse(readresponse.ResultCollection["CONF_FILE_STATUS"].Value.ToString(), out i))
 					{
 						_Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Failed to Convert the Value {0}", readresponse.ResultCollection["CONF_FILE_STATUS"].Value), LogType.FileOnly);
+						AbortPolling(State);
 						return;
 					}
-					// The callback is unpacked only after a valid status is read, so a failed read
-					// ends polling silently.
+					// The callback is unpacked here once a valid status is read; an error status or
+					// unparsable value goes to the abort page.
 					object[] objects = State as object[];
 
 					if (this.Controller == null || objects == null || objects.Length <= 0)
