@@ -33,16 +33,16 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            // Next stays disabled until the read callback has chosen which panel to show, so the
-            // user cannot leave before the result is known.
-            Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
+            // Only Cancel is offered until the read callback has chosen which panel to show, so the
+            // user cannot go on before the result is known.
+            Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 
             ItemCollection items = new ItemCollection();
             items.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
             items.Add(new Item("K1"));
 
             // The read completes later in the callback; if it fails or returns nothing, the method
-            // only logs and returns, so the action buttons stay disabled.
+            // only logs and returns, so only Cancel stays offered.
             Controller.ReadAsync(new OperationContext { Priority = Priorities.Normal, OperationMode = OperationMode.Online }, items, readresponse =>
             {
 
