@@ -454,8 +454,8 @@ namespace SOLRELIO.DTM5700FFBL
 
             ItemValueCollection itemValueCollection = new ItemValueCollection();
             itemValueCollection.Add(new ItemValue("FO_FIXED_VALUE", 0));
-            // Simulate stays on here, but the output is fixed at 0 on exit.
-            itemValueCollection.Add(new ItemValue("FO_SIMULATE", 1));
+            // Simulate is turned off and the output is fixed at 0 on exit.
+            itemValueCollection.Add(new ItemValue("FO_SIMULATE", 0));
 
             this.Controller.WriteAsync(new OperationContext() { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, itemValueCollection, delegate(WriteResponse writeResponse)
             {

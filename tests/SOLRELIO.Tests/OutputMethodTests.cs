@@ -432,6 +432,15 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void FrequencyOutputLoopTestEndsWithTheSimulationOff()
+        {
+            MethodWizard wizard = Launch("FrequencyOutputLoopTestMethod", "FrequencyOutputEntryPage");
+            Next(wizard, "FrequencyOutputExitPage");
+            Next(wizard, "MethodCompletePage");
+            Assert.Equal(0, DeviceValue("FO_SIMULATE"));
+        }
+
+        [Fact]
         public void ChannelCAsNoneWritesTheAssignmentAndReturnsTheBlockToAuto()
         {
             MethodWizard wizard = ChannelCOption("NoneOutput");
