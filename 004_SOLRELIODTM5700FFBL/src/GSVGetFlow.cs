@@ -77,14 +77,15 @@ namespace SOLRELIO.DTM5700FFBL
                             if (readresponse == null || readresponse.ResultCollection == null)
                             {
                                 _Log.Error("GSVGetFlow :: GetFlow : readresponse or  readresponse.ResultCollection is Null.", LogType.FileOnly);
-                                // On a missing response or a failed read the callback is never
-                                // invoked, so no next page is chosen.
+                                // On a missing response or a failed read the method is cancelled.
+                                callback.Invoke("MethodCancelledPage");
                                 return;
                             }
                             //Check whether read operation failed or not
                             if (StatusCode.IsError(readresponse.Status.Code))
                             {
                                 _Log.Error(string.Format("GSVGetFlow :: GetFlow : Read is Failed ,Response code : {0}", readresponse.Status.Code), LogType.FileOnly);
+                                callback.Invoke("MethodCancelledPage");
                                 return;
                             }
                             else
