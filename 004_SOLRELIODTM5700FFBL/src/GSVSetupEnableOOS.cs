@@ -44,8 +44,12 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 changeBlockMode.ChangeToOOSMode(delegate(bool resultCallback)
                 {
-                    // This callback uses the wizard without checking it for null, unlike the other
+                    // This callback checks the wizard for null, like the other
                     // pages.
+                    if (this.Wizard == null)
+                    {
+                        return;
+                    }
                     if (!resultCallback)
                     {
                         _Log.Error("GSVSetupEnableOOS :: OnNext : Failed to write Measurement TB target value", LogType.FileOnly);
