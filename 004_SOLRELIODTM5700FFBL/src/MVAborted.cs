@@ -73,6 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
                              if (itemValueResult == null || itemValueResult.Value == null)
                              {
                                  _Log.Error("MVAborted :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FileOnly);
+                                 this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                  return;
                              }
 
@@ -81,6 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                              if (StatusCode.IsError(readresponse.Status.Code))
                              {
                                  _Log.Error(string.Format("MVAborted :: Enter : Read is Failed, Response code : {0}",readresponse.Status.Code), LogType.FileOnly);
+                                 this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                  return;
                              }
 
@@ -109,12 +111,14 @@ namespace SOLRELIO.DTM5700FFBL
                                      if (writeresponse == null || writeresponse.ResultCollection == null)
                                      {
                                          _Log.Error("MVAborted :: Enter : writeresponse or  writeresponse.ResultCollection is Null.",LogType.FileOnly);
+                                         this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                          return;
                                      }
 
                                      if (StatusCode.IsError(writeresponse.Status.Code))
                                      {
                                          _Log.Error(string.Format("MVAborted :: Enter : Write is Failed, Response code : {0}", writeresponse.Status.Code), LogType.FileOnly);
+                                         this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                                          return;
                                      }
 

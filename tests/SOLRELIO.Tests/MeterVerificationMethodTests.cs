@@ -1,7 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
+using Transmitter;
 using Xunit;
 
 namespace SOLRELIO.Tests
@@ -78,6 +82,28 @@ namespace SOLRELIO.Tests
             Assert.True(Text(wizard, "MethodCancelled").Visible);
             Assert.Equal(5, Convert.ToInt32(DeviceValue("FRF_EN")));
             Assert.Equal(8, Convert.ToInt32(DeviceValue("MV_TB_blk_actual")));
+        }
+
+        [Fact]
+        public void AnAbortTheTransmitterRefusesOffersCancel()
+        {
+            // a transmitter without the data set index, which the abort writes with FRF_EN
+            XDocument configuration = XDocument.Load(Path.Combine(TestPackage.Folder, "FFConfiguration.xml"));
+            configuration.Descendants("FFCommandDefinition").Where(c => (string)c.Attribute("index") == "3511").Remove();
+            string path = Path.Combine(Path.GetTempPath(), "FFConfiguration-no-FRF_DS_INDEX.xml");
+            configuration.Save(path);
+            var transmitter = new FFTransmitter(path, TestPackage.Log);
+            transmitter.SetValue("FRF_MV_ABORTSTATE", "1");
+            _Dtm.SetCommunication(transmitter);
+            _Dtm.ExpireCache();
+            MethodWizard wizard = RunMeterVerification("OutputHeldAtFault", "EnableOOSPage");
+            Next(wizard, "HeldAtFaultValuePage");
+            Next(wizard, "MeterVerificationInProgress");
+
+            wizard.Cancel();
+            WaitFor(wizard, "MVAborted");
+            for (int i = 0; i < 500 && wizard.ButtonState != MethodPageButtonState.Cancel; i++) Thread.Sleep(20);
+            Assert.Equal(MethodPageButtonState.Cancel, wizard.ButtonState);
         }
 
         [Fact]
