@@ -143,7 +143,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (!_LimitInitialized)
                 SetChartLimit();
 
-            viewer.setFullRange("x", 0, 30);
+            viewer.setFullRange("x", 0, System.Math.Max(1, sampleSize - 1));
             double dataCollectionTime = chartDefinition.MinutesToShow * 60;
             // With the default sampleSize of 20 the divisor is 19.
             viewer.ViewPortWidth = dataCollectionTime / (sampleSize - 1);
@@ -168,8 +168,9 @@ namespace SOLRELIO.DTM5700FFBL
             if (runCounter == null)
                 return;
     
-            // The x full range is 0..30 (see InitChartViewer). The visible part is mapped back to
-            // array positions, rounding outward so partly visible points are included.
+            // The x full range is 0..sampleSize - 1 (see InitChartViewer). The visible part is
+            // mapped back to array positions, rounding outward so partly visible points are
+            // included.
             startIndex = (int)System.Math.Floor(viewer.getValueAtViewPort("x", viewer.ViewPortLeft));
             endIndex = (int)System.Math.Ceiling(viewer.getValueAtViewPort("x", viewer.ViewPortLeft + viewer.ViewPortWidth));
             noOfPoints = endIndex - startIndex + 1;
@@ -213,11 +214,11 @@ namespace SOLRELIO.DTM5700FFBL
             else
                 endCounter = (LastRunNumber);
 
-            // Labels are taken from the visible slice by position, so the slice needs at least as
-            // many entries as _LabelList wherever i < LastRunNumber.
+            // Labels are taken from the visible slice by position. Positions past the end of the
+            // slice are labelled "0".
             for (int i = 0; i < _LabelList.Length; i++)
             {
-                if (LastRunNumber <= i)
+                if (LastRunNumber <= i || i >= viewPortRunCounter.Length)
                 {
                     _LabelList[i] = "0";
                 }
@@ -463,9 +464,9 @@ namespace SOLRELIO.DTM5700FFBL
             // Stops the right edge of the viewport from passing runCounterIndex / (sampleSize -
             // 1). Before any data is read, runCounterIndex is 0, so the left edge is pinned to 0.
             // After n runs are read, the bound is n/(n-1), which is above 1.
-            if (chartViewer.ViewPortLeft + chartViewer.ViewPortWidth > (double)runCounterIndex / (sampleSize - 1))
+            if (chartViewer.ViewPortLeft + chartViewer.ViewPortWidth > (double)runCounterIndex / System.Math.Max(1, sampleSize - 1))
                 chartViewer.ViewPortLeft = System.Math.Max(0, (double)runCounterIndex
-                    /(sampleSize - 1) - chartViewer.ViewPortWidth);
+                    /System.Math.Max(1, sampleSize - 1) - chartViewer.ViewPortWidth);
 
 
             if (xyChart != null)
@@ -513,7 +514,7 @@ namespace SOLRELIO.DTM5700FFBL
                 chartViewer.MouseUsage = WinChartMouseUsage.Default;
                 SOLRELIO.Controls.GraphControlDefinition graphDefinition = Definition as SOLRELIO.Controls.GraphControlDefinition;
                 double dataCollectionTime = graphDefinition.MinutesToShow * 60;
-                chartViewer.ViewPortWidth = dataCollectionTime / (sampleSize - 1);
+                chartViewer.ViewPortWidth = dataCollectionTime / System.Math.Max(1, sampleSize - 1);
                 // Home places the viewport at the right end of the full x range.
                 chartViewer.ViewPortLeft = 1 - chartViewer.ViewPortWidth;
                 // These locals shadow the fields of the same names, so the slices drawn by
@@ -521,19 +522,22 @@ namespace SOLRELIO.DTM5700FFBL
                 int startIndex = (int)System.Math.Floor(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft));
                 int endIndex = (int)System.Math.Ceiling(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft + chartViewer.ViewPortWidth));
                 int noOfPoints = endIndex - startIndex + 1;
+                if (runCounter == null)
+                    return;
                 double[] viewPortRunCounter = (double[])Chart.arraySlice(runCounter, startIndex, noOfPoints);
                 double[] viewPortDataSeriesA = (double[])Chart.arraySlice(dataSeriesA, startIndex, noOfPoints);
                 double[] viewPortDataSeriesB = (double[])Chart.arraySlice(dataSeriesB, startIndex, noOfPoints);
-                startCounter = viewPortRunCounter[0];
-                // Needs the slice to hold at least sampleSize entries; otherwise indexing throws.
-                endCounter = viewPortRunCounter[sampleSize - 1];
+                if (viewPortRunCounter.Length > 0)
+                {
+                    startCounter = viewPortRunCounter[0];
+                    endCounter = viewPortRunCounter[viewPortRunCounter.Length - 1];
+                }
                 if (xyChart == null)
                 {
                     _Log.Error("MVChartControl :: homeBtn_CheckedChanged : xyChart is Null");
                     return;
                 }
-                xyChart.xAxis().setDateScale2(startCounter, endCounter, _LabelList);
-                chartViewer.Refresh();
+                chartViewer.updateViewPort(true, false);
             }
         }
 
@@ -587,8 +591,8 @@ namespace SOLRELIO.DTM5700FFBL
             }
             else
             {
-                // sampleSize keeps this value afterwards and is used as a divisor (sampleSize - 1)
-                // when viewport widths are computed.
+                // sampleSize keeps this value afterwards and is used in a divisor (sampleSize - 1,
+                // at least 1) when viewport widths are computed.
                 sampleSize = LastRunNumber;
             }
             // The arrays are replaced rather than cleared. Any item missing from the response
@@ -664,6 +668,7 @@ namespace SOLRELIO.DTM5700FFBL
                     runCounterIndex++;
                 }
             }
+            chartViewer.setFullRange("x", 0, System.Math.Max(1, sampleSize - 1));
             // Fires ViewPortChanged, which redraws the chart with the arrays just filled. Before
             // this point drawChart returns early because runCounter is still null.
             chartViewer.updateViewPort(true, false);

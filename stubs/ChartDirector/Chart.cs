@@ -154,12 +154,6 @@ namespace ChartDirector
             _Max = upperLimit;
         }
 
-        public void setDateScale2(double lowerLimit, double upperLimit, string[] labels)
-        {
-            _Min = lowerLimit;
-            _Max = upperLimit;
-        }
-
         public void setLabelStyle(string font, double fontSize, int fontColor, double fontAngle)
         {
         }
