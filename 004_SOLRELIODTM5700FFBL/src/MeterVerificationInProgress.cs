@@ -131,8 +131,8 @@ namespace SOLRELIO.DTM5700FFBL
                 this._MVInProgressSubscription.AddItem(new Item("FRF_MV_PROGRESS"));
                 this._MVInProgressSubscription.AddItem(new Item("FRF_STFLMT_LPO"));
                 this._MVInProgressSubscription.AddItem(new Item("FRF_STFLMT_RPO"));
-                // FRF_LAST_RUN_INDEX is subscribed but not checked for presence or null in the
-                // event handler. It is read there directly, unlike the other five items.
+                // FRF_LAST_RUN_INDEX is checked for presence and null in the event handler, like
+                // the other five items.
                 this._MVInProgressSubscription.AddItem(new Item("FRF_LAST_RUN_INDEX"));   
                 
                
@@ -191,14 +191,14 @@ namespace SOLRELIO.DTM5700FFBL
                 }
 
                 if (eventArgs.Response.ResultCollection.Contains("FRF_MV_ABORTCODE") == false || eventArgs.Response.ResultCollection.Contains("FRF_MV_ABORTSTATE") == false || eventArgs.Response.ResultCollection.Contains("FRF_MV_PROGRESS") == false || 
-                    eventArgs.Response.ResultCollection.Contains("FRF_STFLMT_LPO")==false || eventArgs.Response.ResultCollection.Contains("FRF_STFLMT_RPO")==false)
+                    eventArgs.Response.ResultCollection.Contains("FRF_STFLMT_LPO")==false || eventArgs.Response.ResultCollection.Contains("FRF_STFLMT_RPO")==false || eventArgs.Response.ResultCollection.Contains("FRF_LAST_RUN_INDEX")==false)
                 {
                     _Log.Error("MeterVerificationInProgress :: dispather_DeviceSubscriptionEvent : Response resultcollection is null", LogType.FileOnly);
                     return;
                 }
 
                 if (eventArgs.Response.ResultCollection["FRF_MV_ABORTCODE"].Value == null || eventArgs.Response.ResultCollection["FRF_MV_ABORTSTATE"].Value == null || eventArgs.Response.ResultCollection["FRF_MV_PROGRESS"].Value == null
-                    || eventArgs.Response.ResultCollection["FRF_STFLMT_LPO"].Value == null || eventArgs.Response.ResultCollection["FRF_STFLMT_RPO"].Value == null)
+                    || eventArgs.Response.ResultCollection["FRF_STFLMT_LPO"].Value == null || eventArgs.Response.ResultCollection["FRF_STFLMT_RPO"].Value == null || eventArgs.Response.ResultCollection["FRF_LAST_RUN_INDEX"].Value == null)
                 {
                     _Log.Error("MeterVerificationInProgress :: dispather_DeviceSubscriptionEvent : Response resultcollection value is null", LogType.FileOnly);
                     return;
@@ -315,7 +315,7 @@ namespace SOLRELIO.DTM5700FFBL
                                 var smvAbortedString = string.Format(this.Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), this.Controller.Device.ResourceProvider.GetString(enumItemDef.Text));
                                 if (string.IsNullOrEmpty(smvAbortedString) == false)
                                 {
-                                    this.HideOrShowOrUpdateTextControls("MeterVerificationInProgresstxt", true, true, base.Controller.ResourceProvider.GetString(smvAbortedString));
+                                    this.HideOrShowOrUpdateTextControls("MeterVerificationInProgresstxt", true, true, smvAbortedString);
                                 }
 
                             }
