@@ -47,6 +47,12 @@ namespace SOLRELIO.DTM5700FFBL
                         return;
                     }
 
+                    if (readResult == null || readResult.ResultCollection == null)
+                    {
+                        _Log.Error("MostRecentTestResultsMediator :: Initialize : readResult or readResult.ResultCollection is Null.");
+                        return;
+                    }
+
                     // The value is checked before the status, so a missing value is logged as
                     // missing even when the read failed.
                     SOLRELIO.Data.ItemValueResult frfLastRunIndexResult = readResult.ResultCollection.Where(RC => RC.Name == "FRF_LAST_RUN_INDEX").FirstOrDefault();
