@@ -77,9 +77,8 @@ namespace SOLRELIO.DTM5700FFBL
                 if (Controller == null || Wizard == null)
                     return;
                 // If the response is missing, or any of the eight mode items is absent or has no
-                // value, the callback returns without changing the page. The Please Wait text
-                // stays visible and the action button stays disabled, so the user cannot move on
-                // from this state.
+                // value, the failure is logged and the page is shown as if not every block is in
+                // the target mode, so the button is enabled and Next runs the block changes.
                 if(readResponse == null || readResponse.ResultCollection == null || 
                     !readResponse.ResultCollection.Contains("rb_mode_blk_actual") ||
                     !readResponse.ResultCollection.Contains("measurement_tb_mode_blk_actual") ||
@@ -98,6 +97,12 @@ namespace SOLRELIO.DTM5700FFBL
                     readResponse.ResultCollection["CM_transducer_blk_actual"].Value == null ||
                     readResponse.ResultCollection["APM_transducer_block_actual"].Value == null)
                 {
+                    _Log.Error("ReturnAllToServiceMode :: OnEnter() : Failed to read block mode status", LogType.FileOnly);
+                    IsAllOOSMode = false;
+                    HideOrShowControls("PleaseWait", false);
+                    HideOrShowControls("WarningPagetxt", true);
+                    HideOrShowControls("AlreadyInService", false);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
                 }
                 // The result decides which text is shown and what OnNext does. IsAllOOSMode is set
