@@ -113,16 +113,11 @@ namespace SOLRELIO.DTM5700FFBL
                 
                 else
                 {
-                    // While some features are pending, each one is resubscribed and read again and
-                    // finished ones are unsubscribed.
+                    // While some features are pending, their reads are still under way and each
+                    // raises its own event; finished ones are unsubscribed.
                     foreach (IFeature tempFeature in _Features.ToList())
                     {
-                        if (tempFeature != null && !tempFeature.IsInitialized)
-                        {
-                            tempFeature.OnFeatureRead += Feature_OnFeatureRead;
-                            tempFeature.Read();
-                        }
-                        else
+                        if (tempFeature != null && tempFeature.IsInitialized)
                         {
                             tempFeature.OnFeatureRead -= Feature_OnFeatureRead;
                             _Logger.Info("VerifyFeatureRead :: Feature_OnFeatureRead : UnSubscribing the event ",
