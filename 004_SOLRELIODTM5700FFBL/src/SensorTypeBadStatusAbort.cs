@@ -33,8 +33,8 @@ namespace SOLRELIO.DTM5700FFBL
            int currentModeValue = 0;
            object currentModeObj = Controller.GetObject("DeviceMode");
 
-           // currentModeObj is not null-checked here, unlike the other pages that read DeviceMode.
-           bool result = int.TryParse(currentModeObj.ToString(), out currentModeValue);
+           // A missing DeviceMode is treated as the device not being in OOS mode.
+           bool result = currentModeObj == null || int.TryParse(currentModeObj.ToString(), out currentModeValue);
 
            // based upon the device mode, either set return to auto or just return.
            if (result)
