@@ -171,7 +171,7 @@ namespace SOLRELIO.DTM5700FFBL
                                 readresponse.ResultCollection["FRF_DS_RPO_STIFF"].Value == null ||
                                 readresponse.ResultCollection["FRF_DS_ABORT_CODE"].Value == null ||
                                 readresponse.ResultCollection.Contains("FRF_DS_ABORT_STATE") == false ||
-                                readresponse.ResultCollection["FRF_DS_ABORT_CODE"].Value == null)
+                                readresponse.ResultCollection["FRF_DS_ABORT_STATE"].Value == null)
                             {
                                 _Log.Error("ShowLast20ResultsOperation::UpdateResultTable: readresponse is null");
                                 return;
@@ -251,8 +251,8 @@ namespace SOLRELIO.DTM5700FFBL
                                 Int32.TryParse(readresponse.ResultCollection["FRF_DS_ABORT_STATE"].Value.ToString(), out abortState);
                                 if (abortState == 16)
                                 {
-                                    Int32 leftStiffnessValue = Convert.ToInt32(readresponse.ResultCollection["FRF_DS_LPO_STIFF"].Value);
-                                    Int32 rightStiffnessValue = Convert.ToInt32(readresponse.ResultCollection["FRF_DS_RPO_STIFF"].Value);
+                                    Single leftStiffnessValue = resultInput ? inputLPOValue : 0;
+                                    Single rightStiffnessValue = resultOutput ? outputRPOValue : 0;
                                     if ((leftStiffnessValue + rightStiffnessValue) > 0)
                                     {
                                         SetValue("FCFVDatalog_StateAtAbort_BitX" + Count.ToString(), 0);
