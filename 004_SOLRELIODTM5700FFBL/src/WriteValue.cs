@@ -56,6 +56,8 @@ namespace SOLRELIO.DTM5700FFBL
                     if (writeResponse == null || writeResponse.ResultCollection == null)
                     {
                         _Log.Error("WriteValue :: OnNext: Returning Null");
+                        Wizard.AddMethodPage("BadStatusAbortPage");
+                        callback();
                         return;
                     }
                     if (StatusCode.IsError(writeResponse.Status))
