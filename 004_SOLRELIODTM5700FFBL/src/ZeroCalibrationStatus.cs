@@ -319,7 +319,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // as a failure. For example, 0.000004 formats as "0.00000" and counts as success,
                 // while 0.00001 counts as a failure.
                 String flowVal = String.Format("{0:0.00000}", failCMVResult.Value);
-                if (flowVal != "0.00000")
+                if (flowVal != String.Format("{0:0.00000}", 0f))
                 {
                     //Failed Text Display
                     String flowValString = String.Format("Zero Failed Value = {0}", flowVal);
