@@ -174,8 +174,12 @@ namespace SOLRELIO.Controls
         /// <param name="itemValueResult">The item value result.</param>
         public override void UpdateRelatedItem(ItemValueResult itemValueResult)
         {
-            // Enumeration is not checked for null here, unlike in SetValue.
             Guard.ArgumentNotNull(itemValueResult, "itemValueResult");
+            // Enumeration may not be there, as in SetValue.
+            if (Enumeration == null)
+            {
+                return;
+            }
 
             // First, check if the item ID matches
             foreach (EnumItem item in Enumeration)
