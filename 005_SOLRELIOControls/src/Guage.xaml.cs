@@ -170,15 +170,18 @@ namespace SOLRELIO.Controls
                 }));
             }
 
-            if (floatValue != GuageText.CurrentValue && floatValue != 0)
+            Dispatcher.Invoke(new Action(delegate
             {
-                GuageText.CurrentValue = GuageText.CurrentValue;
-            }
-            else
-            {
-                GuageText.CurrentValue = GuageText.CurrentValue + 0.00001;
-            }
-            GuageText.UpdateLayout();
+                if (floatValue != GuageText.CurrentValue && floatValue != 0)
+                {
+                    GuageText.CurrentValue = GuageText.CurrentValue;
+                }
+                else
+                {
+                    GuageText.CurrentValue = GuageText.CurrentValue + 0.00001;
+                }
+                GuageText.UpdateLayout();
+            }));
         }
 
         /// <summary>
@@ -209,15 +212,15 @@ namespace SOLRELIO.Controls
             SetMargin(controlDefinition);
             SetHorizontalAlignment(controlDefinition.HorizontalAlignment);
 
+            // Every gauge starts on a 0–100 scale; a static gauge then applies its configured
+            // limits. The Loaded handler calls SetGuageType again with the same type.
+            SetMinimumGaugeRange();
+
             //SET STATIC LIMIT
             if (_GaugeType == "Static")
             {
                 SetGuageType(_GaugeType);
             }
-
-            // Every gauge is set to a 0–100 scale here, including a static one whose limits were
-            // set just above. The Loaded handler calls SetGuageType again with the same type.
-            SetMinimumGaugeRange();
 
             //Set Low and High optimal range
             SetOptimalRanges();
@@ -264,6 +267,8 @@ namespace SOLRELIO.Controls
                         }
 
                         SetLimits(lowerLimitFloat, upperLimitFloat);
+                        GuageText._CanApplyScale = true;
+                        GuageText.SetGuageScale();
 
                         break;
 
@@ -338,6 +343,7 @@ namespace SOLRELIO.Controls
                                 //Gauge scale would be displayed between 0-100 if lower limit is greater than upper limit or either value a infinitive no.
                                 if (dLowerLimit >= dUpperLimit || double.IsInfinity(dLowerLimit) || double.IsInfinity(dUpperLimit))
                                 {
+                                    _OldLowerLimit = _OldUpperLimit = 0;
                                     SetMinimumGaugeRange();
                                     return;
                                 }
