@@ -126,13 +126,14 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Positions are left as declared. Only the visibility of all three parts is forced on.
+        /// Positions are left as declared. Only the visibility of the label and text is forced on;
+        /// the unit is shown unless ShowUnit is false.
         /// </summary>
         private void SetPlainStyle()
         {
             this.Label.Visibility = Visibility.Visible;
             this.Text.Visibility = Visibility.Visible;
-            this.Unit.Visibility = Visibility.Visible;
+            this.Unit.Visibility = this.Definition.ShowUnit ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public override void OnCultureChanged(String culture)
