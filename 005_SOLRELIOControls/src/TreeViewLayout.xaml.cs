@@ -193,12 +193,14 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            // Every child must be a ControlDefinition, because controlDef is dereferenced without
-            // a null check. An empty IncludeIf always includes the child. A non-empty one calls
-            // Device directly, before AddControl's null check.
+            // Children that are not a ControlDefinition are skipped. An empty IncludeIf always
+            // includes the child. A non-empty one calls Device directly, before AddControl's null
+            // check.
             foreach (IConfigurationElement childDef in layout.Children)
             {
                 var controlDef = childDef as ControlDefinition;
+                if (controlDef == null)
+                    continue;
                 if (!String.IsNullOrEmpty(controlDef.IncludeIf) && !Device.IsFeatureSetMatch(controlDef.IncludeIf))
                     continue;
 
@@ -304,31 +306,24 @@ namespace SOLRELIO.Controls
 
         public virtual void Dispose(bool disposable)
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new Action(() => Dispose(disposable)));
+                return;
+            }
             if (disposable)
             {
                 if (this.tree.Items != null)
                 {
                     // Every item must be an IControl, or the foreach cast throws. Children are
-                    // disposed on the caller's thread, before the items are cleared.
+                    // disposed on the UI thread, before the items are cleared.
                     foreach (IControl childControl in this.tree.Items)
                     {
                         if (childControl != null)
                             childControl.Dispose();
                     }
 
-                    // Items can only be cleared on the UI thread, so a call from another thread
-                    // blocks until the clear completes there.
-                    if (this.Dispatcher.CheckAccess())
-                    {
-                        this.tree.Items.Clear();
-                    }
-                    else
-                    {
-                        this.Dispatcher.Invoke(new Action(() => {
-                            this.tree.Items.Clear();
-                        }
-                        ));
-                    }
+                    this.tree.Items.Clear();
                 }
 
                 this.PreviewMouseWheel -= OnPreviewMouseWheel;
