@@ -128,6 +128,21 @@ namespace SOLRELIO.DTM5700FFBL
         }
 
         /// <summary>
+        /// Ends the polling on the abort page.
+        /// </summary>
+        /// <param name="State">Object Array holding the LoadNextCallback</param>
+        private void AbortPolling(object State)
+        {
+            object[] array = State as object[];
+            LoadNextCallback callback = (array != null && array.Length > 0) ? array[0] as LoadNextCallback : null;
+            if (callback != null && Wizard != null)
+            {
+                Wizard.AddMethodPage("AbortPage");
+                callback();
+            }
+        }
+
+        /// <summary>
         /// Reads the Matrix File status and displays the results as per the Matrix File Status 
         /// </summary>
         /// <param name="State">Object Array</param>
@@ -171,6 +186,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (StatusCode.IsError(readresponse.Status))
                     {
                         _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.Application);
+                        AbortPolling(State);
                        return;
                     }
 
@@ -179,6 +195,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!ushort.TryParse(readresponse.ResultCollection["CONF_FILE_STATUS"].Value.ToString(), out value))
                     {
                         _Log.Error(string.Format("SaveMatrixFile :: MatrixResult : Failed to Convert the Value {0}", readresponse.ResultCollection["CONF_FILE_STATUS"].Value), LogType.Application);
+                        AbortPolling(State);
                         return;
                     }
 
