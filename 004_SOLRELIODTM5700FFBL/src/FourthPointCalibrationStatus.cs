@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-			Wizard.SetActionButtonState(MethodPageButtonState.Disabled); // disable next and finish buttons
+			Wizard.SetActionButtonState(MethodPageButtonState.Cancel); // disable next and finish buttons
 
 			ItemCollection items = new ItemCollection();
 			// Status and K4 are read together so that one response gives both the pass or fail
@@ -118,7 +118,7 @@ namespace SOLRELIO.DTM5700FFBL
 				}
 
                 // Next is enabled only when the result was shown; on any read error above the page
-                // keeps the Execute state and the user cannot go on.
+                // keeps only Cancel.
                 Wizard.SetActionButtonState(MethodPageButtonState.Next);
             });
         }
