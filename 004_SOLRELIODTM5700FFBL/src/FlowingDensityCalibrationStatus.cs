@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Disabled);
+            Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Cancel);
 
             ItemCollection items = new ItemCollection();
             items.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
@@ -102,8 +102,8 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControl("ProgressLayout", false);
                     HideOrShowControl("CalibrationSuccess", true);
                 }
-                // Action buttons are enabled again only on the success or failure paths; an early
-                // return above leaves them disabled.
+                // Next is enabled only on the success or failure paths; an early return above
+                // leaves only Cancel.
                 Wizard.SetActionButtonState(SOLRELIO.UI.MethodPageButtonState.Next);
             });
         }
