@@ -283,7 +283,7 @@ namespace SOLRELIO.DTM5700FFBL
 			{
 				return;
 			}
-			this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
+			this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
 			ItemCollection ItemsToRead = new ItemCollection();
 			ItemsToRead.Add(new Item("MEA_DEV_FEA_CAL_STATUS"));
 			ItemsToRead.Add(new Item("K2"));
