@@ -22,7 +22,7 @@ namespace SOLRELIO.DTM5700FF
         /// </summary>
         public override void Start(CancellationToken cancelToken)
         {
-            /// @design [Refer IR#686385]In StartDownload method, Read block mode values 
+            /// @design In StartDownload method, Read block mode values 
             //and show error if its in Auto
             string errorMessage = string.Empty;
             ItemValueResultCollection offlineValues = null;

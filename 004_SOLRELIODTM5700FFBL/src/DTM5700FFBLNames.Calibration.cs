@@ -1,6 +1,6 @@
 namespace SOLRELIO.DTM5700FFBL
 {
-    /// <summary>Page names of the temperature calibration method (issue 8).</summary>
+    /// <summary>Page names of the temperature calibration method.</summary>
     public enum TemperatureCalibrationPageName
     {
         WriteLockEnabledFlowPage,

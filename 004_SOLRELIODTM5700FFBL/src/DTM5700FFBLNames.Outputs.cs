@@ -1,7 +1,6 @@
 namespace SOLRELIO.DTM5700FFBL
 {
-    // Issue 9's members of the name holders (outputs, loop tests, channels, events, simulation).
-    // DTM5700FFBLPages, DeviceFeatures and DeviceMode are also in DTM5700FFBLNames.cs: merge the members.
+    // Names of the outputs, loop tests, channels, events and simulation methods.
 
     /// <summary>Page names of the temperature simulation.</summary>
     public enum TemperatureConfigGetPageName

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace SOLRELIO.Tests
 {
-    /// <summary>Issue 10's methods launched by name as the UI device does, against the transmitter stand-in.</summary>
+    /// <summary>The meter verification, concentration matrix, application and device settings methods launched by name as the UI device does, against the transmitter stand-in.</summary>
     public partial class ApplicationMethodTests : IDisposable
     {
         readonly TestPackage.AuditingFrame _Frame = new TestPackage.AuditingFrame();

@@ -19,7 +19,7 @@ using Xunit;
 namespace SOLRELIO.Tests
 {
     /// <summary>
-    /// The zero, factory restore, density and temperature calibration methods (issue 8), each
+    /// The zero, factory restore, density and temperature calibration methods, each
     /// launched by name as the UI device does and driven with Next against the transmitter stand-in.
     /// </summary>
     public class CalibrationMethodTests : IDisposable

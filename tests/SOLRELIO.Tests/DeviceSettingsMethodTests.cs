@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SOLRELIO.Tests
 {
-    /// <summary>Issue 10's device settings: LD optimization.</summary>
+    /// <summary>The device settings methods: LD optimization.</summary>
     public partial class ApplicationMethodTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SOLRELIO.Tests
 {
-    /// <summary>Meter verification methods (issue 10) against the transmitter stand-in, whose run reads done (state 16, 100 %).</summary>
+    /// <summary>Meter verification methods against the transmitter stand-in, whose run reads done (state 16, 100 %).</summary>
     public partial class ApplicationMethodTests
     {
         MethodWizard RunMeterVerification(string behaviour, string nextPage)

@@ -18,7 +18,7 @@ using Xunit;
 namespace SOLRELIO.Tests
 {
     /// <summary>
-    /// Issue 9's methods (outputs, loop tests, simulation) launched by name as the method widget
+    /// The outputs, loop tests and simulation methods launched by name as the method widget
     /// does, driven with Next against the transmitter stand-in. Pages call back from pool threads,
     /// so the tests poll the wizard.
     /// </summary>
