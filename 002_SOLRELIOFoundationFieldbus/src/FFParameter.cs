@@ -608,8 +608,8 @@ namespace SOLRELIO.FoundationFieldbus
                             // combined.
                             for (int i = 1; i < _Length; i++)
                             {
-                                _sval = (uint)(_sval << 8);
-                                _sval = (uint)(_sval | (uint)dataBuffer[i]);
+                                _sval = _sval << 8;
+                                _sval = _sval | (uint)dataBuffer[i];
                                 _Value = _sval;
                             }
                         }
@@ -621,8 +621,8 @@ namespace SOLRELIO.FoundationFieldbus
                             uint longVal = 0;
                             for (int i = 1; i < _Length; i++)
                             {
-                                longVal = (uint)(longVal << 8);
-                                longVal = (uint)(longVal | (uint)dataBuffer[i]);
+                                longVal = longVal << 8;
+                                longVal = longVal | (uint)dataBuffer[i];
                                 _Value = longVal;
                             }
                         }
