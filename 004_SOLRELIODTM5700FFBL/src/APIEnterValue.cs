@@ -99,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (Controller != null)
                         {
-                            DataItem dataItem = Controller.GetItem(itemValueResult.Name) as DataItem;
+                            DataItem dataItem = Controller.GetItem(itemValueResult.Name);
                             if (dataItem != null)
                             {
                                 // Pushes device values into the bound items so the entry field
@@ -151,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
 
-            DataItem dataItemRefTemp = Controller.GetItem("PM_REF_TEMP") as DataItem;
+            DataItem dataItemRefTemp = Controller.GetItem("PM_REF_TEMP");
 
             // Missing or non-numeric input returns without moving on, so the page stays open.
             if (dataItemRefTemp == null || dataItemRefTemp.UserValue == null)
@@ -234,7 +234,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
 
                 if (stackLayout != null)
                 {

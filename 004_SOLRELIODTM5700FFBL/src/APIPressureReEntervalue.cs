@@ -63,17 +63,17 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
                 // Missing pressure or unit values leave OK disabled.
-                if ((((ItemValue)readResponse.ResultCollection["PM_REF_PRESSURE"]).Value == null) || (((ItemValue)readResponse.ResultCollection["PRESSURE_UNITS"]).Value == null))
+                if ((readResponse.ResultCollection["PM_REF_PRESSURE"].Value == null) || (readResponse.ResultCollection["PRESSURE_UNITS"].Value == null))
                 {
                     return;
                 }
-                if (ushort.TryParse(((ItemValue)readResponse.ResultCollection["PRESSURE_UNITS"]).Value.ToString(), out value))
+                if (ushort.TryParse(readResponse.ResultCollection["PRESSURE_UNITS"].Value.ToString(), out value))
                 {
                     foreach (ItemValueResult itemValue in readResponse.ResultCollection)
                     {
                         if ((itemValue != null) && (Controller != null))
                         {
-                            DataItem dataItem = Controller.GetItem(itemValue.Name) as DataItem;
+                            DataItem dataItem = Controller.GetItem(itemValue.Name);
                             if (dataItem != null)
                             {
                                 dataItem.SetDeviceValue(itemValue);
@@ -112,7 +112,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem refPressure = Controller.GetItem("PM_REF_PRESSURE") as DataItem;
+            DataItem refPressure = Controller.GetItem("PM_REF_PRESSURE");
             if (refPressure == null)
             {
                 return;
@@ -265,7 +265,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

@@ -62,19 +62,19 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     return;
                 }
-                if ((((ItemValue)readResponse.ResultCollection["PM_REF_PRESSURE"]).Value == null) || (((ItemValue)readResponse.ResultCollection["PRESSURE_UNITS"]).Value == null))
+                if ((readResponse.ResultCollection["PM_REF_PRESSURE"].Value == null) || (readResponse.ResultCollection["PRESSURE_UNITS"].Value == null))
                 {
                     return;
                 }
                 // Device values are stored and OK enabled only when the unit code parses as a
                 // ushort.
-                if (ushort.TryParse(((ItemValue)readResponse.ResultCollection["PRESSURE_UNITS"]).Value.ToString(), out value))
+                if (ushort.TryParse(readResponse.ResultCollection["PRESSURE_UNITS"].Value.ToString(), out value))
                 {
                     foreach (ItemValueResult itemValue in readResponse.ResultCollection)
                     {
                         if ((itemValue != null) && (Controller != null))
                         {
-                            DataItem dataItem = Controller.GetItem(itemValue.Name) as DataItem;
+                            DataItem dataItem = Controller.GetItem(itemValue.Name);
                             if (dataItem != null)
                             {
                                 dataItem.SetDeviceValue(itemValue);
@@ -114,7 +114,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem refPressure = Controller.GetItem("PM_REF_PRESSURE") as DataItem;
+            DataItem refPressure = Controller.GetItem("PM_REF_PRESSURE");
             if (refPressure == null)
             {
                 return;
@@ -271,7 +271,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

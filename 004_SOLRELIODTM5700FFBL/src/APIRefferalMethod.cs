@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // page is skipped.
                 ItemValueCollection itemValueCollection = new ItemValueCollection();
 
-                DataItem PmTableTypeDatItem = Controller.GetItem("Six") as DataItem;
+                DataItem PmTableTypeDatItem = Controller.GetItem("Six");
                 if (PmTableTypeDatItem != null && PmTableTypeDatItem.UserValue!= null && PmTableTypeDatItem.UserValue.ToString() == "True")
                 {
                     itemValueCollection.Add(new ItemValue("PM_TABLE_TYPE", 36));//Write TableType "36"
@@ -133,8 +133,8 @@ namespace SOLRELIO.DTM5700FFBL
                 // True, both values are added in that order.
                 ItemValueCollection itemValueCollection = new ItemValueCollection();
 
-                DataItem PmTableType1IttmDatItem = Controller.GetItem("FifityNine") as DataItem;
-                DataItem PmTableType2ItemDatItem = Controller.GetItem("Sixty") as DataItem;
+                DataItem PmTableType1IttmDatItem = Controller.GetItem("FifityNine");
+                DataItem PmTableType2ItemDatItem = Controller.GetItem("Sixty");
                 if (PmTableType1IttmDatItem!=null && PmTableType1IttmDatItem.UserValue  != null && PmTableType1IttmDatItem.UserValue.ToString() == "True")
                 {
                     itemValueCollection.Add(new ItemValue("PM_TABLE_TYPE",117));//Write TableType "117"

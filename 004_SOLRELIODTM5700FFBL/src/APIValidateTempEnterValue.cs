@@ -60,19 +60,19 @@ namespace SOLRELIO.DTM5700FFBL
                 }
                 // Both items must have values; otherwise OK is never re-enabled and the page stays
                 // blocked.
-                if ((((ItemValue)readresponse.ResultCollection["PM_REF_TEMP"]).Value == null) || (((ItemValue)readresponse.ResultCollection["PM_TEMP_UNITS"]).Value == null))
+                if ((readresponse.ResultCollection["PM_REF_TEMP"].Value == null) || (readresponse.ResultCollection["PM_TEMP_UNITS"].Value == null))
                 {
                     return;
                 }
                 // The device values are stored and OK enabled only when the unit code parses as a
                 // ushort.
-                if (ushort.TryParse(((ItemValue)readresponse.ResultCollection["PM_TEMP_UNITS"]).Value.ToString(),out value))
+                if (ushort.TryParse(readresponse.ResultCollection["PM_TEMP_UNITS"].Value.ToString(),out value))
                 {
                     foreach (ItemValueResult itemValue in readresponse.ResultCollection)
                     {
                         if ((itemValue != null) && (Controller != null))
                         {
-                            DataItem dataItem = Controller.GetItem(itemValue.Name) as DataItem;
+                            DataItem dataItem = Controller.GetItem(itemValue.Name);
                             if (dataItem != null)
                             {
                                 // Copies the device value into the data item so the page shows
@@ -114,7 +114,7 @@ namespace SOLRELIO.DTM5700FFBL
                 callback();
                 return;
             }
-            DataItem refTemperatrure = Controller.GetItem("PM_REF_TEMP") as DataItem;
+            DataItem refTemperatrure = Controller.GetItem("PM_REF_TEMP");
             if (refTemperatrure == null)
             {
                 return;

@@ -98,7 +98,7 @@ namespace SOLRELIO.DTM5700FFBL
             // succeeded.
             if ((this.Controller.IsDirty))
             {
-                this.Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
+                this.Controller.WriteHotItemsAsync(Priorities.Normal, writeResponse =>
                 {
                     if ((this.Controller == null) || (this.Controller.Device == null) || (null == this.Wizard))
                     {
@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
                     this.Controller.ClearAllHotItems();
                     this.Wizard.AddMethodPage("DeviceReturnToAutoPage");
                     callback.Invoke();
-                }));
+                });
             }
             else
             {

@@ -149,7 +149,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The checks run in order and the last selected button wins; if none is selected, -1
             // is written.
             short apmVal = -1;
-            DataItem disableItem = this.Controller.GetItem("Disable_btn") as DataItem;
+            DataItem disableItem = this.Controller.GetItem("Disable_btn");
             // Radio states are compared against the string "True", so the user value's ToString
             // form matters.
             if ((disableItem != null) && (disableItem.UserValue != null) && (disableItem.UserValue.ToString() == "True"))
@@ -157,19 +157,19 @@ namespace SOLRELIO.DTM5700FFBL
                 apmVal = 0;
             }
 
-            disableItem = this.Controller.GetItem("Liquidwitgas_btn") as DataItem;
+            disableItem = this.Controller.GetItem("Liquidwitgas_btn");
             if ((disableItem != null) && (disableItem.UserValue != null) && (disableItem.UserValue.ToString() == "True"))
             {
                 apmVal = 1;
             }
 
-            disableItem = this.Controller.GetItem("NetOil_btn") as DataItem;
+            disableItem = this.Controller.GetItem("NetOil_btn");
             if ((disableItem != null) && (disableItem.UserValue != null) && (disableItem.UserValue.ToString() == "True"))
             {
                 apmVal = 2;
             }
 
-            disableItem = this.Controller.GetItem("GaswitLiquid_btn") as DataItem;
+            disableItem = this.Controller.GetItem("GaswitLiquid_btn");
             if ((disableItem != null) && (disableItem.UserValue != null) && (disableItem.UserValue.ToString() == "True"))
             {
                 apmVal = 3;
@@ -289,7 +289,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // This helper toggles StackLayout containers, unlike the text-block helpers on the
                 // other pages.
-                IControl mControl = control as IControl;
+                IControl mControl = control;
 
                 if (mControl != null)
                 {

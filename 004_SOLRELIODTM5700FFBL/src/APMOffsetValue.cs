@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem offset = Controller.GetItem("APM_TIME_ZONE_OFFSET") as DataItem;
+            DataItem offset = Controller.GetItem("APM_TIME_ZONE_OFFSET");
             // A missing or empty offset stays on the page with no navigation and no callback.
             if ((null == offset) || (null == offset.UserValue))
             {
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, writeResponse =>
                 {
                     if ((null == Controller) || (null == Controller.Device) ||
                         (null == Wizard))
@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700FFBL
                     Wizard.RemovePage("APMOffsetValidationPage");
                     Wizard.AddMethodPage("APMDayLightPage");
                     callback.Invoke();                   
-                }));
+                });
             }
             else
             {

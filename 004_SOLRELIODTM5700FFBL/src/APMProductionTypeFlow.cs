@@ -54,16 +54,16 @@ namespace SOLRELIO.DTM5700FFBL
             // Pending hot items are cleared so values from an earlier visit are not written later.
             this.Controller.ClearAllHotItems();
 
-            DataItem productiontry = this.Controller.GetItem("Liquidwitgas_btn") as DataItem;
+            DataItem productiontry = this.Controller.GetItem("Liquidwitgas_btn");
             // The repeated lookup has no effect beyond the first one.
-            productiontry = this.Controller.GetItem("Liquidwitgas_btn") as DataItem;
+            productiontry = this.Controller.GetItem("Liquidwitgas_btn");
             if ((productiontry != null) && (productiontry.UserValue != null) && (productiontry.UserValue.ToString() == "True"))
             {
                 // Both pages are queued before the write, so they remain if the write succeeds.
                 this.Wizard.AddMethodPage("LiquidWithGasPage");
             }
 
-            productiontry = this.Controller.GetItem("NetOil_btn") as DataItem;
+            productiontry = this.Controller.GetItem("NetOil_btn");
             if ((productiontry != null) && (productiontry.UserValue != null) && (productiontry.UserValue.ToString() == "True"))
             {
                 this.Wizard.AddMethodPage("NetOilPage");

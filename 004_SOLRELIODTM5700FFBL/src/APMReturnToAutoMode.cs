@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700FFBL
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Log);
             if (changeBlockModeStatus != null)
             {
-                changeBlockModeStatus.ChangeToAutoServiceMode((ChangeBlockModeStatus.ResultCallback)(resultCallback =>
+                changeBlockModeStatus.ChangeToAutoServiceMode(resultCallback =>
                 {
                     if ((null == Controller) || (null == Wizard))
                     {
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                     this.HideOrShowControl("NotAbleToSetAuto", false);
                     this.HideOrShowControl("CancelPage", true);
                     Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
-                }), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
+                }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }
         }
 

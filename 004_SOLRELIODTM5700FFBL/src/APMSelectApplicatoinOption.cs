@@ -147,7 +147,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Button to value mapping: Disable 0, Liquid with gas 1, Net oil 2, Gas with
                 // liquid 3. Each check runs in turn, so if more than one is "True" the last one
                 // sets the value and several pages get queued.
-                var objDisable = Controller.GetItem("Disable_btn") as DataItem;
+                var objDisable = Controller.GetItem("Disable_btn");
                 if (objDisable != null)
                 {
                     if (objDisable.UserValue != null && Convert.ToString(objDisable.UserValue) == "True")
@@ -158,7 +158,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objLiqgas = Controller.GetItem("Liquidwitgas_btn") as DataItem;
+                var objLiqgas = Controller.GetItem("Liquidwitgas_btn");
                 if (objLiqgas != null)
                 {
                     // When the GSV coil is enabled, liquid with gas is refused: enumVal is not
@@ -169,7 +169,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objDisab = Controller.GetItem("Liquidwitgas_btn") as DataItem;
+                var objDisab = Controller.GetItem("Liquidwitgas_btn");
                 if (objDisab != null)
                 {
                     if (objDisab.UserValue != null && Convert.ToString(objDisab.UserValue) == "True" && !Controller.Device.IsFeatureEnabled("IsGSVCoilEnabled"))
@@ -179,7 +179,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objNet = Controller.GetItem("NetOil_btn") as DataItem;
+                var objNet = Controller.GetItem("NetOil_btn");
                 if (objNet != null)
                 {
                     // The same GSV coil rule applies to net oil.
@@ -189,7 +189,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objNetOil = Controller.GetItem("NetOil_btn") as DataItem;
+                var objNetOil = Controller.GetItem("NetOil_btn");
                 if (objNetOil != null)
                 {
                     if (objNetOil.UserValue != null && Convert.ToString(objNetOil.UserValue) == "True" && !Controller.Device.IsFeatureEnabled("IsGSVCoilEnabled"))
@@ -199,7 +199,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objGaswith = Controller.GetItem("GaswitLiquid_btn") as DataItem;
+                var objGaswith = Controller.GetItem("GaswitLiquid_btn");
                 if (objGaswith != null)
                 {
                     // Gas with liquid is not gated on the GSV coil.

@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
             var ModeVal = Controller.GetObject("ModeVal");
             if (ModeVal != null)
             {
-                var objDisable = Controller.GetItem("Disable_btn") as DataItem;
+                var objDisable = Controller.GetItem("Disable_btn");
                 if (objDisable != null)
                 {
                     if (objDisable.UserValue != null && Convert.ToString(objDisable.UserValue) == "True")
@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objLiqgas = Controller.GetItem("Liquidwitgas_btn") as DataItem;
+                var objLiqgas = Controller.GetItem("Liquidwitgas_btn");
                 if (objLiqgas != null)
                 {
                     if (objLiqgas.UserValue != null && Convert.ToString(objLiqgas.UserValue) == "True")
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objNetOil = Controller.GetItem("NetOil_btn") as DataItem;
+                var objNetOil = Controller.GetItem("NetOil_btn");
                 if (objNetOil != null)
                 {
                     if (objNetOil.UserValue != null && Convert.ToString(objNetOil.UserValue) == "True")
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
 
-                var objGaswith = Controller.GetItem("GaswitLiquid_btn") as DataItem;
+                var objGaswith = Controller.GetItem("GaswitLiquid_btn");
                 if (objGaswith != null)
                 {
                     if (objGaswith.UserValue != null && Convert.ToString(objGaswith.UserValue) == "True")
@@ -135,7 +135,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                IControl itemControl = ctrl as IControl;
+                IControl itemControl = ctrl;
                 if (itemControl != null)
                     itemControl.Visible = status;
             }

@@ -222,7 +222,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl mControl = control as IControl;
+                IControl mControl = control;
 
                 if (mControl != null)
                 {

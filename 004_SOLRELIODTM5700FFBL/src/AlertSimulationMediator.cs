@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
                 _Log.Error(string.Format("AlertSimulationMediator :: AfterSubscribe : Failed to convert LDO_FF_SIMULATE value {0} ", eventArgs.Response.ResultCollection["LDO_FF_SIMULATE"].Value.ToString()), LogType.FileAndUI);
                 return;
             }
-            var dataItem = _WidgetController.GetItem("FD_SIMULATE") as DataItem;
+            var dataItem = _WidgetController.GetItem("FD_SIMULATE");
             if (dataItem != null)
             {
                 // Any other value disables the item. For example, 0 and 2 disable it, while 0 and

@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             int ldoAutoScrollValue;
-            var ldoAutoScrollVar = _WidgetController.GetItem("LDO_AUTO_SCROLL_EN") as DataItem;
+            var ldoAutoScrollVar = _WidgetController.GetItem("LDO_AUTO_SCROLL_EN");
             if (ldoAutoScrollVar == null || ldoAutoScrollVar.DeviceValue == null)
             {
                 _Log.Error("AutoScrollEnableDisable :: Initialize : Item is NULL", LogType.FileAndUI);
@@ -76,8 +76,8 @@ namespace SOLRELIO.DTM5700FFBL
             }
             int ldoOfflinePasswordValue;
             int ldoPasswordValue;
-            var ldoOfflinePasswordVar = _WidgetController.GetItem("LDO_OFFLINE_PWD_EN") as DataItem;
-            var ldoPasswordVar = _WidgetController.GetItem("LDO_PASSWORD_EN") as DataItem;
+            var ldoOfflinePasswordVar = _WidgetController.GetItem("LDO_OFFLINE_PWD_EN");
+            var ldoPasswordVar = _WidgetController.GetItem("LDO_PASSWORD_EN");
             if (ldoOfflinePasswordVar == null || ldoOfflinePasswordVar.DeviceValue == null || ldoPasswordVar == null || ldoPasswordVar.DeviceValue == null)
             {
                 _Log.Error("OfflinePasscode :: Initialize : Item is NULL", LogType.FileAndUI);

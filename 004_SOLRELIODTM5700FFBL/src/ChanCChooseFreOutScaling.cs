@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Controller == null)
                 return;
          
-            DataItem freqOutputItem = Controller.GetItem("FO_SCALING_METHOD") as DataItem;
+            DataItem freqOutputItem = Controller.GetItem("FO_SCALING_METHOD");
             // With no chosen value the page logs and stays put without calling back.
             if (freqOutputItem == null || freqOutputItem.UserValue == null)
             {

@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem freqFactorItem = Controller.GetItem("FO_FRQ_FAC") as DataItem;
+            DataItem freqFactorItem = Controller.GetItem("FO_FRQ_FAC");
             if (freqFactorItem == null || freqFactorItem.UserValue == null)
             {
                 _Log.Error("ChanCFreqFactor :: OnNext : freqFactorItem or  freqFactorItem.UserValue is Null.",

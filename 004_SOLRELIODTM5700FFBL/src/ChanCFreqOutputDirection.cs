@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem freqDirectionItem = Controller.GetItem("FO_DIR") as DataItem;
+            DataItem freqDirectionItem = Controller.GetItem("FO_DIR");
             if (freqDirectionItem == null || freqDirectionItem.UserValue == null)
             {
                 _Log.Error("ChanCFreqOutputDirection :: OnNext : freqDirectionItem or  freqDirectionItem.UserValue is Null.");
@@ -130,7 +130,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (itemValueResult != null && Controller != null)
                         {
-                            DataItem widgetControl = Controller.GetItem((itemValueResult).Name) as DataItem;
+                            DataItem widgetControl = Controller.GetItem((itemValueResult).Name);
                             if (widgetControl != null)
                             {
                                 widgetControl.SetDeviceValue(itemValueResult);

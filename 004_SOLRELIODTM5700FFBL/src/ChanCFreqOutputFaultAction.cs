@@ -57,14 +57,14 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             // Fault action and fault level must both have user values, or nothing is written.
-            DataItem freqFaultAcItem = Controller.GetItem("FO_FLT_ACT") as DataItem;
+            DataItem freqFaultAcItem = Controller.GetItem("FO_FLT_ACT");
             if (freqFaultAcItem == null || freqFaultAcItem.UserValue == null)
             {
                 _Log.Error("ChanCFreqOutputFaultAction :: OnNext : freqFaultAcItem or  freqFaultAcItem.UserValue is Null.");
                 return;
             }
 
-            DataItem freqFaultLevItem = Controller.GetItem("FO_FLT_LEV") as DataItem;
+            DataItem freqFaultLevItem = Controller.GetItem("FO_FLT_LEV");
             if (freqFaultLevItem == null || freqFaultLevItem.UserValue == null)
             {
                 _Log.Error("ChanCFreqOutputFaultAction :: OnNext : freqFaultLevItem or  freqFaultLevItem.UserValue is Null.");
@@ -164,7 +164,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         if (itemValueResult != null && Controller != null)
                         {
-                            DataItem widgetControl = Controller.GetItem((itemValueResult).Name) as DataItem;
+                            DataItem widgetControl = Controller.GetItem((itemValueResult).Name);
                             if (widgetControl != null)
                             {
                                 widgetControl.SetDeviceValue(itemValueResult);

@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                             {
                                 // Items that are not DataItem on this controller are skipped
                                 // without error.
-                                DataItem _devTagItem = Controller.GetItem(readItemValueResult.Name) as DataItem;
+                                DataItem _devTagItem = Controller.GetItem(readItemValueResult.Name);
                                 if (_devTagItem != null)
                                 {
                                     _devTagItem.SetDeviceValue(readItemValueResult);
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             object findBlockVal = Controller.GetObject("blockmodeVal");
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            DataItem freqoutput = Controller.GetItem("FREQUENT_OUTPUT_SCALING") as DataItem;
+            DataItem freqoutput = Controller.GetItem("FREQUENT_OUTPUT_SCALING");
            // A user value of "1" means the user chose to change scaling, which takes precedence
            // over the block mode restore.
            if (freqoutput != null && freqoutput.UserValue!=null && freqoutput.UserValue.ToString()=="1")
@@ -176,7 +176,7 @@ namespace SOLRELIO.DTM5700FFBL
            
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

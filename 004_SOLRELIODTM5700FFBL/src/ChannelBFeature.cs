@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // callers waiting on it are never left hanging. The cached value stays as it
                     // was.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("CH_SEL_B") || ((ItemValue)readResponse.ResultCollection["CH_SEL_B"]).Value == null)
+                        !readResponse.ResultCollection.Contains("CH_SEL_B") || readResponse.ResultCollection["CH_SEL_B"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     // On a failed parse, TryParse writes 0 into channelBValue, so a bad value
                     // reads as "not mA output" rather than keeping the old value.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["CH_SEL_B"]).Value.ToString(),
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["CH_SEL_B"].Value.ToString(),
                                                                 out channelBValue);
                     if (!_parse)
                     {

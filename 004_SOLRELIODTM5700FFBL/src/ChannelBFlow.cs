@@ -132,8 +132,8 @@ namespace SOLRELIO.DTM5700FFBL
                     }
 
                 }),
-                ((DeviceBlockConfigParam)DeviceBlockConfigParam.DeviceTBTargetParam).GetEnumDescription().ToString(),
-                ((DeviceBlockConfigParam)DeviceBlockConfigParam.DeviceTBActualParam).GetEnumDescription().ToString());
+                DeviceBlockConfigParam.DeviceTBTargetParam.GetEnumDescription().ToString(),
+                DeviceBlockConfigParam.DeviceTBActualParam.GetEnumDescription().ToString());
             }
         }
     }
@@ -248,7 +248,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
 
-            DataItem outputItem = Controller.GetItem("maOutput") as DataItem;
+            DataItem outputItem = Controller.GetItem("maOutput");
             if ((outputItem == null) || (outputItem.UserValue == null))
             {
                 _Log.Error("ChannelBOptionsPage :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.FileOnly);
@@ -350,8 +350,8 @@ namespace SOLRELIO.DTM5700FFBL
                                      callback();
                                  }
                              }),
-                              ((DeviceBlockConfigParam)DeviceBlockConfigParam.DeviceTBTargetParam).GetEnumDescription().ToString(),
-                              ((DeviceBlockConfigParam)DeviceBlockConfigParam.DeviceTBActualParam).GetEnumDescription().ToString());
+                              DeviceBlockConfigParam.DeviceTBTargetParam.GetEnumDescription().ToString(),
+                              DeviceBlockConfigParam.DeviceTBActualParam.GetEnumDescription().ToString());
                          }
                      }
                  }));
@@ -366,7 +366,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl stackControl = control as IControl;
+                IControl stackControl = control;
                 if (stackControl != null)
                 {
                     stackControl.Visible = status;
@@ -465,7 +465,7 @@ namespace SOLRELIO.DTM5700FFBL
                           {
                               if ((itemValue != null) && (Controller != null))
                               {
-                                  dataItem = Controller.GetItem(itemValue.Name) as DataItem;
+                                  dataItem = Controller.GetItem(itemValue.Name);
                                   if (dataItem != null)
                                   {
                                       dataItem.SetDeviceValue(itemValue);
@@ -489,7 +489,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem maSourceItem = Controller.GetItem("MAO_SRC_VAR") as DataItem;
+            DataItem maSourceItem = Controller.GetItem("MAO_SRC_VAR");
             if ((maSourceItem == null) || (maSourceItem.UserValue == null))
             {
                 _Log.Error("ChannelBSourceVariablePage :: OnNext : maSourceItem or  maSourceItem.UserValue is Null.", LogType.FileOnly);

@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (itemValue != null && Controller != null)
                     {
-                        DataItem dataItem = Controller.GetItem(itemValue.Name) as DataItem;
+                        DataItem dataItem = Controller.GetItem(itemValue.Name);
                         if (dataItem != null)
                         {
                             dataItem.SetDeviceValue(itemValue);

@@ -70,20 +70,20 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Source, setpoint and hysteresis must all have user values; a missing one logs and
             // returns with the widgets still enabled.
-            DataItem sourceItem = Controller.GetItem("FLW_RATE_SW_SOURCE") as DataItem;
+            DataItem sourceItem = Controller.GetItem("FLW_RATE_SW_SOURCE");
             if (sourceItem == null || sourceItem.UserValue == null)
             {
                 _Log.Error("ChannelCDiscreteFlowSwitch :: OnNext : sourceItem or sourceItem.UserValue is Null.");
                 return;
             }
 
-            DataItem setpointItem = Controller.GetItem("FLW_RATE_SW_SETPOINT") as DataItem;
+            DataItem setpointItem = Controller.GetItem("FLW_RATE_SW_SETPOINT");
             if (setpointItem == null || setpointItem.UserValue == null)
             {
                 _Log.Error("ChannelCDiscreteFlowSwitch :: OnNext : setPointItem or setPointItem.UserValue is Null.");
                 return;
             }
-            DataItem hysterisisItem = Controller.GetItem("FLW_RATE_SW_HYS") as DataItem;
+            DataItem hysterisisItem = Controller.GetItem("FLW_RATE_SW_HYS");
             if (hysterisisItem == null || hysterisisItem.UserValue == null)
             {
                 _Log.Error("ChannelCDiscreteFlowSwitch :: OnNext : hysterisisItem or hysterisisItem.UserValue is Null.");
@@ -177,7 +177,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl layout = control as IControl;
+                IControl layout = control;
                 if (layout != null)
                 {
                     layout.Visible = status;

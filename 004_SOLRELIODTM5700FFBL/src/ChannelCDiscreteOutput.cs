@@ -206,7 +206,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl layout = control as IControl;
+                IControl layout = control;
                 if (layout != null)
                 {
                     layout.Visible = status;
@@ -263,7 +263,7 @@ namespace SOLRELIO.DTM5700FFBL
                                             {
                                                 if (itemValueResult != null && Controller != null)
                                                 {
-                                                    Controls.DataItem widgetControl = Controller.GetItem((itemValueResult).Name) as Controls.DataItem;
+                                                    Controls.DataItem widgetControl = Controller.GetItem((itemValueResult).Name);
                                                     if (widgetControl != null)
                                                     {
                                                         // Shows the device value on the data item that has

@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Any missing piece of the response still signals initialization, so waiting
                     // code continues with the previous cached value.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("CH_SEL_C") || ((ItemValue)readResponse.ResultCollection["CH_SEL_C"]).Value == null)
+                        !readResponse.ResultCollection.Contains("CH_SEL_C") || readResponse.ResultCollection["CH_SEL_C"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     // A failed TryParse sets channelCValue to 0, which makes both output checks
                     // false.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["CH_SEL_C"]).Value.ToString(), out channelCValue);
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["CH_SEL_C"].Value.ToString(), out channelCValue);
                     if (!_parse)
                     {
                         _Log.Error("ChannelCFeature :: InitializeFeature : Failed to parse the CH_SEL_C response value",

@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // Only the FO_SRC_VAR result is used for the label; a missing result or value
                 // stops here with the buttons left in Working.
-                ItemValueResult itemValueResult = readResponse.ResultCollection.Where(RC => RC.Name == @"FO_SRC_VAR").FirstOrDefault() as ItemValueResult;
+                ItemValueResult itemValueResult = readResponse.ResultCollection.Where(RC => RC.Name == @"FO_SRC_VAR").FirstOrDefault();
                 if (itemValueResult == null || itemValueResult.Value == null)
                 {
                     _Log.Error("ChannelCFreqOutputSource :: Enter : itemValueResult or  itemValueResult.Value is Null.");
@@ -101,7 +101,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (result != null && Controller != null)
                             {
-                                DataItem widgetControl = Controller.GetItem((result).Name) as DataItem;
+                                DataItem widgetControl = Controller.GetItem((result).Name);
                                 if (widgetControl != null)
                                 {
                                     widgetControl.SetDeviceValue(result);
@@ -132,7 +132,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem maSourceItem = Controller.GetItem("FO_SRC_VAR") as DataItem;
+            DataItem maSourceItem = Controller.GetItem("FO_SRC_VAR");
             if (maSourceItem == null || maSourceItem.UserValue == null)
             {
                 _Log.Error("ChannelCFreqOutputSource :: OnNext : maSourceItem or  maSourceItem.UserValue is Null.");

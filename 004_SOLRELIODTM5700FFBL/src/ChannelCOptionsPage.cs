@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
             readItems.Add(new Item("CH_SEL_C"));
 
             // Read the values from the device
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (DeviceReadCallback)((readResponse) =>
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (readResponse) =>
                  {
                      if (Controller == null || Wizard == null)
                      {
@@ -99,7 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                      }
                      Wizard.IsWidgetEnabled = true;
                      Wizard.SetActionButtonState(MethodPageButtonState.BlockPreviousAndEnableNext);
-                 }));
+                 });
         }
 
         /// <summary>
@@ -117,17 +117,17 @@ namespace SOLRELIO.DTM5700FFBL
             // are true, the last check wins (None over Discrete over Frequency).
             short channelCUserVal = 0;
             var genric = new ChangeBlockModeStatus(Controller, _Logger);
-            DataItem freqItem = Controller.GetItem("FreqOutput") as DataItem;
+            DataItem freqItem = Controller.GetItem("FreqOutput");
             if (freqItem != null && freqItem.UserValue != null && freqItem.UserValue.ToString() == "True")
             {
                 channelCUserVal = 1;
             }
-            DataItem disItem = Controller.GetItem("DisOutput") as DataItem;
+            DataItem disItem = Controller.GetItem("DisOutput");
             if (disItem != null && disItem.UserValue != null && disItem.UserValue.ToString() == "True")
             {
                 channelCUserVal = 11;
             }
-            DataItem noneItem = Controller.GetItem("NoneOutput") as DataItem;
+            DataItem noneItem = Controller.GetItem("NoneOutput");
             if (noneItem != null && noneItem.UserValue != null && noneItem.UserValue.ToString() == "True")
             {
                 channelCUserVal = 6;
@@ -214,7 +214,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl controlObj = Controller.GetControl(name);
             if (controlObj != null)
             {
-                IControl control = controlObj as IControl;
+                IControl control = controlObj;
                 if (control != null)
                 {
                     control.Visible = status;

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Block mode state is captured now and checked only after the write succeeds.
             object findBlockVal = Controller.GetObject("blockmodeVal");
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            DataItem pulsesPerUnitItem = Controller.GetItem("FO_UNITS_PER_PULSE") as DataItem;
+            DataItem pulsesPerUnitItem = Controller.GetItem("FO_UNITS_PER_PULSE");
             if (pulsesPerUnitItem == null || pulsesPerUnitItem.UserValue == null)
             {
                 _Log.Error("ChannelCUnitsPerPulse :: OnNext : pulsesPerUnitItem or  pulsesPerUnitItem.UserValue is Null.",
@@ -142,7 +142,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

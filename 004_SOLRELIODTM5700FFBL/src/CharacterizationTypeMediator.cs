@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem sensorCode = _WidgetController.GetItem("SENSOR_CODE_MEASURE") as DataItem;
+            DataItem sensorCode = _WidgetController.GetItem("SENSOR_CODE_MEASURE");
             // When there is no device value yet, the method logs and both layouts keep their
             // current visibility.
             if (sensorCode == null || sensorCode.DeviceValue == null)

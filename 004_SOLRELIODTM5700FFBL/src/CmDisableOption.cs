@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // out-of-service step was taken.
                     Controller.SetObject("DeviceMode", 0x80);
                     ItemValueCollection itemIn = new ItemValueCollection();
-                    itemIn.Add(new ItemValue("CM_EN", (bool)false));
+                    itemIn.Add(new ItemValue("CM_EN", false));
                     OperationContext options = new OperationContext() { Priority = Priorities.Low };
                     Controller.WriteAsync(options, itemIn, delegate (WriteResponse? apiWriteResponse)
                     {

@@ -80,7 +80,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // for this direct write.
                     Controller.SetObject("DeviceMode", 0x80);
                     ItemValueCollection itemIn = new ItemValueCollection();
-                    itemIn.Add(new ItemValue("CM_EN", (bool)true));
+                    itemIn.Add(new ItemValue("CM_EN", true));
                     OperationContext options = new OperationContext() { Priority = Priorities.Low };
                     // The write completes asynchronously; navigation happens only inside the
                     // response handler.

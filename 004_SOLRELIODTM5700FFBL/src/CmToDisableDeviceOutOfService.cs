@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.AddAbortMethod("CMReturnToAutoModePage", true);
 
                         ItemValueCollection itemIn = new ItemValueCollection();
-                        itemIn.Add(new ItemValue("CM_EN", (bool)false));
+                        itemIn.Add(new ItemValue("CM_EN", false));
                         OperationContext options = new OperationContext() { Priority = Priorities.Low };
                         // The CM_EN write follows the mode change because it is meant to happen
                         // while the block is out of service.

@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.AddAbortMethod("CMReturnToAutoModePage", true);
 
                         ItemValueCollection itemIn = new ItemValueCollection();
-                        itemIn.Add(new ItemValue("CM_EN", (bool)true));
+                        itemIn.Add(new ItemValue("CM_EN", true));
                         OperationContext options = new OperationContext() { Priority = Priorities.Low };
                         // CM_EN is written only once the block is out of service; a failed write
                         // leads to the abort page, which itself restores automatic mode.

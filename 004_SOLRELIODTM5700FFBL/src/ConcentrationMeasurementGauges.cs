@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The device value is used, not a pending edit, so the stacks follow what the device
             // holds.
-            var itemName = _WidgetController.GetItem("CM_MODE") as DataItem;
+            var itemName = _WidgetController.GetItem("CM_MODE");
             if (itemName == null || itemName.DeviceValue == null)
             {
                 _Log.Error("ConcentrationMeasurementGauges :: Item : Item Not Found");

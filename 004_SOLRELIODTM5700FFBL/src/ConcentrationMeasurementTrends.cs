@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Only the device value counts, so an edited but unwritten mode does not change the
             // stacks.
-            var itemName = _WidgetController.GetItem("CM_MODE") as DataItem;
+            var itemName = _WidgetController.GetItem("CM_MODE");
             if (itemName == null || itemName.DeviceValue == null)
             {
                 _Log.Error("ConcentrationMeasurementTrends :: Item : Item Not Found");

@@ -51,10 +51,10 @@ namespace SOLRELIO.DTM5700FFBL
                 // passed to them ignores the result and the page callback is not invoked.
                 if (deviceModeValue == 8)
                 {
-                    this.Wizard.ProcessAbortMethods((AbortMethodCallback)((bool methodCallback) =>
+                    this.Wizard.ProcessAbortMethods((bool methodCallback) =>
                     {
                         return;
-                    }));
+                    });
                 }
                 else
                 {

@@ -44,8 +44,8 @@ namespace SOLRELIO.DTM5700FFBL
             // OK is disabled for the whole write or navigation step.
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
-            DataItem dataitemAction = this.Controller.GetItem("DIS_EVENT_ACTION") as DataItem;
-            DataItem dataItemVariable = this.Controller.GetItem("DIS_EVENT_PV") as DataItem;
+            DataItem dataitemAction = this.Controller.GetItem("DIS_EVENT_ACTION");
+            DataItem dataItemVariable = this.Controller.GetItem("DIS_EVENT_PV");
 
             // Both the action and the process variable must have user values; otherwise the page
             // neither writes nor advances.
@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
             // follows the same process-variable rule without touching the device.
             if (this.Controller.IsDirty)
             {
-                this.Controller.WriteHotItemsAsync(Priorities.Low, (DeviceWriteCallback)((WriteResponse writeResponse) =>
+                this.Controller.WriteHotItemsAsync(Priorities.Low, (WriteResponse writeResponse) =>
                         {
                             if (null == this.Controller || null == this.Wizard)
                             {
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     callback.Invoke();
                                 }
                             }
-                        }));
+                        });
             }
             else
             {

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The transducer block's target and actual parameter names are passed as enum
             // descriptions.
             _ChangeBlockModeStatus.ChangeToAutoServiceMode(
-                (ChangeBlockModeStatus.ResultCallback)((bool resultCallback) =>
+                (bool resultCallback) =>
                     {
                         if (this.Controller == null || this.Wizard == null)
                         {
@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
                         this.HideOrShowControl("ConfigureEventsDeviceAutoService_inServiceMode", false);
                         this.HideOrShowControl("ConfigureEventsDeviceAutoServiceFinished", true);
                         this.Wizard.SetActionButtonState(MethodPageButtonState.Finish);
-                    }),
+                    },
                 EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(),
                 EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
         }

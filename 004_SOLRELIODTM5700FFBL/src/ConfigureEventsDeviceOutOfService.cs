@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700FFBL
             ChangeBlockModeStatus changeBlockModeStatus = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeBlockModeStatus != null)
             {
-                changeBlockModeStatus.ChangeToOOSMode((ChangeBlockModeStatus.ResultCallback)(resultCallback =>
+                changeBlockModeStatus.ChangeToOOSMode(resultCallback =>
                 {
                     if (resultCallback == false)
                     {
@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
                     Wizard.AddAbortMethod("ConfigureEventsReturnToAutoModePage", true);
                     Wizard.AddMethodPage("ConfigureEventsSelectEhancedEventToConfigurePage");
                     callback.Invoke();
-                }), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
+                }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.DeviceTBActualParam).ToString());
                 
             }
                

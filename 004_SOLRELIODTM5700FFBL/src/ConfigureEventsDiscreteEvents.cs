@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (this.Controller.IsDirty)
             {
-                this.Controller.WriteHotItemsAsync(Priorities.Low, (DeviceWriteCallback)((WriteResponse writeResponse) =>
+                this.Controller.WriteHotItemsAsync(Priorities.Low, (WriteResponse writeResponse) =>
                     {
                         if (null == this.Controller || null == this.Wizard)
                         {
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                             this.Wizard.AddMethodPage("ConfigureEventsNavigateToCongigureEventsPage");
                             callback.Invoke();
                         }
-                    }));
+                    });
             }
             else
             {
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                IControl stackLayout = currentControl as IControl;
+                IControl stackLayout = currentControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

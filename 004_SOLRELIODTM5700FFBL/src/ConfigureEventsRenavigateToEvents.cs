@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                IControl stackLayout = currentControl as IControl;
+                IControl stackLayout = currentControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

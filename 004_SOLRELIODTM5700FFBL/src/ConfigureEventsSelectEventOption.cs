@@ -109,7 +109,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // If no button is "True", itemToWrite stays empty and WriteAsync is still called
                 // with an empty collection.
-                this.Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = SOLRELIO.Core.Priorities.Low }, this.itemToWrite, (DeviceWriteCallback)((WriteResponse writeResponse) =>
+                this.Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = SOLRELIO.Core.Priorities.Low }, this.itemToWrite, (WriteResponse writeResponse) =>
                 {
                     // If the response or the page state is null, the method returns without
                     // invoking the callback, so the wizard does not advance.
@@ -137,7 +137,7 @@ namespace SOLRELIO.DTM5700FFBL
                         this.Wizard.AddMethodPage("ConfigureEventsSelectSetPointOptionPage");
                         callback.Invoke();
                     }
-                }));
+                });
             }
         }
 
@@ -151,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                IControl stackLayout = currentControl as IControl;
+                IControl stackLayout = currentControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

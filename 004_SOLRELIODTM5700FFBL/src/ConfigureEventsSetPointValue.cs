@@ -71,7 +71,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The read callback runs later; if it fails at any check, the loading layout stays
             // visible and only Cancel remains unavailable.
-            this.Controller.ReadAsync(new OperationContext(), tempItems, (DeviceReadCallback)((ReadResponse readResponse) =>
+            this.Controller.ReadAsync(new OperationContext(), tempItems, (ReadResponse readResponse) =>
             {
                 if (null == this.Controller || null == this.Wizard)
                 {
@@ -140,7 +140,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if ((null != this.Controller) && (null != item))
                     {
-                        DataItem tempItem = this.Controller.GetItem(item.Name) as DataItem;
+                        DataItem tempItem = this.Controller.GetItem(item.Name);
                         if (tempItem != null)
                         {
                             tempItem.SetDeviceValue(item);
@@ -154,7 +154,7 @@ namespace SOLRELIO.DTM5700FFBL
                 this.HideOrShowControl("Layout_Variables", true);
                 this.Wizard.IsWidgetEnabled = true;
                 this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
-            }));
+            });
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace SOLRELIO.DTM5700FFBL
             // immediately.
             if (this.Controller.IsDirty)
             {
-                this.Controller.WriteHotItemsAsync(Priorities.Low, (DeviceWriteCallback)((WriteResponse writeResponse) =>
+                this.Controller.WriteHotItemsAsync(Priorities.Low, (WriteResponse writeResponse) =>
                 {
                     if (this.Wizard == null || this.Controller == null)
                     {
@@ -219,7 +219,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     this.Wizard.AddMethodPage("ConfigureEventsDiscreteEventsPage");
                     callback.Invoke();
-                }));
+                });
             }
             else
             {
@@ -238,7 +238,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl currentControl = this.Controller.GetControl(name);
             if (null != currentControl)
             {
-                IControl stackLayout = currentControl as IControl;
+                IControl stackLayout = currentControl;
                 if (null != stackLayout)
                 {
                     stackLayout.Visible = status;

@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                     _Log.Error("ControlTypeDensityFlow :: OnNext : Verification value is NULL");
                     return;
                 }
-                DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL") as DataItem;
+                DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL");
                 // With no waveform chosen, nothing is written and the callback is never called, so
                 // the wizard does not advance.
                 if (processVarsSimulate == null || processVarsSimulate.UserValue == null)

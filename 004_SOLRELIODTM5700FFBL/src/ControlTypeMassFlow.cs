@@ -87,7 +87,7 @@ namespace SOLRELIO.DTM5700FFBL
             
             // The waveform choice is read before the write and reused after it to pick the next
             // page.
-            DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL") as DataItem;
+            DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL");
             if ((processVarsSimulate == null) || (processVarsSimulate.UserValue == null))
             {
                 _Log.Error("ControlTypeMassFlow :: OnNext : Returning Null", LogType.FileOnly);

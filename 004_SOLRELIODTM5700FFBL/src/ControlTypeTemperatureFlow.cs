@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM5700FFBL
                 _Log.Error("ControlTypeTemperatureFlow :: OnNext : Verification value is NULL");
                 return;
             }
-            DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL") as DataItem;
+            DataItem processVarsSimulate = Controller.GetItem("SIMU_VAR_WAVEFORM_SEL");
             // With no waveform chosen the method returns without calling callback, so the wizard
             // stays here.
             if (processVarsSimulate == null || processVarsSimulate.UserValue == null)

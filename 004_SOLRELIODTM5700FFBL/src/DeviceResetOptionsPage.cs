@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
             short valueToBeWritten = (int)RestartFlag.Nothing;
 
             DataItem item = null;
-            item = Controller.GetItem("btn_Run") as DataItem;
+            item = Controller.GetItem("btn_Run");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             }
 
-            item = Controller.GetItem("btn_Resource") as DataItem;
+            item = Controller.GetItem("btn_Resource");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -80,7 +80,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             }
 
-            item = Controller.GetItem("btn_Defaults") as DataItem;
+            item = Controller.GetItem("btn_Defaults");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             }
 
-            item = Controller.GetItem("btn_Processor") as DataItem;
+            item = Controller.GetItem("btn_Processor");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -104,7 +104,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             }
 
-            item = Controller.GetItem("btn_Restore_Factory_Defaults") as DataItem;
+            item = Controller.GetItem("btn_Restore_Factory_Defaults");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -161,7 +161,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Unlike the other pages, this helper toggles StackLayout controls, because the
                 // reset layouts are stack panels.
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // The target and actual parameter names come from the enum descriptions; the
                 // callback reports whether the block reached the new mode.
-                changeBlockModeStatus.ChangeToAutoServiceMode((ChangeBlockModeStatus.ResultCallback)(resultCallback =>
+                changeBlockModeStatus.ChangeToAutoServiceMode(resultCallback =>
                 {
                     if ((null == Controller) || (null == Controller.Device) || (null == Wizard))
                     {
@@ -80,7 +80,7 @@ namespace SOLRELIO.DTM5700FFBL
                         HideOrShowControl("NotAbleToSetAuto", true);
                         Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
-                }), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
+                }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.APMTBActualParam).ToString());
             }
         }
 

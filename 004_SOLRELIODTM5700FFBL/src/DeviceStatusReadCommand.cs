@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (StatusCode.IsError(generalStatusCode))
                 {
                     var returnValue = new ItemValueResult(itemName);
-                    returnValue.Value = (object)"Good";
+                    returnValue.Value = "Good";
                     returnValue.StatusCode = StatusCode.Uncertain;
                     values.Add(returnValue);
 
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // are never examined.
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
-                            returnValue.Value = (object)"Failed";
+                            returnValue.Value = "Failed";
                             returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
@@ -105,7 +105,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
-                            returnValue.Value = (object)"FunctionCheck";
+                            returnValue.Value = "FunctionCheck";
                             returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
@@ -125,7 +125,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
-                            returnValue.Value = (object)"OutOfSpecification";
+                            returnValue.Value = "OutOfSpecification";
                             returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
@@ -145,7 +145,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             gon = true;
                             var returnValue = new ItemValueResult(itemName);
-                            returnValue.Value = (object)"Maintanance";
+                            returnValue.Value = "Maintanance";
                             returnValue.StatusCode = StatusCode.Good;
                             values.Add(returnValue);
                             return generalStatusCode;
@@ -158,7 +158,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // Reached only when a result's name matches none of the four flags. It
                         // reports "Good" at once and skips any later results.
                         var returnValue = new ItemValueResult(itemName);
-                        returnValue.Value = (object)"Good";
+                        returnValue.Value = "Good";
                         returnValue.StatusCode = StatusCode.Good;
                         values.Add(returnValue);
                         return generalStatusCode;
@@ -170,7 +170,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (gon == false)
                 {
                     var returnValue = new ItemValueResult(itemName);
-                    returnValue.Value = (object)"Good";
+                    returnValue.Value = "Good";
                     returnValue.StatusCode = StatusCode.Good;
                     values.Add(returnValue);
                     return generalStatusCode;

@@ -139,7 +139,7 @@ namespace SOLRELIO.DTM5700FFBL
         private int selectDiscreteOutput()
         {
             DataItem item = null;
-            item = Controller.GetItem("rdbLow") as DataItem;
+            item = Controller.GetItem("rdbLow");
             if (item != null)
             {
                 if (item.UserValue != null)
@@ -151,7 +151,7 @@ namespace SOLRELIO.DTM5700FFBL
                 }
             }
 
-            item = Controller.GetItem("rdbHigh") as DataItem;
+            item = Controller.GetItem("rdbHigh");
             if (item != null)
             {
                 if (item.UserValue != null)

@@ -75,11 +75,11 @@ namespace SOLRELIO.DTM5700FFBL
                     // If the target item is absent or its value is null, no item changes. The
                     // value is parsed from its string form as a byte, so text that is negative,
                     // above 255 or non-numeric aborts with a log entry.
-                    if (eventArgs.Response.ResultCollection.Contains("measurementTB_mode_blk_target") && ((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value != null)
+                    if (eventArgs.Response.ResultCollection.Contains("measurementTB_mode_blk_target") && eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value != null)
                     {
-                        if (!byte.TryParse(((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value.ToString(), out mode))
+                        if (!byte.TryParse(eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value.ToString(), out mode))
                         {
-                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : CharacterizationWidget : Failed the TryParse the object {0}", ((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value.ToString()), LogType.FileOnly);
+                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : CharacterizationWidget : Failed the TryParse the object {0}", eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value.ToString()), LogType.FileOnly);
                             return;
                         }
 
@@ -90,7 +90,7 @@ namespace SOLRELIO.DTM5700FFBL
                             {
                                 // Only response items that the controller returns as a DataItem
                                 // are changed. Others are skipped.
-                                DataItem dataItem = _WidgetController.GetItem(ivr.Name) as DataItem;
+                                DataItem dataItem = _WidgetController.GetItem(ivr.Name);
 
                                 if (dataItem != null)
                                 {
@@ -110,11 +110,11 @@ namespace SOLRELIO.DTM5700FFBL
                 case "MeasurementWidget":
                     mode = 0;
 
-                    if (eventArgs.Response.ResultCollection.Contains("measurementTB_mode_blk_target") && ((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value != null)
+                    if (eventArgs.Response.ResultCollection.Contains("measurementTB_mode_blk_target") && eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value != null)
                     {
-                        if (!byte.TryParse(((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value.ToString(), out mode))
+                        if (!byte.TryParse(eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value.ToString(), out mode))
                         {
-                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : MeasurementWidget : Failed the TryParse the object {0}", ((ItemValue)eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"]).Value.ToString()), LogType.FileOnly);
+                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : MeasurementWidget : Failed the TryParse the object {0}", eventArgs.Response.ResultCollection["measurementTB_mode_blk_target"].Value.ToString()), LogType.FileOnly);
                             return;
                         }
 
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (ivr != null && _WidgetController != null)
                             {
-                                DataItem dataItem = _WidgetController.GetItem(ivr.Name) as DataItem;
+                                DataItem dataItem = _WidgetController.GetItem(ivr.Name);
 
                                 if (dataItem != null)
                                 {
@@ -145,18 +145,18 @@ namespace SOLRELIO.DTM5700FFBL
                     // The clock widget reads Device_tb_mode_blk_target instead of the measurement
                     // block target. It applies the 128 rule to every returned item with no
                     // exclusions.
-                    if (eventArgs.Response.ResultCollection.Contains("Device_tb_mode_blk_target") && ((ItemValue)eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"]).Value != null)
+                    if (eventArgs.Response.ResultCollection.Contains("Device_tb_mode_blk_target") && eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"].Value != null)
                     {
-                        if (!byte.TryParse(((ItemValue)eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"]).Value.ToString(), out mode))
+                        if (!byte.TryParse(eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"].Value.ToString(), out mode))
                         {
-                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : ClockWidget : Failed the TryParse the object {0}", ((ItemValue)eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"]).Value.ToString()), LogType.FileOnly);
+                            _Log.Error(string.Format("EnableDisableControlsMediator :: AfterSubscribe : ClockWidget : Failed the TryParse the object {0}", eventArgs.Response.ResultCollection["Device_tb_mode_blk_target"].Value.ToString()), LogType.FileOnly);
                             return;
                         }
                         foreach (ItemValueResult ivr in eventArgs.Response.ResultCollection)
                         {
                             if (ivr != null && _WidgetController != null)
                             {
-                                DataItem dataItem = _WidgetController.GetItem(ivr.Name) as DataItem;
+                                DataItem dataItem = _WidgetController.GetItem(ivr.Name);
 
                                 if (dataItem != null)
                                 {

@@ -128,7 +128,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (value != null)
                     {
-                        DataItem item1 = Controller.GetItem(value.Name) as DataItem;
+                        DataItem item1 = Controller.GetItem(value.Name);
                         if (item1 != null)
                         {
                             // Loads the read value as the device value, so only what the user
@@ -171,7 +171,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl("EnterMatrixDataLayout");
             if (control != null)
             {
-                IControl layout = control as IControl;
+                IControl layout = control;
                 if (layout != null)
                 {
                     layout.Visible = false;
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control1 = Controller.GetControl("ResetMatrixLayout");
             if (control1 != null)
             {
-                IControl layout = control1 as IControl;
+                IControl layout = control1;
                 if (layout != null)
                 {
                     layout.Visible = true;
@@ -237,7 +237,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (control == null)
                 return;
 
-            IControl layout = control as IControl;
+            IControl layout = control;
             if (layout == null)
                 return;
 

@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // A missing value or one that is not a number only logs an error. The page stays where
             // it is and the callback is not called.
-            DataItem dataItem = Controller.GetItem("ZERO_TIME") as DataItem;
+            DataItem dataItem = Controller.GetItem("ZERO_TIME");
             if (dataItem == null || dataItem.UserValue == null)
             {
                 _Log.Error("EnterZeroTime :: OnNext : DataItem or DataItem.UserValue is Null.", LogType.Application);

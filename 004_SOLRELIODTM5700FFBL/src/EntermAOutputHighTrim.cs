@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT") as DataItem;
+            DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT");
             if (maoFixedCurrent == null)
             {
                 _Log.Error("EntermAOutputLowTrim: OnNext: maoFixedCurrent control is Null.", LogType.FileOnly);

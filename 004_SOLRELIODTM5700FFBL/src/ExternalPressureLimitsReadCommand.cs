@@ -163,11 +163,11 @@ namespace SOLRELIO.DTM5700FFBL
                 // name receives the upper limit.
                 if (itemToRead.Name == "Pressure_Low_Limit")
                 {
-                    returnValue.Value = (object)PressureLowerLimit_bar;
+                    returnValue.Value = PressureLowerLimit_bar;
                 }
                 else
                 {
-                    returnValue.Value = (object)PressureUpperLimit_bar;
+                    returnValue.Value = PressureUpperLimit_bar;
                 }
 
                 values.Add(returnValue);

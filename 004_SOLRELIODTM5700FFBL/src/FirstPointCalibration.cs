@@ -42,7 +42,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
             // D1 must have a user-entered value; without one the page stays where it is.
-            DataItem item = Controller.GetItem("D1") as DataItem;
+            DataItem item = Controller.GetItem("D1");
 
             if (item == null || item.UserValue == null)
             {
@@ -113,7 +113,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl layout = control as IControl;
+                IControl layout = control;
                 if (layout != null)
                 {
                     layout.Visible = status;

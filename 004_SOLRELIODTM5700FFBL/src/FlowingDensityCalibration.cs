@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem itemFluid = Controller.GetItem("FD_VALUE") as DataItem;
+            DataItem itemFluid = Controller.GetItem("FD_VALUE");
             // Without an entered density value the write is not sent and the page stays where it
             // is.
             if (itemFluid == null || itemFluid.UserValue == null)
@@ -102,7 +102,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                IControl ctrl1 = ctrl as IControl;
+                IControl ctrl1 = ctrl;
                 if (ctrl1 != null)
                 {
                     ctrl1.Visible = status;

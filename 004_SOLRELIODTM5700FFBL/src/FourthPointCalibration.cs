@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem dataItem = this.Controller.GetItem("D4") as DataItem;
+            DataItem dataItem = this.Controller.GetItem("D4");
             if(dataItem == null || dataItem.UserValue == null)
             {
                 _Log.Error("FourthPointCalibration :: OnNext : item or  item.UserValue is Null.", LogType.FileOnly);
@@ -132,7 +132,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = this.Controller.GetControl(name);
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
 
                 if (stackLayout != null)
                 {

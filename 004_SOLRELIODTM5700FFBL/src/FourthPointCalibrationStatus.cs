@@ -213,7 +213,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = this.Controller.GetControl(name);
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
 
                 if (stackLayout != null)
                 {

@@ -166,7 +166,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stack = control as IControl;
+                IControl stack = control;
 
                 if (stack != null)
                 {

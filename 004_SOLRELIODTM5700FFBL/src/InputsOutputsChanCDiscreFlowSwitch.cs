@@ -62,21 +62,21 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem sourceItem = Controller.GetItem("FLW_RATE_SW_SOURCE") as DataItem;
+            DataItem sourceItem = Controller.GetItem("FLW_RATE_SW_SOURCE");
             if (sourceItem == null || sourceItem.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanCDiscreFlowSwitch :: OnNext : sourceItem or sourceItem.UserValue is Null.", LogType.FileOnly);
                 return;
             }
 
-            DataItem setPointItem = Controller.GetItem("FLW_RATE_SW_SETPOINT") as DataItem;
+            DataItem setPointItem = Controller.GetItem("FLW_RATE_SW_SETPOINT");
             if (setPointItem == null || setPointItem.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanCDiscreFlowSwitch :: OnNext : setPointItem or setPointItem.UserValue is Null.", LogType.FileOnly);
                 return;
             }
 
-            DataItem hysterisisItem = Controller.GetItem("FLW_RATE_SW_HYS") as DataItem;
+            DataItem hysterisisItem = Controller.GetItem("FLW_RATE_SW_HYS");
             if (hysterisisItem == null || hysterisisItem.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanCDiscreFlowSwitch :: OnNext : hysterisisItem or hysterisisItem.UserValue is Null.", LogType.FileOnly);

@@ -186,7 +186,7 @@ namespace SOLRELIO.DTM5700FFBL
                              {
                                  if (Controller != null)
                                  {
-                                     DataItem dataItem = Controller.GetItem(ivr.Name) as DataItem;
+                                     DataItem dataItem = Controller.GetItem(ivr.Name);
 
                                      if (dataItem != null)
                                          dataItem.SetDeviceValue(ivr);

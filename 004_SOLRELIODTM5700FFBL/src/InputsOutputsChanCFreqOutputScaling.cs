@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
                           {
                               if (  Controller != null)
                               {
-                                  DataItem dataItem =  Controller.GetItem(ivr.Name) as DataItem;
+                                  DataItem dataItem =  Controller.GetItem(ivr.Name);
 
                                   if (dataItem != null)
                                       dataItem.SetDeviceValue(ivr);
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700FFBL
         
            // The item read here is named FREQUENT_OUTPUT_SCALING, not the FO_SCALING_METHOD read
            // in Enter; only a user value of "1" leads to the scaling choice page.
-           DataItem scalingMethod = Controller.GetItem("FREQUENT_OUTPUT_SCALING") as DataItem;
+           DataItem scalingMethod = Controller.GetItem("FREQUENT_OUTPUT_SCALING");
            if (scalingMethod != null && scalingMethod.UserValue != null && scalingMethod.UserValue.ToString() == "1")
             {
                  // The choice page is appended to the current pages, so Back can still come here.

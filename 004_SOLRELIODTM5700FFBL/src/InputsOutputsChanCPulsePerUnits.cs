@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem pulsesPerUnitItem =  Controller.GetItem("FO_PULSES_PER_UNIT") as DataItem;
+            DataItem pulsesPerUnitItem =  Controller.GetItem("FO_PULSES_PER_UNIT");
             if (pulsesPerUnitItem == null || pulsesPerUnitItem.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanCPulsePerUnits :: OnNext : pulsesPerUnitItem or  pulsesPerUnitItem.UserValue is Null.", LogType.FileOnly);

@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem freqRateFactor = Controller.GetItem("FO_FLOW_FAC") as DataItem;
+            DataItem freqRateFactor = Controller.GetItem("FO_FLOW_FAC");
             if (freqRateFactor == null || freqRateFactor.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanCRateFactor :: OnNext : freqRateFactor or  freqRateFactor.UserValue is Null.", LogType.FileOnly);

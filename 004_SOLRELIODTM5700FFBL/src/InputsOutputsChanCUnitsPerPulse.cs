@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The value written is the pending UserValue of the bound item, not its value as last
             // read from the device.
-            var pulsesPerUnitItem = Controller.GetItem("FO_UNITS_PER_PULSE") as DataItem;
+            var pulsesPerUnitItem = Controller.GetItem("FO_UNITS_PER_PULSE");
 
             if (pulsesPerUnitItem == null || pulsesPerUnitItem.UserValue == null)
             {

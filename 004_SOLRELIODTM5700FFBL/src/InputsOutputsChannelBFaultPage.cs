@@ -84,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
                               {
                                   // Only items that resolve to a DataItem get the device value;
                                   // other names in the result are skipped without logging.
-                                  DataItem dataItem = Controller.GetItem(ivr.Name) as DataItem;
+                                  DataItem dataItem = Controller.GetItem(ivr.Name);
 
                                   if (dataItem != null)
                                       dataItem.SetDeviceValue(ivr);
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                                         IControl control = Controller.GetControl("DirectionLayout");
                                         if (control != null)
                                         {
-                                            IControl parent = control as IControl;
+                                            IControl parent = control;
                                             if (parent != null)
                                                 parent.Visible = true;
                                         }
@@ -174,7 +174,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             
-            DataItem faultValue = Controller.GetItem("MAO_FLT_LEV") as DataItem;
+            DataItem faultValue = Controller.GetItem("MAO_FLT_LEV");
             if (faultValue == null || faultValue.UserValue == null)
             {
                 _Log.Error("InputsOutputsChannelBFaultPage :: OnNext : Validation value is Null.", LogType.FileOnly);
@@ -311,7 +311,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl parent = control as IControl;
+                IControl parent = control;
                 if (parent != null)
                     parent.Visible = status;
             }

@@ -208,9 +208,9 @@ namespace SOLRELIO.DTM5700FFBL
 
             ChangeBlockModeStatus bloackModeObject = new ChangeBlockModeStatus(Controller, _Logger);
 
-            DataItem channelB = Controller.GetItem("ChannelB") as DataItem;
-            DataItem channelC = Controller.GetItem("ChannelC") as DataItem;
-            DataItem exit = Controller.GetItem("Exit") as DataItem;
+            DataItem channelB = Controller.GetItem("ChannelB");
+            DataItem channelC = Controller.GetItem("ChannelC");
+            DataItem exit = Controller.GetItem("Exit");
 
             // The choices are checked in the order B, C, Exit, and the first one set to "True"
             // wins. With no choice set, the flow goes to the cancel page.
@@ -281,7 +281,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl imageControl = Controller.GetControl(name);
             if (imageControl != null)
             {
-                IControl imageWidget = imageControl as IControl;
+                IControl imageWidget = imageControl;
                 if (imageWidget != null)
                 {
                     imageWidget.Visible = status;
@@ -396,7 +396,7 @@ namespace SOLRELIO.DTM5700FFBL
             // If no option is selected, 0 is written to CH_SEL_C.
             Int16 channelCUserVal = 0;
 
-            DataItem freqOptionOutput = Controller.GetItem("FreqOutput") as DataItem;
+            DataItem freqOptionOutput = Controller.GetItem("FreqOutput");
             if (freqOptionOutput != null && freqOptionOutput.UserValue != null && freqOptionOutput.UserValue.ToString() == "True")
             {
                 channelCUserVal = 1;
@@ -404,13 +404,13 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The options are checked in sequence and a later match overwrites an earlier one. If
             // several are "True", the order of precedence is None, then Dis, then Freq.
-            freqOptionOutput = Controller.GetItem("DisOutput") as DataItem;
+            freqOptionOutput = Controller.GetItem("DisOutput");
             if (freqOptionOutput != null && freqOptionOutput.UserValue != null && freqOptionOutput.UserValue.ToString() == "True")
             {
                 channelCUserVal = 11;
             }
 
-            freqOptionOutput = Controller.GetItem("NoneOutput") as DataItem;
+            freqOptionOutput = Controller.GetItem("NoneOutput");
             if (freqOptionOutput != null && freqOptionOutput.UserValue != null && freqOptionOutput.UserValue.ToString() == "True")
             {
                 channelCUserVal = 6;
@@ -572,7 +572,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             // The single maOutput item decides the choice: a value that parses as true gives 3,
             // false gives 6.
-            DataItem maFreqOutput = Controller.GetItem("maOutput") as DataItem;
+            DataItem maFreqOutput = Controller.GetItem("maOutput");
             if (maFreqOutput == null || maFreqOutput.UserValue == null)
             {
                 _Log.Error("InputsOutputsChanBOptions :: OnNext : outputItem or  outputItem.UserValue is Null.");
@@ -714,7 +714,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return;
             }
-            DataItem item = Controller.GetItem("btn_Yes") as DataItem;
+            DataItem item = Controller.GetItem("btn_Yes");
             // "Yes" goes back to the options page for another channel. The block stays out of
             // service and the abort restore stays registered.
             if (item != null && item.UserValue != null && item.UserValue.ToString() == "True")
@@ -778,7 +778,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl imageControl = Controller.GetControl(name);
             if (imageControl != null)
             {
-                IControl imageWidget = imageControl as IControl;
+                IControl imageWidget = imageControl;
                 if (imageWidget != null)
                 {
                     imageWidget.Visible = status;

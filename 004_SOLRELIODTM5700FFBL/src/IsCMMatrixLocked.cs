@@ -48,14 +48,14 @@ namespace SOLRELIO.DTM5700FFBL
                     // When the item is absent or null, initialization is still signalled and the
                     // lock state stays at its previous value, which starts as unlocked.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || ((ItemValue)readResponse.ResultCollection["CM_CURVE_LOCK"]).Value == null)
+                        !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
                         return;
                     }
                     // A value that does not parse is stored as 0, so bad data reads as unlocked.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["CM_CURVE_LOCK"]).Value.ToString(), out curveLockVal);
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["CM_CURVE_LOCK"].Value.ToString(), out curveLockVal);
                     if (!_parse)
                     {
                         _Log.Error("IsCMMatrixLocked :: InitializeFeature : Failed to parse the CM_CURVE_LOCK response value",

@@ -47,14 +47,14 @@ namespace SOLRELIO.DTM5700FFBL
                     // Any missing piece still marks the feature initialized and keeps the previous
                     // lock value.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("LDO_WL_STATUS") || ((ItemValue)readResponse.ResultCollection["LDO_WL_STATUS"]).Value == null)
+                        !readResponse.ResultCollection.Contains("LDO_WL_STATUS") || readResponse.ResultCollection["LDO_WL_STATUS"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
                         return;
                     }
                     // A failed parse stores 0, so bad data reads as not locked.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["LDO_WL_STATUS"]).Value.ToString(),
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["LDO_WL_STATUS"].Value.ToString(),
                                                                 out _IsWriteLockEnabled);
                     if (!_parse)
                     {

@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // If the response lacks the item or its value, initialization still completes
                     // so the UI is not left waiting. The old value is kept.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("PROC_VAR_SIMULATION") || ((ItemValue)readResponse.ResultCollection["PROC_VAR_SIMULATION"]).Value == null)
+                        !readResponse.ResultCollection.Contains("PROC_VAR_SIMULATION") || readResponse.ResultCollection["PROC_VAR_SIMULATION"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     // An unparseable value leaves processVarsSimulate at 0 and is logged, so it
                     // reads as disabled.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["PROC_VAR_SIMULATION"]).Value.ToString(),
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["PROC_VAR_SIMULATION"].Value.ToString(),
                                                                 out processVarsSimulate);
                     if (!_parse)
                     {

@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Missing data still completes initialization, so dependent code is not
                     // blocked. The code keeps its previous value.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("tb_xd_error") || ((ItemValue)readResponse.ResultCollection["tb_xd_error"]).Value == null)
+                        !readResponse.ResultCollection.Contains("tb_xd_error") || readResponse.ResultCollection["tb_xd_error"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     // A failed parse stores 0, which is treated as no sensor failure. The log text
                     // mentions write lock, but it refers to this item.
-                    bool _parse = Int32.TryParse(((ItemValue)readResponse.ResultCollection["tb_xd_error"]).Value.ToString(),
+                    bool _parse = Int32.TryParse(readResponse.ResultCollection["tb_xd_error"].Value.ToString(),
                                                                 out _IsSensorFailed);
                     if (!_parse)
                     {

@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // A null or missing value still completes initialization and leaves the flag
                     // unchanged.
                     if (readResponse == null || readResponse.ResultCollection == null ||
-                        !readResponse.ResultCollection.Contains("BCK_SimulationActive") || ((ItemValue)readResponse.ResultCollection["BCK_SimulationActive"]).Value == null)
+                        !readResponse.ResultCollection.Contains("BCK_SimulationActive") || readResponse.ResultCollection["BCK_SimulationActive"].Value == null)
                     {
                         _IsInitialized = true;
                         base.OnFeatureInitialized(_Name);
@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     // A failed parse sets the flag to false, so unparseable text reads as
                     // simulation inactive.
-                    bool _parse = Boolean.TryParse(((ItemValue)readResponse.ResultCollection["BCK_SimulationActive"]).Value.ToString(),
+                    bool _parse = Boolean.TryParse(readResponse.ResultCollection["BCK_SimulationActive"].Value.ToString(),
                                                                 out _IsSimulationLockEnabled);
                     if (!_parse)
                     {

@@ -41,14 +41,14 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem matrixItem = Controller.GetItem("CONF_FILE_CURVE_NUM") as DataItem;
+            DataItem matrixItem = Controller.GetItem("CONF_FILE_CURVE_NUM");
             if (matrixItem == null || matrixItem.UserValue == null)
             {
                 _Log.Error("SaveMatrixFile :: OnNext: matrixItem  or matrixItem.UserValue is Null.", LogType.Application);
                 return;
             }
 
-            DataItem fileItem = Controller.GetItem("CONF_FILE_NAME") as DataItem;
+            DataItem fileItem = Controller.GetItem("CONF_FILE_NAME");
             if (fileItem == null || fileItem.UserValue == null)
             {
                 _Log.Error("SaveMatrixFile :: OnNext: fileItem  or fileItem.UserValue is Null.", LogType.Application);
@@ -246,7 +246,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl stackLayoutCntrl = control as IControl;
+                IControl stackLayoutCntrl = control;
 
                 if (stackLayoutCntrl != null)
                 {

@@ -263,7 +263,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT") as DataItem;
+            DataItem maoFixedCurrent = Controller.GetItem("MAO_FIXED_CURRENT");
             // Without a user value the method stops, and the user stays on the edit page.
             if (maoFixedCurrent == null || maoFixedCurrent.UserValue == null)
             {

@@ -59,9 +59,9 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Extract production type value
             short enDisValue = -1;
-            if (eventArgs.Response.ResultCollection.Contains("PAO_PRODUCTION_TYPE") && ((ItemValue)eventArgs.Response.ResultCollection["PAO_PRODUCTION_TYPE"]).Value != null)
+            if (eventArgs.Response.ResultCollection.Contains("PAO_PRODUCTION_TYPE") && eventArgs.Response.ResultCollection["PAO_PRODUCTION_TYPE"].Value != null)
             {
-                if (!short.TryParse(((ItemValue)eventArgs.Response.ResultCollection["PAO_PRODUCTION_TYPE"]).Value.ToString(), out enDisValue))
+                if (!short.TryParse(eventArgs.Response.ResultCollection["PAO_PRODUCTION_TYPE"].Value.ToString(), out enDisValue))
                 {
                     return;
                 }
@@ -69,9 +69,9 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Extract external watercut enable disable value
             short mode = -1;
-            if (eventArgs.Response.ResultCollection.Contains("EN_EXTR_WATERCUT") && ((ItemValue)eventArgs.Response.ResultCollection["EN_EXTR_WATERCUT"]).Value != null)
+            if (eventArgs.Response.ResultCollection.Contains("EN_EXTR_WATERCUT") && eventArgs.Response.ResultCollection["EN_EXTR_WATERCUT"].Value != null)
             {
-                if (!short.TryParse(((ItemValue)eventArgs.Response.ResultCollection["EN_EXTR_WATERCUT"]).Value.ToString(), out mode))
+                if (!short.TryParse(eventArgs.Response.ResultCollection["EN_EXTR_WATERCUT"].Value.ToString(), out mode))
                 {
                     return;
                 }

@@ -56,11 +56,11 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (readResponse.ResultCollection.Contains("FD_SIMULATE") && ((ItemValue)readResponse.ResultCollection["FD_SIMULATE"]).Value != null)
+                if (readResponse.ResultCollection.Contains("FD_SIMULATE") && readResponse.ResultCollection["FD_SIMULATE"].Value != null)
                 {
                     // Convert.ToInt16 throws on non-numeric values and on values outside the short
                     // range. The result is widened to int.
-                    int fdSimulateValue = Convert.ToInt16(((ItemValue)readResponse.ResultCollection["FD_SIMULATE"]).Value);
+                    int fdSimulateValue = Convert.ToInt16(readResponse.ResultCollection["FD_SIMULATE"].Value);
 
                     if (fdSimulateValue == 2)
                     {

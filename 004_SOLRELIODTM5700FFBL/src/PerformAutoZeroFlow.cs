@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (resultCallBack)
                 {
-                    IDeviceBase device = Controller.Device as IDeviceBase;
+                    IDeviceBase device = Controller.Device;
                     // The order of these checks is the order of priority. Write lock comes before
                     // sensor failure, which comes before the AUTO mode check.
                     if (device.IsFeatureEnabled("IsWriteLockEnabled"))

@@ -164,9 +164,9 @@ namespace SOLRELIO.DTM5700FFBL
                 // Bits 7 and 6 (mask 0xC0) are the fieldbus quality field. 0x00 gives 0 (bad) and
                 // 0x40 gives 64 (uncertain). 0x80 and 0xC0 both give 1 (good). Example: 0x4C &
                 // 0xC0 = 0x40, giving 64.
-                if ((l_status & 0xC0) == 0x00) { returnValue.Value = (object)0; }
-                else if ((l_status & 0xC0) == 0x40) { returnValue.Value = (object)64; }
-                else { returnValue.Value = (object)1; _Log.Error(string.Format("ProcessVariableStatusReadCommand:: Read : Mode Block Status is Good")); }
+                if ((l_status & 0xC0) == 0x00) { returnValue.Value = 0; }
+                else if ((l_status & 0xC0) == 0x40) { returnValue.Value = 64; }
+                else { returnValue.Value = 1; _Log.Error(string.Format("ProcessVariableStatusReadCommand:: Read : Mode Block Status is Good")); }
                 values.Add(returnValue);
 
             }

@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700FFBL
             // 0 is the default used when the item or its value is missing, and it routes to the
             // daylight page.
             int timeZoneValue = 0;
-            DataItem RTC_TimeZone = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE.ToString()) as DataItem;
+            DataItem RTC_TimeZone = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE.ToString());
             if (RTC_TimeZone != null && RTC_TimeZone.Value != null)
             {
                 // Convert.ToInt16 throws when the value is outside the short range or is a string
@@ -97,7 +97,7 @@ namespace SOLRELIO.DTM5700FFBL
                        }
                        // The value is read again after the write so that the routing follows the
                        // value just sent rather than the one read before editing.
-                       DataItem rtc_TimeZone = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE.ToString()) as DataItem;
+                       DataItem rtc_TimeZone = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE.ToString());
                        if (rtc_TimeZone != null && rtc_TimeZone.Value != null)
                        {
                            timeZoneValue = Convert.ToInt16(rtc_TimeZone.Value);

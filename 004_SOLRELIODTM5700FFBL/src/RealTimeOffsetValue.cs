@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem rtc_offset = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE_OFFSET.ToString()) as DataItem;
+            DataItem rtc_offset = Controller.GetItem(DeviceHotItems.RTC_TIME_ZONE_OFFSET.ToString());
             // Checks UserValue, which is the pending edit, rather than the device value, because
             // the range check below applies to what the user typed.
             if (rtc_offset == null || rtc_offset.UserValue == null)

@@ -200,7 +200,7 @@ namespace SOLRELIO.DTM5700FFBL
             SOLRELIO.UI.IControl stackLayout = Controller.GetControl(name);
             if (stackLayout != null)
             {
-                SOLRELIO.UI.IControl static_TextBlock = stackLayout as SOLRELIO.UI.IControl;
+                SOLRELIO.UI.IControl static_TextBlock = stackLayout;
                 if (static_TextBlock != null)
                 {
                     static_TextBlock.Visible = status;

@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
         {
             if (Controller == null || Controller.Device == null)
                 return;
-            IDeviceBase device = Controller.Device as IDeviceBase;
+            IDeviceBase device = Controller.Device;
             // AUTO is checked before OOS, so if both flags are set the AUTO branch wins. Keep this
             // order the same as in OnNext.
             if (device.IsFeatureEnabled("IsResourceBlockAUTO") == true)
@@ -102,7 +102,7 @@ namespace SOLRELIO.DTM5700FFBL
             HideOrShowCOntrol("OOSWarningMessage", false);
             HideOrShowCOntrol("OOSModeControl", true);
 
-            IDeviceBase device = Controller.Device as IDeviceBase;
+            IDeviceBase device = Controller.Device;
             // This must follow the same AUTO-then-OOS order as Enter, so the warning shown there
             // matches the action taken.
             if (device.IsFeatureEnabled("IsResourceBlockAUTO") == true)
@@ -144,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // the check made in OnNext.
                     if (_TextControl != null)
                     {
-                        string completedMsg = (Controller.Device as IDeviceBase).ResourceProvider.GetString("res_RBBlockOOSCompletedMessage_LABEL");
+                        string completedMsg = Controller.Device.ResourceProvider.GetString("res_RBBlockOOSCompletedMessage_LABEL");
                         if (!string.IsNullOrEmpty(completedMsg))
                         {
                             _TextControl.SetLabelText(completedMsg);
@@ -195,7 +195,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     if (_TextControl != null)
                     {
-                        string completedMsg = (Controller.Device as IDeviceBase).ResourceProvider.GetString("res_RBBlockCompletedMessage_LABEL");
+                        string completedMsg = Controller.Device.ResourceProvider.GetString("res_RBBlockCompletedMessage_LABEL");
                         if (!string.IsNullOrEmpty(completedMsg))
                         {
                             _TextControl.SetLabelText(completedMsg);

@@ -158,7 +158,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The confirmation comes from the "btn_Yes" item. A missing value or one that is not a
             // valid boolean logs an error and leaves the page without advancing.
-            var outputItem = Controller.GetItem("btn_Yes") as DataItem;
+            var outputItem = Controller.GetItem("btn_Yes");
             if (outputItem == null || outputItem.UserValue == null)
             {
                 _Log.Error("RestoreFactoryConfig :: OnNext : outputItem or  outputItem.UserValue is Null.", LogType.Application);

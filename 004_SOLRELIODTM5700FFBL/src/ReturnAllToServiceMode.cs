@@ -346,7 +346,7 @@ namespace SOLRELIO.DTM5700FFBL
                             });
                         });
                     }
-                }, EnumUtility.GetEnumDescription((DeviceBlockConfigParam)DeviceBlockConfigParam.ResourceBlockTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.ResourceBlockActualParam).ToString());
+                }, EnumUtility.GetEnumDescription(DeviceBlockConfigParam.ResourceBlockTargetParam).ToString(), EnumUtility.GetEnumDescription(DeviceBlockConfigParam.ResourceBlockActualParam).ToString());
             }
         }
 

@@ -86,14 +86,14 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             // check curved item value
-            DataItem curveDataItem =  Controller.GetItem("SensorType_Curved_Btn") as DataItem;            
+            DataItem curveDataItem =  Controller.GetItem("SensorType_Curved_Btn");            
             if ( curveDataItem != null && curveDataItem.UserValue != null &&  curveDataItem.UserValue.ToString() == "True")
             {
                 sensorVal = 0;
             }
 
             // check straight sensor item value
-            DataItem straightDataItem = Controller.GetItem("SensorType_Straight_Btn") as DataItem;            
+            DataItem straightDataItem = Controller.GetItem("SensorType_Straight_Btn");            
             // Checked after the curved button, so straight wins if both read "True".
             if (straightDataItem != null && straightDataItem.UserValue != null && straightDataItem.UserValue.ToString() == "True")
             {

@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                             isSimulate = true;
                             generalStatusCode = valueResult.StatusCode;
                             var value_result_1 = new ItemValueResult(itemToRead.Name);
-                            value_result_1.Value = (object)false;
+                            value_result_1.Value = false;
                             return generalStatusCode;
 
                         }
@@ -80,14 +80,14 @@ namespace SOLRELIO.DTM5700FFBL
                     if (isSimulate)
                     {
                         var result1 = new ItemValueResult(itemToRead.Name);
-                        result1.Value = (object)true;
+                        result1.Value = true;
                         values.Add(result1);
                         return generalStatusCode;
                     }
                     else
                     {
                         var result2 = new ItemValueResult(itemToRead.Name);
-                        result2.Value = (object)false;
+                        result2.Value = false;
                         values.Add(result2);
                         return generalStatusCode;
                     }

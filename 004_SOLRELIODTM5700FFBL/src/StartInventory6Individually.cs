@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             // so a copied page must change this number.
             itemValues.Add(new ItemValue("TOT_INV_CON", 17));
 
-            Controller.WriteAsync(new OperationContext(), itemValues, (DeviceWriteCallback)delegate (WriteResponse writeResponse)
+            Controller.WriteAsync(new OperationContext(), itemValues, delegate (WriteResponse writeResponse)
             {
                 // The write completes later, so the page may be gone by then. The null checks are
                 // repeated here.

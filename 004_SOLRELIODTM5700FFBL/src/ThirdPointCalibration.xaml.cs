@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // D3 holds the density the user entered; without a value the page stays as it is and
             // nothing is written.
-            DataItem item = Controller.GetItem("D3") as DataItem;
+            DataItem item = Controller.GetItem("D3");
 
             if (item == null || item.UserValue == null)
             {
@@ -120,7 +120,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

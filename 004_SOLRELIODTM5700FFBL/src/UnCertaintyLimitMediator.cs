@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     variableValue = variableValue * 100;
 
-                    SOLRELIO.Controls.DataItem dataItemForUncertaintyLimit = _WidgetController.GetItem("FRF_STIFFNESS_LIMIT") as Controls.DataItem;
+                    SOLRELIO.Controls.DataItem dataItemForUncertaintyLimit = _WidgetController.GetItem("FRF_STIFFNESS_LIMIT");
                     if (null != dataItemForUncertaintyLimit)
                     {
                         // The scaled value goes into the widget item. BeforeWriteItems later reads
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
                 ItemValue frfStiffness_Limit = eventArgs.ItemValueCollection["FRF_STIFFNESS_LIMIT"];
 
                 // get the device item, convert, and write.
-                SOLRELIO.Controls.DataItem FRF_STIFFNESS_LIMIT = _WidgetController.GetItem("FRF_STIFFNESS_LIMIT") as Controls.DataItem;
+                SOLRELIO.Controls.DataItem FRF_STIFFNESS_LIMIT = _WidgetController.GetItem("FRF_STIFFNESS_LIMIT");
 
                 if (null != FRF_STIFFNESS_LIMIT && null != FRF_STIFFNESS_LIMIT.Value && null != frfStiffness_Limit)
                 {

@@ -28,7 +28,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
 
             object maOutputVal = Controller.GetObject("MAOutput");
-            DataItem dataItemRadioButtonList_Yes = Controller.GetItem("btn_Yes") as DataItem;
+            DataItem dataItemRadioButtonList_Yes = Controller.GetItem("btn_Yes");
 
             // Only the exact string "True" counts as yes. A missing item or a null value takes the
             // retry branch.

@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             if (Controller.IsDirty)
             {
-                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, writeResponse =>
                 {
                     if ((null == Controller) ||
                         (null == Wizard))
@@ -113,7 +113,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // After a successful write the flow goes on to the contract totals page.
                     Wizard.AddMethodPage("ContractTotalsPage");
                     callback.Invoke();                    
-                }));
+                });
             }
             else
             {

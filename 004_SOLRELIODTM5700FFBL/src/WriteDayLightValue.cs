@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Only the changed hot items are written; on error the flow goes to the abort
                 // page.
-                Controller.WriteHotItemsAsync(Priorities.Normal, (DeviceWriteCallback)(writeResponse =>
+                Controller.WriteHotItemsAsync(Priorities.Normal, writeResponse =>
                 {
                     if ((null == Controller) ||
                         (null == Wizard))
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }                    
                     Wizard.AddMethodPage("RealTimeClockPage");
                     callback.Invoke();                    
-                }));
+                });
             }
             else
             {

@@ -37,7 +37,7 @@ namespace SOLRELIO.DTM5700FFBL
             paramCollection.Add(new Item("APM_TIME_ZONE"));   
             // The read only refreshes the time zone item; on success and on failure the buttons
             // are enabled again, so a failed read does not block the page.
-            Controller.ReadAsync(new OperationContext(), paramCollection, (DeviceReadCallback)(readResponse =>
+            Controller.ReadAsync(new OperationContext(), paramCollection, readResponse =>
                 {
                     // The callback runs later, so the controller, device and wizard are checked
                     // again here.
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                     _Log.Error("WriteTimeZone :: Enter : Read Failed", LogType.FileOnly | LogType.Application);
                     Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     return;
-                }));
+                });
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            var TimeZone = Controller.GetItem("APM_TIME_ZONE") as DataItem;
+            var TimeZone = Controller.GetItem("APM_TIME_ZONE");
             if ((null == TimeZone) || (null == TimeZone.UserValue))
             {
                 return;
@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // Only the time zone item is written here, not every hot item.
                 valueCollection.Add(new ItemValue("APM_TIME_ZONE", TimeZone.UserValue));
 
-                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, valueCollection, (DeviceWriteCallback)(writeresponse =>
+                Controller.WriteAsync(new OperationContext { OperationMode = OperationMode.Online, Priority = Priorities.Normal }, valueCollection, writeresponse =>
                 {
                     if ((null == Controller) ||
                         (null == Controller.Device) || (null == Wizard))
@@ -129,7 +129,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.AddMethodPage("APMDayLightPage");
                         callback.Invoke();
                     }
-                }));
+                });
             }
         }
     }

@@ -54,7 +54,7 @@ namespace SOLRELIO.Controls
             // reused.
             if (_BindableItemCollection.Contains(dataItemName))
             {
-                dataItem = _BindableItemCollection[dataItemName] as DataItem;
+                dataItem = _BindableItemCollection[dataItemName];
             }
             else
             {
@@ -68,7 +68,7 @@ namespace SOLRELIO.Controls
 
                 // The result is added to the cache without a null check, so a failed creation or
                 // cast puts null into the collection.
-                dataItem = _Device.CreateBindableDataItem(dataItemName) as DataItem;
+                dataItem = _Device.CreateBindableDataItem(dataItemName);
 
                 _BindableItemCollection.Add(dataItem);
             }
