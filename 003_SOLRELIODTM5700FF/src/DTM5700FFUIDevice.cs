@@ -374,9 +374,7 @@ namespace SOLRELIO.DTM5700FF
             string result = _DtmBO.ShowUserDialog(msgType.ToString(), title, msgContent, msgBoxBtn.ToString(), defaultBtn.ToString());
             // The reply must exactly name a MessageBoxResult member, because Enum.Parse is
             // case-sensitive and throws on any other text.
-            MessageBoxResult userDialogResult = (MessageBoxResult)System.Enum.Parse(typeof(MessageBoxResult), result);
-
-            return userDialogResult;
+            return (MessageBoxResult)System.Enum.Parse(typeof(MessageBoxResult), result);
         }
 
         /// <summary>
