@@ -178,7 +178,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
             // of service. For example, a value of 24 (16 + 8) answers true to both manual and
             // automatic.
-            if ((name == "IsAPMTBAUTO") && ((_APMBlockStatusFeature & 8) == 8))
+            if ((name == "IsAPMTBAUTO") && ((_APMBlockStatusFeature & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto))
             {
                 return true;
             }
@@ -190,7 +190,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return true;
             }
-            if ((name == "IsAPMTBOOS") && ((_APMBlockStatusFeature & 128) == 128))
+            if ((name == "IsAPMTBOOS") && ((_APMBlockStatusFeature & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS))
             {
                 return true;
             }

@@ -180,7 +180,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
             // of service. For example, a value of 12 (8 + 4) answers true to both IsCMTBAUTO and
             // IsCMTBCASCADE.
-            if ((name == "IsCMTBAUTO") && ((_CMBlockStatusFeature & 8) == 8))
+            if ((name == "IsCMTBAUTO") && ((_CMBlockStatusFeature & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto))
             {
                 return true;
             }
@@ -192,7 +192,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return true;
             }
-            if ((name == "IsCMTBOOS") && ((_CMBlockStatusFeature & 128) == 128))
+            if ((name == "IsCMTBOOS") && ((_CMBlockStatusFeature & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS))
             {
                 return true;
             }

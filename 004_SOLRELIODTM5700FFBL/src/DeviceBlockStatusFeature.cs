@@ -154,7 +154,7 @@ namespace SOLRELIO.DTM5700FFBL
         public override bool IsFeatureEnabled(string name)
         {
 
-            if (name == "IsDeviceTBAUTO" && (_DeviceTBBlockStatus & 8) == 8)
+            if (name == "IsDeviceTBAUTO" && (_DeviceTBBlockStatus & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto)
             {
                 return true;
             }
@@ -166,7 +166,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return true;
             }
-            if (name == "IsDeviceTBOOS" && (_DeviceTBBlockStatus & 128) == 128)
+            if (name == "IsDeviceTBOOS" && (_DeviceTBBlockStatus & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS)
             {
                 return true;
             }

@@ -130,7 +130,7 @@ namespace SOLRELIO.DTM5700FFBL
                 var bParse = int.TryParse(item.Value.ToString(), out status);
                 if (bParse == true)
                 {
-                    if ((status & 8) != 8)
+                    if ((status & DTM5700FFConstants.ModeAuto) != DTM5700FFConstants.ModeAuto)
                     {
                         return false;
                     }

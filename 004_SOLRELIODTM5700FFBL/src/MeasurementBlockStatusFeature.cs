@@ -154,7 +154,7 @@ namespace SOLRELIO.DTM5700FFBL
         public override bool IsFeatureEnabled(string name)
         {
 
-            if (name == "IsMeasurementTBAUTO" && (_MeasurementTBBlockStatus & 8) == 8)
+            if (name == "IsMeasurementTBAUTO" && (_MeasurementTBBlockStatus & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto)
             {
                 return true;
             }
@@ -169,7 +169,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return true;
             }
 
-            if (name == "IsMeasurementTBOOS" && (_MeasurementTBBlockStatus & 128) == 128)
+            if (name == "IsMeasurementTBOOS" && (_MeasurementTBBlockStatus & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS)
             {
                 return true;
             }

@@ -153,7 +153,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// </summary>
         public override bool IsFeatureEnabled(string name)
         {
-            if (name == "IsMVTBAUTO" && (_MeterVerificationBlockStatusFeature & 8) == 8)
+            if (name == "IsMVTBAUTO" && (_MeterVerificationBlockStatusFeature & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto)
             {
                 return true;
             }
@@ -168,7 +168,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return true;
             }
 
-            if (name == "IsMVTBOOS" && (_MeterVerificationBlockStatusFeature & 128) == 128)
+            if (name == "IsMVTBOOS" && (_MeterVerificationBlockStatusFeature & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS)
             {
                 return true;
             }

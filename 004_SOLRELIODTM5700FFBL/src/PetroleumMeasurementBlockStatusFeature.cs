@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
             // of service. For example, a value of 136 (128 + 8) answers true to both IsPMTBAUTO
             // and IsPMTBOOS.
-            if ((name == "IsPMTBAUTO") && ((_PMBlockStatusFeature & 8) == 8))
+            if ((name == "IsPMTBAUTO") && ((_PMBlockStatusFeature & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto))
             {
                 return true;
             }
@@ -193,7 +193,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return true;
             }
-            if ((name == "IsPMTBOOS") && ((_PMBlockStatusFeature & 128) == 128))
+            if ((name == "IsPMTBOOS") && ((_PMBlockStatusFeature & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS))
             {
                 return true;
             }

@@ -168,7 +168,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Mode bits are tested independently: 8 is automatic, 4 cascade, 16 manual and 128 out
             // of service. For example, a value of 128 answers true only to IsResourceBlockOOS.
-            if ((name == "IsResourceBlockAUTO") && ((_ResourceBlockStatusFeature & 8) == 8))
+            if ((name == "IsResourceBlockAUTO") && ((_ResourceBlockStatusFeature & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto))
             {
                 return true;
             }
@@ -180,7 +180,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 return true;
             }
-            if ((name == "IsResourceBlockOOS") && ((_ResourceBlockStatusFeature & 128) == 128))
+            if ((name == "IsResourceBlockOOS") && ((_ResourceBlockStatusFeature & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS))
             {
                 return true;
             }

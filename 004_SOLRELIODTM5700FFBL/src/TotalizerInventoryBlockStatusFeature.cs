@@ -150,7 +150,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// </summary>
         public override bool IsFeatureEnabled(string name)
         {
-            if (name == "IsTotalizerInventoryTBAUTO" && (TotalizerInventoryBlockStatus & 8) == 8)
+            if (name == "IsTotalizerInventoryTBAUTO" && (TotalizerInventoryBlockStatus & DTM5700FFConstants.ModeAuto) == DTM5700FFConstants.ModeAuto)
             {
                 return true;
             }
@@ -165,7 +165,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return true;
             }
 
-            if (name == "IsTotalizerInventoryTBOOS" && (TotalizerInventoryBlockStatus & 128) == 128)
+            if (name == "IsTotalizerInventoryTBOOS" && (TotalizerInventoryBlockStatus & DTM5700FFConstants.ModeOOS) == DTM5700FFConstants.ModeOOS)
             {
                 return true;
             }
