@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (conversionResult == true)
             {
-                if (result == 8)
+                if (result == (int)DeviceMode.Service)
                 {
                     // The failure message is swapped for the return-to-auto label while the mode
                     // change runs.

@@ -69,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (optionSelected != null)
                 {
                     // Value 8 makes the later pages return the block to automatic mode.
-                    Controller.SetObject("DeviceMode", 8);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                     Wizard.AddMethodPage("APIToDiableflowOutOfServiceFlowPage");
                     callback();
                 }
@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // Value 128 is not 8, so the pages that follow will not try to restore
                     // automatic mode.
-                    Controller.SetObject("DeviceMode", 128);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                     ItemValueCollection PMEnableParam = new ItemValueCollection();
                     // Writes PM_EN = false directly.
                     PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, false));

@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // Value 8 tells the later return-to-auto and abort pages that they must
                     // restore automatic mode.
-                    Controller.SetObject("DeviceMode", 8);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                     Wizard.AddMethodPage("APIToEnableflowOutOfServiceFlowPage");
                     callback();
                 }
@@ -84,7 +84,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // Value 128 marks the direct-write path. Because it is not 8, the later pages
                     // skip the return to automatic mode.
-                    Controller.SetObject("DeviceMode", 128);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                     ItemValueCollection PMEnableParam = new ItemValueCollection();
                     PMEnableParam.Add(new ItemValue(DeviceVariables.PM_EN, true));
                     // Writes PM_EN = true straight away, since no mode change is needed on this

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (conversionResult == true)
             {
-                if (result == 8)
+                if (result == (int)DeviceMode.Service)
                 {
                     // The buttons stay visible but are disabled until the mode change finishes, so
                     // the user cannot leave in the middle of it.

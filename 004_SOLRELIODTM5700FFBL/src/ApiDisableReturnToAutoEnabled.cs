@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (conversionResult == true)
             {
-                if (result == 8)
+                if (result == (int)DeviceMode.Service)
                 {
                     HideOrShowControl("api_isDisabled_method", false);
                     HideOrShowControl("api_Disable_AutoModelabel_method", true);

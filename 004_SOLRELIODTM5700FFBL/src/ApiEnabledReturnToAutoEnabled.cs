@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (conversionResult == true)
             {
-                if (result == 8)
+                if (result == (int)DeviceMode.Service)
                 {
                     HideOrShowControl("api_isEnabled_label_method", false);
                     HideOrShowControl("api_Enable_AutoModelabel_method", true);

@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Only 0x08, set when the out-of-service route was taken, triggers the
                 // automatic-mode restore.
-                if (intDeviceMode == 0x08)
+                if (intDeviceMode == (int)DeviceMode.Service)
                 {
                     HideOrShowControl("cm_DisabledStatus_method", false);
                     HideOrShowControl("cm_Diable_AutoModelabel_method", true);

@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Only 0x08 means the block was put out of service by this flow; 0x80 and other
                 // values skip the restore.
-                if (intDeviceMode == 0x08)
+                if (intDeviceMode == (int)DeviceMode.Service)
                 {
                     HideOrShowControl("cm_EnabledStatus_method", false);
                     HideOrShowControl("cm_Enable_AutoModelabel_method", true);

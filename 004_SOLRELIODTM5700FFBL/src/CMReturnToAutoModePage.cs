@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
             bool isConverted = int.TryParse(deviceMode.ToString(), out int intDeviceMode);
             if (isConverted)
             {
-                if (intDeviceMode == 0x08)
+                if (intDeviceMode == (int)DeviceMode.Service)
                 {
                     // Only Cancel is offered while the asynchronous mode change runs, so the user
                     // cannot move on mid-change.

@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // 0x08 means the block is still out of service, so it must be returned to
                 // automatic mode before finishing.
-                if (intDeviceMode == 0x08)
+                if (intDeviceMode == (int)DeviceMode.Service)
                 {
                     // The abort message is replaced by the automatic-mode label while the restore
                     // runs.

@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // 0x08 tells the later return-to-auto pages to put the block back into
                     // automatic mode.
-                    Controller.SetObject("DeviceMode", 0x08);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                     Wizard.AddMethodPage("CM_DisableDeviceOutOfServiceFlowPage");
                     callback.Invoke();
                     return;
@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // 0x80 makes the later pages skip the automatic-mode restore, since no
                     // out-of-service step was taken.
-                    Controller.SetObject("DeviceMode", 0x80);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                     ItemValueCollection itemIn = new ItemValueCollection();
                     itemIn.Add(new ItemValue("CM_EN", false));
                     OperationContext options = new OperationContext() { Priority = Priorities.Low };

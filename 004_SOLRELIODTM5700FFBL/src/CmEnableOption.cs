@@ -69,7 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // 0x08 is the marker the return-to-auto pages test for, so storing it here
                     // makes them restore automatic mode later.
-                    Controller.SetObject("DeviceMode", 0x08);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                     Wizard.AddMethodPage("CM_EnableDeviceOutOfServicePage");
                     callback.Invoke();
                     return;
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // 0x80 differs from 0x08, so the later pages skip the automatic-mode restore
                     // for this direct write.
-                    Controller.SetObject("DeviceMode", 0x80);
+                    Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                     ItemValueCollection itemIn = new ItemValueCollection();
                     itemIn.Add(new ItemValue("CM_EN", true));
                     OperationContext options = new OperationContext() { Priority = Priorities.Low };

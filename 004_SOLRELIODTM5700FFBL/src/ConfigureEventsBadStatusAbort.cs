@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // In mode 8, the registered abort methods run instead of advancing; the callback
                 // passed to them ignores the result and the page callback is not invoked.
-                if (deviceModeValue == 8)
+                if (deviceModeValue == (int)DeviceMode.Service)
                 {
                     this.Wizard.ProcessAbortMethods((bool methodCallback) =>
                     {

@@ -42,14 +42,14 @@ namespace SOLRELIO.DTM5700FFBL
                     else if (Controller.Device.IsFeatureEnabled("IsDeviceTBAUTO"))
                     {
                         // "DeviceMode" is stored so later pages know which mode path was taken.
-                        Controller.SetObject("DeviceMode", 0x08);
+                        Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                         callback("ConfigureEventsDeviceOutOfServicePage");
                     }
                     else
                     {
                         // This branch skips the out-of-service step and goes straight to selecting
                         // the event.
-                        Controller.SetObject("DeviceMode", 0x80);
+                        Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                         callback("ConfigureEventsSelectEhancedEventToConfigurePage");
                     }
                 }

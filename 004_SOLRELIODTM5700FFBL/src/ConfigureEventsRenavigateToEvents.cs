@@ -100,7 +100,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     // A device mode of 8 routes to the page that returns the device to auto
                     // service mode; any other integer ends the method.
-                    if (this.deviceModeValue == 8)
+                    if (this.deviceModeValue == (int)DeviceMode.Service)
                     {
                         this.Wizard.AddMethodPage("ConfigureEventsDeviceAutoServicePage");
                         callback.Invoke();

@@ -91,7 +91,7 @@ namespace SOLRELIO.DTM5700FFBL
                    {
                        // 8 means the block was put out of service, so the next page returns it to
                        // auto.
-                       if (deviceModeValue == 8)
+                       if (deviceModeValue == (int)DeviceMode.Service)
                        {
                            Wizard.AddMethodPage("SensorTypeAutoServicePage");
                            callback();
@@ -110,7 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
                if (deviceResult)
                {
                    // Same choice as after a successful write, for the no-edit case.
-                   if (deviceModeValue == 8)
+                   if (deviceModeValue == (int)DeviceMode.Service)
                    {
                        Wizard.AddMethodPage("SensorTypeAutoServicePage");
                        callback();

@@ -68,14 +68,14 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // 8 is stored as the mode that the exit pages compare against; any
                             // other stored value makes them skip the return to auto.
-                            Controller.SetObject("DeviceMode", 8);
+                            Controller.SetObject("DeviceMode", (int)DeviceMode.Service);
                             callback("SensorTypePageOutOfService");
                             return;
                         }
 
                         // Any value other than 8 means the exit pages finish without writing the
                         // block back to auto.
-                        Controller.SetObject("DeviceMode", 128);
+                        Controller.SetObject("DeviceMode", (int)DeviceMode.Auto);
                         callback("SensorTypeSelectionFlowPage");
                     }
                     else

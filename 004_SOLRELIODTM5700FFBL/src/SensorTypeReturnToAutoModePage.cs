@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (result)
             {
                 // Only a block this method put out of service (mode 8) is written back to auto.
-                if (currentModeValue == 8)
+                if (currentModeValue == (int)DeviceMode.Service)
                 {
                     ChangeBlockModeStatus changeBlockStatus = new ChangeBlockModeStatus(Controller, _Logger);
                     if (changeBlockStatus != null)

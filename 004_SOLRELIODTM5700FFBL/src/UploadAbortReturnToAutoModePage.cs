@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700FFBL
             bool _parsed = int.TryParse(objValue.ToString(), out  _deviceMode);
             if (_parsed)
             {
-                if (_deviceMode == 8)
+                if (_deviceMode == (int)DeviceMode.Service)
                 {
                     Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     Wizard.SetActionButtonState(MethodPageButtonState.Cancel);

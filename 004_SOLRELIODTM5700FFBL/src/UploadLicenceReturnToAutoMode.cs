@@ -39,7 +39,7 @@ namespace SOLRELIO.DTM5700FFBL
             // the completion branch below.
             int.TryParse(objValue.ToString(), out  _deviceMode);
 
-            if (_deviceMode == 8)
+            if (_deviceMode == (int)DeviceMode.Service)
             {
                 // The second call comes after the first so that Cancel stays usable while the mode
                 // write is pending.
