@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // The value itself is never read back in the shown code; later pages test
                         // only whether it is null.
-                        this.Controller.SetObject("blockmodeVal", 8);
+                        this.Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("APMAppSetupEnableOOSPage");
                         return;
                     }

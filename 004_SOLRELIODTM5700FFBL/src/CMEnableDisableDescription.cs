@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // 8 is the value LoadMatrixFileFlow stores when the block was in AUTO, so the
                 // block has to be returned to automatic.
-                if (deviceModeValue == 8)
+                if (deviceModeValue == DTM5700FFConstants.ModeAuto)
                 {
                   Wizard.AddMethodPage("CMLockDeviceAutoServicePage");
                 }

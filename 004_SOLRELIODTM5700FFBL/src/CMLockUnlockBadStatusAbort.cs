@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // 8 means the block was moved out of AUTO, so the abort methods are processed. The
                 // callback is not called on this path.
-                if (deviceModeValue == 8)
+                if (deviceModeValue == DTM5700FFConstants.ModeAuto)
                 {
                     Wizard.ProcessAbortMethods(delegate(bool methodCallback)
                     {

@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // Stores 8 under "blockmodeVal" for later pages before routing to the
                             // out-of-service step, only when IsCMTBAUTO is set.
-                            Controller.SetObject("blockmodeVal", 8);
+                            Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                             callback.Invoke("CMEnableDeviceOutOfServicePage");
                             return;
                         }

@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 // Only a block taken out of AUTO by this flow (value 8) is written back to
                 // automatic.
-                if (deviceModeValue == 8)
+                if (deviceModeValue == DTM5700FFConstants.ModeAuto)
                 {
                     // Disabled is set before Progress so that nothing can be clicked while the
                     // mode change is running.

@@ -229,7 +229,7 @@ namespace SOLRELIO.DTM5700FFBL
                 bool success = Int32.TryParse(blkmode.ToString(), out deviceModeValue);
                 if (success)
                 {
-                    if (deviceModeValue == 8)
+                    if (deviceModeValue == DTM5700FFConstants.ModeAuto)
                     {
                       Wizard.AddMethodPage("CMLockDeviceAutoServicePage");
                     }

@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
             ItemValueCollection wcollection = new ItemValueCollection();
             // 128 is the value written for out-of-service and the value VerifyOOSMode expects
             // back.
-            wcollection.Add(new ItemValue(targetName, 128));
+            wcollection.Add(new ItemValue(targetName, DTM5700FFConstants.ModeOOS));
             _Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, wcollection, (writeReponse) =>
             {
                 if (writeReponse == null || writeReponse.ResultCollection == null || !writeReponse.ResultCollection.Contains(targetName) || StatusCode.IsError(writeReponse.ResultCollection[targetName].StatusCode))
@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (value == 128)
+                if (value == DTM5700FFConstants.ModeOOS)
                 {
                     resultCallBack(true);
                     return;
@@ -150,7 +150,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             ItemValueCollection wcollection = new ItemValueCollection();
-            wcollection.Add(new ItemValue(targetName, 8));
+            wcollection.Add(new ItemValue(targetName, DTM5700FFConstants.ModeAuto));
             _Controller.WriteAsync(new OperationContext() { Priority = Priorities.Normal }, wcollection, (writeReponse) =>
             {
                 if (writeReponse == null || writeReponse.ResultCollection == null || !writeReponse.ResultCollection.Contains(targetName) || StatusCode.IsError(writeReponse.ResultCollection[targetName].StatusCode))
@@ -217,7 +217,7 @@ namespace SOLRELIO.DTM5700FFBL
                     return;
                 }
 
-                if (value == 8)
+                if (value == DTM5700FFConstants.ModeAuto)
                 {
                     resultCallBack(true);
                     return;

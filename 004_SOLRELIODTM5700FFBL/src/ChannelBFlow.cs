@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                        {
                            // Remembers that the block started in AUTO; ChannelBOptionsPage checks
                            // this object to decide whether to restore AUTO mode at the end.
-                           Controller.SetObject("blockmodeVal", 8);
+                           Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                            callback("EnableOOSPage");
                        }
                        else

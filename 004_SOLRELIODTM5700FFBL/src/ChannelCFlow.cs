@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // Records that the block was in automatic, so later pages know to
                             // return it to automatic after the change.
-                            Controller.SetObject("blockmodeVal", 8);
+                            Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                             callback("EnableOOSPage");
                         }
                         else

@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // 0x08 is stored under "blockmodeVal", a different key from the
                         // "DeviceMode" key used by the CM pages.
-                        Controller.SetObject("blockmodeVal", 0x08);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("ConfifureAPMEnableOOSPage");
                     }
                     else if(Controller.Device.IsFeatureEnabled("IsAPMEnabled") == false)

@@ -100,7 +100,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     {
                                         // Only a target mode of exactly 128 enables an item. Any
                                         // other value, including 0, disables it.
-                                        dataItem.Enabled = mode == 128 ? true : false;
+                                        dataItem.Enabled = mode == DTM5700FFConstants.ModeOOS ? true : false;
                                     }
                                 }
                             }
@@ -131,7 +131,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     // widget.
                                     if (dataItem.Name != "SLUG_TIME" && dataItem.Name != "SLUG_LO_LIMIT" && dataItem.Name != "SLUG_HI_LIMIT")
                                     {
-                                        dataItem.Enabled = mode == 128 ? true : false;
+                                        dataItem.Enabled = mode == DTM5700FFConstants.ModeOOS ? true : false;
                                     }
                                 }
                             }
@@ -160,7 +160,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                                 if (dataItem != null)
                                 {
-                                    dataItem.Enabled = mode == 128 ? true : false;
+                                    dataItem.Enabled = mode == DTM5700FFConstants.ModeOOS ? true : false;
                                 }
                             }
                         }

@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // Recording the mode value marks that the block was in automatic, so later
                         // pages know to return it there.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                     }
                     else if (Controller.Device.IsFeatureEnabled("IsCMTBOOS"))

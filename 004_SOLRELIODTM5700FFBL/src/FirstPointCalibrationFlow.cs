@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // Records that the measurement block was in automatic, so it is restored
                         // when the method ends.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                     }
 

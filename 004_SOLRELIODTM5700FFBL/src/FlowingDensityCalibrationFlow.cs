@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // Records that the block was in automatic, so the status page knows to
                         // return it to automatic when the calibration ends.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("EnableOOSPage");
                     }
                     else

@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // Stores that the block was in automatic so that it can be returned to
                         // automatic when the calibration ends.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("EnableOOSPage");
                     }
                     else

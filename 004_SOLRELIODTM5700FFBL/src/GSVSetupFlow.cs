@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
 							// The value 8 is stored as the marker that the block was in AUTO; the
 							// status page looks for a non-null blockmodeVal to put the block back
 							// in auto when the method ends.
-							this.Controller.SetObject("blockmodeVal", 8);
+							this.Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
 							// An AUTO block must first go to OOS before the GSV variables can be
 							// edited, so that page comes first.
 							callback.Invoke("EnableOOSPage");

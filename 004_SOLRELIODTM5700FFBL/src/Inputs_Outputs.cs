@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // A non-null blockmodeVal later tells the exit paths that this flow
                             // changed the mode and must restore automatic mode. Only its presence
                             // is checked, not the value 8.
-                            Controller.SetObject("blockmodeVal", 8);
+                            Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                             callback("EnableOOSPage");
                         }
                         else

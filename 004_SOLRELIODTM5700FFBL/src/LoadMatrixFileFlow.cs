@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // returned to it after being set out of service.
                     if (Controller.Device.IsFeatureEnabled("IsDeviceTBAUTO"))
                     {
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                     }
                     else

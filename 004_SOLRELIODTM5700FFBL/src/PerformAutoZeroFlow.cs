@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // blockmodeVal marks that this flow will take the block out of service.
                         // StartZeroCalibration uses its presence to pick the page that restores
                         // the mode on abort.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("EnableOOSPage");
                         return;
                     }

@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // This records that the block was in automatic mode, with 8 as the mode
                         // value. Later pages test only whether this object exists, to decide
                         // whether to return the block to automatic mode.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                     }
                     else

@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // the block to auto.
                     if (Controller.Device.IsFeatureEnabled("IsCMTBAUTO"))
                     {
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                         return;
                     }

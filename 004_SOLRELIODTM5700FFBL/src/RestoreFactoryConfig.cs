@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // The marker records that this flow changed the mode.
                         // RestoreFactoryConfigComplete uses it to decide whether to write auto
                         // mode back.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                         return;
                     }

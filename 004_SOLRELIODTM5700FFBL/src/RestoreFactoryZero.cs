@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // The marker is read by FactoryZeroRestored to decide whether auto mode
                         // must be written back after the zero restore.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback("EnableOOSPage");
                         return;
                     }

@@ -213,7 +213,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Only a parsed value of exactly 0x08 counts as auto here. Any other number,
                     // even one that might carry more bits alongside, makes the whole check fail at
                     // the first such item.
-                    if (mode != 0x08)
+                    if (mode != DTM5700FFConstants.ModeAuto)
                     {
                         return false;
                     }

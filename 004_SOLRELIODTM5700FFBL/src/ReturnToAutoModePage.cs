@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700FFBL
             itemValueCollection.Add(new ItemValue("ZERO_CAL", 0));
             // This writes 8 to the block's target mode parameter. PreviousZeroFlow stores the same
             // 8 in "blockmodeVal" when the block was found in automatic mode.
-            itemValueCollection.Add(new ItemValue(EnumUtility.GetEnumDescription(DeviceBlockConfigParam.MeasurementTBTargetParam), 8));
+            itemValueCollection.Add(new ItemValue(EnumUtility.GetEnumDescription(DeviceBlockConfigParam.MeasurementTBTargetParam), DTM5700FFConstants.ModeAuto));
 
 
             Controller.WriteAsync(new OperationContext

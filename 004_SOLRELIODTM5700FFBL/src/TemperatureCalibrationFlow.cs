@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // Stores 8 as blockmodeVal before going to the out-of-service page; the
                         // value is used outside this file.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback(TemperatureCalibrationPageName.EnableOOSPage.ToString());
                     }
                     else

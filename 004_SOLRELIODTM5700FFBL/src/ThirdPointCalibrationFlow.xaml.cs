@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                     else if (Controller.Device.IsFeatureEnabled("IsMeasurementTBAUTO") == true)
                     {
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("EnableOOSPage");
                     }
                     else

@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700FFBL
                     {
                         // The device block must leave auto before the output can be forced; the
                         // saved value marks that auto must be restored later.
-                        Controller.SetObject("blockmodeVal", 8);
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);
                         callback.Invoke("EnableOOSPage");
                     }
                     else
