@@ -225,9 +225,9 @@ namespace SOLRELIO.FoundationFieldbus
                         }
                         // Widening to short and reversing puts the low byte at index 1, so
                         // packArray[0] gets the two's-complement byte, e.g. -1 gives 0xFF.
-                        var iasb = BitConverter.GetBytes((short)sbyteValue);
-                        Array.Reverse(iasb);
-                        packArray[0] = iasb[1];
+                        var int8Buffer = BitConverter.GetBytes((short)sbyteValue);
+                        Array.Reverse(int8Buffer);
+                        packArray[0] = int8Buffer[1];
                         break;
 
                     #endregion

@@ -219,9 +219,9 @@ namespace SOLRELIO.DTM5700FFBL
             Wizard.SetActionButtonState(MethodPageButtonState.Back);
 
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            object atxAutoMode1 = Controller.GetObject("blockmodeVal");
+            object blockMode = Controller.GetObject("blockmodeVal");
 
-            if (atxAutoMode1 == null)
+            if (blockMode == null)
             {
                 Wizard.RemoveAllPages();
                 if (Wizard == null)

@@ -225,9 +225,9 @@ namespace SOLRELIO.DTM5700FFBL
 
             // Path with no pending edits: same mode restore as after a successful write.
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            object atxAutoMode1 = Controller.GetObject("blockmodeVal");
+            object blockMode = Controller.GetObject("blockmodeVal");
 
-            if (atxAutoMode1 == null)
+            if (blockMode == null)
             {
                 Wizard.RemoveAllPages();
                 if (Wizard == null)

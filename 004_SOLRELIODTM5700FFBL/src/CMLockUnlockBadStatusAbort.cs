@@ -13,7 +13,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// <summary>
         /// Abort Method Callback Delegate variable
         /// </summary>
-        private static AbortMethodCallback ss;
+        private static AbortMethodCallback _AbortMethodCallback;
 
         #region Constructor
         /// <summary>

@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                     return generalStatusCode;
                 }
-                var gon = false;
+                var anyFlagActive = false;
 
                 // Each recognised flag either continues, when it is zero or unparsable, or returns
                 // at once. So exactly one state is ever reported.
@@ -83,7 +83,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             // An active flag returns immediately, so flags later in the results
                             // are never examined.
-                            gon = true;
+                            anyFlagActive = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = "Failed";
                             returnValue.StatusCode = StatusCode.Good;
@@ -103,7 +103,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                         else
                         {
-                            gon = true;
+                            anyFlagActive = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = "FunctionCheck";
                             returnValue.StatusCode = StatusCode.Good;
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                         else
                         {
-                            gon = true;
+                            anyFlagActive = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = "OutOfSpecification";
                             returnValue.StatusCode = StatusCode.Good;
@@ -143,7 +143,7 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                         else
                         {
-                            gon = true;
+                            anyFlagActive = true;
                             var returnValue = new ItemValueResult(itemName);
                             returnValue.Value = "Maintanance";
                             returnValue.StatusCode = StatusCode.Good;
@@ -165,9 +165,9 @@ namespace SOLRELIO.DTM5700FFBL
                     }
 
                 }
-                // gon is only set just before a return, so this always runs once the loop ends:
+                // anyFlagActive is only set just before a return, so this always runs once the loop ends:
                 // every flag was zero or unparsable, or there were no results.
-                if (gon == false)
+                if (anyFlagActive == false)
                 {
                     var returnValue = new ItemValueResult(itemName);
                     returnValue.Value = "Good";
