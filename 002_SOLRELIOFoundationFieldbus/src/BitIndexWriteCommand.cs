@@ -105,7 +105,7 @@ namespace SOLRELIO.FoundationFieldbus
                             {
                                 _ProcessItemLength = (parameter.Length * 8);
                                 long val = 0;
-                                long.TryParse((((ItemValue) values[parameter.Name]).Value).ToString(), out val);
+                                long.TryParse((values[parameter.Name].Value).ToString(), out val);
                                 // Same most-significant-first numbering as the read command: in a
                                 // 16-bit item, Position 0 is bit 15.
                                 int position = _ProcessItemLength - 1 - param.Position;
@@ -233,7 +233,7 @@ namespace SOLRELIO.FoundationFieldbus
                     {
                         if (readDataResults.Contains(param.Name))
                         {
-                            param.Value = ((ItemValue)readDataResults[param.Name]).Value;
+                            param.Value = readDataResults[param.Name].Value;
                         }
                     }
                 }

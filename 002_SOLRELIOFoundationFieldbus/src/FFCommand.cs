@@ -93,9 +93,9 @@ namespace SOLRELIO.FoundationFieldbus
 
             HiPerfTimer transactionTimer = new HiPerfTimer();
             transactionTimer.Start(_TransactionTimeOut);
-            // The cast result is used without a null check, so the data source must return an
-            // AsyncQueryResult.
-            AsyncQueryResult result = _DataSource.ExecuteCommand(channelQuery) as AsyncQueryResult;
+            // The result is used without a null check, so the data source must return an
+            // AsyncQueryResult, not null.
+            AsyncQueryResult result = _DataSource.ExecuteCommand(channelQuery);
 
             // Busy-wait with a short sleep; the calling thread is blocked for up to the full
             // timeout.

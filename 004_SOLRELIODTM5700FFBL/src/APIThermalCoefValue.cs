@@ -71,7 +71,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            DataItem tec = Controller.GetItem("PM_TEC") as DataItem;
+            DataItem tec = Controller.GetItem("PM_TEC");
             if (tec == null)
             {
                 return;

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             // The read runs asynchronously, so the page stays with Next blocked and Previous
             // hidden until the callback enables the buttons.
-            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (DeviceReadCallback)((readResponse) =>
+            Controller.ReadAsync(new OperationContext { SessionID = Controller.SessionID, OperationMode = OperationMode.Online }, readItems, (readResponse) =>
                 {
                     // The callback may arrive after the page has been torn down, so it does
                     // nothing once Controller or Wizard is gone.
@@ -86,7 +86,7 @@ namespace SOLRELIO.DTM5700FFBL
                         {
                             if (itemValueResult != null && Controller != null)
                             {
-                                DataItem dataItem = Controller.GetItem(itemValueResult.Name) as DataItem;
+                                DataItem dataItem = Controller.GetItem(itemValueResult.Name);
                                 if (dataItem != null)
                                 {
                                     // Copying each read value into its data item lets the page
@@ -123,7 +123,7 @@ namespace SOLRELIO.DTM5700FFBL
                                         IControl controlObj = Controller.GetControl("DirectionLayout");
                                         if (controlObj != null)
                                         {
-                                            IControl control = controlObj as IControl;
+                                            IControl control = controlObj;
                                             if (control != null)
                                             {
                                                 control.Visible = true;
@@ -138,7 +138,7 @@ namespace SOLRELIO.DTM5700FFBL
                         Wizard.IsWidgetEnabled = true;
                         Wizard.SetActionButtonState(MethodPageButtonState.Next);
                     }
-                }));
+                });
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            var chaVarResult = Controller.GetItem("MAO_FLT_LEV") as DataItem;
+            var chaVarResult = Controller.GetItem("MAO_FLT_LEV");
             if (chaVarResult == null || chaVarResult.UserValue == null)
             {
                 _Log.Error("ChannelBFaultPage :: OnNext : Validation value is Null.");
@@ -364,7 +364,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl controlObj = Controller.GetControl(name);
             if (controlObj != null)
             {
-                IControl control = controlObj as IControl;
+                IControl control = controlObj;
                 if (control != null)
                 {
                     control.Visible = status;

@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM5700FFBL
             // Block mode state is read before the write and used in the write callback.
             object findBlockVal = Controller.GetObject("blockmodeVal");
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            DataItem pulsesPerUnitItem = Controller.GetItem("FO_PULSES_PER_UNIT") as DataItem;
+            DataItem pulsesPerUnitItem = Controller.GetItem("FO_PULSES_PER_UNIT");
             if (pulsesPerUnitItem == null || pulsesPerUnitItem.UserValue == null)
             {
                 _Log.Error("ChannelCPulsePerUnits :: OnNext : pulsesPerUnitItem or  pulsesPerUnitItem.UserValue is Null.",
@@ -143,7 +143,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

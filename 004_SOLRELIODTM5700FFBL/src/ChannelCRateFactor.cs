@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700FFBL
             // the value from this moment.
             object findBlockVal = Controller.GetObject("blockmodeVal");
             ChangeBlockModeStatus changeBlockMode = new ChangeBlockModeStatus(Controller, _Logger);
-            DataItem freqRateFactor = Controller.GetItem("FO_FLOW_FAC") as DataItem;
+            DataItem freqRateFactor = Controller.GetItem("FO_FLOW_FAC");
             if (freqRateFactor == null || freqRateFactor.UserValue == null)
             {
                 _Log.Error("ChannelCRateFactor :: OnNext : freqRateFactor or  freqRateFactor.UserValue is Null.",
@@ -144,7 +144,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stackLayout = control as IControl;
+                IControl stackLayout = control;
                 if (stackLayout != null)
                 {
                     stackLayout.Visible = status;

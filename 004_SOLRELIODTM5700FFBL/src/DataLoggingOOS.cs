@@ -169,14 +169,14 @@ namespace SOLRELIO.DTM5700FFBL
 
 			// Both user values are captured here and checked before any write. The second write
 			// sends them after the first completes.
-			DataItem matrixItem = this.Controller.GetItem("CONF_FILE_CURVE_NUM") as DataItem;
+			DataItem matrixItem = this.Controller.GetItem("CONF_FILE_CURVE_NUM");
 			if (matrixItem == null  || matrixItem.UserValue == null)
 			{
 				_Log.Error("SaveMatrixFile :: OnNext: matrixItem  or matrixItem.UserValue is Null.", LogType.FileOnly);
 				return;
 			}
 
-			DataItem fileItem = this.Controller.GetItem("CONF_FILE_NAME") as DataItem;
+			DataItem fileItem = this.Controller.GetItem("CONF_FILE_NAME");
 			if (fileItem == null || fileItem.UserValue == null)
 			{
 				_Log.Error("SaveMatrixFile :: OnNext: fileItem  or fileItem.UserValue is Null.", LogType.FileOnly);
@@ -363,7 +363,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				IControl ctrl = control as IControl;
+				IControl ctrl = control;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;

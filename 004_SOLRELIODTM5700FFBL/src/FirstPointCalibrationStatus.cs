@@ -209,7 +209,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl ctrl = Controller.GetControl(name);
             if (ctrl != null)
             {
-                IControl cntrl1 = ctrl as IControl;
+                IControl cntrl1 = ctrl;
                 if (cntrl1 != null)
                 {
                     cntrl1.Visible = status;

@@ -288,13 +288,13 @@ namespace SOLRELIO.DTM5700FFBL
 		/// </summary>
 		private int selectFrequencyOutput()
 		{
-			DataItem rdb1000Hz = this.Controller.GetItem("rdb1000Hz") as DataItem;
+			DataItem rdb1000Hz = this.Controller.GetItem("rdb1000Hz");
 			if(rdb1000Hz != null && rdb1000Hz.UserValue != null && rdb1000Hz.UserValue.ToString() == "True")
 			{
 				return 1;
 			}
 
-			DataItem rdbOther = this.Controller.GetItem("rdb_other") as DataItem;
+			DataItem rdbOther = this.Controller.GetItem("rdb_other");
 			if(rdbOther != null && rdbOther.UserValue != null && rdbOther.UserValue.ToString() == "True")
 			{
 				return 2;
@@ -538,7 +538,7 @@ namespace SOLRELIO.DTM5700FFBL
 				return;
 			}
 
-			DataItem FOFixedvalue = this.Controller.GetItem("FO_FIXED_VALUE") as DataItem;
+			DataItem FOFixedvalue = this.Controller.GetItem("FO_FIXED_VALUE");
 			if (FOFixedvalue == null || FOFixedvalue.UserValue == null)
 			{
 				_Log.Error("EnterFrequencyOutputValue: OnNext: foFixedvalue or foFixedvalue.UserValue is Null.", LogType.FileOnly);

@@ -87,7 +87,7 @@ namespace SOLRELIO.DTM5700FFBL
                             {
                                  // Only results whose name matches a data item on the page update
                                  // a widget; others are skipped.
-                                 widget = Controller.GetItem(ivr.Name) as DataItem;
+                                 widget = Controller.GetItem(ivr.Name);
                                 if (widget != null)
                                 {
                                     //Set values for all the widgets
@@ -205,7 +205,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             if (control != null)
             {
-                IControl stack = control as IControl;
+                IControl stack = control;
 
                 if (stack != null)
                 {

@@ -179,19 +179,19 @@ namespace SOLRELIO.DTM5700FFBL
         {
             // Buttons are checked in a fixed order and the first one whose value prints as "True"
             // wins.
-            DataItem maoFixedCurrent4ma = Controller.GetItem("rdb_4ma") as DataItem;
+            DataItem maoFixedCurrent4ma = Controller.GetItem("rdb_4ma");
             if (maoFixedCurrent4ma != null && maoFixedCurrent4ma.UserValue != null && maoFixedCurrent4ma.UserValue.ToString() == "True")
             {
                 return 1;
             }
 
-            DataItem maoFixedCurrent20ma = Controller.GetItem("rdb_20ma") as DataItem;
+            DataItem maoFixedCurrent20ma = Controller.GetItem("rdb_20ma");
             if (maoFixedCurrent20ma != null && maoFixedCurrent20ma.UserValue != null && maoFixedCurrent20ma.UserValue.ToString() == "True")
             {
                 return 2;
             }
 
-            DataItem maoFixedCurrentOther = Controller.GetItem("rdb_other") as DataItem;
+            DataItem maoFixedCurrentOther = Controller.GetItem("rdb_other");
             if (maoFixedCurrentOther != null && maoFixedCurrentOther.UserValue != null && maoFixedCurrentOther.UserValue.ToString() == "True")
             {
                 return 3;

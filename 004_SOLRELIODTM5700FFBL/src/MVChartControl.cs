@@ -437,7 +437,7 @@ namespace SOLRELIO.DTM5700FFBL
                         SOLRELIO.Controls.DataPointDefinition DataPointDef = runDef.Children[0] as SOLRELIO.Controls.DataPointDefinition;
                         // This item is only checked for null. If it cannot be resolved, no slot
                         // items are added, but the subscription is still sent.
-                        SOLRELIO.Controls.DataItem DataItemSerieA = Controller.GetOrCreateBindableDataItem(DataPointDef.Name) as SOLRELIO.Controls.DataItem;
+                        SOLRELIO.Controls.DataItem DataItemSerieA = Controller.GetOrCreateBindableDataItem(DataPointDef.Name);
                         // One pass per device slot 1..20. Each slot contributes its run count and
                         // its left and right stiffness.
                         while (DataItemSerieA != null && counter <= 20)

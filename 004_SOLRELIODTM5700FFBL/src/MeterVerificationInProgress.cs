@@ -457,7 +457,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 if (resControl != null)
                 {
-                    var resultControl = resControl as IControl;
+                    var resultControl = resControl;
                     if (resultControl != null)
                     {
                         resultControl.Visible = status;

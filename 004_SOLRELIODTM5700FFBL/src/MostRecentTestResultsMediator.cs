@@ -179,7 +179,7 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     if (itemValue != null && _WidgetController != null)
                     {
-                        DataItem dataItem = _WidgetController.GetItem(itemValue.Name) as DataItem;
+                        DataItem dataItem = _WidgetController.GetItem(itemValue.Name);
                         if (dataItem != null)
                         {
                             dataItem.SetDeviceValue(itemValue);

@@ -70,7 +70,7 @@ namespace SOLRELIO.DTM5700FFBL
             // The read runs at maximum priority, and the page shows its message only after the
             // device answers.
             this.Controller.Device.ReadAsync(new OperationContext() { Priority = Priorities.High }, itemsToRead,
-            (DeviceReadCallback)((ReadResponse readResponse) =>
+            (ReadResponse readResponse) =>
             {
                 // This callback can fire after the page has been left, so the controller and
                 // wizard are checked again before any control or button is touched.
@@ -124,7 +124,7 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControls("AlreadyInService", true); 
                     Wizard.SetActionButtonState(MethodPageButtonState.Next);
                 }
-            }));
+            });
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace SOLRELIO.DTM5700FFBL
 				return;
 			}
 
-			DataItem item = this.Controller.GetItem("D2") as DataItem;
+			DataItem item = this.Controller.GetItem("D2");
 			if (item == null || item.UserValue == null)
 			{
 				_Log.Error("SecondPointCalibration :: OnNext : item or  item.UserValue is Null.", LogType.FileOnly);
@@ -235,7 +235,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				IControl ctrl = control as IControl;
+				IControl ctrl = control;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;
@@ -307,7 +307,7 @@ namespace SOLRELIO.DTM5700FFBL
 					}
 
 					ItemValueResult itemValueResult = null;
-					itemValueResult = readresponse.ResultCollection.Where(RC => (RC.Name == "MEA_DEV_FEA_CAL_STATUS")).FirstOrDefault() as ItemValueResult;
+					itemValueResult = readresponse.ResultCollection.Where(RC => (RC.Name == "MEA_DEV_FEA_CAL_STATUS")).FirstOrDefault();
 
 					if (itemValueResult == null || itemValueResult.Value == null)
 					{
@@ -325,7 +325,7 @@ namespace SOLRELIO.DTM5700FFBL
 					}
 					else
 					{
-						itemValueResult = readresponse.ResultCollection.Where(RC => (RC.Name == "K2")).FirstOrDefault() as ItemValueResult;
+						itemValueResult = readresponse.ResultCollection.Where(RC => (RC.Name == "K2")).FirstOrDefault();
 						if (itemValueResult == null || itemValueResult.Value == null)
 						{
 							_Log.Error("SecondPointCalibrationStatus :: Enter : itemValueResult or  itemValueResult.Value is Null.", LogType.FileOnly);
@@ -442,7 +442,7 @@ namespace SOLRELIO.DTM5700FFBL
 			IControl control = this.Controller.GetControl(name);
 			if (control != null)
 			{
-				IControl ctrl = control as IControl;
+				IControl ctrl = control;
 				if (ctrl != null)
 				{
 					ctrl.Visible = status;

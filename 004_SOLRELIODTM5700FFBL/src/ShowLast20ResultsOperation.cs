@@ -227,7 +227,7 @@ namespace SOLRELIO.DTM5700FFBL
                             // the response. If the item is missing or null, the run counts as
                             // having no abort code.
                             DataItem abortCodeData = Controller.GetItem
-                                ("FCFVDatalog_AbortCode_BitX" + Count.ToString()) as DataItem;
+                                ("FCFVDatalog_AbortCode_BitX" + Count.ToString());
                             if (abortCodeData != null && abortCodeData.Value != null)
                             {
                                 if (Convert.ToInt16(abortCodeData.Value) == 0)
@@ -325,9 +325,8 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="value">value.</param>
         private void SetValue(string parameterName, Object value)
         {
-            // Items that are not in the configuration, or are not a DataItem, are skipped without
-            // any error.
-            DataItem property1 = Controller.GetItem(parameterName) as DataItem;
+            // Items that are not in the configuration are skipped without any error.
+            DataItem property1 = Controller.GetItem(parameterName);
             if (property1 != null)
             {
                 property1.SetDeviceValue(new ItemValueResult

@@ -254,7 +254,7 @@ namespace SOLRELIO.DTM5700FFBL
             IControl control = Controller.GetControl(name);
             if (control != null)
             {
-                IControl staticBlocktemp = control as IControl;
+                IControl staticBlocktemp = control;
                 if (staticBlocktemp != null)
                 {
                     staticBlocktemp.Visible = status;

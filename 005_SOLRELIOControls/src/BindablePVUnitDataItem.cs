@@ -56,7 +56,7 @@ namespace SOLRELIO.Controls
             // item.
             if (_BindableItemCollection.Contains(dataItemName))
             {
-                dataItem = _BindableItemCollection[dataItemName] as DataItem;
+                dataItem = _BindableItemCollection[dataItemName];
             }
             else
             {   
@@ -65,9 +65,9 @@ namespace SOLRELIO.Controls
                     return dataItem;
                 }
 
-                // The result is added to the cache without a null check, so a failed creation or
-                // cast puts null into the collection.
-                dataItem = _Device.CreateBindableDataItem(dataItemName) as DataItem;
+                // The result is added to the cache without a null check, so a failed creation puts
+                // null into the collection.
+                dataItem = _Device.CreateBindableDataItem(dataItemName);
 
                 _BindableItemCollection.Add(dataItem);
             }

@@ -286,7 +286,7 @@ namespace SOLRELIO.Controls
                             return;
                         }
 
-                        VariableDefinition varDef = ((IDeviceBase)Controller.Device).GetVariableDefinition(DataItem.Name);
+                        VariableDefinition varDef = Controller.Device.GetVariableDefinition(DataItem.Name);
                         // The variable definition holds the names of two other data items, not
                         // numbers. Both names are required; if either is empty, the limits are
                         // left as they were.
@@ -298,8 +298,8 @@ namespace SOLRELIO.Controls
                         _LowerLimitItemName = varDef.LowerLimit;
                         _UpperLimitItemName = varDef.UpperLimit;
 
-                        DataItem lowerLimitDataItem = Controller.GetItem(_LowerLimitItemName) as DataItem;
-                        DataItem upperLimitDataItem = Controller.GetItem(_UpperLimitItemName) as DataItem;
+                        DataItem lowerLimitDataItem = Controller.GetItem(_LowerLimitItemName);
+                        DataItem upperLimitDataItem = Controller.GetItem(_UpperLimitItemName);
 
                         // If either limit item is missing or has no value yet, nothing changes. A
                         // later change to that item's Value runs this path again.
@@ -419,7 +419,7 @@ namespace SOLRELIO.Controls
             // limits. Nothing is pushed while the item has no value yet.
             if (DataItem != null && DataItem.DeviceValue != null)
             {
-                ValueChanged(((DataItem)DataItem).DeviceValue);
+                ValueChanged(DataItem.DeviceValue);
             }
         }
 
