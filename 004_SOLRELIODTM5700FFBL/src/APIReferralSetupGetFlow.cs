@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM5700FFBL
                         // Stores block mode value 8 under "blockmodeVal" before the OOS page runs.
                         // The note says this marks the block as in auto so that it gets moved to
                         // OOS.
-                        Controller.SetObject("blockmodeVal", 8);//Intentionally making in auto mode to change to OOS mode
+                        Controller.SetObject("blockmodeVal", DTM5700FFConstants.ModeAuto);//Intentionally making in auto mode to change to OOS mode
                         callback("EnableOOSPage");
                     }
                     else

@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM5700FFBL
 						// The stored block mode marks that this wizard took the block out of
 						// service. SaveLoadMatrixResult later returns it to automatic only when
 						// this object is set.
-						this.Controller.SetObject("blockmodeVal", (byte)8);
+						this.Controller.SetObject("blockmodeVal", (byte)DTM5700FFConstants.ModeAuto);
 						callback("EnableOOSPage");
 					}
 					else

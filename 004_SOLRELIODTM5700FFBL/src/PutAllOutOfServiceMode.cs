@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
                     // Only an actual value of exactly 128 lets the loop move on to the next block;
                     // the first block with any other value makes the whole page report that not
                     // all blocks are in the target mode.
-                    if (mode == 128)
+                    if (mode == DTM5700FFConstants.ModeOOS)
                         continue;
                     else
                         return false;

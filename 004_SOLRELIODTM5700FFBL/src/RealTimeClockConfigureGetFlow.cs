@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700FFBL
                        else if (Controller.Device.IsFeatureEnabled(FeaturesEnum.IsDeviceTBAUTO.ToString()))
                        {
                            /// Target value:Auto
-                           Controller.SetObject(ContextFlags.blockmodeVal.ToString(), 8);
+                           Controller.SetObject(ContextFlags.blockmodeVal.ToString(), DTM5700FFConstants.ModeAuto);
                            // blockmodeVal is set only on this branch, and later pages treat a
                            // non-null value as meaning the block must be returned to auto at the
                            // end.

@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
 					{
 						// Marks that the block must be returned to automatic when
 						// SecondPointCalibrationStatus finishes.
-						this.Controller.SetObject("blockmodeVal", (byte)8);
+						this.Controller.SetObject("blockmodeVal", (byte)DTM5700FFConstants.ModeAuto);
 						callback("EnableOOSPage");
 					}
 					else

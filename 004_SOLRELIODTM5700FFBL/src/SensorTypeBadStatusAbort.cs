@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700FFBL
            if (result)
            {
                // only return to auto if the device mode is OOS.
-               if (currentModeValue == 8)
+               if (currentModeValue == (int)DeviceMode.Service)
                {
                    // callback is not called on this path; the abort methods decide the next step.
                    Wizard.ProcessAbortMethods(delegate(bool methodCallback)
