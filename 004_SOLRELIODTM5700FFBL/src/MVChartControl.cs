@@ -128,8 +128,7 @@ namespace SOLRELIO.DTM5700FFBL
         /// <returns>Image stream</returns>
         private System.IO.Stream GetImageStream(string ImageResource)
         {
-            System.IO.Stream stream = Device.Package.GetFileStream(ImageResource);
-            return stream;
+            return Device.Package.GetFileStream(ImageResource);
         }
 
         private void InitChartViewer(WinChartViewer viewer)
