@@ -160,8 +160,8 @@ namespace SOLRELIO.DTM5700FFBL
                         }
                         else
                         {
-                            // blockmodeVal is read instead of ModeVal; when it is null the block
-                            // is not returned to auto mode and the method ends.
+                            // GSVSetupFlow stores blockmodeVal when the block was in Auto; when it
+                            // is null the block is not returned to auto mode and the method ends.
                             object ModeValue = Controller.GetObject("blockmodeVal");
                             //if the user has not changed the block mode
                             if (ModeValue == null)

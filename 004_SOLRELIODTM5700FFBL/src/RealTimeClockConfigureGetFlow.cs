@@ -22,7 +22,8 @@ namespace SOLRELIO.DTM5700FFBL
         public override void GetFlow(SOLRELIO.UI.GenericCallback callback)
         {
             // Requests the write-lock, physical write-lock and TB out-of-service features before
-            // branching; the branch below also tests IsDeviceTBAUTO, which is not in this list.
+            // branching; IsDeviceTBAUTO, tested below, is answered by the same
+            // DeviceBlockStatusFeature as IsDeviceTBOOS, so reading that one reads it too.
             ReadFeatures rd = new ReadFeatures(Controller, _Log);
             List<string> lstFeatures = new List<string>();
             lstFeatures.Add(FeaturesEnum.IsWriteLockEnabled.ToString());

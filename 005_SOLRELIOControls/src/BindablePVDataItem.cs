@@ -66,8 +66,8 @@ namespace SOLRELIO.Controls
                     return dataItem;
                 }
 
-                // The result is added to the cache without a null check, so a failed creation or
-                // cast puts null into the collection.
+                // The result is added to the cache without a null check, so a failed creation puts
+                // null into the collection.
                 dataItem = _Device.CreateBindableDataItem(dataItemName);
 
                 _BindableItemCollection.Add(dataItem);
