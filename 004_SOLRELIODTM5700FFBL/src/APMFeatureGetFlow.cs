@@ -68,13 +68,13 @@ namespace SOLRELIO.DTM5700FFBL
                     // to decide whether the block must go out of service and then back to auto.
                     if (Controller.Device.IsFeatureEnabled("IsAPMTBAUTO") && !Controller.Device.IsFeatureEnabled("IsAPMEnabled"))
                     {
-                        Controller.SetObject("ModeVal",8);
+                        Controller.SetObject("ModeVal",DTM5700FFConstants.ModeAuto);
                         callback("APM_DiableOptionFlowPage");
                         return;
                     }
                     if (Controller.Device.IsFeatureEnabled("IsAPMTBAUTO") && Controller.Device.IsFeatureEnabled("IsAPMEnabled"))
                     {
-                        Controller.SetObject("ModeVal", 8);
+                        Controller.SetObject("ModeVal", DTM5700FFConstants.ModeAuto);
                         callback("APM_FeatureEnableFlowPage");
                         return;
                     }

@@ -129,7 +129,7 @@ namespace SOLRELIO.DTM5700FFBL
                                     if ((readresponse.ResultCollection["device_tb_block_actual"].Value) != null && readresponse.ResultCollection["device_tb_block_actual"].Value.ToString() == "8")
                                     {
                                         //Set the controller object value
-                                        Controller.SetObject("ModeVal", 8);
+                                        Controller.SetObject("ModeVal", DTM5700FFConstants.ModeAuto);
                                     }
                                     //Check whether MEA_DEV_FEA_GSV is available for device or not
                                     if ((readresponse.ResultCollection["MEA_DEV_FEA_GSV"].Value) != null
