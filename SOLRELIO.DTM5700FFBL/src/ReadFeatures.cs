@@ -60,8 +60,7 @@ namespace SOLRELIO.DTM5700FFBL
             {
                 IFeature _feature = _Controller.Device.FeatureManager.GetFeature(feature);
                     
-                // An unknown name reports false at once, though reads already started for earlier
-                // names keep running.
+                // An unknown name reports false at once, before any read is started.
                 if (_feature == null)
                 {
                     callback.Invoke(false);
@@ -74,8 +73,13 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     _Features.Add(_feature);
                     _feature.OnFeatureRead += Feature_OnFeatureRead;
-                    _Controller.Device.FeatureManager.ReadFeature(feature);
                 }
+            }
+            // The reads start once every pending feature is tracked, so a read that ends early
+            // does not find the others missing and report success before they are read.
+            foreach (IFeature pendingFeature in _Features.ToList())
+            {
+                pendingFeature.Read();
             }
             // With nothing pending no event will fire, so success is reported here; otherwise
             // Feature_OnFeatureRead reports it.
