@@ -342,7 +342,6 @@ namespace SOLRELIO.UI
 
         private void Display(MethodPage page, bool revisit)
         {
-            CurrentPage = page;
             ButtonState = MethodPageButtonState.Next;
             // A page's controls are made on its first display and keep what the page set on them;
             // each display registers them again, as pages may share control names.
@@ -360,13 +359,21 @@ namespace SOLRELIO.UI
             {
                 _Controller.AddControl(control);
             }
-            if (revisit)
+            try
             {
-                page.ReEnter();
+                if (revisit)
+                {
+                    page.ReEnter();
+                }
+                else
+                {
+                    page.Enter();
+                }
             }
-            else
+            finally
             {
-                page.Enter();
+                // The page is current once it has entered: its controls are found and its buttons set.
+                CurrentPage = page;
             }
             Action<MethodPage> handler = PageChanged;
             if (handler != null)
