@@ -101,7 +101,7 @@ namespace SOLRELIO.FoundationFieldbus
                                 return result;
                             }
 
-                            if (StatusCode.IsGood(result) && values.Contains(parameter.Name))
+                            if (values.Contains(parameter.Name))
                             {
                                 _ProcessItemLength = (parameter.Length * 8);
                                 long val = 0;
@@ -221,12 +221,6 @@ namespace SOLRELIO.FoundationFieldbus
 
                 result = _DataSource.Read(context, readItemCollection, out readDataResults, out diagnostics);
 
-                // On a failed read nothing is sent.
-                if (!StatusCode.IsGood(result))
-                {
-                    return result;
-                }
-
                 if (StatusCode.IsGood(result))
                 {
                     foreach (IParameter param in _Requests)
@@ -236,6 +230,11 @@ namespace SOLRELIO.FoundationFieldbus
                             param.Value = readDataResults[param.Name].Value;
                         }
                     }
+                }
+                else
+                {
+                    // On a failed read nothing is sent.
+                    return result;
                 }
             }
 

@@ -85,13 +85,13 @@ namespace SOLRELIO.FoundationFieldbus
                             ItemCollection readTag = new ItemCollection();
                             readTag.Add(new Item(parameter.Name));
                             statusCode = _DataSource.Read(context, readTag, out resultValues, out diagnostics);
+                            // If this read fails, the write stops and returns the read status.
                             if (false == StatusCode.IsGood(statusCode))
                             {
                                 return statusCode;
                             }
 
-                            // If this read fails, the write stops and returns the read status.
-                            if (StatusCode.IsGood(statusCode) && resultValues.Contains(parameter.Name))
+                            if (resultValues.Contains(parameter.Name))
                             {
                                 _ProcessItemLength = parameter.Length * 8;
 
