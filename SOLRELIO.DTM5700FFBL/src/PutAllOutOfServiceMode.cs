@@ -79,7 +79,7 @@ namespace SOLRELIO.DTM5700FFBL
                 // If the response is missing, or any of the eight mode items is absent or has no
                 // value, the failure is logged and the page is shown as if not every block is in
                 // the target mode, so the button is enabled and Next runs the block changes.
-                if(readResponse == null || readResponse.ResultCollection == null || 
+                bool readFailed = readResponse == null || readResponse.ResultCollection == null || 
                     !readResponse.ResultCollection.Contains("rb_mode_blk_actual") ||
                     !readResponse.ResultCollection.Contains("measurement_tb_mode_blk_actual") ||
                     !readResponse.ResultCollection.Contains("device_tb_block_actual") ||
@@ -95,19 +95,14 @@ namespace SOLRELIO.DTM5700FFBL
                     readResponse.ResultCollection["MV_TB_blk_actual"].Value == null ||
                     readResponse.ResultCollection["PM_transducer_blk_actual"].Value == null ||
                     readResponse.ResultCollection["CM_transducer_blk_actual"].Value == null ||
-                    readResponse.ResultCollection["APM_transducer_block_actual"].Value == null)
+                    readResponse.ResultCollection["APM_transducer_block_actual"].Value == null;
+                if (readFailed)
                 {
                     _Log.Error("ReturnAllToServiceMode :: OnEnter() : Failed to read block mode status", LogType.FileOnly);
-                    IsAllOOSMode = false;
-                    HideOrShowControls("PleaseWait", false);
-                    HideOrShowControls("WarningPagetxt", true);
-                    HideOrShowControls("AlreadyInService", false);
-                    Wizard.SetActionButtonState(MethodPageButtonState.Next);
-                    return;
                 }
                 // The result decides which text is shown and what OnNext does. IsAllOOSMode is set
                 // only here, so it keeps its default of false until a complete read arrives.
-                bool modestatus = CheckModeStatus(readResponse.ResultCollection);
+                bool modestatus = !readFailed && CheckModeStatus(readResponse.ResultCollection);
                 if (!modestatus)
                 {
                     IsAllOOSMode = false;                 
