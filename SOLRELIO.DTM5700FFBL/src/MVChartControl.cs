@@ -516,21 +516,7 @@ namespace SOLRELIO.DTM5700FFBL
                 chartViewer.ViewPortWidth = dataCollectionTime / System.Math.Max(1, sampleSize - 1);
                 // Home places the viewport at the right end of the full x range.
                 chartViewer.ViewPortLeft = 1 - chartViewer.ViewPortWidth;
-                // These locals shadow the fields of the same names, so the slices drawn by
-                // drawChart are left unchanged.
-                int startIndex = (int)System.Math.Floor(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft));
-                int endIndex = (int)System.Math.Ceiling(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft + chartViewer.ViewPortWidth));
-                int noOfPoints = endIndex - startIndex + 1;
-                if (runCounter == null)
-                    return;
-                double[] viewPortRunCounter = (double[])Chart.arraySlice(runCounter, startIndex, noOfPoints);
-                double[] viewPortDataSeriesA = (double[])Chart.arraySlice(dataSeriesA, startIndex, noOfPoints);
-                double[] viewPortDataSeriesB = (double[])Chart.arraySlice(dataSeriesB, startIndex, noOfPoints);
-                if (viewPortRunCounter.Length > 0)
-                {
-                    startCounter = viewPortRunCounter[0];
-                    endCounter = viewPortRunCounter[viewPortRunCounter.Length - 1];
-                }
+                // The redraw that updateViewPort raises slices the data for the new viewport.
                 if (xyChart == null)
                 {
                     _Log.Error("MVChartControl :: homeBtn_CheckedChanged : xyChart is Null");
