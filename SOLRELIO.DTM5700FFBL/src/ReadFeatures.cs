@@ -94,44 +94,28 @@ namespace SOLRELIO.DTM5700FFBL
         /// <param name="args">Has FeatureChangedEvent Args</param>
         public void Feature_OnFeatureRead(object sender, FeatureChangedEventArgs args)
         {
+            // Finished features are unsubscribed; a pending one raises its own event when its read
+            // ends. The check below follows, so a feature that ends meanwhile is not missed.
+            foreach (IFeature tempFeature in _Features.ToList())
+            {
+                if (tempFeature != null && tempFeature.IsInitialized)
+                {
+                    tempFeature.OnFeatureRead -= Feature_OnFeatureRead;
+                    _Logger.Info("VerifyFeatureRead :: Feature_OnFeatureRead : UnSubscribing the event ",
+                                LogType.FileOnly);
+                }
+            }
+
             // Success needs every tracked feature initialized, not only the one that raised the
             // event.
             bool isAllFeaturesRead = _Features.FirstOrDefault(F => F.IsInitialized == false) != null ? false : true;
-                 
+
             // allFeaturesRead keeps the callback from firing more than once if events arrive after
             // completion.
             if (isAllFeaturesRead && System.Threading.Interlocked.Exchange(ref allFeaturesRead, 1) == 0)
             {
-                    foreach (IFeature tempFeature in _Features.ToList())
-                    {
-                        if (tempFeature != null && tempFeature.IsInitialized)
-                        {
-                            tempFeature.OnFeatureRead -= Feature_OnFeatureRead;
-                            _Logger.Info("VerifyFeatureRead :: Feature_OnFeatureRead : UnSubscribing the event ",
-                                        LogType.FileOnly);
-                        }
-                    }
-                    _Callback.Invoke(true);
-                return;
+                _Callback.Invoke(true);
             }
-                
-                else
-                {
-                    // While some features are pending, their reads are still under way and each
-                    // raises its own event; finished ones are unsubscribed.
-                    foreach (IFeature tempFeature in _Features.ToList())
-                    {
-                        if (tempFeature != null && tempFeature.IsInitialized)
-                        {
-                            tempFeature.OnFeatureRead -= Feature_OnFeatureRead;
-                            _Logger.Info("VerifyFeatureRead :: Feature_OnFeatureRead : UnSubscribing the event ",
-                                        LogType.FileOnly);
-                        }
-                    }
-                    // A feature that was read meanwhile lost its handler above, and its event may have found none.
-                    if (allFeaturesRead == 0 && _Features.All(F => F.IsInitialized))
-                        Feature_OnFeatureRead(sender, args);
-                }
-            }
+        }
     }
 }
