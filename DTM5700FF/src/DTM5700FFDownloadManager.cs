@@ -152,6 +152,7 @@ namespace SOLRELIO.DTM5700FF
                     // Starts as true so that a group with no IncludeIf condition is always
                     // downloaded.
                     bool includeResult = true; // Default value is set to True(IncludeIf is blank);
+                    offlineItems.Clear();
                     foreach (string uploadItemName in listItem)
                     {
                         if (string.IsNullOrEmpty(uploadItemName))
@@ -175,7 +176,6 @@ namespace SOLRELIO.DTM5700FF
                                 break;
                             }
                         }
-                        offlineItems.Clear();
                         itemNameList.Append(GetLocalizedString(downloadItemDef.Label));
                         offlineItems.Add(new Item(downloadItemDef.Name));
                         // Progress is based on groups already finished. With 40 groups the bar
