@@ -604,9 +604,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (dataBuffer.Length >= 3)
                         {
                             uint _sval = 0;
-                            // Starting at 1 skips byte 0, so for 3 bytes only bytes 1 and 2 are
-                            // combined.
-                            for (int i = 1; i < _Length; i++)
+                            for (int i = 0; i < _Length; i++)
                             {
                                 _sval = _sval << 8;
                                 _sval = _sval | (uint)dataBuffer[i];
@@ -619,7 +617,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (dataBuffer.Length >= 4)
                         {
                             uint longVal = 0;
-                            for (int i = 1; i < _Length; i++)
+                            for (int i = 0; i < _Length; i++)
                             {
                                 longVal = longVal << 8;
                                 longVal = longVal | (uint)dataBuffer[i];
@@ -628,11 +626,10 @@ namespace SOLRELIO.FoundationFieldbus
                         }
                     }
 
-                    byte val;
+                    uint val;
 
-                    // Only values up to 255 parse as byte; any larger word, or a missing value,
-                    // becomes false instead of testing the bit.
-                    bool isParsed = byte.TryParse(_Value.ToString(), out val);
+                    // A value that does not parse as a word becomes false instead of testing the bit.
+                    bool isParsed = uint.TryParse(_Value.ToString(), out val);
                     if (!isParsed)
                     {
                         _Value = false;

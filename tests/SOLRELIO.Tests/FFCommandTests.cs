@@ -97,6 +97,17 @@ namespace SOLRELIO.Tests
             Assert.Equal("FunctionCheck", Read("DeviceStatus"));
         }
 
+        [Theory]
+        [InlineData(2, new byte[] { 0x01, 0x00 }, 8)]
+        [InlineData(3, new byte[] { 0x80, 0x00, 0x00 }, 23)]
+        [InlineData(4, new byte[] { 0x80, 0x00, 0x00, 0x00 }, 31)]
+        public void ABitAboveTheLowByteOfAWideWordReadsTrue(int length, byte[] word, int bitPosition)
+        {
+            var parameter = new FFParameter("BIT", "Bit", length, TestPackage.Log) { BitPosition = bitPosition };
+            parameter.Unpack(word);
+            Assert.Equal(true, parameter.Value);
+        }
+
         [Fact]
         public void DeviceModeStatusIsTrueWithEveryBlockItNamesInAuto()
         {
