@@ -329,21 +329,21 @@ namespace SOLRELIO.FoundationFieldbus
                 }
 
 
-                // The scaling value is the left operand: Subtraction gives factor minus value,
-                // Division gives factor divided by value, so value 0 yields Infinity or NaN.
+                // The value is the left operand: Subtraction gives value minus factor, Division
+                // gives value divided by factor.
                 switch (parameter.Operation)
                 {
                     case "Addition":
                         result = scalingValue + value;
                         break;
                     case "Subtraction":
-                        result = scalingValue - value;
+                        result = value - scalingValue;
                         break;
                     case "Multiplication":
                         result = scalingValue * value;
                         break;
                     case "Division":
-                        result = scalingValue / value;
+                        result = value / scalingValue;
                         break;
                 }
             }
