@@ -199,8 +199,8 @@ namespace SOLRELIO.DTM5700FFBL
                     }
                 }
                 // Status is stored and reported whether or not a value or unit was found.
-                _Status = readResponse.Status;
-                callback(readResponse.Status);
+                _Status = readResponse != null ? readResponse.Status : StatusCode.Bad;
+                callback(_Status);
             });
         }
         #endregion
