@@ -63,15 +63,15 @@ namespace SOLRELIO.DTM5700FFBL
 
             tabLetterInfoString = GetAPILetterSelection();
 
-            if (string.IsNullOrEmpty("selectedLetter"))
+            if (string.IsNullOrEmpty(tabLetterInfoString))
             {
                 _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FileAndUI);
                 return;
             }
 
 
-            // Letter C leads to thermal expansion. Every other letter, and no selection at all,
-            // leads to the temperature page.
+            // Letter C leads to thermal expansion. Every other letter leads to the temperature
+            // page.
             switch (tabLetterInfoString)
             {
                 case "LetterC":
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700FFBL
 
             tabLetterInfoString = GetAPILetterSelection();
 
-            if (string.IsNullOrEmpty("selectedLetter"))
+            if (string.IsNullOrEmpty(tabLetterInfoString))
             {
                 _Log.Error("APIChooseTabLetterPage :: HandleAPIRefferal : Verification value is NULL", LogType.FileAndUI);
                 return;
