@@ -33,11 +33,6 @@ namespace SOLRELIO.DTM5700FFBL
         #endregion
 
         #region Public Members
-        /// <summary>
-        /// This is an instance field, so it keeps every item added across calls on the same page
-        /// object.
-        /// </summary>
-        private ItemValueCollection itemValueCollection = new ItemValueCollection();
         public override void Enter()
         {
             if (Wizard == null)
@@ -115,6 +110,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
 
             DataItemCollection dataColl = Controller.BindableItemCollection;
+            ItemValueCollection itemValueCollection = new ItemValueCollection();
 
             // The item is added first and its value is set below. Value stays unset when no
             // checked table number matches the letter.
