@@ -85,11 +85,12 @@ namespace SOLRELIO.DTM5700FFBL
                         if (Wizard == null || Controller == null)
                             return;
 
-                        // A null response is logged, and the wizard is left on this page without
-                        // any callback.
+                        // A null response is treated as a failure.
                         if (apiWriteResponse == null || apiWriteResponse.ResultCollection == null)
                         {
                             _Log.Error("APIToDisableOutOfServiceMode :: OnNext : apiWriteResponse or apiWriteResponse.ResultCollection is Null", LogType.FileOnly);
+                            Wizard.AddMethodPage("BadStatusAbortPage");
+                            callback();
                             return;
                         }
 
