@@ -71,25 +71,33 @@ namespace SOLRELIO.DTM5700FFBL
                 {
                     return;
                 }
-                // Any failed read returns silently, leaving the entry layout hidden and Next
-                // disabled.
+                // Any failed read is logged and leaves the entry layout hidden with only Cancel
+                // offered.
                 if (readresponse == null || readresponse.ResultCollection == null)
                 {
+                    _Log.Error("APIEnterValue :: Enter : readresponse or readresponse.ResultCollection is Null.", LogType.FileAndUI);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
                 if (StatusCode.IsError(readresponse.Status))
                 {
+                    _Log.Error(string.Format("APIEnterValue :: Enter : Read is Failed, Response code : {0}", readresponse.Status.Code), LogType.FileAndUI);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 
                 if (readresponse.ResultCollection["PM_REF_TEMP"].Value == null || readresponse.ResultCollection["PM_TEMP_UNITS"].Value == null)
                 {
+                    _Log.Error("APIEnterValue :: Enter : PM_REF_TEMP or PM_TEMP_UNITS is Null.", LogType.FileAndUI);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 
                 // A unit value that does not parse as a ushort stops the page the same way.
                 if (ushort.TryParse(readresponse.ResultCollection["PM_TEMP_UNITS"].Value.ToString(), out value) == false)
                 {
+                    _Log.Error("APIEnterValue :: Enter : PM_TEMP_UNITS is not a unit code.", LogType.FileAndUI);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 

@@ -42,6 +42,19 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void APIReferralSetupTemperaturePageOffersCancelWhenItsReadFails()
+        {
+            InAuto("PM_transducer_blk_actual", "PM_transducer_blk_target");
+            MethodWizard wizard = Launch("APIReferralSetupMethod");
+            WaitFor(wizard, "EnableOOSPage");
+            Next(wizard, "APIChooseTabNumPage");
+            wizard.Controller.GetOrCreateBindableDataItem("FifityNine").Value = true;
+            _Transmitter.Store(4851, 0, null); // PM_TEMP_UNITS: the device answers no read of it
+            Next(wizard, "APITemperaturePage");
+            WaitForButtons(wizard, MethodPageButtonState.Cancel);
+        }
+
+        [Fact]
         public void APMSetupWritesTheFluidAndProductionTypeWithTheBlockOutOfServiceAndReturnsItToAuto()
         {
             _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", ApmLicensed);
