@@ -89,7 +89,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
             ItemValueCollection itemValueCollection = new ItemValueCollection();
             itemValueCollection.Add(new ItemValue("PM_TEC", tec));
-            // Validation happens only after the hot items are written, so an out-of-range
+            // With dirty items validation happens only after they are written, so an out-of-range
             // coefficient has already been sent to the device.
             if (Controller.IsDirty)
             {
@@ -205,8 +205,28 @@ namespace SOLRELIO.DTM5700FFBL
                 });
                 return;
             }
-            // With nothing dirty no write or range check happens and the wizard goes straight to
-            // the temperature page.
+            // With nothing dirty no write happens, but the coefficient is still checked against
+            // the range of the selected option before the wizard goes to the temperature page.
+            DataItemCollection tables = Controller.BindableItemCollection;
+            if (tables != null && ((tables.Contains("Six") && Convert.ToBoolean(tables["Six"].UserValue)) ||
+               (tables.Contains("TwentyFour") && Convert.ToBoolean(tables["TwentyFour"].UserValue))))
+            {
+                if (thermalCoefficient < 0.0002695 || thermalCoefficient > 0.0009305)
+                {
+                    Wizard.AddMethodPage("APIThermalValidationdegFPage");
+                    callback();
+                    return;
+                }
+            }
+            else if (tables != null && tables.Contains("FifityFour") && Convert.ToBoolean(tables["FifityFour"].UserValue))
+            {
+                if (thermalCoefficient < 0.000485 || thermalCoefficient > 0.001675)
+                {
+                    Wizard.AddMethodPage("APIThermalValidationNotdegFPage");
+                    callback();
+                    return;
+                }
+            }
             Wizard.SetActionButtonState(MethodPageButtonState.Finish);
             Wizard.AddMethodPage("APITemperaturePage");
             callback();

@@ -55,6 +55,21 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void APIReferralSetupThermalCoefficientOutOfRangeIsRefusedAgainWhenNextIsPressedUnedited()
+        {
+            InAuto("PM_transducer_blk_actual", "PM_transducer_blk_target");
+            MethodWizard wizard = Launch("APIReferralSetupMethod");
+            WaitFor(wizard, "EnableOOSPage");
+            Next(wizard, "APIChooseTabNumPage");
+            wizard.Controller.GetOrCreateBindableDataItem("Six").Value = true;
+            Next(wizard, "APIThermalExpnsionPage");
+            wizard.Controller.GetOrCreateBindableDataItem("PM_TEC").Value = 0.001f;
+            Next(wizard, "APIThermalValidationdegFPage");
+            Next(wizard, "APIThermalExpnsionPage");
+            Next(wizard, "APIThermalValidationdegFPage");
+        }
+
+        [Fact]
         public void APMSetupWritesTheFluidAndProductionTypeWithTheBlockOutOfServiceAndReturnsItToAuto()
         {
             _Transmitter.SetValue("tb_DEVICE_PERM_LICENSE", ApmLicensed);
