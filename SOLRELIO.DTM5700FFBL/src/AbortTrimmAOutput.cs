@@ -45,14 +45,15 @@ namespace SOLRELIO.DTM5700FFBL
                 if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
                     _Log.Error("AbortTrimmAOutput : Enter: writeResponse or writeResponse.ResultCollection is Null.", LogType.FileOnly);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 
-                // On a failed write the buttons are never shown again, so the page keeps its
-                // current state.
+                // On a failed write only Cancel is offered, so the method can still end.
                 if (StatusCode.IsError(writeResponse.Status))
                 {
                     _Log.Error(string.Format("AbortTrimmAOutput : Enter: Write is Failed. Response Code {0}", writeResponse.Status), LogType.FileOnly);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 

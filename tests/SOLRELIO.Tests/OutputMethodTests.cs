@@ -410,6 +410,19 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void MATrimAbortOffersCancelWhenReleasingTheOutputFails()
+        {
+            InAuto();
+            MethodWizard wizard = Launch("TrimmAOutputMethod", "EnableOOSPage");
+            Next(wizard, "TrimmAEntryPage");
+            Next(wizard, "EntermAOutputLowTrim");
+            _Transmitter.Store(4027, 0, null); // MAO_FIXED_CURRENT: the device refuses its write
+            wizard.Cancel();
+            WaitPage(wizard, "AbortTrimmAOutput");
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Cancel, "Cancel offered, at " + wizard.ButtonState);
+        }
+
+        [Fact]
         public void FrequencyOutputLoopTestFixesTheOutputThenAnEnteredValueThenEnds()
         {
             MethodWizard wizard = Launch("FrequencyOutputLoopTestMethod", "FrequencyOutputEntryPage");
