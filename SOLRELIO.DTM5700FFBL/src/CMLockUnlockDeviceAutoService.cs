@@ -52,8 +52,8 @@ namespace SOLRELIO.DTM5700FFBL
             ChangeBlockModeStatus changeMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeMode != null)
             {
-                // The same parameter name is given as both target and actual. A failed change only
-                // logs, which leaves the action button disabled.
+                // The same parameter name is given as both target and actual. A failed change
+                // registers the return-to-auto abort step again and offers Cancel, which runs it.
                 changeMode.ChangeToAutoServiceMode(delegate(bool resultCallback)
                 {
                     if (Controller == null || Wizard == null)
@@ -64,6 +64,8 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!resultCallback)
                     {
                         _Log.Error("CMLockUnlockDeviceAutoService::OnNext:Failed to write Device TB target value", LogType.Application);
+                        Wizard.AddAbortMethod("CMLockReturnToAutoModePage", true);
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                         return;
                     }
 

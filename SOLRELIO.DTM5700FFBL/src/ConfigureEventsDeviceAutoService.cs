@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700FFBL
             this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             // The return-to-auto abort step is removed before the mode change, so it cannot run as
-            // well as this page.
+            // well as this page; a failed change registers it again.
             this.Wizard.RemoveAbortMethod("ConfigureEventsReturnToAutoModePage");
             ChangeBlockModeStatus _ChangeBlockModeStatus = new ChangeBlockModeStatus(this.Controller, this._Logger);
             // The transducer block's target and actual parameter names are passed as enum
@@ -62,11 +62,14 @@ namespace SOLRELIO.DTM5700FFBL
                             return;
                         }
 
-                        // On failure, only a log entry is made: the page keeps the in-service text
-                        // and OK stays disabled.
+                        // On failure the page keeps the in-service text and OK stays disabled; the
+                        // return-to-auto abort step is registered again and Cancel offered, so
+                        // Cancel tries the return to Auto once more.
                         if (!resultCallback)
                         {
                             _Log.Error("ChangeBlockModeStatus::OnNext:Failed to write Device TB target value", LogType.Application);
+                            this.Wizard.AddAbortMethod("ConfigureEventsReturnToAutoModePage", true);
+                            this.Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                             return;
                         }
 

@@ -89,5 +89,29 @@ namespace SOLRELIO.Tests
             Finish(wizard);
             Assert.Equal(8, Mode("CM_transducer_blk_actual"));
         }
+
+        [Fact]
+        public void LockUnlockBlockThatStaysOutOfServiceOffersCancelThatReturnsItToAuto()
+        {
+            InAuto("CM_transducer_blk_actual", "CM_transducer_blk_target");
+            MethodWizard wizard = Launch("CMLockUnlockMethod");
+            WaitFor(wizard, "CMEnableDeviceOutOfServicePage");
+            Next(wizard, "CMOptionPage");
+            for (int i = 0; i < 500 && ((StaticTextBlock)wizard.Controller.GetControl("PleaseWaitMessage")).Visible; i++) Thread.Sleep(10);
+            wizard.Controller.GetOrCreateBindableDataItem("btn_Yes").Value = true;
+            Next(wizard, "CMEnableDiableDescriptionPage");
+            Next(wizard, "CMLockDeviceAutoServicePage");
+            // the block does not follow the Auto target written to it
+            for (int i = 0; i < 500 && Mode("CM_transducer_blk_target") != 8; i++) Thread.Sleep(10);
+            _Transmitter.SetValue("CM_transducer_blk_target", "128");
+            _Transmitter.SetValue("CM_transducer_blk_actual", "128");
+            _Dtm.ExpireCache();
+            for (int i = 0; i < 1000 && wizard.ButtonState != MethodPageButtonState.Cancel; i++) Thread.Sleep(10);
+            wizard.Cancel();
+            WaitFor(wizard, "CMLockReturnToAutoModePage");
+            for (int i = 0; i < 1000 && wizard.ButtonState != MethodPageButtonState.Finish; i++) Thread.Sleep(10);
+            Assert.False(((StaticTextBlock)wizard.Controller.GetControl("NotAbleToSetAuto")).Visible);
+            Assert.Equal(8, Mode("CM_transducer_blk_actual"));
+        }
     }
 }

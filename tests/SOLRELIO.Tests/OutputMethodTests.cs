@@ -325,8 +325,8 @@ namespace SOLRELIO.Tests
             Assert.Equal(8, DeviceValue("device_tb_block_actual"));
         }
 
-        [Fact]
-        public void ConfigureDiscreteEventsWritesTheEventAndReturnsTheBlockToAuto()
+        /// <summary>Discrete event 2 configured with its block out of service, up to the page that returns the block to Auto.</summary>
+        MethodWizard ConfigureDiscreteEventUpToAuto()
         {
             InAuto();
             MethodWizard wizard = Launch("ConfigureDiscreteEventsMethod", "ConfigureEventsDeviceOutOfServicePage");
@@ -350,9 +350,31 @@ namespace SOLRELIO.Tests
             Enter(wizard, "btn_Yes", false);
             Enter(wizard, "btn_No", true);
             Next(wizard, "ConfigureEventsDeviceAutoServicePage");
+            return wizard;
+        }
+
+        [Fact]
+        public void ConfigureDiscreteEventsWritesTheEventAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = ConfigureDiscreteEventUpToAuto();
             WaitFor(() => wizard.ButtonState == MethodPageButtonState.Finish, "back in auto");
             Assert.Equal(1, DeviceValue("DIS_EVENT_ACTION"));
             Assert.Equal(5.0, DeviceValue("DIS_EVENT_SETPOINTA"));
+            Assert.Equal(8, DeviceValue("device_tb_block_actual"));
+        }
+
+        [Fact]
+        public void ConfigureDiscreteEventsBlockThatStaysOutOfServiceOffersCancelThatReturnsItToAuto()
+        {
+            MethodWizard wizard = ConfigureDiscreteEventUpToAuto();
+            // the block does not follow the Auto target written to it
+            WaitFor(() => DeviceValue("Device_tb_mode_blk_target") == 8, "Auto written");
+            _Transmitter.SetValue("device_tb_block_actual", "128");
+            _Dtm.ExpireCache();
+            WaitFor(() => wizard.ButtonState == MethodPageButtonState.Cancel, "Cancel offered");
+            wizard.Cancel();
+            WaitPage(wizard, "ConfigureEventsReturnToAutoModePage");
+            WaitFor(() => ((StaticTextBlock)wizard.Controller.GetControl("MethodCancelled")).Visible, "back in auto and cancelled shown");
             Assert.Equal(8, DeviceValue("device_tb_block_actual"));
         }
 
