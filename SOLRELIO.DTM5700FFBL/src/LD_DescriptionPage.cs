@@ -74,14 +74,14 @@ namespace SOLRELIO.DTM5700FFBL
                     if (value == 1)
                     {
                         message_Loading.Visible = false;
-                        message_LDDisabled.Visible = true;
-                        message_LDEnabled.Visible = false;
+                        message_LDDisabled.Visible = false;
+                        message_LDEnabled.Visible = true;
                     }
                     else
                     {
                         message_Loading.Visible = false;
-                        message_LDEnabled.Visible = true;
-                        message_LDDisabled.Visible = false;
+                        message_LDEnabled.Visible = false;
+                        message_LDDisabled.Visible = true;
                     }
                 }
                
