@@ -25,7 +25,7 @@ namespace SOLRELIO.DTM5700FFBL
             if (Controller == null || Controller.Device == null || Wizard == null)
             { return; }
             Wizard.SetActionButtonState(UI.MethodPageButtonState.NextDisabled);
-            Wizard.SetActionButtonState(UI.MethodPageButtonState.Next);
+            Wizard.SetActionButtonState(UI.MethodPageButtonState.CancelDisabled);
             ChangeBlockModeStatus chngeModeStatus = new ChangeBlockModeStatus(Controller, _Log);
 
             // On both outcomes, Next and Cancel end up in the LoadNextCancelDisabled state; only

@@ -141,6 +141,21 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void RealTimeClockCancelledOutOfServiceKeepsNextAndCancelOffUntilTheBlockIsBackInAuto()
+        {
+            InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
+            MethodWizard wizard = Launch("RealTimeClockMethod");
+            WaitFor(wizard, "ConfigureEnableOOSPage");
+            Next(wizard, "TimeZonePage");
+            for (int i = 0; i < 1000 && wizard.ButtonState != MethodPageButtonState.Next; i++) Thread.Sleep(10);
+            wizard.Cancel();
+            WaitFor(wizard, "RealTimeCancelReturnToAutoMode");
+            Assert.Equal(MethodPageButtonState.CancelDisabled, wizard.ButtonState);
+            for (int i = 0; i < 1000 && wizard.ButtonState != MethodPageButtonState.Disabled; i++) Thread.Sleep(10);
+            Assert.Equal(8, Convert.ToInt32(DeviceValue("device_tb_block_actual")));
+        }
+
+        [Fact]
         public void RealTimeClockEntryThatIsNoDateTakesTheInvalidTimePage()
         {
             InAuto("device_tb_block_actual", "Device_tb_mode_blk_target");
