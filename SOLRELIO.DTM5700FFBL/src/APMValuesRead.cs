@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             }
 
-            this.Wizard.SetActionButtonState(MethodPageButtonState.Next);
+            this.Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
             // Invalid pending values abort the method before anything is written.
             bool existingValue = this.Controller.IsInValidHotItemsExist();

@@ -83,7 +83,11 @@ namespace SOLRELIO.Tests
             Next(wizard, "APMProductionTypePage");
             wizard.Controller.GetOrCreateBindableDataItem("PAO_PRODUCTION_TYPE").Value = 1;
             Next(wizard, "LiquidWithGasPage");
+            // the edited production type is written on Next, with Next off until the block is back in Auto
+            MethodPageButtonState? first = null;
+            wizard.ButtonStateChanged += state => { if (first == null) first = state; };
             Next(wizard, "MethodCompletePage");
+            Assert.Equal(MethodPageButtonState.Disabled, first);
             Finish(wizard);
 
             Assert.Equal(1, Convert.ToInt32(DeviceValue("PAO_FLUID_TYPE")));
