@@ -52,8 +52,8 @@ namespace SOLRELIO.DTM5700FFBL
             ChangeBlockModeStatus changeMode = new ChangeBlockModeStatus(Controller, _Logger);
             if (changeMode != null)
             {
-                // The same parameter name is given as both target and actual. A failed change
-                // registers the return-to-auto abort step again and offers Cancel, which runs it.
+                // A failed change registers the return-to-auto abort step again and offers
+                // Cancel, which runs it.
                 changeMode.ChangeToAutoServiceMode(delegate(bool resultCallback)
                 {
                     if (Controller == null || Wizard == null)
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700FFBL
                     HideOrShowControl("Returntoautomode", false);
                     HideOrShowControl("MethodComplete", true);
                     Wizard.SetActionButtonState(MethodPageButtonState.Finish);
-                }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString());
+                }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBActualParam).ToString());
             }
         }
 

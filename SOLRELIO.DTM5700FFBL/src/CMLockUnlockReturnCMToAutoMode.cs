@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
                             HideOrShowControl("Returntoautomode", false);
                             HideOrShowControl("MethodCancelled", true);
                             Wizard.SetActionButtonState(MethodPageButtonState.Finish);
-                        }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString());
+                        }, Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBTargetParam).ToString(), Util.EnumUtility.GetEnumDescription(DeviceBlockConfigParam.CMTBActualParam).ToString());
                     }
                 }
                 else

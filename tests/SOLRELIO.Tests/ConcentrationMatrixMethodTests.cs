@@ -90,22 +90,36 @@ namespace SOLRELIO.Tests
             Assert.Equal(8, Mode("CM_transducer_blk_actual"));
         }
 
+        /// <summary>The page has written the target back to Auto; before its check 3 s later, the block's actual mode goes back out of service.</summary>
+        void HoldCMBlockOutOfService()
+        {
+            Thread.Sleep(1000);
+            _Transmitter.Store(2016, 2, new byte[] { 128 }); // CM block actual mode, a record apart from the target
+            _Dtm.ExpireCache();
+        }
+
         [Fact]
-        public void LockUnlockBlockThatStaysOutOfServiceOffersCancelThatReturnsItToAuto()
+        public void LockUnlockConfirmsAutoOnTheBlocksActualModeAndOffersCancelThatReturnsABlockThatStaysOutOfService()
         {
             InAuto("CM_transducer_blk_actual", "CM_transducer_blk_target");
             MethodWizard wizard = Launch("CMLockUnlockMethod");
+            WaitFor(wizard, "CMEnableDeviceOutOfServicePage");
+            Next(wizard, "CMOptionPage");
+            wizard.Cancel();
+            WaitFor(wizard, "CMLockReturnToAutoModePage");
+            HoldCMBlockOutOfService();
+            for (int i = 0; i < 600 && wizard.ButtonState != MethodPageButtonState.Finish; i++) Thread.Sleep(10);
+            Assert.True(((StaticTextBlock)wizard.Controller.GetControl("NotAbleToSetAuto")).Visible);
+
+            InAuto("CM_transducer_blk_actual", "CM_transducer_blk_target");
+            wizard = Relaunch("CMLockUnlockMethod");
             WaitFor(wizard, "CMEnableDeviceOutOfServicePage");
             Next(wizard, "CMOptionPage");
             for (int i = 0; i < 500 && ((StaticTextBlock)wizard.Controller.GetControl("PleaseWaitMessage")).Visible; i++) Thread.Sleep(10);
             wizard.Controller.GetOrCreateBindableDataItem("btn_Yes").Value = true;
             Next(wizard, "CMEnableDiableDescriptionPage");
             Next(wizard, "CMLockDeviceAutoServicePage");
-            // the block does not follow the Auto target written to it
-            for (int i = 0; i < 500 && Mode("CM_transducer_blk_target") != 8; i++) Thread.Sleep(10);
-            _Transmitter.SetValue("CM_transducer_blk_target", "128");
-            _Transmitter.SetValue("CM_transducer_blk_actual", "128");
-            _Dtm.ExpireCache();
+            HoldCMBlockOutOfService();
             for (int i = 0; i < 1000 && wizard.ButtonState != MethodPageButtonState.Cancel; i++) Thread.Sleep(10);
             wizard.Cancel();
             WaitFor(wizard, "CMLockReturnToAutoModePage");
