@@ -297,11 +297,13 @@ namespace SOLRELIO.DTM5700FFBL
 					if (readresponse == null || readresponse.ResultCollection == null)
 					{
 						_Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.FileOnly);
+						AbortPolling(State);
 						return;
 					}
 					if(readresponse.ResultCollection["CONF_FILE_STATUS"].Value == null)
 					{
 						_Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.FileOnly);
+						AbortPolling(State);
 						return;
 					}
 

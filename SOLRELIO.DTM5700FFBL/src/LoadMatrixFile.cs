@@ -172,6 +172,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (readresponse == null || readresponse.ResultCollection == null)
                     {
                         _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Application);
+                        AbortPolling(State);
                         return;
                     }
 
@@ -180,6 +181,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (readresponse.ResultCollection["CONF_FILE_STATUS"].Value == null)
                     {
                         _Log.Error("SaveMatrixFile :: MatrixResult : readresponse or  readresponse.ResultCollection is Null.", LogType.Application);
+                        AbortPolling(State);
                         return;
                     }
 
