@@ -82,8 +82,7 @@ namespace SOLRELIO.DTM5700FFBL
             }
   
             // Reads the lock state asynchronously; the action button stays disabled until the
-            // callback re-enables it, so a failed or unparsable read leaves the page with no way
-            // forward.
+            // callback re-enables it, or offers only Cancel when no lock state could be read.
             Controller.ReadAsync(new OperationContext(), items, delegate(ReadResponse readResponse) 
             {
                 if (Wizard == null || Controller == null || Controller.Device == null)
@@ -96,6 +95,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
                 {
                     _Log.Error("CMOption::Enter:Response or ResultCollection is null", LogType.Application);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 
@@ -105,6 +105,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_Result)
                 {
                     _Log.Error("CMOption::Enter:Fail to parse blockInstance value.", LogType.Application);
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
 
