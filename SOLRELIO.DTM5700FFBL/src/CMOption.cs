@@ -92,7 +92,7 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // The result is indexed by name later, so its presence and a non-null value are
                 // both checked before parsing.
-                if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
+                if (readResponse == null || StatusCode.IsError(readResponse.Status) || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("CM_CURVE_LOCK") || readResponse.ResultCollection["CM_CURVE_LOCK"].Value == null)
                 {
                     _Log.Error("CMOption::Enter:Response or ResultCollection is null", LogType.Application);
                     Wizard.SetActionButtonState(MethodPageButtonState.Cancel);

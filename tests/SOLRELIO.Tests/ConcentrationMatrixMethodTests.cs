@@ -90,6 +90,17 @@ namespace SOLRELIO.Tests
             Assert.Equal(8, Mode("CM_transducer_blk_actual"));
         }
 
+        [Fact]
+        public void LockUnlockOffersCancelWhenTheLockStateCannotBeRead()
+        {
+            InAuto("CM_transducer_blk_actual", "CM_transducer_blk_target");
+            _Transmitter.Store(2041, 0, new byte[0]); // CM_CURVE_LOCK: the device answers its read with no data
+            MethodWizard wizard = Launch("CMLockUnlockMethod");
+            WaitFor(wizard, "CMEnableDeviceOutOfServicePage");
+            Next(wizard, "CMOptionPage");
+            WaitForButtons(wizard, MethodPageButtonState.Cancel);
+        }
+
         /// <summary>The page has written the target back to Auto; before its check 3 s later, the block's actual mode goes back out of service.</summary>
         void HoldCMBlockOutOfService()
         {
