@@ -17,13 +17,20 @@ namespace SOLRELIO.Tests
             Assert.Equal(state, wizard.ButtonState);
         }
 
-        [Fact]
-        public void APIReferralSetupWritesTableTemperatureAndPressureAndReturnsTheBlockToAuto()
+        /// <summary>API referral setup launched with the PM block in Auto, on to the table page once the block is out of service.</summary>
+        MethodWizard APIReferralSetupAtTheTablePage()
         {
             InAuto("PM_transducer_blk_actual", "PM_transducer_blk_target");
             MethodWizard wizard = Launch("APIReferralSetupMethod");
             WaitFor(wizard, "EnableOOSPage");
             Next(wizard, "APIChooseTabNumPage");
+            return wizard;
+        }
+
+        [Fact]
+        public void APIReferralSetupWritesTableTemperatureAndPressureAndReturnsTheBlockToAuto()
+        {
+            MethodWizard wizard = APIReferralSetupAtTheTablePage();
             Assert.Equal(128, Convert.ToInt32(DeviceValue("PM_transducer_blk_actual")));
             wizard.Controller.GetOrCreateBindableDataItem("FifityNine").Value = true;
             Next(wizard, "APITemperaturePage");
@@ -44,10 +51,7 @@ namespace SOLRELIO.Tests
         [Fact]
         public void APIReferralSetupTemperaturePageOffersCancelWhenItsReadFails()
         {
-            InAuto("PM_transducer_blk_actual", "PM_transducer_blk_target");
-            MethodWizard wizard = Launch("APIReferralSetupMethod");
-            WaitFor(wizard, "EnableOOSPage");
-            Next(wizard, "APIChooseTabNumPage");
+            MethodWizard wizard = APIReferralSetupAtTheTablePage();
             wizard.Controller.GetOrCreateBindableDataItem("FifityNine").Value = true;
             _Transmitter.Store(4851, 0, null); // PM_TEMP_UNITS: the device answers no read of it
             Next(wizard, "APITemperaturePage");
@@ -57,10 +61,7 @@ namespace SOLRELIO.Tests
         [Fact]
         public void APIReferralSetupThermalCoefficientOutOfRangeIsRefusedAgainWhenNextIsPressedUnedited()
         {
-            InAuto("PM_transducer_blk_actual", "PM_transducer_blk_target");
-            MethodWizard wizard = Launch("APIReferralSetupMethod");
-            WaitFor(wizard, "EnableOOSPage");
-            Next(wizard, "APIChooseTabNumPage");
+            MethodWizard wizard = APIReferralSetupAtTheTablePage();
             wizard.Controller.GetOrCreateBindableDataItem("Six").Value = true;
             Next(wizard, "APIThermalExpnsionPage");
             wizard.Controller.GetOrCreateBindableDataItem("PM_TEC").Value = 0.001f;
