@@ -29,8 +29,8 @@ namespace SOLRELIO.DTM5700FFBL
        {
            if (Controller == null || Controller.Device == null || Wizard == null)
                return;
-            // Action buttons stay hidden and waiting until the read returns; any early return
-            // leaves them in that state.
+            // Action buttons stay hidden and waiting until the read returns; a read that fails
+            // offers only Cancel.
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
             Wizard.SetActionButtonState(MethodPageButtonState.Disabled);
 
@@ -53,9 +53,11 @@ namespace SOLRELIO.DTM5700FFBL
 
                 // The indexer is used before Contains is checked, so the Contains test below only
                 // repeats this check.
-                if (readResponse == null || readResponse.ResultCollection == null || readResponse.ResultCollection["EN_LD_OPTIMIZATION"].Value == null)
+                if (readResponse == null || StatusCode.IsError(readResponse.Status) || readResponse.ResultCollection == null || readResponse.ResultCollection["EN_LD_OPTIMIZATION"].Value == null)
                 {
                     _Log.Error("LD_DescriptionPage::Enter:Response or ResultCollection is null"); 
+                    if (Wizard != null)
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;}
 
                 if (Wizard == null)
@@ -67,6 +69,7 @@ namespace SOLRELIO.DTM5700FFBL
                     if (!_Result)
                     {
                         _Log.Error("LD_DescriptionPage::Enter:Fail to parse blockInstance value."); 
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                         return;
                     }
                     // 1 means enabled; any other parsed integer, including 0, is treated as
