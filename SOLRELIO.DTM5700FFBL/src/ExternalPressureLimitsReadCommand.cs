@@ -56,18 +56,22 @@ namespace SOLRELIO.DTM5700FFBL
                 double PressureLowerLimit_bar = -1.4803847539714035;
                 double PressureUpperLimit_bar = 9869.2316931;
 
-                // Some codes share a factor (1147 and 1148, 1150 and 1151). Adding a unit means
+                // Some codes share a factor (e.g. 1141 to 1143, 1149 to 1151). Adding a unit means
                 // adding a case that scales both limits.
                 switch (l_status)
                 {
+                    case 1146:
                     case 1148:
                         PressureLowerLimit_bar *= 406.78250461;
                         PressureUpperLimit_bar *= 406.78250461;
                         break;
+                    case 1155:
                     case 1156:
                         PressureLowerLimit_bar *= 29.9212583;
                         PressureUpperLimit_bar *= 29.9212583;
                         break;
+                    case 1152:
+                    case 1153:
                     case 1154:
                         PressureLowerLimit_bar *= 33.89854205;
                         PressureUpperLimit_bar *= 33.89854205;
@@ -77,12 +81,15 @@ namespace SOLRELIO.DTM5700FFBL
                         PressureUpperLimit_bar *= 10332.275548;
                         break;
 
+                    case 1157:
                     case 1158:
                         PressureLowerLimit_bar *= 759.999952;
                         PressureUpperLimit_bar *= 759.999952;
                         break;
 
                     case 1141:
+                    case 1142:
+                    case 1143:
                         PressureLowerLimit_bar *= 14.695950254;
                         PressureUpperLimit_bar *= 14.695950254;
                         break;
@@ -92,6 +99,7 @@ namespace SOLRELIO.DTM5700FFBL
                         PressureUpperLimit_bar *= 1.0132501;
                         break;
 
+                    case 1136:
                     case 1138:
                         PressureLowerLimit_bar *= 1013.2501;
                         PressureUpperLimit_bar *= 1013.2501;
@@ -138,25 +146,24 @@ namespace SOLRELIO.DTM5700FFBL
                         PressureUpperLimit_bar *= 406.78250461;
                         break;
 
+                    case 1149:
                     case 1150:
                         PressureLowerLimit_bar *= 10332.275548;
                         PressureUpperLimit_bar *= 10332.275548;
                         break;
-                    // These codes, and any code not listed at all, leave both limits at their
-                    // unscaled values.
                     case 1131:
-                    case 1134:
-                    case 1135:
-                    case 1136:
-                    case 1142:
-                    case 1143:
-                    case 1146:
-                    case 1149:
-                    case 1152:
-                    case 1153:
-                    case 1155:
-                    case 1157:
+                        PressureLowerLimit_bar *= 0.00010132501;
+                        PressureUpperLimit_bar *= 0.00010132501;
                         break;
+                    case 1134:
+                        PressureLowerLimit_bar *= 101325010;
+                        PressureUpperLimit_bar *= 101325010;
+                        break;
+                    case 1135:
+                        PressureLowerLimit_bar *= 101325010000;
+                        PressureUpperLimit_bar *= 101325010000;
+                        break;
+                    // Any code not listed leaves both limits at their unscaled values.
                 }
 
                 // Only the exact name "Pressure_Low_Limit" gets the lower limit. Every other item

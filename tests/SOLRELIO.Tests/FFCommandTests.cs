@@ -55,6 +55,15 @@ namespace SOLRELIO.Tests
         }
 
         [Theory]
+        [InlineData("1142", -21.756)] // psia
+        [InlineData("1136", -1500.0)] // hPa
+        public void PressureLowLimitIsScaledToTheDevicesPressureUnit(string unit, double limit)
+        {
+            _Transmitter.SetValue("PRESSURE_UNITS", unit);
+            Assert.Equal(limit, Convert.ToDouble(Read("Pressure_Low_Limit")), 3);
+        }
+
+        [Theory]
         [InlineData("APMModeStatus", "APM_transducer_block_actual", "132", 4)]
         [InlineData("ResourceBlkModeStatus", "rb_mode_blk_actual", "144", 16)]
         [InlineData("TotalInventoryModeStatus", "tot_inv_TB_blk_actual", "128", 128)]
