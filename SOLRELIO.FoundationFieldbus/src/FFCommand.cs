@@ -79,6 +79,9 @@ namespace SOLRELIO.FoundationFieldbus
             frame.Data = Pack();
 
             byte[] dataBuffer = frame.Pack();
+            // A request that could not be packed is not sent.
+            if (dataBuffer == null)
+                return StatusCode.Bad;
 
             // Any Access value other than "read" (case-insensitive) is sent as a write request.
             ChannelQuery channelQuery = new ChannelQuery
@@ -289,6 +292,8 @@ namespace SOLRELIO.FoundationFieldbus
                 if (reqParameter != null)
                 {
                     data = reqParameter.Pack();
+                    if (data == null)
+                        return null;
                     Array.Copy(data, 0, outBuffer, outIndx, reqParameter.Length);
                     outIndx += reqParameter.Length;
                 }

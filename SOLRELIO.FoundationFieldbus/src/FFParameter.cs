@@ -111,8 +111,8 @@ namespace SOLRELIO.FoundationFieldbus
         #region Public and Exposed Methods
 
         /// <summary>
-        /// Returns a zero-filled array of Length bytes whenever the value is null, unparsable or an
-        /// exception is caught, so callers cannot tell a failure from a packed zero.
+        /// Returns a zero-filled array of Length bytes when the value is null, and null when the
+        /// value is unparsable or out of range or an exception is caught.
         /// </summary>
         public byte[] Pack()
         {
@@ -161,7 +161,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!bool.TryParse(_Value.ToString(), out boolVal))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to bool type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         if (boolVal)
                             packArray[0] = 1;
@@ -179,7 +179,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!byte.TryParse(_Value.ToString(), out byteValue))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return  packArray;
+                            return null;
                         }
                         // With a process item the byte is merged into ProcessItemValue and
                         // packArray stays zero; without one it is written directly.
@@ -221,7 +221,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!sbyte.TryParse(_Value.ToString(), out sbyteValue))
                         {
                             _Log.Error(string.Format("FFParameter::Pack:Failed to convert value from {0} to Int8 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         // Widening to short and reversing puts the low byte at index 1, so
                         // packArray[0] gets the two's-complement byte, e.g. -1 gives 0xFF.
@@ -239,7 +239,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!float.TryParse(_Value.ToString(), out floatVal))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Single type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] floatBuffer = BitConverter.GetBytes(floatVal);
                         // BitConverter gives host order; reversing assumes a little-endian host
@@ -257,7 +257,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!int.TryParse(_Value.ToString(), out intV))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] i24Buffer = BitConverter.GetBytes(intV);
                         Array.Reverse(i24Buffer);
@@ -274,7 +274,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!uint.TryParse(_Value.ToString(), out uintVal))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] ui24Buffer = BitConverter.GetBytes(uintVal);
                         Array.Reverse(ui24Buffer);
@@ -290,7 +290,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!int.TryParse(_Value.ToString(), out intValV))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] intBuffer = BitConverter.GetBytes(intValV);
                         Array.Reverse(intBuffer);
@@ -307,7 +307,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!uint.TryParse(_Value.ToString(), out uintValV))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] uintBuffer = BitConverter.GetBytes(uintValV);
                         Array.Reverse(uintBuffer);
@@ -323,7 +323,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!short.TryParse(_Value.ToString(), out intVi16))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Int16 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] int16Buffer = BitConverter.GetBytes(intVi16);
                         Array.Reverse(int16Buffer);
@@ -408,7 +408,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!DateTime.TryParse(_Value.ToString(), out dateValue))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
 
                         DateTime date = dateValue;
@@ -444,7 +444,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!byte.TryParse(yearVal.ToString(), out  byteYearVal))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", yearVal, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         packArray[6] = byteYearVal;
                         byte byteHour;
@@ -486,7 +486,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!UInt16.TryParse(_Value.ToString(), out uin16Value))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to UInt16 type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         byte[] ui16Buffer = BitConverter.GetBytes(uin16Value);
                         Array.Reverse(ui16Buffer);
@@ -524,7 +524,7 @@ namespace SOLRELIO.FoundationFieldbus
                         if (!DateTime.TryParse(_Value.ToString(), out dtValue))
                         {
                             _Log.Error(string.Format("FFParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), LogType.FileOnly);
-                            return packArray;
+                            return null;
                         }
                         DateTime time = dtValue;
                         byte byteHourV;
@@ -563,6 +563,7 @@ namespace SOLRELIO.FoundationFieldbus
             catch (Exception e)
             {
                 _Log.Exception("FFParameter :: Pack : Exception has occured", e, LogType.FileOnly);
+                return null;
             }
             return packArray;
         }

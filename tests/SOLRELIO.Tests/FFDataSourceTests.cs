@@ -82,6 +82,16 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void AValueThatDoesNotFitItsParameterIsNotWritten()
+        {
+            Assert.Equal(StatusCode.Bad, Write(new ItemValue("ALERT_KEY", 300))[0].StatusCode); // a Byte
+            Assert.Equal(StatusCode.Bad, Write(new ItemValue("TAG_DESC", new string('x', 40)))[0].StatusCode); // 32 characters at most
+            ItemValueResultCollection read = Read("ALERT_KEY", "TAG_DESC");
+            Assert.Equal((byte)1, read["ALERT_KEY"].Value);
+            Assert.Equal("Coriolis flow transmitter", read["TAG_DESC"].Value);
+        }
+
+        [Fact]
         public void ReadOnlyTypesAreReadFromTheTransmitterDefaults()
         {
             ItemValueResultCollection read = Read("DEVICE_MODEL", "HW_SWITCHES", "SIMULATE_SWITCH");
