@@ -51,9 +51,11 @@ namespace SOLRELIO.DTM5700FFBL
                 return;
             Controller.ReadAsync(new OperationContext(), readCollection, readResponse =>
             {
-                if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("USB_PORT_EN") || readResponse.ResultCollection["USB_PORT_EN"].Value == null)
+                if (readResponse == null || StatusCode.IsError(readResponse.Status) || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("USB_PORT_EN") || readResponse.ResultCollection["USB_PORT_EN"].Value == null)
                 {
                     _Log.Error("SPOptionPage::Enter:Response or ResultCollection is null");
+                    if (Wizard != null)
+                        Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
                 if (Wizard == null || Controller == null || Controller.Device == null)
@@ -62,6 +64,7 @@ namespace SOLRELIO.DTM5700FFBL
                 if (!_Result)
                 {
                     _Log.Error("SPOptionPage::Enter:Fail to parse blockInstance value.");
+                    Wizard.SetActionButtonState(MethodPageButtonState.Cancel);
                     return;
                 }
                 // A value of 1 shows the "SPEnable" text; its meaning comes from the page layout,

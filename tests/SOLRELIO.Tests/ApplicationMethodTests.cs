@@ -233,6 +233,15 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
+        public void ServicePortOffersCancelWhenItsStateCannotBeRead()
+        {
+            _Transmitter.Store(4512, 0, new byte[0]); // USB_PORT_EN: the device answers its read with no data
+            MethodWizard wizard = Launch("ServicePortMethod");
+            WaitFor(wizard, "SPOptionPage");
+            WaitForButtons(wizard, MethodPageButtonState.Cancel);
+        }
+
+        [Fact]
         public void ConcentrationMatrixTakesItsNotLicensedPathUntilTheDeviceLicensesIt()
         {
             Assert.Equal("FeatureNotEnabledPage", Launch("ResetMatrixMethod").CurrentPage.Name);
