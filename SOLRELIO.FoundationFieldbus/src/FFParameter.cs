@@ -499,11 +499,12 @@ namespace SOLRELIO.FoundationFieldbus
 
                     case "HexDecimal":
                         string value = _Value.ToString();
-                        // Always 4 bytes whatever Length is; a failed hex parse leaves 0. Only the
-                        // low 32 bits of the parsed value are kept, big-endian.
+                        // Always 4 bytes whatever Length is. Only the low 32 bits of the parsed
+                        // value are kept, big-endian.
                         packArray = new byte[4];
                         long longValue;
-                        Int64.TryParse(value, System.Globalization.NumberStyles.HexNumber, null, out longValue);
+                        if (!Int64.TryParse(value, System.Globalization.NumberStyles.HexNumber, null, out longValue))
+                            return null;
                         byte[] hex = BitConverter.GetBytes(longValue);
                         Array.Reverse(hex);
                         Array.Copy(hex, 4, packArray, 0, packArray.Length);

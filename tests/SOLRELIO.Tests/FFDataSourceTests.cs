@@ -86,6 +86,7 @@ namespace SOLRELIO.Tests
         {
             Assert.Equal(StatusCode.Bad, Write(new ItemValue("ALERT_KEY", 300))[0].StatusCode); // a Byte
             Assert.Equal(StatusCode.Bad, Write(new ItemValue("TAG_DESC", new string('x', 40)))[0].StatusCode); // 32 characters at most
+            Assert.Equal(StatusCode.Bad, Write(new ItemValue("SERVICE_CODE", "1G"))[0].StatusCode); // not hexadecimal
             ItemValueResultCollection read = Read("ALERT_KEY", "TAG_DESC");
             Assert.Equal((byte)1, read["ALERT_KEY"].Value);
             Assert.Equal("Coriolis flow transmitter", read["TAG_DESC"].Value);
