@@ -232,12 +232,14 @@ namespace SOLRELIO.Tests
             Assert.Equal(1, Convert.ToInt32(DeviceValue("USB_PORT_EN")));
         }
 
-        [Fact]
-        public void ServicePortOffersCancelWhenItsStateCannotBeRead()
+        [Theory]
+        [InlineData("ServicePortMethod", "SPOptionPage", 4512)] // USB_PORT_EN
+        [InlineData("LDOptimizationMethod", "LD_InitialDescriptionPage", 1002)] // EN_LD_OPTIMIZATION
+        public void AnOnOffSettingOffersCancelWhenItsStateCannotBeRead(string method, string page, int index)
         {
-            _Transmitter.Store(4512, 0, new byte[0]); // USB_PORT_EN: the device answers its read with no data
-            MethodWizard wizard = Launch("ServicePortMethod");
-            WaitFor(wizard, "SPOptionPage");
+            _Transmitter.Store(index, 0, new byte[0]); // the device answers the state's read with no data
+            MethodWizard wizard = Launch(method);
+            WaitFor(wizard, page);
             WaitForButtons(wizard, MethodPageButtonState.Cancel);
         }
 

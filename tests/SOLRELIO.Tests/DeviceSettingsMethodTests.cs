@@ -34,14 +34,5 @@ namespace SOLRELIO.Tests
             Assert.True(((StaticTextBlock)wizard.Controller.GetControl("DisableDescriptionMessage")).Visible);
             Assert.False(((StaticTextBlock)wizard.Controller.GetControl("EnableDescriptionMessage")).Visible);
         }
-
-        [Fact]
-        public void LDOptimizationOffersCancelWhenItsStateCannotBeRead()
-        {
-            _Transmitter.Store(1002, 0, new byte[0]); // EN_LD_OPTIMIZATION: the device answers its read with no data
-            MethodWizard wizard = Launch("LDOptimizationMethod");
-            WaitFor(wizard, "LD_InitialDescriptionPage");
-            WaitForButtons(wizard, MethodPageButtonState.Cancel);
-        }
     }
 }
